@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine.Networking;
-using UnityEngine.Experimental.Networking;
 using UnityEngine;
 
 public class AssetBundleDownLoadHandler : DownloadHandlerScript

@@ -5,7 +5,6 @@ using UnityEngine;
 
 using MasterDataRTD;
 using CommunicationRTD;
-using MasterDataTable;
 /// <summary>
 /// クライアント基本情報.
 /// </summary>

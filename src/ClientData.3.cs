@@ -1,4 +1,3 @@
-using BattleParamLoad;
 using CommunicationRTD;
 using MasterDataRTD;
 using System;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using MasterDataRTD;
 using CommunicationRTD;
 using MsgPack;
-using Miscellaneous;
-using Quest;
 using MultiDefines;
 #if !NG_P31_API_LIBARARY
 using System.Security.Cryptography;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using MasterDataRTD;
-using Symbol;
 using EnemyAttackLogicManager;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Symbol;
 using MasterDataRTD;
 using EnemyAttackLogicManager;
 

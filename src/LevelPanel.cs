@@ -1,4 +1,3 @@
-using em;
 using System;
 using UnityEngine;
 

@@ -5,10 +5,8 @@ using System;
 using UnityEngine;
 
 using Prime31;
-using AV;
 
 using P31RestKit;
-using SphereCommand;
 
 /// <summary>
 /// Shop screen for buying premium currency. Update drives a mode number through product loading,

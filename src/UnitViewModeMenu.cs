@@ -3,9 +3,7 @@ using System;
 using System.Collections.Generic;
 using MasterDataRTD;
 using CommunicationRTD;
-using MapDataRTD;
-using GlobalDefines;
-using ManagerEnum;
+using static GlobalDefines;
 using ApplicationRTD;
 
 public class UnitViewModeMenu : UIBase

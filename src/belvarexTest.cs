@@ -32,6 +32,9 @@ public class belvarexTest : MonoBehaviour {
 	/// <param name="path">保存先のファイルパス</param>
 	public static void SaveToBinaryFile( object obj, string path )
 	{
-		var sw = new  StreamWriter( Application.dataPath + "/test.bin");
+		FileStream fs = new FileStream(path, FileMode.Create, FileAccess.Write);
+		BinaryFormatter bf = new BinaryFormatter();
+		bf.Serialize(fs, obj);
+		fs.Close();
 	}
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Symbol;
 using MasterDataRTD;
 
 namespace EnemyAttackLogicManager {

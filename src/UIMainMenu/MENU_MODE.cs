@@ -1,23 +1,5 @@
 using UnityEngine;
-using Enjoyed;
-using UI;
-using Quest;
-using Battle;
-using MasterData;
-using UserData;
-using ExtensionMethods;
-using Effect;
-using SelectItem;
-using BattleParam;
 using WorldMap;
-using Particle;
-using Event;
-using ResultParam;
-using RestAPI;
-using Network;
-using Scene;
-using Save;
-using Town;
 
 namespace UIMainMenu
 {

@@ -1,15 +1,4 @@
-using Enjoyed;
-using ExtensionMethods;
-using Master;
-using MasterData;
-using Network;
-using PartsModel;
-using UI;
-using UI.Common;
 using UnityEngine;
-using UnitModel;
-using UserData;
-using Effect;
 using UIRoomMember;
 
 namespace UIRoomMember

@@ -1,20 +1,5 @@
-using Battle;
-using Effect;
-using Enjoyed;
-using Event;
-using ExtensionMethods;
-using Master;
-using MasterData;
-using QuestModel;
-using Scene;
-using UI;
-using UI.Common;
-using UI.ModelQuestMessage;
 using UIMainMenu;
 using UnityEngine;
-using Save;
-using ModelQuestMessage;
-using UserData;
 using UITalk;
 
 namespace UITalk

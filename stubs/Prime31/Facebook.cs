@@ -1,0 +1,116 @@
+// Stand-in for Prime31's Facebook plugin (FacebookAndroid, FacebookManager). No session ever
+// opens: isSessionValid() is always false and every call changes nothing and raises no event.
+// The FacebookManager events fire only when a test calls one of its Raise* methods.
+using System;
+using System.Collections.Generic;
+
+namespace Prime31
+{
+	public static class FacebookAndroid
+	{
+		public static void init(bool printKeyHash)
+		{
+		}
+
+		/// <summary>
+		/// Always false: no session is ever open.
+		/// </summary>
+		public static bool isSessionValid()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// A new empty list on each call, since no permission is ever granted.
+		/// </summary>
+		public static List<object> getSessionPermissions()
+		{
+			return new List<object>();
+		}
+
+		/// <summary>
+		/// Opens no login screen and raises no event.
+		/// </summary>
+		public static void loginWithPublishPermissions(string[] permissions)
+		{
+		}
+
+		public static void logout()
+		{
+		}
+
+		/// <summary>
+		/// Shows nothing and raises no event.
+		/// </summary>
+		public static void showFacebookShareDialog(Dictionary<string, object> parameters)
+		{
+		}
+
+		/// <summary>
+		/// The event is dropped; nothing is sent.
+		/// </summary>
+		public static void logEvent(string eventName, Dictionary<string, object> parameters)
+		{
+		}
+	}
+
+	/// <summary>
+	/// Each event has a Raise* method so a test can play the plugin's part. Raising an event with
+	/// no subscribers does nothing.
+	/// </summary>
+	public static class FacebookManager
+	{
+		public static event Action sessionOpenedEvent;
+		public static event Action<P31Error> loginFailedEvent;
+		public static event Action<object> graphRequestCompletedEvent;
+		public static event Action<Dictionary<string, object>> gameDialogSucceededEvent;
+		public static event Action<P31Error> gameDialogFailedEvent;
+		/// <summary>
+		/// The argument is the id of the new post.
+		/// </summary>
+		public static event Action<string> shareDialogSucceededEvent;
+		public static event Action<P31Error> shareDialogFailedEvent;
+
+		public static void RaiseSessionOpened()
+		{
+			Action handler = sessionOpenedEvent;
+			if (handler != null) handler();
+		}
+
+		public static void RaiseLoginFailed(P31Error error)
+		{
+			Action<P31Error> handler = loginFailedEvent;
+			if (handler != null) handler(error);
+		}
+
+		public static void RaiseGraphRequestCompleted(object result)
+		{
+			Action<object> handler = graphRequestCompletedEvent;
+			if (handler != null) handler(result);
+		}
+
+		public static void RaiseGameDialogSucceeded(Dictionary<string, object> result)
+		{
+			Action<Dictionary<string, object>> handler = gameDialogSucceededEvent;
+			if (handler != null) handler(result);
+		}
+
+		public static void RaiseGameDialogFailed(P31Error error)
+		{
+			Action<P31Error> handler = gameDialogFailedEvent;
+			if (handler != null) handler(error);
+		}
+
+		public static void RaiseShareDialogSucceeded(string postId)
+		{
+			Action<string> handler = shareDialogSucceededEvent;
+			if (handler != null) handler(postId);
+		}
+
+		public static void RaiseShareDialogFailed(P31Error error)
+		{
+			Action<P31Error> handler = shareDialogFailedEvent;
+			if (handler != null) handler(error);
+		}
+	}
+}

@@ -1,0 +1,66 @@
+// Stand-in for the Prime31 plugin data types: GoogleSkuInfo, GooglePurchase, P31Error,
+// GPGToastPlacement and Utils. They are plain data holders filled by whoever creates them
+// (a test, or the StoreManager stand-in); nothing here talks to Google Play or any other service,
+// and Utils.logObject prints nothing.
+using System;
+
+namespace Prime31
+{
+	/// <summary>
+	/// A product as listed by Google Play billing. Every property starts null and is settable, so a
+	/// test can build one with an object initializer. price is the store's formatted price text,
+	/// such as "¥1,200".
+	/// </summary>
+	public class GoogleSkuInfo
+	{
+		public string productId { get; set; }
+		public string title { get; set; }
+		public string price { get; set; }
+		public string description { get; set; }
+	}
+
+	/// <summary>
+	/// A Google Play purchase. src only passes it around and checks it against null, so it carries
+	/// no data.
+	/// </summary>
+	public class GooglePurchase
+	{
+	}
+
+	/// <summary>
+	/// An error handed to the plugins' failure events. message starts null.
+	/// </summary>
+	public class P31Error
+	{
+		public string message { get; set; }
+
+		public P31Error()
+		{
+		}
+
+		public P31Error(string message)
+		{
+			this.message = message;
+		}
+	}
+
+	/// <summary>
+	/// Where Play Games shows its toasts. The stand-in stores no setting, so the value has no effect.
+	/// </summary>
+	public enum GPGToastPlacement
+	{
+		Top,
+		Bottom,
+		Center
+	}
+
+	public static class Utils
+	{
+		/// <summary>
+		/// The plugin would log the object as JSON; here the object is ignored and nothing is written.
+		/// </summary>
+		public static void logObject(object obj)
+		{
+		}
+	}
+}
