@@ -1,6 +1,7 @@
 using UnityEngine;
 using Prime31;
 using System.Collections.Generic;
+using CommunicationRTD;
 
 /// <summary>
 /// Android商品情報を保持するクラス。

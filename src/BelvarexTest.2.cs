@@ -18,7 +18,7 @@ public class BelvarexTest : MonoBehaviour {
 			}
 			break;
 		case 1:
-			if( dlg.button != Dialog.ResultType.None ){
+			if( dlg.button != DlgButton.None ){
 				mode = 0;
 			}
 			break;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CommunicationRTD;
 
 /// <summary>
 /// Store button for one product. Init must run before SetPurchaseFlag, which reads the layout Init

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CommunicationRTD;
 
 public partial class ClientData {
 	public struct SeqLoginBonus	{

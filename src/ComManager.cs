@@ -268,7 +268,7 @@ public partial class ComManager : Singleton<ComManager>
 
 			if (isTimeOut) {
 				Dialog dialog = Dialog.OpenNetError("ER_RETRY", "BTN_RECON");
-				while(dialog.button == Dialog.eButton.NONE){
+				while(dialog.button == DlgButton.None){
 					yield return new WaitForSeconds(0.01f);
 				}
 			}
@@ -301,7 +301,7 @@ public partial class ComManager : Singleton<ComManager>
 
 				if(m_LastError == PROC_CODE.RETRY){
 					Dialog dialog = Dialog.OpenNetError("ER_RETRY", "BTN_RECON");
-					while(dialog.button == Dialog.eButton.NONE){
+					while(dialog.button == DlgButton.None){
 						yield return new WaitForSeconds(0.01f);
 					}
 				}
@@ -314,7 +314,7 @@ public partial class ComManager : Singleton<ComManager>
 				else if(m_LastError == PROC_CODE.INVALID_VERSION){
 					while (true) {
 						Dialog dialog = Dialog.OpenNetError("ER_VER_ANDROID", "BTN_OK");
-						while (dialog.button == Dialog.eButton.NONE) {
+						while (dialog.button == DlgButton.None) {
 							yield return new WaitForSeconds(0.01f);
 						}
 
@@ -323,7 +323,7 @@ public partial class ComManager : Singleton<ComManager>
 				}
 				else if (m_LastError == PROC_CODE.SERVER_MENTENANCE) {
 					Dialog dialog = Dialog.OpenNetError("ER_SERVER", "BTN_RECON");
-					while(dialog.button == Dialog.eButton.NONE){
+					while(dialog.button == DlgButton.None){
 						yield return new WaitForSeconds(0.01f);
 					}
 				}
@@ -638,7 +638,7 @@ public partial class ComManager : Singleton<ComManager>
 							// sequence ends here without sending the API request.
 							m_LastError = PROC_CODE.MOVE_DATA_FAILD;
 							Dialog dialog = Dialog.Open1B("ETC_MOVE_DATA_ALREADY", "BTN_OK", true);
-							while((int)dialog.dmode != (int)Dialog.eMode.NONE){
+							while((int)dialog.dmode != (int)Dialog.Mode.Deactive){
 								yield return new WaitForSeconds(0.01f);
 							}
 
@@ -703,7 +703,7 @@ public partial class ComManager : Singleton<ComManager>
 			else if(m_LastError == PROC_CODE.ERROR){
 				{
 					Dialog dialog = Dialog.OpenNetErrorDirect(string.Format(GameText.Get("DLG_ERR_CANCEL"), m_DisplayErrorCode), "BTN_TOP");
-					while(dialog.button == Dialog.eButton.NONE){
+					while(dialog.button == DlgButton.None){
 						yield return new WaitForSeconds(0.01f);
 					}
 					dialog.Close();
@@ -723,19 +723,19 @@ public partial class ComManager : Singleton<ComManager>
 			}
 			else if(m_LastError == PROC_CODE.RETRY){
 				Dialog dialog = Dialog.OpenNetError("ER_RETRY", "BTN_RECON");
-				while(dialog.button == Dialog.eButton.NONE){
+				while(dialog.button == DlgButton.None){
 					yield return new WaitForSeconds(0.01f);
 				}
 			}
 			else if(m_LastError == PROC_CODE.DB_DEADLOCK){
 				Dialog dialog = Dialog.OpenNetError("ER_RETRY", "BTN_RECON");
-				while(dialog.button == Dialog.eButton.NONE){
+				while(dialog.button == DlgButton.None){
 					yield return new WaitForSeconds(0.01f);
 				}
 			}
 			else if(m_LastError == PROC_CODE.TIMEOUT_RETRY){
 				Dialog dialog = Dialog.OpenNetError("ER_RETRY", "BTN_RECON");
-				while(dialog.button == Dialog.eButton.NONE){
+				while(dialog.button == DlgButton.None){
 					yield return new WaitForSeconds(0.01f);
 				}
 			}
@@ -744,7 +744,7 @@ public partial class ComManager : Singleton<ComManager>
 				// dialog again, so an outdated client cannot go past this point.
 				while (true) {
 					Dialog dialog = Dialog.OpenNetError("ER_VER_ANDROID", "BTN_OK");
-					while (dialog.button == Dialog.eButton.NONE) {
+					while (dialog.button == DlgButton.None) {
 						yield return new WaitForSeconds(0.01f);
 					}
 
@@ -753,14 +753,14 @@ public partial class ComManager : Singleton<ComManager>
 			}
 			else if(m_LastError == PROC_CODE.SERVER_MENTENANCE){
 				Dialog dialog = Dialog.OpenNetError("ER_SERVER", "BTN_RECON");
-				while(dialog.button == Dialog.eButton.NONE){
+				while(dialog.button == DlgButton.None){
 					yield return new WaitForSeconds(0.01f);
 				}
 			}
 			else if(m_LastError == PROC_CODE.INVAILD_USR){
 				//これは起きえないけれど.
 				Dialog dialog = Dialog.OpenNetError("ER_NG_USER", "BTN_RECON");
-				while(dialog.button == Dialog.eButton.NONE){
+				while(dialog.button == DlgButton.None){
 					yield return new WaitForSeconds(0.01f);
 				}
 			}

@@ -3,6 +3,7 @@ using System;
 
 using MasterDataRTD;
 using EnemyAttackLogicManager;
+using CommunicationRTD;
 
 /// <summary>
 ///	敵データ定義.

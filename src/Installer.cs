@@ -209,9 +209,9 @@ public class Installer : UIBase {
 								m_SelectChara[i].GetComponent<Collider>().enabled = false;
 							}
 							// The Ok press is seen first; the mode only advances once the dialog
-							// reports NUMBER_1, so the exit animations wait for the dialog to
+							// reports Deactive, so the exit animations wait for the dialog to
 							// close.
-							if ( m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+							if ( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 								m_Dialog = null;
 								for ( int i = 0; i < m_SelectChara.Length; i++ )
 								{
@@ -271,7 +271,7 @@ public class Installer : UIBase {
 					} else if(m_Dialog.button == DlgButton.Cancel) {
 						// Cancel goes back to mode 2 and replays the entry animations; the select
 						// dialog reopens once they finish because m_Dialog is null.
-						if ( m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+						if ( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 							m_Dialog = null;
 							m_PartySelectNavi.enabled = false;
 							--m_Mode;
@@ -316,7 +316,7 @@ public class Installer : UIBase {
 			break;
 		case 5: //	名前入力で普通に進んで来る場合
 			if ( m_Dialog != null ){
-				if( m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+				if( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 					m_Mode = 7;				//	チュートリアル情報へ
 				}
 			}
@@ -368,7 +368,7 @@ public class Installer : UIBase {
 		case 50: //	パーティ確認終了画面から入力
 			if ( m_Dialog == m_PartyDialog )
 			{
-				if ( m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+				if ( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 					//	ネームキーボードに渡す説明を追加する。
 					m_NameInputMsg.gameObject.SetActive(true);
 					m_Dialog = m_NameInputMsg;
@@ -388,7 +388,7 @@ public class Installer : UIBase {
 			// m_Dialog is null when returning from the name error (60) or the rejected-name dialog
 			// (500), so both routes reopen input here.
 			if ( m_Dialog == m_NameInputMsg || m_Dialog == null ){
-				if ( m_Dialog == null || m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+				if ( m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive ) {
 					m_NameInputMsg.gameObject.SetActive(false);
 					m_NameInputRoot.SetActive(true);
 					m_Dialog = m_NameInputDialog;
@@ -402,7 +402,7 @@ public class Installer : UIBase {
 			}
 			break;
 		case 52:
-			if ( m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+			if ( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 				if (m_NameInputField.text.Length > 0 ){
 					++m_Mode;
 				} else {
@@ -552,7 +552,7 @@ public class Installer : UIBase {
 			// Leaves once the error dialog is not reporting Button1 and has closed.
 			if ( m_NgDialog.button != DlgButton.Button1 )
 			{
-				if ( m_NgDialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+				if ( m_NgDialog.dmode == Dialog.Mode.Deactive ) {
 					m_Dialog = null;
 					m_Mode = 51;		//	エラー押下でネーム入力画面に戻る
 				}
@@ -567,7 +567,7 @@ public class Installer : UIBase {
 		
 		case 60:	//	名前無	60
 			//	名前入力終了画面	エラーメッセージ
-			if ( m_Dialog.dmode == Dialog.DisplayMode.NUMBER_1 ) {
+			if ( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 				m_Dialog = Dialog.Open1B("INST_NAME_ERROR", "BTN_OK", true);
 			} else {
 				if(m_Dialog.button == DlgButton.Ok) {

@@ -378,7 +378,7 @@ public class MMFieldMap : UIMenuCtrl {
 			break;
 		
 		case WAIT_TUTORIALDIALOG:
-			if(m_Dialog == null || m_Dialog.dmode == Dialog.eDMODE.CLOSE){
+			if(m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive){
 				m_Dialog = null;
 				this.m_Mode = WAIT_INPUT;
 			}
@@ -440,7 +440,7 @@ public class MMFieldMap : UIMenuCtrl {
 			break;
 		
 		case TO_MULTIINTRO_FAILED:
-			if(null == m_Dialog || m_Dialog.dmode == Dialog.eDMODE.CLOSE){
+			if(null == m_Dialog || m_Dialog.dmode == Dialog.Mode.Deactive){
 				m_Dialog = null;
 				menuActive = true;
 				MainMenu.BackEnable(true);
@@ -471,14 +471,14 @@ public class MMFieldMap : UIMenuCtrl {
 			break;
 			
 		case OPEN_LOCK_DIALOG:
-			if(m_Dialog == null || m_Dialog.dmode == Dialog.eDMODE.CLOSE){
+			if(m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive){
 				m_Dialog = null;
 				this.m_Mode = WAIT_INPUT;
 			}
 			break;
 		
 		case OPEN_ROAD_CLOSE_DIALOG:
-			if(m_Dialog == null || m_Dialog.dmode == Dialog.eDMODE.CLOSE){
+			if(m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive){
 				m_Dialog = null;
 				this.m_Mode = WAIT_INPUT;
 			}
@@ -487,7 +487,7 @@ public class MMFieldMap : UIMenuCtrl {
 		case OPEN_MAPEVENT_DIALOG:
 			// Also runs when the dialog failed to open. In that case no button counts as pressed,
 			// and a quest event returns to input.
-			if(m_MapEventDialog == null || m_MapEventDialog.GetState() == Dialog.eDMODE.CLOSE){
+			if(m_MapEventDialog == null || m_MapEventDialog.GetState() == UIMapEventDialog.eState.Deactive){
 				int nextState = WAIT_INPUT;
 
 				// event_type 1 asks whether to take the quest. Any other type is a placed reward

@@ -389,7 +389,7 @@ public class MMFriendSearch : UIMenuCtrl
 			break;
 		case 310:
 			// 投稿に成功
-			if(m_Dialog.dmode == UIDialogBase.DMODE.INACTIVE)
+			if(m_Dialog.dmode == Dialog.Mode.Deactive)
 			{
 				m_Dialog = Dialog.Open1B("MSG_POST_SUCCESS", "BTN_OK", true);
 				m_Mode++;
@@ -405,14 +405,14 @@ public class MMFriendSearch : UIMenuCtrl
 			break;
 		case 312:
 			// 投稿に成功・閉じた後
-			if(m_Dialog.dmode == UIDialogBase.DMODE.INACTIVE)
+			if(m_Dialog.dmode == Dialog.Mode.Deactive)
 			{
 				m_Mode = 2;
 			}
 			break;
 		case 320:
 			// 投稿に失敗
-			if(m_Dialog.dmode == UIDialogBase.DMODE.INACTIVE)
+			if(m_Dialog.dmode == Dialog.Mode.Deactive)
 			{
 				m_Dialog = Dialog.Open1B("MSG_POST_FAILED", "BTN_OK", true);
 				m_Mode++;
@@ -428,7 +428,7 @@ public class MMFriendSearch : UIMenuCtrl
 			break;
 		case 322:
 			// 投稿に失敗・閉じた後
-			if(m_Dialog.dmode == UIDialogBase.DMODE.INACTIVE)
+			if(m_Dialog.dmode == Dialog.Mode.Deactive)
 			{
 				m_Mode = 2;
 			}

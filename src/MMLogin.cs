@@ -250,13 +250,13 @@ public class MMLogin : UIMenuCtrl
 		case 105:
 			// States 105 and 101 both wait for the current dialog to close before leaving through
 			// ChangeMainMenu.
-			if ((int)m_dialog.dmode == (int)Dialog.MODE.CLOSE) {
+			if ((int)m_dialog.dmode == (int)Dialog.Mode.Deactive) {
 				ChangeMainMenu();
 			}
 			break;
 
 		case 101:
-			if ((int)m_dialog.dmode == (int)Dialog.MODE.CLOSE) {
+			if ((int)m_dialog.dmode == (int)Dialog.Mode.Deactive) {
 				ChangeMainMenu();
 			}
 			break;
@@ -371,7 +371,7 @@ public class MMLogin : UIMenuCtrl
 			break;
 
 		case 1100:
-			if ((int)m_dialog.dmode == (int)Dialog.MODE.CLOSE) {
+			if ((int)m_dialog.dmode == (int)Dialog.Mode.Deactive) {
 				if (m_dialog.button == DlgButton.Ok) {
 					SetTutoTalkManager(20005);
 				} else {
@@ -414,7 +414,7 @@ public class MMLogin : UIMenuCtrl
 			break;
 
 		case 2101:
-			if ((int)m_dialog.dmode == (int)Dialog.MODE.CLOSE) {
+			if ((int)m_dialog.dmode == (int)Dialog.Mode.Deactive) {
 				m_dialog = Dialog.OpenGuid("TUTO_QUEST_INST_02", "BTN_OK", true);
 				m_Mode++;
 			}
@@ -423,13 +423,13 @@ public class MMLogin : UIMenuCtrl
 		// This state and the next both wait on the same dialog. Once it has closed, 2103 passes on
 		// the following frame, which leaves one extra frame of delay before the world map opens.
 		case 2102:
-			if ((int)m_dialog.dmode == (int)Dialog.MODE.CLOSE) {
+			if ((int)m_dialog.dmode == (int)Dialog.Mode.Deactive) {
 				m_Mode++;
 			}
 			break;
 
 		case 2103:
-			if ((int)m_dialog.dmode == (int)Dialog.MODE.CLOSE) {
+			if ((int)m_dialog.dmode == (int)Dialog.Mode.Deactive) {
 				MainMenu.Instance.ChangeMenu(UIMainMenu.MENU_MODE.WORLD_MAP, true);
 				Close(true);
 			}
@@ -504,7 +504,7 @@ public class MMLogin : UIMenuCtrl
 		}
 
 		//ダイアログ待ち
-		if (m_dialog != null && m_dialog.dmode != Dialog.MODE.CLOSE) {
+		if (m_dialog != null && m_dialog.dmode != Dialog.Mode.Deactive) {
 			return;
 		}
 

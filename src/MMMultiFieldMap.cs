@@ -135,7 +135,7 @@ public class MMMultiFieldMap : UIMenuCtrl
 			break;
 		//---------------------------------------------------------------------------
 		case WAIT_TUTORIAL_DIALOG:
-			if (null == m_Dialog || m_Dialog.dmode == Dialog.MODE.CLOSE)
+			if (null == m_Dialog || m_Dialog.dmode == Dialog.Mode.Deactive)
 			{
 				// The flag is set once the dialog closes, so the explanation is shown only the
 				// first time this screen is used.
@@ -211,7 +211,7 @@ public class MMMultiFieldMap : UIMenuCtrl
 			break;
 		//---------------------------------------------------------------------------
 		case TO_WORLD_MAP:
-			if (null == m_Dialog || m_Dialog.dmode == Dialog.MODE.CLOSE)
+			if (null == m_Dialog || m_Dialog.dmode == Dialog.Mode.Deactive)
 			{
 				m_Dialog = null;
 

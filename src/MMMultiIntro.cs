@@ -267,7 +267,7 @@ public class MMMultiIntro : UIMenuCtrl
 			break;
 		case WAIT_TUTORIAL_DIALOG:
 			// A null dialog is treated as already closed, so the state machine cannot stall here.
-			if( (null == m_Dialog) || (Dialog.eMode.CLOSE == m_Dialog.dmode) ){
+			if( (null == m_Dialog) || (Dialog.Mode.Deactive == m_Dialog.dmode) ){
 				SaveDataManager.m_MultiplayTutorialFlags[TUTORIAL_INDEX] = true;
 				m_Dialog	= null;
 
@@ -486,7 +486,7 @@ public class MMMultiIntro : UIMenuCtrl
 			break;
 
 		case WAIT_MULTIPLAY_GUIDE:
-			if( (null == m_Dialog) || (Dialog.eMode.CLOSE == m_Dialog.dmode) ){
+			if( (null == m_Dialog) || (Dialog.Mode.Deactive == m_Dialog.dmode) ){
 				m_Dialog = null;
 				// 次へ進む.
 				m_Mode = WAIT_INPUT;

@@ -158,7 +158,7 @@ public class MMShopQuartz : UIMenuCtrl {
 
 			    	Open ();
 
-			    } else if ( m_Dialog.dmode == Dialog.DMODE.DECIDED ) {
+			    } else if ( m_Dialog.dmode == Dialog.Mode.Deactive ) {
 
 			    	// 一つ前のメニューへ戻る.
 					MainMenu.Instance.ChangeMenu( UIMainMenu.MENU_MODE.SHOP_MENU, true );
@@ -228,11 +228,11 @@ public class MMShopQuartz : UIMenuCtrl {
 						    if (Singleton<StoreManager>.Instance.isRoadFinish() == false) {
 							    if (m_Dialog == null) {
 							        m_Dialog = Dialog.Open1B( "ER_RETRY", "BTN_RECON", true );
-							    } else if (m_Dialog.dmode == Dialog.DMODE.DECIDED) {
+							    } else if (m_Dialog.dmode == Dialog.Mode.Deactive) {
 							        m_Dialog = null;
 								m_iOSSeq = ShopQuartz.E_IOS_SEQ.INIT;
 							    }	
-							} else if (m_Dialog == null || m_Dialog.dmode == Dialog.DMODE.DECIDED) {
+							} else if (m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive) {
 							    // 画面を構成する.
 							    m_Dialog = null;
 							    m_Mode       = 5500;
@@ -386,7 +386,7 @@ public class MMShopQuartz : UIMenuCtrl {
 			{
 				// Waits for any restore or retry dialog to be decided before building, so buttons
 				// do not appear under a dialog.
-				if ( m_Dialog == null || m_Dialog.dmode == Dialog.DMODE.DECIDED ) {
+				if ( m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive ) {
 
 					// 購入一覧再取得.
 					if( mb_ReloadList == true )
@@ -614,7 +614,7 @@ public class MMShopQuartz : UIMenuCtrl {
 				} else {
 
 					// ダイアログが無ければ接続中ダイアログを開く.
-					if( m_Dialog == null || m_Dialog.dmode == Dialog.DMODE.DECIDED ){
+					if( m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive ){
 						// The connecting dialog is reopened only when none is showing, so one is
 						// not stacked on every frame.
 						m_Dialog = Dialog.OpenConnecting();
@@ -689,7 +689,7 @@ public class MMShopQuartz : UIMenuCtrl {
 			break;
 		case 6300:		// ダイアログ確認.
 			{
-				if( m_Dialog.dmode == Dialog.DMODE.DECIDED ){
+				if( m_Dialog.dmode == Dialog.Mode.Deactive ){
 
 					// ダイアログ空っぽ.
 					m_Dialog = null;
@@ -760,7 +760,7 @@ public class MMShopQuartz : UIMenuCtrl {
 		case 9200:		// ダイアログ確認.
 			{
 				// ダイアログ押された.
-				if( m_Dialog.dmode == Dialog.DMODE.DECIDED ){
+				if( m_Dialog.dmode == Dialog.Mode.Deactive ){
 
 					// ダイアログ再起動.
 					m_Dialog = Dialog.OpenConnecting();
@@ -782,7 +782,7 @@ public class MMShopQuartz : UIMenuCtrl {
 					// ダイアログ.
 					m_Dialog = Dialog.Open1B_Direct( str, "BTN_TOP", true );
 				}
-				else if( m_Dialog.dmode == Dialog.DMODE.DECIDED )
+				else if( m_Dialog.dmode == Dialog.Mode.Deactive )
 				{
 					m_Dialog = null;
 					
@@ -794,7 +794,7 @@ public class MMShopQuartz : UIMenuCtrl {
 			break;
 		case 9500:		// 購入上限チェックで引っかかった場合
 			{
-				if( m_Dialog.dmode == Dialog.DMODE.DECIDED ){
+				if( m_Dialog.dmode == Dialog.Mode.Deactive ){
 
 					// ダイアログ空っぽ.
 					m_Dialog = null;
@@ -1067,7 +1067,7 @@ public class MMShopQuartz : UIMenuCtrl {
 		m_Dialog.Close ();
 
 		// 完了待ち.
-		while (m_Dialog.dmode != Dialog.DMODE.DECIDED) {
+		while (m_Dialog.dmode != Dialog.Mode.Deactive) {
 			yield return new WaitForSeconds(0.016f);
 		}
 		

@@ -406,7 +406,7 @@ public class MMWorldMap : UIMenuCtrl
 
 			case TO_MULTIINTRO_FAILED:
 				//対象のモーダルウィンドウが無ければ
-				if (m_Dialog == null || m_Dialog.dmode == Dialog.DMODE.NONE)
+				if (m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive)
 				{
 					//モーダルウィンドウを参照をクリア
 					m_Dialog = null;
@@ -432,7 +432,7 @@ public class MMWorldMap : UIMenuCtrl
 				break;
 
 			case TUTORIAL_MESSAGE:
-				if (m_Dialog == null || m_Dialog.dmode == Dialog.DMODE.NONE)
+				if (m_Dialog == null || m_Dialog.dmode == Dialog.Mode.Deactive)
 				{
 					m_Dialog = Dialog.OpenGuid(
 						"TUTO_QUEST_INST_05",

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CommunicationRTD;
 
 public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 {

@@ -795,7 +795,7 @@ public class SceneYorishiroTree : Singleton<SceneYorishiroTree>
                 }
                 else if (m_Step == 1)
                 {
-                    if (Dialog.eMode.NONE == m_Dialog.dmode)
+                    if (Dialog.Mode.Deactive == m_Dialog.dmode)
                     {
                         m_Dialog = null;
                         m_Step++;

@@ -383,7 +383,7 @@ public class UILimitSkillDialog : MonoBehaviour
             // buttons turned off in ExecSkill are turned back on here.
             case DIALOG_STATUS.WARN_DIALOG:
                 {
-                    if ((m_WarnDialog == null) || (m_WarnDialog.button != Dialog.BUTTON.NONE))
+                    if ((m_WarnDialog == null) || (m_WarnDialog.button != DlgButton.None))
                     {
                         m_WarnDialog = null;
 
@@ -608,7 +608,7 @@ public class UILimitSkillDialog : MonoBehaviour
         if (m_WarnDialog != null)
         {
             // Only asks the warning dialog to close while it is still showing.
-            if (m_WarnDialog.dmode != Dialog.MODE.NONE)
+            if (m_WarnDialog.dmode != Dialog.Mode.Deactive)
             {
                 m_WarnDialog.CloseRequest();
             }

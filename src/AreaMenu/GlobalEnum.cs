@@ -32,6 +32,10 @@ namespace PlayerUnitData{
 		ARCHER = 2,
 		WIZARD = 3	,
 		ALL,
+		GOOD_BALANCE = KNIGHT,	// バランス
+		PURE_POWER = LANCER,	// パワー
+		HIT_AND_AWAY = ARCHER,	// ヒット＆アウェイ
+		TRICKY = WIZARD,		// トリッキー
 	};
 
 	public enum UnitAttribute : byte{

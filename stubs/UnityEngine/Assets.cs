@@ -145,7 +145,9 @@ namespace UnityEngine
 				return asset;
 			string cacheKey = key + "|" + (systemTypeInstance == null ? "" : systemTypeInstance.FullName);
 			if (s_Cache.TryGetValue(cacheKey, out asset) && asset) return asset;
+			// The game's own data files ship in a Resources folder beside the program.
 			asset = Placeholders.FromDisk(Path.Combine(Application.dataPath, "Resources"), key, systemTypeInstance)
+				?? Placeholders.FromDisk(Path.Combine(AppContext.BaseDirectory, "Resources"), key, systemTypeInstance)
 				?? Placeholders.Make(key, systemTypeInstance);
 			if (!ReferenceEquals(asset, null)) s_Cache[cacheKey] = asset;
 			return asset;

@@ -1,0 +1,22 @@
+namespace MasterDataRTD
+{
+	/// <summary>
+	/// A cell position on the map.
+	/// </summary>
+	[System.Serializable]
+	public class IntVector2
+	{
+		public int	x;
+		public int	y;
+
+		public IntVector2()
+		{
+		}
+
+		public IntVector2( int x, int y )
+		{
+			this.x = x;
+			this.y = y;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The battle screen's party icons, one per party position.
+/// </summary>
+public class UIIconManager : Singleton<UIIconManager>
+{
+}
