@@ -74,6 +74,38 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 	}
 
 	/// <summary>
+	/// The model bundle numbers, each once and in ascending order, that the released units of the
+	/// unit library need; null without a library.
+	/// </summary>
+	public int[] GetNeedAssetBundleNum_UnitCollection( CommunicationRTD.UnitCollection[] collections )
+	{
+		if( collections == null )
+		{
+			return null;
+		}
+		List<int> ids = new List<int>();
+		for( int i = 0; i < collections.Length; ++i )
+		{
+			if( collections[i] == null || !collections[i].IsRelease() )
+			{
+				continue;
+			}
+			MasterDataRTD.UnitMaster master = ClientData.GetUnitMasterRecord2( collections[i].unit_id );
+			if( master == null )
+			{
+				continue;
+			}
+			int id = GetAssetBundleID( master.flag_no );
+			if( !ids.Contains( id ) )
+			{
+				ids.Add( id );
+			}
+		}
+		ids.Sort();
+		return ids.ToArray();
+	}
+
+	/// <summary>
 	/// The model bundle; never null.
 	/// </summary>
 	public AssetBundle GetAssetBundle( E_DLC_ID id )
@@ -150,6 +182,53 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 		SetBundle( fileName, AssetBundle.LoadFromMemory( m_DownloadBytes ) );
 		m_DownloadBytes = null;
 		m_SinglePhase = E_LOAD_STEP.FINISH;
+	}
+
+	/// <summary>
+	/// Downloads one unit model bundle from the server even when a copy is kept. With toUnitLibrary
+	/// the bytes go through an AssetBundleDownLoadHandler to the unit library screen, which keeps
+	/// them; otherwise the bundle is held here. singlePhase ends in FINISH, ERROR or TIME_OUT.
+	/// </summary>
+	public IEnumerator LoadAssetBundle_Single_NoUseCache( int id, bool toUnitLibrary, float timeOut )
+	{
+		m_SinglePhase = E_LOAD_STEP.LOADING;
+		string fileName = UNIT_FILE_PREFIX + id.ToString( "D3" );
+		if( string.IsNullOrEmpty( m_AssetBundleURL ) )
+		{
+			m_SinglePhase = E_LOAD_STEP.ERROR;
+			yield break;
+		}
+
+		UnityWebRequest request = new UnityWebRequest( m_AssetBundleURL.TrimEnd( '/' ) + "/" + fileName );
+		request.downloadHandler = toUnitLibrary ? (DownloadHandler)new AssetBundleDownLoadHandler( id ) : new DownloadHandlerBuffer();
+		request.SendWebRequest();
+		float elapsed = 0f;
+		while( !request.isDone )
+		{
+			if( elapsed >= timeOut )
+			{
+				request.Abort();
+				request.Dispose();
+				m_SinglePhase = E_LOAD_STEP.TIME_OUT;
+				yield break;
+			}
+			yield return null;
+			elapsed += Time.unscaledDeltaTime;
+		}
+		if( request.isNetworkError || request.isHttpError )
+		{
+			m_SinglePhase = E_LOAD_STEP.ERROR;
+		}
+		else
+		{
+			if( !toUnitLibrary )
+			{
+				Unload( fileName, false );
+				SetBundle( fileName, AssetBundle.LoadFromMemory( request.downloadHandler.data ) );
+			}
+			m_SinglePhase = E_LOAD_STEP.FINISH;
+		}
+		request.Dispose();
 	}
 
 	/// <summary>

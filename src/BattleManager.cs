@@ -281,16 +281,18 @@ public sealed partial class BattleManager : Singleton<BattleManager>
 		if(Singleton<BattleManager>.Instance == null || enemy == null)
 			return;
 		// 説明文が違うのは敵だけ
+		// enemy.Type holds EnemyData.ENEMY_TYPE; the DvG field objects MINE, GOLD and NOTHING (an
+		// orb that gives nothing) and the special RAGE_BOSS are 48 to 51 there.
 		switch(enemy.Type){
-		case (int)eMONSTER_TYPE.FIELD_MINE:
+		case (int)EnemyData.ENEMY_TYPE.MINE:
 			Singleton<BattleManager>.Instance.SkillPanel.Open(GameText.Get("DVG_FIELD_MINE"));
 			break;
-		case (int)eMONSTER_TYPE.FIELD_GOLD:
+		case (int)EnemyData.ENEMY_TYPE.GOLD:
 			Singleton<BattleManager>.Instance.SkillPanel.Open(GameText.Get("DVG_FIELD_GOLD"));
 			break;
-		case (int)eMONSTER_TYPE.FIELD_ORB:
+		case (int)EnemyData.ENEMY_TYPE.NOTHING:
 		// Orb fields and special enemies show no description.
-		case (int)eMONSTER_TYPE.SPECIAL:
+		case (int)EnemyData.ENEMY_TYPE.RAGE_BOSS:
 			break;
 		default:
 			// Other field objects show nothing; only ordinary enemies show the field enemy text.

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 
 using UnityEngine;
+using CommunicationRTD;
 
 /// <summary>
 /// Shop state machine driven by m_Mode in Update: age check, minor confirmation, device check,

@@ -138,13 +138,13 @@ public partial class ClientData
     /// </summary>
     public static bool m_DoubleDrop = false;
 
-    public static ClientData.SeqLoginBonus m_ExtLife = null;
+    public static ClientData.SeqLoginBonus m_ExtLife = new ClientData.SeqLoginBonus();
 
-    public static ClientData.SeqLoginBonus m_ExtAttack = null;
+    public static ClientData.SeqLoginBonus m_ExtAttack = new ClientData.SeqLoginBonus();
 
-    public static ClientData.SeqLoginBonus m_ExtHeal = null;
+    public static ClientData.SeqLoginBonus m_ExtHeal = new ClientData.SeqLoginBonus();
 
-    public static ClientData.SeqLoginBonus m_ExtFriendPt = null;
+    public static ClientData.SeqLoginBonus m_ExtFriendPt = new ClientData.SeqLoginBonus();
     #endregion
 
     /// <summary>

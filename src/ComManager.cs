@@ -305,7 +305,7 @@ public partial class ComManager : Singleton<ComManager>
 						yield return new WaitForSeconds(0.01f);
 					}
 				}
-				else if(m_LastError == PROC_CODE.SUCCESS){
+				else if(m_LastError == PROC_CODE.OK){
 					// The UUID is stored only on success, so UUIDs from failed attempts are thrown
 					// away.
 					SaveDataManager.m_UUID = uuid;
@@ -579,7 +579,7 @@ public partial class ComManager : Singleton<ComManager>
 
 		// Player data is copied only on success. The countdown below is updated with whatever
 		// player data is held, even after a failure.
-		if(m_LastError == PROC_CODE.SUCCESS)
+		if(m_LastError == PROC_CODE.OK)
 		{
 			ClientData.CopyComPlayerData(DateTime.Now, m_Response.result);
 		}
@@ -623,7 +623,7 @@ public partial class ComManager : Singleton<ComManager>
 
 					// A failed authorization uses up one attempt. If every attempt fails, its
 					// error code goes to the dialog handling below.
-					if(m_LastError != PROC_CODE.SUCCESS)
+					if(m_LastError != PROC_CODE.OK)
 					{
 						continue;
 					}

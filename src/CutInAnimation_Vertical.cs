@@ -35,7 +35,7 @@ public class CutInAnimation_Vertical : MonoBehaviour
 		}
 		else
 		{
-			m_UITextureObj.mainTexture = charaTex;
+			// Without a texture object there is nothing to show the texture on, so it is dropped.
 		}
 	}
 

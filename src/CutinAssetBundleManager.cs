@@ -5,6 +5,8 @@ using UnityEngine;
 /// Keeps the units' cut-in pictures, one texture per icon name ("x" followed by the unit's flag
 /// number, e.g. "x10001"), each read from its cut-in asset bundle. A picture asked for without
 /// loading at once is loaded on a later frame; IsLoading is true until every one asked for is here.
+/// The pictures asked for a party are remembered by use, so those no party member needs any more
+/// can be let go.
 /// </summary>
 public class CutinAssetBundleManager : Singleton<CutinAssetBundleManager>
 {
@@ -20,6 +22,7 @@ public class CutinAssetBundleManager : Singleton<CutinAssetBundleManager>
 
 	private Dictionary<string, Texture2D> m_TextureTbl = new Dictionary<string, Texture2D>();
 	private List<string> m_RequestList = new List<string>();
+	private Dictionary<UseType, List<string>> m_UseTbl = new Dictionary<UseType, List<string>>();
 
 	protected override void Awake()
 	{
@@ -63,6 +66,56 @@ public class CutinAssetBundleManager : Singleton<CutinAssetBundleManager>
 		return null;
 	}
 
+	/// <summary>
+	/// Asks for the cut-in pictures of every unit in the party (ClientData.m_UnitParty) and
+	/// remembers them under a use.
+	/// </summary>
+	public void SetRequestByAllParty( UseType type )
+	{
+		List<string> used;
+		if( !m_UseTbl.TryGetValue( type, out used ) )
+		{
+			used = new List<string>();
+			m_UseTbl[type] = used;
+		}
+		List<string> names = GetPartyIconNames();
+		for( int i = 0; i < names.Count; ++i )
+		{
+			if( !used.Contains( names[i] ) )
+			{
+				used.Add( names[i] );
+			}
+			GetTextureByMDBIconName( names[i], false );
+		}
+	}
+
+	/// <summary>
+	/// Lets go of the pictures asked for the party that no unit of the party uses now (unless an
+	/// event uses them); what is kept is what the party uses now.
+	/// </summary>
+	public void ReleaseUnusedPartyCutin()
+	{
+		List<string> partyNames;
+		if( !m_UseTbl.TryGetValue( UseType.PARTY, out partyNames ) )
+		{
+			return;
+		}
+		List<string> current = GetPartyIconNames();
+		List<string> eventNames;
+		m_UseTbl.TryGetValue( UseType.EVENT, out eventNames );
+		for( int i = 0; i < partyNames.Count; ++i )
+		{
+			string iconName = partyNames[i];
+			if( current.Contains( iconName ) || ( eventNames != null && eventNames.Contains( iconName ) ) )
+			{
+				continue;
+			}
+			m_TextureTbl.Remove( iconName );
+			m_RequestList.Remove( iconName );
+		}
+		m_UseTbl[UseType.PARTY] = current;
+	}
+
 	public bool IsLoading()
 	{
 		return m_RequestList.Count > 0;
@@ -77,6 +130,26 @@ public class CutinAssetBundleManager : Singleton<CutinAssetBundleManager>
 		string iconName = m_RequestList[0];
 		m_RequestList.RemoveAt( 0 );
 		LoadTexture( iconName );
+	}
+
+	// パーティのユニットのカットインアイコン名一覧
+	private static List<string> GetPartyIconNames()
+	{
+		List<string> names = new List<string>();
+		for( int i = 0; i < ClientData.m_UnitParty.Count; ++i )
+		{
+			ClientData.UnitParty unitPt = ClientData.m_UnitParty[i];
+			if( unitPt == null || unitPt.unit == null || unitPt.unit.master == null )
+			{
+				continue;
+			}
+			string iconName = ICON_NAME_PREFIX + unitPt.unit.master.flag_no;
+			if( !names.Contains( iconName ) )
+			{
+				names.Add( iconName );
+			}
+		}
+		return names;
 	}
 
 	private Texture2D LoadTexture( string iconName )

@@ -91,7 +91,7 @@ public class DownLoadMasterDB : UIBase
 
 		case 1:
 			if (ComManager.IsEnd ()) {
-				if (ComManager.GetReturnCode () == ComManager.RETURN_CODE.OK) {
+				if (ComManager.GetReturnCode () == PROC_CODE.OK) {
 					m_Mode = 10;
 				} else {
 					// On any return code other than OK, the identity request is sent again and the

@@ -3,7 +3,7 @@ using UnityEngine;
 using CommunicationRTD;
 using MasterDataRTD;
 using CellPanelManager = Singleton<LevelCellManager>;
-using GameStatus = GameStatusManager.StatusManager;
+using GameStatusApp = AppSingleton<GameStatusManager.StatusManager>;
 
 
 /// <summary>
@@ -484,7 +484,7 @@ public class EnemyManager:Singleton<EnemyManager>
 						= CellPanelManager.Instance.GetEnemyInstData( cellx, celly, 0 );
 					if( enemyInst != null ) {
 						enemy.LevelUpStatus(enemyInst.m_Level);
-					} else if( enemy.IsExpBall() && (GameStatus.Instance.CurrentGameState == GameStatusManager.GameState.GameStateBattle) ) {
+					} else if( enemy.IsExpBall() && (GameStatusApp.Instance.CurrentGameState == GameStatusManager.GameState.GameStateBattle) ) {
 						// 戦闘中は配信してこないのでレベル補正きかない.
 						// ロードしたリソースにあるデフォルト色はレベル:1で固定.
 						// 戦闘中に売られたら購入者は全くのゼロからのスタートで補正なしで入ってくる.

@@ -214,12 +214,14 @@ public struct LevelCellData
 	public enum AttributeType : byte
 	{
 		AttributeTypeNone		= 0,				///< 属性なし
+		AttributeTypeNormal		= AttributeTypeNone,	///< 通常マス(属性なし。ビット判定の比較用)
 		AttributeTypeLight		= 1 << 0,			///< [bit]光属性
 		AttributeTypeDark		= 1 << 1,			///< [bit]闇属性
 		AttributeTypeFire		= 1 << 2,			///< [bit]火属性
 		AttributeTypeWater		= 1 << 3,			///< [bit]水属性
 		AttributeTypeBossStart	= 1 << 4				,///< [bit]ボスの開始マス
 		AttributeTypeBoss		= 1 << 5				,///< [bit]ボスのマス
+		AttributeTypeBossLine	= 1 << 6				,///< [bit]ボスラインのマス(データの属性7)
 		AttributeTypeCharacterMask = 15				,///< 属性のマスク
 		AttributeTypeCharacterMaskBit = 4			,///< 属性の桁数
 	}

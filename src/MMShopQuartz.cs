@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System;
 
 using UnityEngine;
+using CommunicationRTD;
 
 using Prime31;
 
-using P31RestKit;
 
 /// <summary>
 /// Shop screen for buying premium currency. Update drives a mode number through product loading,
@@ -193,10 +193,15 @@ public class MMShopQuartz : UIMenuCtrl {
 							break;
 
 						default:
+							// A connecting dialog left from an earlier retry is closed first.
+							if ( m_Dialog != null ) {
+								m_Dialog.Close ();
+							}
 							m_Dialog = Dialog.Open1B( "ER_RETRY", "BTN_OK", true );
 							m_ReturnSeq = ShopQuartz.E_SEQ_PURCHASE.GET_PRODUCT;
-							// The retry dialog is opened, but the mode stays at 5201 while
-							// ComManager has already finished.
+							// Mode 9200 waits for this one retry dialog to close, then fetches
+							// the product list again from GET_PRODUCT.
+							m_Mode = 9200;
 							break;
 					}
 				}

@@ -303,7 +303,7 @@ public class MainMenu : UIBase
 	/// This switches the active menu mode and shows or hides the shared UI. It returns false when
 	/// the change is refused; force skips the same-mode check and the animation check.
 	/// </summary>
-	public bool ChangeMenu( UIMainMenu.MENU_MODE nextMode, bool force )
+	public bool ChangeMenu( UIMainMenu.MENU_MODE nextMode, bool force = false )
 	{
 		// DEFAULTはWORLDMAP．遷移先未設定回避及びバック時の復帰用
 		if( UIMainMenu.MENU_MODE.MAX == nextMode )
@@ -924,7 +924,7 @@ public class MainMenu : UIBase
 			if( !Singleton< CommonDataAssetBundleManager >.Instance.IsLoading() )
 			{
 				Singleton< CommonDataAssetBundleManager >.Instance.SetupAfterGetMaster();
-                ClientData.CreateUnitPartyFromUnitList();
+                ClientData.CreateUnitPartyFromUnitList(null);
 				Singleton< CutinAssetBundleManager >.Instance.SetRequestByAllParty( CutinAssetBundleManager.UseType.PARTY );
 				m_Mode++;
 			}

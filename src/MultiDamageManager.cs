@@ -260,7 +260,9 @@ public class MultiDamageManager {
 			// UI
 			m_DamageCounter = new UIDamageCounterBase[playerNum];
 			for( int i=0; i<playerNum; i++ ){
-				m_DamageCounter[i] = UICounterFactory.DamageCreate_Multi( 0, GlobalDefines.vec3Zero );
+				// Made idle, with no start delay and no weakness mark; each damage event sets its own
+				// numbers through SetDamageForMulti.
+				m_DamageCounter[i] = UICounterFactory.DamageCreate_Multi( 0, GlobalDefines.vec3Zero, 0f, false );
 				m_DamageCounter[i].SetAutoDestroy( false );
 				m_DamageCounter[i].Hide();
 				m_DamageCounter[i].gameObject.SetActive( false );

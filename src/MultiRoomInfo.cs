@@ -195,13 +195,13 @@ public class MultiRoomInfo
 
 		int infoNum = 3;
 		int playerNum = m_Players.Length;
-		// Each player gets three slots, so player i starts at index i * 3. For example, player 2
-		// uses slots 6 to 8.
+		// Each player fills three slots with the three lines of Dbg_GetInfo, so player i starts at
+		// index i * 3. For example, player 2 uses slots 6 to 8.
 		string[] infoList = new string[playerNum * infoNum];
 		for(int i = 0; i < playerNum; i++)
 		{
 			string[] info = m_Players[i].Dbg_GetInfo();
-			for(int j = 0; j < infoNum - 1; j++)
+			for(int j = 0; j < infoNum; j++)
 			{
 				infoList[i * infoNum + j] = info[j];
 			}

@@ -17,6 +17,16 @@ public class PlayerActionHistroy
     private const int   DATA_START_INDEX = 1;
 
     /// <summary>
+    /// アクションの種類(履歴のタイプバイト)。The Add* methods below write these PlayerStatus values,
+    /// and a player replaying the history reads them back: a move, an attack that left the enemy
+    /// alive, a wait, and an attack that ended the battle.
+    /// </summary>
+    public const byte   ACTION_WAY    = (byte)MultiDefines.PlayerStatus.Moving;
+    public const byte   ACTION_BATTLE = (byte)MultiDefines.PlayerStatus.TapAction;
+    public const byte   ACTION_BASE   = (byte)MultiDefines.PlayerStatus.Wait;
+    public const byte   ACTION_EVENT  = (byte)MultiDefines.PlayerStatus.CombatAction;
+
+    /// <summary>
     /// 現在のアクション先頭データのインデックス
     /// </summary>
     private int         m_CurrentHeadPos = 0;

@@ -48,6 +48,8 @@ public class ResidentManager : Singleton<ResidentManager>
 	public BoxCollider m_DialogCollider = null;
 	/// <summary>The battle cut-in faces, one sprite per picture named by its icon name.</summary>
 	public UIAtlas m_CutIn = null;
+	/// <summary>The login bonus dialog that lives with the resident objects.</summary>
+	public UILoginBonusDialog m_UILoginBonusDialog = null;
 
 	public GlobalDefines.GameMode gameMode = GlobalDefines.GameMode.SINGLE_PLAY;
 
@@ -315,6 +317,26 @@ public class ResidentManager : Singleton<ResidentManager>
 	}
 
 	/// <summary>
+	/// Takes the cut-in picture of each party position (ClientData.m_UnitParty; an empty position
+	/// has none) and packs them with the event ones into m_CutIn.
+	/// </summary>
+	public void CreatePartyCutinTexure()
+	{
+		m_PartyCutinTextures.Clear();
+		for( int i = 0; i < ClientData.m_UnitParty.Count; ++i )
+		{
+			ClientData.UnitParty unitPt = ClientData.m_UnitParty[i];
+			Texture2D texture = null;
+			if( unitPt != null && unitPt.unit != null && unitPt.unit.master != null )
+			{
+				texture = CutinAssetBundleManager.GetTexture( unitPt.unit.master.flag_no );
+			}
+			m_PartyCutinTextures.Add( texture );
+		}
+		BuildCutinAtlas();
+	}
+
+	/// <summary>
 	/// Loads the cut-in pictures of a quest's events and adds them to m_CutIn.
 	/// </summary>
 	public void CreateEventCutinTexture( string[] iconNames )
@@ -416,6 +438,10 @@ public class ResidentManager : Singleton<ResidentManager>
 			m_DialogCollider = colliderObject.AddComponent<BoxCollider>();
 			m_DialogCollider.size = new Vector3( SCREEN_COVER_SIZE, SCREEN_COVER_SIZE, 1f );
 			m_DialogCollider.enabled = false;
+		}
+		if( m_UILoginBonusDialog == null )
+		{
+			m_UILoginBonusDialog = CreateChild( "LoginBonusDialog" ).AddComponent<UILoginBonusDialog>();
 		}
 	}
 

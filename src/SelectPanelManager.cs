@@ -968,7 +968,7 @@ public class SelectPanelManager : Singleton<SelectPanelManager>
         if (Singleton<BattleManager>.Instance.TimeStopFlg)
         {
             battlePanelManger.SendClassPanelsAdd(panelArray, selectedPanelNum);
-            Singleton<BattleManager>.Instance.m_Chain.FadeOut();
+            Singleton<BattleManager>.Instance.m_Chain.FadeOut(true);
         }
         else
         {

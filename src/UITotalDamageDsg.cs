@@ -98,13 +98,15 @@ public class UITotalDamageDsg : UITotalDamageBase
 		int count = CalcFigureNum( value );
 		long dispDamageTmp = value;
 		//1万以上
-		while( value >= 10000 && unitIndex <= NUM_UNIT_SPRITES.Length ) {
+		// The unit stops at the table's last entry ("兆"), so unitIndex stays a valid index into
+		// the unit sprite, colour and scale tables.
+		while( value >= 10000 && unitIndex < NUM_UNIT_SPRITES.Length - 1 ) {
 			value /= 10000;
 			dispDamageTmp = value;
 			unitIndex++;
 		}
-		// The cast to int holds because the loop leaves a value below ten thousand, unless the
-		// unit bound stops it first.
+		// The cast to int holds: the loop leaves a value below ten thousand, or, stopped at the last
+		// unit, the value divided by 10^12, and even int.MaxValue squared divided so fits an int.
 		convertedDamage = (int)dispDamageTmp;
 	}
 
@@ -149,13 +151,13 @@ public class UITotalDamageDsg : UITotalDamageBase
 		//-------------------------------------
 		int convLastUnit = 0;
 		// Counter is overwritten with the shortened value and the unit index, so the digit count
-		// below is the count of the shortened number.
+		// below is taken of Counter, the shortened number.
 		UITotalDamageDsg.ConvertDamageByInflation( m_CounterOriginal, out Counter, out convLastUnit );		
 		m_NumUnitIndex = convLastUnit;
 
 		//桁数を調べる
 		int count = 0 ;
-		count = CalcFigureNum();
+		count = CalcFigureNum( Counter );
 
 		if(Sprites.Count < count){
 

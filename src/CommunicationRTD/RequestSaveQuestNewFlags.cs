@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace CommunicationRTD
 {
-	public class RequestSaveQuestNewFlags : RequestCommon
+	public partial class RequestSaveQuestNewFlags : RequestCommon
 	{
 		/// <summary>
 		/// One entry per quest, pairing a quest id with its flag value.

@@ -32,13 +32,17 @@ namespace MasterDataRTD
 	}
 
 	/// <summary>
-	/// One row of the sequential login bonus master: the consecutive day (1 to 7) and its text.
+	/// One row of the sequential login bonus master: the consecutive day (1 to 7), its text and the
+	/// bonus it gives that day (ClientData.SetUpSeqLoginBonus reads it).
 	/// </summary>
 	[System.Serializable]
 	public class SequenceLoginBonusMaster
 	{
 		public int		add_day;			// 連続ログイン日数
 		public string	text;				// 説明
+		public int		bonus_type;			// ボーナスの種類(1:体力 2:攻撃力 3:回復力 4:フレンドポイント 5:スタミナ半分 6:お金2倍 7:経験値2倍 8:魂2倍 9:ドロップ2倍)
+		public int		fix;				// 固定値
+		public int		rate;				// 倍率(%)
 	}
 
 	/// <summary>
@@ -98,10 +102,12 @@ namespace MasterDataRTD
 		public string	product_id;			// ストアの商品ID
 		public int		price;				// 価格
 		public int		point;				// 付与するクォーツ
+		public int		free_point;			// おまけで付与する無償クォーツ
 	}
 
 	/// <summary>
-	/// One row of an asset bundle master: a bundle's id, name and version.
+	/// One row of an asset bundle master: a bundle's id, name and version, and the flag number of a
+	/// unit or enemy whose model it holds (one row per model).
 	/// </summary>
 	[System.Serializable]
 	public class AssetBundleMaster
@@ -109,5 +115,6 @@ namespace MasterDataRTD
 		public int		id;					// アセットバンドルID
 		public string	name;				// アセットバンドル名
 		public int		version;			// バージョン
+		public int		flag_no;			// 入っているユニット・敵のフラグ番号
 	}
 }

@@ -79,14 +79,16 @@ namespace MasterDataRTD
 	}
 
 	/// <summary>
-	/// One row of the talk dialog header master: a conversation and the flag that records it
-	/// was read.
+	/// One row of the talk dialog header master: a conversation, the flag that records it was
+	/// read, and when it plays (a UITalk.eTalkCondition and the id of its world, field, ...).
 	/// </summary>
 	[System.Serializable]
 	public class TalkDialogHeaderMaster
 	{
 		public uint		id;					// 会話ID
 		public int		flag_no;			// 既読フラグ番号
+		public int		condition;			// 再生条件(UITalk.eTalkCondition)
+		public uint		condition_id;		// 条件の対象ID(ワールドID・フィールドIDなど)
 	}
 
 	/// <summary>

@@ -133,6 +133,12 @@ namespace UIMainMenu
         MULTI_FIELD_MAP,
         MULTI_QUEST_SELECT,
         MULTI_ROOM_SELECT,
+
+        /// <summary>
+        /// Counts the modes and is no screen; ChangeMenu takes it as "no mode chosen" and goes to
+        /// WORLD_MAP.
+        /// </summary>
+        MAX,
     }
 
 }

@@ -25,6 +25,10 @@ namespace UITalk
         SORROW,
         SURPRISE,
         MAX,
+        /// <summary>
+        /// The number of emotion types, the same value as MAX.
+        /// </summary>
+        NUM = MAX,
     }
 
     public enum eIconAction

@@ -1,7 +1,7 @@
 // Stand-in for the Prime31 plugin data types: GoogleSkuInfo, GooglePurchase, P31Error,
 // GPGToastPlacement and Utils. They are plain data holders filled by whoever creates them
-// (a test, or the StoreManager stand-in); nothing here talks to Google Play or any other service,
-// and Utils.logObject prints nothing.
+// (a test, or the billing stand-in in GoogleIAB.cs); nothing here talks to Google Play or any
+// other service, and Utils.logObject prints nothing.
 using System;
 
 namespace Prime31
@@ -20,11 +20,19 @@ namespace Prime31
 	}
 
 	/// <summary>
-	/// A Google Play purchase. src only passes it around and checks it against null, so it carries
-	/// no data.
+	/// A Google Play purchase, as billing (GoogleIAB.cs) hands it on: which product, its order and
+	/// token, the payload sent with it, and the original JSON with the store's signature of it.
+	/// Every property starts null and is settable, so a test can build one with an object
+	/// initializer.
 	/// </summary>
 	public class GooglePurchase
 	{
+		public string productId { get; set; }
+		public string orderId { get; set; }
+		public string purchaseToken { get; set; }
+		public string developerPayload { get; set; }
+		public string originalJson { get; set; }
+		public string signature { get; set; }
 	}
 
 	/// <summary>

@@ -1,0 +1,93 @@
+using UnityEngine;
+
+/// <summary>
+/// The tutorial's pointer in battle and on the field: SetUp puts it on the target for a step (a
+/// tap finger on panels, icons and the skill dialog, an arrow on the soul, life and turn displays,
+/// a slide finger for linking panels), plays the step's animation and shows it.
+/// </summary>
+public class TutoArrowBattle : MonoBehaviour
+{
+	public enum E_EVENT_STEP
+	{
+		PANEL_FIRST = 0,	// パネルをタップ
+		PANEL_SLIDE,		// パネルをなぞる
+		UNIT_ICON,			// ユニットアイコン
+		SKIL_DIALOG,		// スキルダイアログ
+		TOTAL_SOUL,			// 魂の総数
+		LIFE_BAR,			// ライフバー
+		LAST_TURN,			// 敵の行動までのターン
+
+		MAX
+	}
+
+	/// <summary>Where the pointer sits from its target, per step.</summary>
+	private static readonly Vector3[] STEP_OFFSET = new Vector3[]
+	{
+		new Vector3( 0.0f, 0.1f, -0.01f ),
+		new Vector3( 0.0f, 0.1f, -0.01f ),
+		new Vector3( 0.0f, 0.1f, -0.01f ),
+		new Vector3( 0.0f, 0.1f, -0.01f ),
+		new Vector3( 0.0f, -0.1f, -0.01f ),
+		new Vector3( 0.0f, -0.1f, -0.01f ),
+		new Vector3( 0.0f, -0.1f, -0.01f ),
+	};
+
+	/// <summary>The animation clip played for each step; the slide step moves the finger.</summary>
+	private static readonly string[] STEP_ANIMATION = new string[]
+	{
+		"tuto_tap",
+		"tuto_slide",
+		"tuto_tap",
+		"tuto_tap",
+		"tuto_arrow",
+		"tuto_arrow",
+		"tuto_arrow",
+	};
+
+	[SerializeField]
+	private Animation m_Animation = null;
+
+	private E_EVENT_STEP m_Step = E_EVENT_STEP.PANEL_FIRST;
+
+	public E_EVENT_STEP step
+	{
+		get { return m_Step; }
+	}
+
+	void Awake()
+	{
+		if( m_Animation == null )
+		{
+			m_Animation = GetComponentInChildren<Animation>();
+		}
+	}
+
+	void OnDestroy()
+	{
+		m_Animation = null;
+	}
+
+	/// <summary>Shows the pointer on the target for the step.</summary>
+	public void SetUp( E_EVENT_STEP eventStep, Transform target )
+	{
+		m_Step = eventStep;
+		if( target != null )
+		{
+			transform.position = target.position + STEP_OFFSET[(int)eventStep];
+		}
+		SetActive( true );
+		if( m_Animation != null && m_Animation.GetClip( STEP_ANIMATION[(int)eventStep] ) != null )
+		{
+			m_Animation.Play( STEP_ANIMATION[(int)eventStep] );
+		}
+	}
+
+	public void SetActive( bool active )
+	{
+		if( !active && m_Animation != null )
+		{
+			m_Animation.Stop();
+		}
+		gameObject.SetActive( active );
+	}
+}

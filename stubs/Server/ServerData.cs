@@ -1,0 +1,116 @@
+// Stands in for the game's server: the data it ships (Data/, see Data/README.md). Masters are
+// known by the game's MASTERDB numbering; each one's hash is the MD5 of its file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace GameServerStandIn
+{
+	sealed class ServerData
+	{
+		/// <summary>The master kinds in the game's MASTERDB order (the number is the index).</summary>
+		public static readonly string[] MasterNames =
+		{
+			"USER_RANK_MASTER", "UNIT_MASTER", "PARTY_SKILL_MASTER", "PARTY_SKILL_RANK_MASTER",
+			"ACTIVE_SKILL_MASTER", "ACTIVE_SKILL_RANK_MASTER", "ENEMY_UNIT_MASTER", "ENEMY_DROP_MASTER",
+			"QUEST_MASTER", "GACHA_ITEM_MASTER", "GACHA_TABLE_MASTER", "SHOP_PRODUCT_MASTER",
+			"SHOP_PRODUCT_MASTER_ANDROID", "LOGIN_BONUS_MASTER", "SEQUENCE_LOGIN_BONUS_MASTER",
+			"LEVELDATA_LIST_MASTER", "GLOBAL_PARAM_MASTER", "QUEST_CHALLENGE_MASTER",
+			"QUEST_CHALLENGE_REWARD_MASTER", "SP_EVENT_MASTER", "PANEL_SKILL_MASTER",
+			"PANEL_SKILL_RANK_MASTER", "ACCESSORY_MASTER", "LIMIT_SKILL_MASTER", "LIMIT_SKILL_RANK_MASTER",
+			"TALK_DIALOG_MASTER", "QUEST_AREA_MASTER", "QUEST_FIELD_MASTER", "QUEST_WORLD_MASTER",
+			"MAP_EVENT_MASTER", "MAIN_ASSET_BUNDLE_MASTER", "QUEST_ASSET_BUNDLE_MASTER", "SPIRITS_TREE",
+			"SPIRITS_TREE_NUTS", "SPIRITS_TREE_NUTS_POS", "SPIRITS_TREE_ADD", "SPIRITS_TREE_COLLECTION",
+			"SPIRITS_TREE_ACTION", "SPIRITS_TREE_CHIBI_POS", "SPIRITS_TREE_PARAM", "SPIRITS_TREE_NUTS_QUEUE",
+			"MULTI_QUEST_MASTER", "MULTI_CONTRIBUTION_MASTER", "MULTI_REWARD_MASTER",
+		};
+
+		sealed class Master
+		{
+			public JsonArray Rows;
+			public string Hash;
+		}
+
+		readonly Dictionary<string, Master> m_Masters = new Dictionary<string, Master>();
+		readonly Dictionary<int, JsonObject> m_Levels = new Dictionary<int, JsonObject>();
+		readonly Dictionary<int, string> m_LevelHashes = new Dictionary<int, string>();
+
+		/// <summary>The products on sale, as Data/Products.json lists them.</summary>
+		public readonly JsonArray Products;
+
+		public ServerData(string dir)
+		{
+			if (!Directory.Exists(dir)) throw new DirectoryNotFoundException("the stand-in server's data is not at " + dir);
+			foreach (string name in MasterNames)
+			{
+				string path = Path.Combine(dir, "Masters", name + ".json");
+				byte[] bytes = File.Exists(path) ? File.ReadAllBytes(path) : Encoding.UTF8.GetBytes("[]");
+				m_Masters[name] = new Master { Rows = (JsonArray)JsonNode.Parse(bytes), Hash = Md5(bytes) };
+			}
+			foreach (JsonNode level in (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "LevelData.json"))))
+			{
+				JsonObject o = (JsonObject)level;
+				int id = Json.Int(o, "level_data_id");
+				m_Levels[id] = o;
+				m_LevelHashes[id] = Md5(Encoding.UTF8.GetBytes(o.ToJsonString()));
+			}
+			Products = (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "Products.json")));
+		}
+
+		static string Md5(byte[] bytes)
+		{
+			return Convert.ToHexString(MD5.HashData(bytes)).ToLowerInvariant();
+		}
+
+		/// <summary>The name of a MASTERDB number, or null for none.</summary>
+		public static string MasterName(int type)
+		{
+			return type >= 0 && type < MasterNames.Length ? MasterNames[type] : null;
+		}
+
+		public string MasterHash(string name)
+		{
+			return m_Masters[name].Hash;
+		}
+
+		/// <summary>The rows of a master (not to be changed).</summary>
+		public JsonArray Rows(string name)
+		{
+			return m_Masters[name].Rows;
+		}
+
+		/// <summary>The row of a master whose field has the value, or null.</summary>
+		public JsonObject Find(string master, string field, long value)
+		{
+			foreach (JsonNode row in Rows(master))
+			{
+				JsonObject o = row as JsonObject;
+				if (o != null && Json.Long(o, field, long.MinValue) == value) return o;
+			}
+			return null;
+		}
+
+		/// <summary>A copy of a quest's level data with its hash, or null when none is shipped.</summary>
+		public JsonObject Level(int id)
+		{
+			JsonObject level;
+			if (!m_Levels.TryGetValue(id, out level)) return null;
+			JsonObject copy = (JsonObject)level.DeepClone();
+			copy["hash"] = m_LevelHashes[id];
+			return copy;
+		}
+
+		public JsonObject Product(string productId)
+		{
+			foreach (JsonNode p in Products)
+			{
+				JsonObject o = p as JsonObject;
+				if (o != null && Json.Str(o, "product_id") == productId) return o;
+			}
+			return null;
+		}
+	}
+}
