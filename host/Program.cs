@@ -1,8 +1,10 @@
 // The start: it does the engine's part. It starts the stand-in game server (stubs/Server) on this
 // machine and points the game's GAME_SERVER setting at it, registers a builder for each scene (the
-// scenes' root components from src/), loads the first scene, runs the frame loop until the game
-// quits or for the number of frames given on the command line, and the engine's log goes to the
-// console. A GAME_SERVER setting that names a port on 127.0.0.1 (or localhost) gets the stand-in
+// scenes' root components from src/), makes the resident objects, loads the first scene, runs the
+// frame loop until the game quits or for the number of frames given on the command line, and the
+// engine's log goes to the console. `--scene NAME` starts at another scene (MAIN_MENU, MAIN_GAME, YorishiroTree) instead of
+// the first, entered as the game reaches it (WayIn: a signed-up player, for the battle an ordered
+// quest). A GAME_SERVER setting that names a port on 127.0.0.1 (or localhost) gets the stand-in
 // on that port; one that names another host is used as it is, with no stand-in.
 using System;
 using GameServerStandIn;
@@ -14,13 +16,30 @@ static class Program
 
 	static int Main(string[] args)
 	{
-		int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
+		int frames = int.MaxValue;
+		string scene = Scenes.First;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
+			else if (!int.TryParse(args[i], out frames))
+			{
+				Console.Error.WriteLine("usage: host [FRAMES] [--scene NAME]");
+				return 2;
+			}
+		}
 		GameServer server = StartServer();
 		try
 		{
 			Scenes.Register();
-			Debug.Log("host: loading " + Scenes.First);
-			Engine.LoadNow(Scenes.First);
+			if (!Engine.Scenes.ContainsKey(scene))
+			{
+				Console.Error.WriteLine("host: no scene " + scene + "; scenes: " + string.Join(", ", Engine.SceneOrder));
+				return 2;
+			}
+			Scenes.Resident();
+			WayIn.Enter(scene, server != null);
+			Debug.Log("host: loading " + scene);
+			Engine.LoadNow(scene);
 			int run = Engine.Run(frames);
 			Debug.Log("host: ran " + run + " frames in scene " + Application.loadedLevelName + (Engine.QuitRequested ? "; the game quit" : ""));
 		}

@@ -1,15 +1,26 @@
 // The scenes, as the start builds them: each scene's root objects and the components that a scene
-// file would hold. Scenes themselves are not written; a scene whose files are not in the build yet
-// loads empty.
+// file would hold, with the serialized fields their code uses filled by blank placeholder objects.
+// Scenes themselves are not written. Each builder makes its objects under an inactive root, fills
+// them, then activates the root, so Awake sees the fields. Scenes.Title.cs, Scenes.MainMenu.cs,
+// Scenes.MainGame.cs and Scenes.Tree.cs hold the builders, Scenes.Parts.cs the parts they share,
+// Scenes.Prefabs.cs the prefabs the game loads by path.
 using UnityEngine;
 
-static class Scenes
+static partial class Scenes
 {
 	public const string First = "TITLE";
 
+	/// <summary>Seconds every blank animation clip of the scenes' objects lasts.</summary>
+	const float AnimLength = 0.3f;
+
 	public static void Register()
 	{
-		Engine.SceneOrder.AddRange(new[] { "TITLE", "MAIN_MENU", "MAIN_GAME", "YorishiroTree" });
-		Engine.Scenes["TITLE"] = () => new GameObject("TITLE");
+		RegisterParts();
+		RegisterPrefabs();
+		Engine.SceneOrder.AddRange( new[] { "TITLE", "MAIN_MENU", "MAIN_GAME", "YorishiroTree" } );
+		Engine.Scenes["TITLE"] = BuildTitle;
+		Engine.Scenes["MAIN_MENU"] = BuildMainMenu;
+		Engine.Scenes["MAIN_GAME"] = BuildMainGame;
+		Engine.Scenes["YorishiroTree"] = BuildTree;
 	}
 }

@@ -3,9 +3,10 @@ using UnityEngine;
 /// <summary>
 /// The battle's state and its sequence: it starts when the enemy manager has an enemy to fight,
 /// waits for the party's panels, works out and deals the party's damage (class attack, links,
-/// buffs, weakness, defence, guards), lets the enemy count down and attack, carries active and
-/// limit skills and time stops, and ends on a defeated enemy, a cleared tutorial quest or a
-/// fallen party. Also keeps the battle UI pieces the scene hands it.
+/// buffs, weakness, defence, guards) after the critical cut-in when one plays, lets the enemy count
+/// down and attack and its logics answer, carries active and limit skills and time stops, and
+/// ends on a defeated enemy, a cleared tutorial quest or a fallen party. Also keeps the battle UI
+/// pieces the scene hands it.
 /// </summary>
 public sealed partial class BattleManager
 {
@@ -142,6 +143,7 @@ public sealed partial class BattleManager
 	private float			m_TimeStopRest = 0.0f;
 	private bool			m_SkillFromActive = false;
 	private bool			m_WaitTutorial = false;
+	private CutInDirector	m_CutInDirector = null;
 	private Handler			m_TutorialEvent = null;
 
 	private Color			m_FadeColorStart;
@@ -622,6 +624,12 @@ public sealed partial class BattleManager
 		case BattleSequence.PartyPanelAttack:
 			SeqPartyPanelAttack();
 			break;
+		case BattleSequence.WaitCutinAnimation:
+			if (m_CutInDirector == null || m_CutInDirector.EndFlg)
+			{
+				m_Sequence = BattleSequence.PartyPanelAttack_Body;
+			}
+			break;
 		case BattleSequence.PartyPanelAttack_Body:
 			SeqPartyPanelAttackBody();
 			break;
@@ -821,7 +829,38 @@ public sealed partial class BattleManager
 		PanelSkillManager panelSkill = Singleton<PanelSkillManager>.Instance;
 		panelSkill.ProgressBeforeCutin_PanelChange();
 		panelSkill.ProgressBeforeCutin_DamageAndUnlimited();
-		m_Sequence = BattleSequence.PartyPanelAttack_Body;
+		m_Sequence = StartCriticalCutIn() ? BattleSequence.WaitCutinAnimation : BattleSequence.PartyPanelAttack_Body;
+	}
+
+	/// <summary>
+	/// While a critical skill is in effect every unit the panels call shows its critical cut-in
+	/// (played by the scene's cut-in director) before its hits. False when no cut-in plays.
+	/// </summary>
+	private bool StartCriticalCutIn()
+	{
+		m_CutInDirector = Object.FindObjectOfType<CutInDirector>();
+		if (m_CutInDirector == null || !Singleton<ActiveSkillManager>.Instance.skillEffect.IsAvailableSkillEffect(SkillEffectParam.ParamType.CriticalAttack))
+		{
+			return false;
+		}
+		bool any = false;
+		int unitNo = 0;
+		Party.ForEachUnit(delegate(Character unit)
+		{
+			CharacterData cData = unit.CharaData;
+			GlobalDefines.PANEL_ACTION_CLASS panelClass = (GlobalDefines.PANEL_ACTION_CLASS)(byte)cData.ActClass;
+			if (!cData.IsJumpping() && classParam[(int)panelClass].AttackCnt > 0 && cData.IsCanAttackClass(panelClass, true))
+			{
+				m_CutInDirector.SetCriticalFlag(unitNo, CutInDirector.E_CUTIN_TYPE.SUPER_CRITICAL);
+				any = true;
+			}
+			unitNo++;
+		});
+		if (any)
+		{
+			m_CutInDirector.StartCutinAnimation();
+		}
+		return any;
 	}
 
 	/// <summary>
@@ -1014,6 +1053,13 @@ public sealed partial class BattleManager
 			}
 			m_SeqTimer = ENEMY_ATTACK_WAIT;
 			m_Sequence = BattleSequence.EnemyAttack;
+		}
+		else if (m_targetEnemy.attackLogicManager != null && m_targetEnemy.attackLogicManager.IsExistExtendedPhase())
+		{
+			// A logic's answer to the party's turn (a reflect, a counter, a heal) comes even when the
+			// enemy does not attack.
+			m_SeqTimer = ENEMY_ATTACK_WAIT;
+			m_Sequence = BattleSequence.ExtendedEnemyAction;
 		}
 		else
 		{

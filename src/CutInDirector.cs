@@ -521,7 +521,7 @@ public class CutInDirector : Singleton<CutInDirector>
 	}
 
 	/// <summary>
-	/// Reports completion only when every active banner is playing its root animation.
+	/// Reports completion once no active banner is still playing its root (exit) animation.
 	/// </summary>
 	public bool CutInClose()
 	{
@@ -529,7 +529,7 @@ public class CutInDirector : Singleton<CutInDirector>
 		bool result = true;
 		for (int i = 0; i < num; i++)
 		{
-			if (this.m_MainCutInObj[i] != null && this.m_MainCutInObj[i].gameObject.activeSelf && !this.m_MainCutInObj[i].IsPlayingRootAnimation())
+			if (this.m_MainCutInObj[i] != null && this.m_MainCutInObj[i].gameObject.activeSelf && this.m_MainCutInObj[i].IsPlayingRootAnimation())
 			{
 				result = false;
 			}

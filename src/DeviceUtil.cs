@@ -1,14 +1,15 @@
 using UnityEngine;
 
 /// <summary>
-/// Device checks. Paid items are bought only through the Android store, so only an Android
-/// device can buy them; on any other platform the shops show their blocked-device message.
+/// Device checks. Paid items are bought through the Google Play store (Prime31 GoogleIAB), which
+/// this build of the game always carries, whatever machine it runs on; so every device can buy, and
+/// the shops' blocked-device message is never needed.
 /// </summary>
 public static class DeviceUtil
 {
 	/// <summary>購入が可能なデバイスかどうか</summary>
 	public static bool CanPurchaseDevice()
 	{
-		return Application.platform == RuntimePlatform.Android;
+		return true;
 	}
 }

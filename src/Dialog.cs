@@ -8,8 +8,9 @@ using UnityEngine;
 /// poll dmode and read button. The states run Deactive -> Open (opening animation) -> Stay
 /// (waiting for a press) -> Close_Wait (closing animation) -> Close -> ClosingFinished -> Wait ->
 /// Deactive. A press, Close or CloseRequest starts the closing, and each state lasts at least one
-/// frame, so a caller that polls once a frame sees every one of them. A dialog made by an Open
-/// call destroys itself when it reaches Deactive; a placed one stays for the next Open.
+/// frame, so a caller that polls once a frame sees every one of them. A closed dialog stays,
+/// hidden and Deactive, so a caller that kept it still reads its state and button; those made by
+/// an Open call go with their scene.
 /// </summary>
 public class Dialog : MonoBehaviour
 {
@@ -70,7 +71,6 @@ public class Dialog : MonoBehaviour
 	private int			m_PressFrame;
 	private bool		m_UseWall = true;
 	private bool		m_CloseRequest;
-	private bool		m_DestroyOnClose;
 	private bool		m_Ready;
 	private Animation	m_Animation;
 
@@ -146,10 +146,6 @@ public class Dialog : MonoBehaviour
 			break;
 		case Mode.Wait:
 			SetMode( Mode.Deactive );
-			if( m_DestroyOnClose )
-			{
-				Destroy( gameObject );
-			}
 			break;
 		}
 	}
@@ -166,7 +162,6 @@ public class Dialog : MonoBehaviour
 	{
 		GameObject go = new GameObject( "Dialog" );
 		Dialog dlg = go.AddComponent<Dialog>();
-		dlg.m_DestroyOnClose = true;
 		dlg.SetTexts( type, new string[] { mes1, mes2, mes3 }, new string[] { btn1, btn2, btn3, btn4 } );
 		dlg.m_UseWall = useWall;
 		dlg.OpenInternal();

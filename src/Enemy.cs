@@ -248,6 +248,8 @@ public class Enemy : MonoBehaviour
 			DefenceEnhance	= restore.m_EnemyDefEnhanse;
 			m_AtkLogicManager.ClearAtkLogics();
 			m_LogicTrigger.Setup( FindLogicGroup(), this );
+			// The trigger's restore takes the fired heal entry from here, so the heal does not come again.
+			BattleManager.m_RestoreEnemyHealLogicGroupIndex = restore.m_EnemyHealLogicGroupIndex;
 			if( restore.m_EnemyAtkLogicGroupIndex >= 0 ) {
 				m_LogicTrigger.Restore( restore.m_EnemyAtkLogicGroupIndex );
 			}

@@ -30,7 +30,8 @@ public class IconAssetBundleManager : Singleton<IconAssetBundleManager>
 	}
 
 	/// <summary>
-	/// Asks for the atlases that hold these unit icons.
+	/// Asks for the atlases that hold these unit icons; a missing name (a master row without an
+	/// icon name) has no atlas and is skipped.
 	/// </summary>
 	public void SetRequestUnitIcon( string[] iconNames )
 	{
@@ -38,6 +39,7 @@ public class IconAssetBundleManager : Singleton<IconAssetBundleManager>
 		{
 			return;
 		}
+		iconNames = System.Array.FindAll( iconNames, name => !string.IsNullOrEmpty( name ) );
 		int[] indices = m_IconAtlasTbl.GetUnitAtlasIndices( iconNames );
 		for( int i = 0; i < indices.Length; ++i )
 		{

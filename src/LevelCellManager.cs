@@ -97,6 +97,13 @@ public class LevelCellManager : Singleton<LevelCellManager>
 			return;
 		}
 
+		// The cells take their enemies from the quest's arrangement; a map loaded while none is set
+		// gets an empty one, so its enemy cells are reported and left empty.
+		if( ClientData.m_EnemyArrange == null )
+		{
+			ClientData.m_EnemyArrange = new MasterDataRTD.EnemyArrangeTable();
+		}
+
 		m_Cells = new LevelCell[m_SizeX, m_SizeY];
 		m_BossLineCellY = -1;
 		m_BossStartCellY = -1;

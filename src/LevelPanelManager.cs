@@ -40,6 +40,9 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 	/// <summary>The quest's level data (enemy logic, event cut-ins); null when none is stored.</summary>
 	[HideInInspector] public MasterDataRTD.LevelDataMaster levelDataMaster = null;
 
+	/// <summary>LevelPanel's serialized renderer, which a panel made here gets as the prefab would give it.</summary>
+	private static readonly System.Reflection.FieldInfo PANEL_RENDERER_FIELD = typeof( LevelPanel ).GetField( "m_PanelMeshRenderer", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic );
+
 	private LevelPanel[,] m_Panels = null;
 	private Vector3 m_OriginHome = Vector3.zero;
 	private Vector3 m_CenterOffset = Vector3.zero;
@@ -191,11 +194,14 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 			{
 				obj.AddComponent<MeshFilter>();
 			}
-			if( obj.GetComponent<MeshRenderer>() == null )
+			MeshRenderer renderer = obj.GetComponent<MeshRenderer>();
+			if( renderer == null )
 			{
-				obj.AddComponent<MeshRenderer>();
+				renderer = obj.AddComponent<MeshRenderer>();
 			}
 			panel = obj.AddComponent<LevelPanel>();
+			// The prefab's serialized reference: the panel shows or hides its cell through it.
+			PANEL_RENDERER_FIELD.SetValue( panel, renderer );
 		}
 		return panel;
 	}

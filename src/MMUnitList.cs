@@ -5,7 +5,7 @@ using UnityEngine;
 /// back/next buttons) for long lists, each a draggable panel with a grid and a template button per
 /// kind of entry. A screen picks the kind (UseOriginalButton) and the list (UsePagingList), then
 /// fills the active grid from the active template, which itself is the first entry. Parts not set
-/// in the scene are made in Awake (a unit button holds a UnitPanel).
+/// in the scene are made in Awake (a unit button is a UnitPanel).
 /// </summary>
 public class MMUnitList : MonoBehaviour
 {
@@ -50,6 +50,12 @@ public class MMUnitList : MonoBehaviour
 		{
 			m_NextPageButton = MakeButton( "NextPage", m_PagingRoot.transform );
 		}
+		if( null == m_PageLabel )
+		{
+			GameObject label = new GameObject( "PageLabel" );
+			label.transform.parent = m_PagingRoot.transform;
+			m_PageLabel = label.AddComponent<UILabel>();
+		}
 		ShowActive();
 	}
 
@@ -61,12 +67,12 @@ public class MMUnitList : MonoBehaviour
 		GameObject gridObj = new GameObject( "Grid" );
 		gridObj.transform.parent = root.transform;
 		grid = gridObj.AddComponent<UIGrid>();
+		// The template button is the unit panel itself: the screens tell the template from its
+		// copies by the panel's own transform.
 		GameObject unit = new GameObject( "UnitButton" );
 		unit.transform.parent = gridObj.transform;
-		GameObject panelObj = new GameObject( "UnitPanel" );
-		panelObj.transform.parent = unit.transform;
-		panelObj.AddComponent<UnitPanel>();
-		panelObj.AddComponent<BoxCollider>();
+		unit.AddComponent<UnitPanel>();
+		unit.AddComponent<BoxCollider>();
 		buttons = new Transform[] { unit.transform };
 		return root;
 	}

@@ -446,8 +446,8 @@ public class MultiContributionManager
 			}
 
 			int expectedSoul	= (int)condition.master.param_0;
-			// Passes when the given soul is at least param_0.
-			condition.isComplete = (expectedSoul <= soul);
+			// Passes when the souls spent are at most param_0.
+			condition.isComplete = (soul <= expectedSoul);
 		}
 	}
 

@@ -240,6 +240,7 @@ public class QuestUIManager : Singleton<QuestUIManager>
     /// </summary>
     void Setup(GlobalDefines.E_QUEST_SYSTEM_TYPE mode)
     {
+        m_QuestSysType = mode;
         int index = (int)mode;
         if (index < 0 || index >= m_UISet.Length)
         {
@@ -277,7 +278,8 @@ public class QuestUIManager : Singleton<QuestUIManager>
 
             if (m_ClearQuest != null)
             {
-                // m_QuestSysType is passed here but is not assigned in this class.
+                // m_QuestSysType is the mode given to Setup, so the clear and game-over banners
+                // play the quest system's own animations.
                 m_ClearQuest.Setup(m_QuestSysType);
             }
 

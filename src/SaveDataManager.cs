@@ -119,7 +119,9 @@ public static partial class SaveDataManager
 	// マスターとレベルデータ
 	//***************************
 	/// <summary>
-	/// The hash of the master kept here, or "0" when there is none.
+	/// The hash of the master kept here, or "0" when there is none. A kept master not in its list
+	/// yet (a later run) is read back first, since the server sends only masters whose hash
+	/// differs; when it cannot be read, "0" asks for it whole.
 	/// </summary>
 	public static string GetMasterHash( MasterDataRTD.MASTERDB id )
 	{
@@ -128,7 +130,16 @@ public static partial class SaveDataManager
 		{
 			hash = NO_HASH;
 		}
+		else if( !ClientData.LoadKeptMaster( id, MasterDBPath( id ) ) )
+		{
+			hash = NO_HASH;
+		}
 		return hash;
+	}
+
+	private static string MasterDBPath( MasterDataRTD.MASTERDB kind )
+	{
+		return Path.Combine( Path.Combine( Application.persistentDataPath, MASTER_DB_FOLDER ), kind.ToString() + MASTER_DB_EXT );
 	}
 
 	public static string[] GetMasterHash( MasterDataRTD.MASTERDB[] ids )
@@ -155,7 +166,7 @@ public static partial class SaveDataManager
 		{
 			return;
 		}
-		string path = Path.Combine( Path.Combine( Application.persistentDataPath, MASTER_DB_FOLDER ), kind.ToString() + MASTER_DB_EXT );
+		string path = MasterDBPath( kind );
 		if( !Util.CheckDirectory( Path.GetDirectoryName( path ), true ) || !Util.SaveBinaryFile( path, data ) )
 		{
 			Debug.LogWarning( "SaveDataManager: could not write " + path );

@@ -135,7 +135,7 @@ public class SceneYorishiroTree : Singleton<SceneYorishiroTree>
         {
             // GetComponentsInChildren includes the root's own Transform, which is removed so that
             // only child positions remain. The table is static and is only built when it is still
-            // null.
+            // null; OnDestroy clears it so that the next visit builds it from its own scene.
             System.Collections.Generic.List<Transform> list = new System.Collections.Generic.List<Transform>(m_ChibiPosRoot.GetComponentsInChildren<Transform>());
             list.Remove(m_ChibiPosRoot.transform);
             ChibiPosTable = list.ToArray();
@@ -147,6 +147,14 @@ public class SceneYorishiroTree : Singleton<SceneYorishiroTree>
 			StarBoxObject = m_StarBoxObject;
 		}
     }
+
+	// The static tables point into this scene: a later visit must not keep its destroyed objects.
+	protected override void OnDestroy()
+	{
+		base.OnDestroy();
+		ChibiPosTable = null;
+		StarBoxObject = null;
+	}
 
     // 初期化処理.
 	// Use this for initialization

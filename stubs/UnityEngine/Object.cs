@@ -485,6 +485,18 @@ namespace UnityEngine
 						}
 						f.SetValue(target, a);
 					}
+					else if (v is IList && f.FieldType.IsGenericType && typeof(Object).IsAssignableFrom(f.FieldType.GetGenericArguments()[0]))
+					{
+						// A serialized list is the clone's own, as an array is, its entries remapped.
+						IList list = (IList)Activator.CreateInstance(v.GetType());
+						foreach (object item in (IList)v)
+						{
+							Object e = item as Object;
+							Object m;
+							list.Add(!ReferenceEquals(e, null) && map.TryGetValue(e, out m) ? m : item);
+						}
+						f.SetValue(target, list);
+					}
 				}
 			}
 		}

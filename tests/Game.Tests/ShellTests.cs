@@ -18,7 +18,7 @@ public class ShellTests : EngineTest
 		buttons[1].SendMessage("OnClick");
 		Frames(20);
 		Assert.Equal(DlgButton.Cancel, dlg.button);
-		Assert.True(dlg == null);
+		Assert.Equal(Dialog.Mode.Deactive, dlg.dmode);
 		Assert.False(Dialog.IsOpenDialog());
 	}
 
@@ -35,7 +35,11 @@ public class ShellTests : EngineTest
 		dlg.OnButton4();
 		Frames(20);
 		Assert.Equal(DlgButton.Button4, dlg.button);
-		Assert.Null(Object.FindObjectOfType<Dialog>());
+		Assert.Equal(Dialog.Mode.Deactive, dlg.dmode);
+		Input.SetMouseButton(0, true);
+		Engine.Step();
+		Input.ResetInput();
+		Assert.Equal(2, Object.FindObjectsOfType<Dialog>().Length);
 	}
 
 	[Fact]

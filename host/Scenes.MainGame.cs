@@ -1,0 +1,118 @@
+// The MAIN_GAME scene (a quest's battle): the quest's managers with the parts their scene gives
+// them: the game manager's screen mask, the battle manager's enemy life bar and turn counter
+// templates, the select panels (their template, collider, panel, and the dotted lines between
+// them), the level map and its looks, the enemy manager, the quest UI (a set of anchors per quest
+// system), the damage counters, the cut-ins, the panel effects, the continue dialog's shop and the
+// battle menu. Templates (the scene's prefabs) wait under an inactive object, as prefabs wait
+// outside a scene. The battle is entered with a quest ordered (WayIn does that for --scene).
+using UnityEngine;
+
+static partial class Scenes
+{
+	const int QuestSystems = 2;			// GlobalDefines.E_QUEST_SYSTEM_TYPE
+	const int PanelEffectRing = 8;		// ParticleManager plays slots 0-7 in turn
+	const int AttributeStepRing = 3;	// and 0-2 for the attribute step
+
+	/// <summary>n scene parts of T, each with its fields filled.</summary>
+	static T[] Filled<T>( GameObject parent, string name, int n ) where T : Component
+	{
+		T[] list = new T[n];
+		for( int i = 0; i < n; i++ )
+		{
+			list[i] = SceneKit.Part<T>( parent, name + i );
+			SceneKit.Fill( list[i] );
+		}
+		return list;
+	}
+
+	static void BuildMainGame()
+	{
+		Resident();
+		GameObject root = SceneKit.Root( "MAIN_GAME" );
+		SceneKit.MainCamera( root );
+		GameObject prefabs = SceneKit.Child( root, "Prefabs" );
+
+		GameManager game = SceneKit.Add<GameManager>( root, "GameManager" );
+		SceneKit.Fill( game );
+
+		// The map: its looks (LevelResources reads the map table in its Start, before the panels are
+		// made); LevelPanelManager makes its origin, panels and road models itself when the scene
+		// gives none.
+		SceneKit.Add<LevelResources>( root, "LevelResources" );
+		SceneKit.Add<LevelPanelManager>( root, "LevelPanelManager" );
+
+		// The panels to choose from: a template panel (collider, panel sprite, class sprite), the
+		// manager's own collider and UI panel, the dotted lines' templates and the chain line.
+		SelectPanelManager select = SceneKit.Add<SelectPanelManager>( root, "SelectPanelManager" );
+		select.gameObject.AddComponent<BoxCollider>();
+		select.gameObject.AddComponent<UIPanel>();
+		SelectPanel panel = SceneKit.Add<SelectPanel>( prefabs, "SelectPanel" );
+		panel.gameObject.AddComponent<BoxCollider>();
+		SceneKit.Fill( panel, "LeftPanel", "RightPanel", "UpPanel", "DownPanel" );
+		select.PanelObject = panel.gameObject;
+		BattlePanelManager lines = SceneKit.Add<BattlePanelManager>( select.gameObject, "BattlePanelManager" );
+		lines.gameObject.AddComponent<UIPanel>();
+		lines.DottedLineHorizontal = SceneKit.Add<UISprite>( prefabs, "DottedLineHorizontal" ).gameObject;
+		lines.DottedLineVertical = SceneKit.Add<UISprite>( prefabs, "DottedLineVertical" ).gameObject;
+		lines.DottedLineDiagonal = SceneKit.Add<UISprite>( prefabs, "DottedLineDiagonal" ).gameObject;
+		SceneKit.Set( select, "battlePanelManger", lines );
+		SelectPanelLineRenderer chain = SceneKit.Add<SelectPanelLineRenderer>( select.gameObject, "ConnectLine" );
+		chain.SegmentObject = SceneKit.Add<UISprite>( prefabs, "LineSegment" ).gameObject;
+		SceneKit.Set( select, "connectLineRenderer", chain );
+		SceneKit.Set( select, "m_PanelDifferCounterIcon", SceneKit.Child( select.gameObject, "PanelDifferCounterIcon" ) );
+
+		// The battle: life bar and turn counter templates, chain, combo, counters, screen mask.
+		BattleManager battle = SceneKit.Add<BattleManager>( root, "BattleManager" );
+		UILifeEnemy life = SceneKit.Part<UILifeEnemy>( battle.gameObject, "MonsterLife" );
+		SceneKit.Fill( life );
+		battle.MonsterLife = new UILifeEnemy[] { life };
+		SceneKit.Fill( battle );
+
+		SceneKit.Add<EnemyManager>( root, "EnemyManager" );
+
+		UIManager counters = SceneKit.Add<UIManager>( root, "UIManager" );
+		counters.UICamera = SceneKit.Add<Camera>( counters.gameObject, "UICamera" );
+		SceneKit.Fill( counters );
+
+		// The quest UI: one set per quest system (RTD, DvG), each with its anchors; no prefab names.
+		QuestUIManager questUI = SceneKit.Add<QuestUIManager>( root, "QuestUIManager" );
+		QuestUIManager.UISet[] sets = new QuestUIManager.UISet[QuestSystems];
+		for( int i = 0; i < sets.Length; i++ )
+		{
+			sets[i] = new QuestUIManager.UISet();
+			SceneKit.Defaults( sets[i] );
+			foreach( string anchor in new[] { "m_AncRoot", "m_AncStartQuest", "m_AncClearQuest", "m_AncGameOver", "m_AncAppearBoss", "m_AncAppearDragon", "m_AncComboEval" } )
+			{
+				SceneKit.Set( sets[i], anchor, SceneKit.Child( questUI.gameObject, ( (GlobalDefines.E_QUEST_SYSTEM_TYPE)i ) + anchor.Substring( 5 ) ).transform );
+			}
+		}
+		SceneKit.Set( questUI, "m_UISet", sets );
+		SceneKit.Fill( questUI );
+
+		// Cut-ins: the leader's, one per other party member, one upright per member, the event ones.
+		CutInDirector cutin = SceneKit.Add<CutInDirector>( root, "CutInDirector" );
+		cutin.m_CutIn_Other = Filled<CutInAnimation>( cutin.gameObject, "CutIn_Other", GlobalDefines.PartyMemberMax );
+		cutin.m_CutIn_Vertical = Filled<CutInAnimation_Vertical>( cutin.gameObject, "CutIn_Vertical", GlobalDefines.PartyMemberMax );
+		SceneKit.Set( cutin, "m_EventCutIn", Filled<EventCutIn>( cutin.gameObject, "EventCutIn", SceneKit.Get<EventCutIn[]>( cutin, "m_EventCutIn" ).Length ) );
+		SceneKit.Fill( cutin );
+
+		// Panel effects, each played in turn from its ring.
+		ParticleManager particles = SceneKit.Add<ParticleManager>( root, "ParticleManager" );
+		particles.m_EffectPut = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectPut", PanelEffectRing );
+		particles.m_EffectDiv1 = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectDiv1_", PanelEffectRing );
+		particles.m_EffectDiv2 = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectDiv2_", PanelEffectRing );
+		particles.m_EffectDiv3 = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectDiv3_", PanelEffectRing );
+		particles.m_EffectAttributeStep = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectAttributeStep", AttributeStepRing );
+		SceneKit.Fill( particles );
+
+		GameStatus status = SceneKit.Add<GameStatus>( root, "GameStatus" );
+		GameObject shop = SceneKit.Child( status.gameObject, "BattleShop" );
+		SceneKit.Set( status, "m_ShopObject", shop );
+
+		SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
+
+		prefabs.SetActive( false );
+		shop.SetActive( false );
+		root.SetActive( true );
+	}
+}

@@ -1,0 +1,73 @@
+// The TITLE scene: the tutorial for a new user (Installer) with its dialogs, the four starter
+// characters to choose from, the party panels and the name input.
+using UnityEngine;
+
+static partial class Scenes
+{
+	const int StarterCount = 4;	// GlobalDefines.MainUnitNumber, FIRST_UNIT_ANIM
+	const int StarterPartySize = 3;	// ClientData.FirstPlayerUnit.ids
+
+	static void BuildTitle()
+	{
+		Resident();
+		GameObject root = SceneKit.Root( "TITLE" );
+		SceneKit.MainCamera( root );
+
+		Installer inst = SceneKit.Add<Installer>( root, "Installer" );
+		GameObject ui = inst.gameObject;
+
+		SceneKit.Set( inst, "m_FirstMsgDialog", PlacedDialog( ui, "FirstMsgDialog" ) );
+		SceneKit.Set( inst, "m_PartyDialog", PlacedDialog( ui, "PartyDialog" ) );
+		SceneKit.Set( inst, "m_NameInputMsg", PlacedDialog( ui, "NameInputMsg" ) );
+
+		// Character select: the root, its dialog and confirm button, and per character a button
+		// (collider and entry/exit animations), its highlight, press scaling and transform.
+		GameObject select = SceneKit.Child( ui, "SelectRoot" );
+		SceneKit.Set( inst, "m_SelectRoot", select );
+		SceneKit.Set( inst, "m_SelectDialog", PlacedDialog( select, "SelectDialog" ) );
+		UIPanel button = SceneKit.Add<UIPanel>( select, "SelectButton" );
+		button.gameObject.AddComponent<BoxCollider>();
+		SceneKit.Set( inst, "m_SelectButton", button );
+		GameObject[] charas = new GameObject[StarterCount];
+		TweenColor[] highlights = new TweenColor[StarterCount];
+		UIButtonScale[] scales = new UIButtonScale[StarterCount];
+		Transform[] transforms = new Transform[StarterCount];
+		for( int i = 0; i < StarterCount; i++ )
+		{
+			GameObject chara = SceneKit.Child( select, "Chara" + i );
+			chara.AddComponent<BoxCollider>();
+			SceneKit.Anim( chara, AnimLength, GlobalDefines.FIRST_UNIT_ANIM[i] + "in", GlobalDefines.FIRST_UNIT_ANIM[i] + "out" );
+			charas[i] = chara;
+			highlights[i] = SceneKit.Add<TweenColor>( chara, "Highlight" );
+			scales[i] = chara.AddComponent<UIButtonScale>();
+			transforms[i] = chara.transform;
+		}
+		SceneKit.Set( inst, "m_SelectChara", charas );
+		SceneKit.Set( inst, "m_Characters", highlights );
+		SceneKit.Set( inst, "m_CharacterBtnScale", scales );
+		SceneKit.Set( inst, "m_DefaultCharaTrans", transforms );
+
+		// The starter party, one panel per unit.
+		UnitPanel[] panels = SceneKit.Many<UnitPanel>( ui, "UnitPanel", StarterPartySize );
+		foreach( UnitPanel panel in panels )
+		{
+			SceneKit.Fill( panel, "longPressedCallbackObj", "touchCallbackObj" );
+		}
+		SceneKit.Set( inst, "m_UnitPanels", panels );
+
+		// Name input.
+		GameObject nameRoot = SceneKit.Child( ui, "NameInputRoot" );
+		SceneKit.Set( inst, "m_NameInputRoot", nameRoot );
+		SceneKit.Set( inst, "m_NameInputDialog", PlacedDialog( nameRoot, "NameInputDialog" ) );
+
+		// Backgrounds, logo, labels, the navigator characters shown with the dialogs.
+		SceneKit.Fill( inst );
+
+		// Shown only when the flow comes to them.
+		select.SetActive( false );
+		nameRoot.SetActive( false );
+		SceneKit.Get<Dialog>( inst, "m_NameInputMsg" ).gameObject.SetActive( false );
+
+		root.SetActive( true );
+	}
+}

@@ -1,0 +1,37 @@
+// The "YorishiroTree" scene: SceneYorishiroTree with its UI, tree and chibi managers, the star box,
+// the places the chibi lords stand on (children of the chibi position root), and the field that
+// turns the sky. The chibi and fruit prefabs are left to the managers, which make plain ones.
+using UnityEngine;
+
+static partial class Scenes
+{
+	const int ChibiPlaces = 8;
+	const float ChibiPlaceRadius = 3f;
+
+	static void BuildTree()
+	{
+		Resident();
+		GameObject root = SceneKit.Root( "YorishiroTree" );
+		SceneKit.MainCamera( root );
+
+		SceneYorishiroTree scene = SceneKit.Add<SceneYorishiroTree>( root, "SceneYorishiroTree" );
+
+		// The chibi places, in a ring round the tree.
+		GameObject places = SceneKit.Child( scene.gameObject, "ChibiPosRoot" );
+		for( int i = 0; i < ChibiPlaces; i++ )
+		{
+			float angle = i * Mathf.PI * 2f / ChibiPlaces;
+			SceneKit.Child( places, "ChibiPos" + i ).transform.localPosition =
+				new Vector3( Mathf.Cos( angle ) * ChibiPlaceRadius, 0f, Mathf.Sin( angle ) * ChibiPlaceRadius );
+		}
+		SceneKit.Set( scene, "m_ChibiPosRoot", places );
+
+		// Star box, skies, camera animation, touch effect, and the UI, tree and chibi managers.
+		SceneKit.Fill( scene );
+
+		YTFieldManager field = SceneKit.Add<YTFieldManager>( root, "YTFieldManager" );
+		SceneKit.Fill( field );
+
+		root.SetActive( true );
+	}
+}

@@ -1,0 +1,101 @@
+// How the start enters a scene other than the first (`--scene NAME`): as the game reaches it, with
+// the game's own calls. MAIN_MENU and YorishiroTree need a signed-up player (without one they go
+// back to the title): one is signed up as the tutorial does, with the first starter unit. Against
+// the start's own stand-in server (new each run) a saved player is unknown, so a new one is always
+// signed up then. MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
+// the first tutorial quest is set up, its level data fetched and ordered, as the tutorial does
+// before it loads the battle. Frames run meanwhile (the server answers in real time).
+using UnityEngine;
+
+static class WayIn
+{
+	const string PlayerName = "Player";
+	const int StepFrames = 200000;		// a step not done by then is given up
+
+	public static void Enter( string scene, bool ownServer )
+	{
+		if( scene == Scenes.First )
+		{
+			return;
+		}
+		SaveDataManager.Load();
+		if( ownServer || SaveDataManager.m_UUID == SaveDataManager.UUID_NA )
+		{
+			SignUp();
+		}
+		if( scene == GlobalDefines.SCENE_INDEX.MAIN_GAME.ToString() )
+		{
+			OrderTutorialQuest();
+		}
+	}
+
+	/// <summary>The tutorial's sign-up (Installer modes 53 and 4).</summary>
+	static void SignUp()
+	{
+		ComManager.CreateAPIToken();
+		ComManager.CreateUUID( PlayerName, GlobalDefines.MainUnitNumber[0] );
+		if( !Wait( "sign-up" ) )
+		{
+			return;
+		}
+		if( ClientData.m_ComPlayerData != null && ClientData.m_ComPlayerData.user_id != 0 )
+		{
+			LocalStorage.SetKeyChainItem( GlobalDefines.USERID_KEY, ClientData.m_ComPlayerData.user_id.ToString(), GlobalDefines.APP_NAME );
+			SaveDataManager.m_UserID = ClientData.m_ComPlayerData.user_id.ToString();
+			Debug.Log( "host: way in: signed up player " + SaveDataManager.m_UserID );
+		}
+		SaveDataManager.Save();
+		ClientData.ReadyIcons();
+	}
+
+	/// <summary>The masters and units (as the main menu's first download), then the tutorial's quest launch (Installer modes 7 to 9).</summary>
+	static void OrderTutorialQuest()
+	{
+		ComManager com = Singleton<ComManager>.Instance;
+		ComManager.COMQ[] steps = { ComManager.COMQ.SESSION, ComManager.COMQ.MASTER, ComManager.COMQ.UNIT };
+		com.StartCoroutine( com.Coroutine_Download( steps, false ) );
+		int frames = 0;
+		while( !com.m_CoroutineDownloadEnd && frames < StepFrames )
+		{
+			Engine.Step();
+			frames++;
+		}
+		Debug.Log( "host: way in: download " + ComManager.m_LastError + " after " + frames + " frames" );
+
+		ClientData.LD_SetupTutorialQuest( GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0] );
+		if( ClientData.m_SelectedQuest == null )
+		{
+			return;
+		}
+		ClientData.CreateUnitPartyFromUnitList( null );
+		ClientData.CreateBattleParty();
+		com.GetLevelDataMaster( ClientData.m_SelectedQuest.id, false );
+		if( !Wait( "level data" ) )
+		{
+			return;
+		}
+		com.OrderQuest( ClientData.m_SelectedQuest.id, 0, 0 );
+		if( Wait( "quest order" ) )
+		{
+			SaveDataManager.SaveLastEnemyInfo();
+			Debug.Log( "host: way in: ordered quest " + ClientData.m_SelectedQuest.id );
+		}
+	}
+
+	/// <summary>Runs frames until the server sequence ends; false when it failed or took too long.</summary>
+	static bool Wait( string what )
+	{
+		int frames = 0;
+		while( !ComManager.IsEnd() && frames < StepFrames )
+		{
+			Engine.Step();
+			frames++;
+		}
+		bool ok = ComManager.IsEnd() && ComManager.m_LastError == CommunicationRTD.PROC_CODE.OK;
+		if( !ok )
+		{
+			Debug.LogWarning( "host: way in: " + what + " failed (" + ComManager.m_LastError + ") after " + frames + " frames" );
+		}
+		return ok;
+	}
+}
