@@ -1,11 +1,14 @@
 // The start: it does the engine's part. It starts the stand-in game server (stubs/Server) on this
 // machine and points the game's GAME_SERVER setting at it, registers a builder for each scene (the
-// scenes' root components from src/), makes the resident objects, loads the first scene, runs the
-// frame loop until the game quits or for the number of frames given on the command line, and the
-// engine's log goes to the console. `--scene NAME` starts at another scene (MAIN_MENU, MAIN_GAME, YorishiroTree) instead of
-// the first, entered as the game reaches it (WayIn: a signed-up player, for the battle an ordered
-// quest). A GAME_SERVER setting that names a port on 127.0.0.1 (or localhost) gets the stand-in
-// on that port; one that names another host is used as it is, with no stand-in.
+// scenes' root components from src/), loads the first scene, runs the frame loop until the game
+// quits or for the number of frames given on the command line, and the engine's log goes to the
+// console. The TITLE scene's Installer has its scene manager load the resident objects; after each
+// frame the start fills the parts of them that the resident prefab would hold (Scenes.FillResident).
+// `--scene NAME` starts at another scene (MAIN_MENU, MAIN_GAME, YorishiroTree) instead of the first,
+// entered as the game reaches it: the scene manager is made and loads the resident objects, as
+// the title would, then WayIn brings a signed-up player and, for the battle, an ordered quest.
+// A GAME_SERVER setting that names a port on 127.0.0.1 (or localhost) gets the stand-in on that
+// port; one that names another host is used as it is, with no stand-in.
 using System;
 using GameServerStandIn;
 using UnityEngine;
@@ -36,11 +39,22 @@ static class Program
 				Console.Error.WriteLine("host: no scene " + scene + "; scenes: " + string.Join(", ", Engine.SceneOrder));
 				return 2;
 			}
-			Scenes.Resident();
+			if (scene != Scenes.First)
+			{
+				// As if come from the title: its scene manager loads the resident objects.
+				Scenes.SceneManagerObject().LoadResident();
+				Scenes.FillResident();
+			}
 			WayIn.Enter(scene, server != null);
 			Debug.Log("host: loading " + scene);
 			Engine.LoadNow(scene);
-			int run = Engine.Run(frames);
+			int run = 0;
+			while (run < frames && !Engine.QuitRequested)
+			{
+				Engine.Step();
+				run++;
+				Scenes.FillResident();
+			}
 			Debug.Log("host: ran " + run + " frames in scene " + Application.loadedLevelName + (Engine.QuitRequested ? "; the game quit" : ""));
 		}
 		finally

@@ -3,7 +3,8 @@
 // templates, the select panels (their template, collider, panel, and the dotted lines between
 // them), the level map and its looks, the enemy manager, the quest UI (a set of anchors per quest
 // system), the damage counters, the cut-ins, the panel effects, the continue dialog's shop and the
-// battle menu. Templates (the scene's prefabs) wait under an inactive object, as prefabs wait
+// battle menu, and the other managers of the quest (map cells, road models, treasures, skills,
+// status, comments, multiplayer, tutorial). Templates (the scene's prefabs) wait under an inactive object, as prefabs wait
 // outside a scene. The battle is entered with a quest ordered (WayIn does that for --scene).
 using UnityEngine;
 
@@ -27,7 +28,6 @@ static partial class Scenes
 
 	static void BuildMainGame()
 	{
-		Resident();
 		GameObject root = SceneKit.Root( "MAIN_GAME" );
 		SceneKit.MainCamera( root );
 		GameObject prefabs = SceneKit.Child( root, "Prefabs" );
@@ -110,6 +110,21 @@ static partial class Scenes
 		SceneKit.Set( status, "m_ShopObject", shop );
 
 		SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
+
+		// The rest of the quest's managers the scene holds: the map's cells, road models, treasures,
+		// field objects and gimmicks; the skills; the player's status display; the enemies'
+		// comments; the multiplayer quest; the tutorial (with its character icons); the last
+		// quest's farewell (which turns itself off in any other quest).
+		foreach( System.Type manager in new[]
+		{
+			typeof( LevelCellManager ), typeof( WayModelManager ), typeof( TreasureManager ), typeof( FieldObjectManager ),
+			typeof( MapGimmickManager ), typeof( PanelSkillManager ), typeof( ActiveSkillManager ), typeof( LimitSkillManager ),
+			typeof( UIStatusManager ), typeof( CommentManager ), typeof( MultiplayQuestManager ), typeof( TutorialManager ),
+			typeof( UIIconManager ), typeof( LastQuestManager_V990 ),
+		} )
+		{
+			SceneKit.Fill( SceneKit.Add( root, manager.Name, manager ) );
+		}
 
 		prefabs.SetActive( false );
 		shop.SetActive( false );

@@ -1,5 +1,5 @@
 // The MAIN_MENU scene: MainMenu with its frame (player info, menu title, tab bar, under message,
-// back and help buttons, header), the world and field maps, the cloud cover, and the menu screens
+// back and help buttons, header, party panel, story talks), the world and field maps, the cloud cover, and the menu screens
 // it switches between (m_MenuCtrls), one per UIMenuCtrl screen in src.
 using System;
 using UnityEngine;
@@ -16,7 +16,6 @@ static partial class Scenes
 
 	static void BuildMainMenu()
 	{
-		Resident();
 		GameObject root = SceneKit.Root( "MAIN_MENU" );
 		Camera cam = SceneKit.MainCamera( root );
 
@@ -60,6 +59,12 @@ static partial class Scenes
 			SceneKit.Fill( screen, "m_AnimationObj" );
 			menu.m_MenuCtrls[i] = screen;
 		}
+
+		// The header, the party panel (its touches turned off while the frame handles a press) and
+		// the story talks.
+		SceneKit.Fill( SceneKit.Add<MMHeaderController>( ui, "MMHeaderController" ) );
+		SceneKit.Add<MMUnitPartyList>( ui, "UnitParty" );
+		SceneKit.Add<UITalkManager>( root, "UITalkManager" );
 
 		// Labels, sprites, panels, transforms, the maps, cloud and header; the tutorial arrow and
 		// the first icons are made or found at run time.

@@ -1,9 +1,8 @@
 // Scene parts whose code takes more than blank fields, as the scenes' prefabs hold them: a placed
 // dialog's window, labels and buttons; a counter's first digit sprite and its animation; the
 // battle's chain and combo displays with their animations; the login bonus dialog and its icon
-// template. SceneKit.Fill and SceneKit.Part use them for fields of these types. Also the resident
-// objects (ResidentManager with its login bonus dialog), made before the first scene and kept
-// through every scene.
+// template. SceneKit.Fill and SceneKit.Part use them for fields of these types. Also the scene
+// manager object that makes the resident objects, and the resident login bonus dialog's parts.
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -23,21 +22,50 @@ static partial class Scenes
 	const int PresentTypes = 5;		// LoginBonusIcon.m_PresentType 0..4; its icon slot 5 is the stamp
 
 	/// <summary>
-	/// The resident objects, made once before the first scene's objects when none are there yet
-	/// (SceneManager.LoadResident then takes them as they are): ResidentManager and the login bonus
-	/// dialog that lives with it. ResidentManager makes its screen mask, loading message and
-	/// dialog collider itself.
+	/// The object that moves the game from scene to scene, as the TITLE scene holds it (it is kept
+	/// through every scene, so a TITLE loaded again finds it there). Its LoadResident makes the
+	/// resident objects: Installer calls it when there are none yet, and the start calls it itself
+	/// when it begins at another scene.
 	/// </summary>
-	public static void Resident()
+	public static ApplicationRTD.SceneManager SceneManagerObject()
 	{
-		if( Object.FindObjectOfType<ResidentManager>() != null )
+		ApplicationRTD.SceneManager manager = Object.FindObjectOfType<ApplicationRTD.SceneManager>();
+		if( manager != null )
+		{
+			return manager;
+		}
+		GameObject root = SceneKit.Root( "SceneManager" );
+		manager = SceneKit.On<ApplicationRTD.SceneManager>( root );
+		root.SetActive( true );
+		return manager;
+	}
+
+	/// <summary>
+	/// The resident objects' scene parts, once SceneManager.LoadResident has made them: the login
+	/// bonus dialog that lives with ResidentManager, as the resident prefab holds it. ResidentManager
+	/// makes a blank one on waking (and its screen mask, loading message and dialog collider); that
+	/// one is replaced by the filled dialog. Nothing is done before LoadResident or once filled; the
+	/// start calls this after each frame, so the dialog is filled in the frame Installer loads the
+	/// resident objects.
+	/// </summary>
+	public static void FillResident()
+	{
+		ResidentManager resident = Singleton<ResidentManager>.Instance;
+		if( resident == null || ( resident.m_UILoginBonusDialog != null
+			&& SceneKit.Get<UIDraggablePanel>( resident.m_UILoginBonusDialog, "m_DraggablePanel" ) != null ) )
 		{
 			return;
 		}
-		GameObject root = SceneKit.Root( "ResidentManager" );
-		ResidentManager resident = SceneKit.On<ResidentManager>( root );
-		resident.m_UILoginBonusDialog = SceneKit.Part<UILoginBonusDialog>( root, "LoginBonusDialog" );
-		root.SetActive( true );
+		if( resident.m_UILoginBonusDialog != null )
+		{
+			Object.DestroyImmediate( resident.m_UILoginBonusDialog.gameObject );
+		}
+		// Made under an inactive holder, then woken with its fields filled.
+		GameObject holder = SceneKit.Child( resident.gameObject, "LoginBonus" );
+		holder.SetActive( false );
+		resident.m_UILoginBonusDialog = SceneKit.Part<UILoginBonusDialog>( holder, "LoginBonusDialog" );
+		holder.SetActive( true );
+		Debug.Log( "host: resident login bonus dialog filled" );
 	}
 
 	/// <summary>

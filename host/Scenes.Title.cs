@@ -1,5 +1,6 @@
 // The TITLE scene: the tutorial for a new user (Installer) with its dialogs, the four starter
-// characters to choose from, the party panels and the name input.
+// characters to choose from, the party panels, the name input and the guide's talks. The scene
+// manager is there too; Installer has it load the resident objects.
 using UnityEngine;
 
 static partial class Scenes
@@ -9,9 +10,13 @@ static partial class Scenes
 
 	static void BuildTitle()
 	{
-		Resident();
+		// The scene manager; Installer has it load the resident objects when there are none yet.
+		SceneManagerObject();
 		GameObject root = SceneKit.Root( "TITLE" );
 		SceneKit.MainCamera( root );
+
+		// The tutorial's guide talks.
+		SceneKit.Add<UITalkManager>( root, "UITalkManager" );
 
 		Installer inst = SceneKit.Add<Installer>( root, "Installer" );
 		GameObject ui = inst.gameObject;

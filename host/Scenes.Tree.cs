@@ -10,7 +10,6 @@ static partial class Scenes
 
 	static void BuildTree()
 	{
-		Resident();
 		GameObject root = SceneKit.Root( "YorishiroTree" );
 		SceneKit.MainCamera( root );
 

@@ -2,8 +2,9 @@ using UnityEngine;
 
 /// <summary>
 /// One component of type T, found through Instance: the one that woke first, else one found in the
-/// scene, else one made on a new object. Derived classes that override Awake or OnDestroy call the
-/// base so the instance is kept and cleared.
+/// scene, else null (callers check for it: a scene's managers exist only in their scene, and the
+/// resident ones once ApplicationRTD.SceneManager.LoadResident has made them). Derived classes
+/// that override Awake or OnDestroy call the base so the instance is kept and cleared.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -16,10 +17,6 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 			if( m_Instance == null )
 			{
 				m_Instance = (T)FindObjectOfType( typeof( T ) );
-				if( m_Instance == null )
-				{
-					m_Instance = new GameObject( typeof( T ).Name ).AddComponent<T>();
-				}
 			}
 			return m_Instance;
 		}

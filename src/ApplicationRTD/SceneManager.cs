@@ -42,11 +42,36 @@ namespace ApplicationRTD
 		}
 
 		/// <summary>
-		/// Makes the resident objects that live through every scene.
+		/// Makes the resident objects that live through every scene, under this one.
 		/// </summary>
 		public void LoadResident()
 		{
-			Singleton<ResidentManager>.Instance.gameObject.transform.parent = transform;
+			AddResident<ResidentManager>();
+			AddResident<ComManager>();
+			AddResident<SoundManager>();
+			AddResident<AssetBundleLoader>();
+			AddResident<IconAssetBundleManager>();
+			AddResident<UnitIconManager>();
+			AddResident<AccessoryIconManager>();
+			AddResident<CutinAssetBundleManager>();
+			AddResident<CommonDataAssetBundleManager>();
+			AddResident<LoadTextureManager>();
+			AddResident<AudioClipManager>();
+			AddResident<StoreManager>();
+			AddResident<AndroidDeviceInfo>();
+			AddResident<SocialManager>();
+			AddResident<PlayGameServicesManager>();
+			AddResident<MultiplayGameManager>();
+		}
+
+		private void AddResident<T>() where T : MonoBehaviour
+		{
+			if( Singleton<T>.Instance == null )
+			{
+				GameObject go = new GameObject( typeof( T ).Name );
+				go.transform.parent = transform;
+				go.AddComponent<T>();
+			}
 		}
 	}
 }

@@ -16,7 +16,7 @@ public class BattleTests : EngineTest
 		Scene();
 	}
 
-	// What the quest scene holds for a battle: a camera, the counter prefabs, the panels and the battle.
+	// What the quest scene holds for a battle: a camera, the counter prefabs, the panels, the battle, its enemy and skills.
 	void Scene()
 	{
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -27,6 +27,15 @@ public class BattleTests : EngineTest
 		m_Panels = Make<BattlePanelManager>("panels");
 		Make<BattleManager>("battle");
 		Make<LevelPanelManager>("level");
+		Make<EnemyManager>("enemies");
+		Make<ActiveSkillManager>("active skills");
+		Make<LimitSkillManager>("limit skills");
+		Make<UIStatusManager>("status");
+		Make<PanelSkillManager>("panel skills");
+		Make<WayModelManager>("ways");
+		Make<LevelCellManager>("cells");
+		Make<TreasureManager>("treasures");
+		Make<UIManager>("ui").UICamera = Make<Camera>("ui camera");
 	}
 
 	// The scene's counter prefabs: a digit sprite and a highlight animation (a prefab asset never wakes).
@@ -305,6 +314,7 @@ public class BattleTests : EngineTest
 		SaveGameRestore restore = LitJson.JsonMapper.ToObject<SaveGameRestore>(LitJson.JsonMapper.ToJson(save));
 
 		Engine.Reset();
+		new GameObject("SceneManager").AddComponent<ApplicationRTD.SceneManager>().LoadResident();
 		Scene();
 		MakeParty(Unit(1, 1, 300, null, new LimitSkillMaster { id = 5 }), Unit(3, 1, 100));
 		Logics(When(LIFE_REDUCE, 50, (int)Enemy.AttackPattern.LIFE_HEAL, 40));

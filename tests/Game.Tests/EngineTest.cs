@@ -3,10 +3,17 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Each test starts on an empty engine: no objects, clock at zero.</summary>
+/// <summary>
+/// Each test starts on an empty engine (no objects, clock at zero) with the resident objects that
+/// the title scene makes for the whole run (ApplicationRTD.SceneManager.LoadResident).
+/// </summary>
 public abstract class EngineTest
 {
-	protected EngineTest() { Engine.Reset(); }
+	protected EngineTest()
+	{
+		Engine.Reset();
+		new GameObject("SceneManager").AddComponent<ApplicationRTD.SceneManager>().LoadResident();
+	}
 
 	protected static T Make<T>(string name) where T : Component
 	{

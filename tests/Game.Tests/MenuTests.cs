@@ -140,6 +140,8 @@ public class MenuTests : EngineTest, IDisposable
 		List<UIMenuCtrl> ctrls = new List<UIMenuCtrl> { Child(menu, "Login").AddComponent<MMLogin>() };
 		foreach (Type s in screens) ctrls.Add((UIMenuCtrl)Child(menu, s.Name).AddComponent(s));
 		menu.m_MenuCtrls = ctrls.ToArray();
+		// The party panel, whose touches the frame turns off while it handles a press.
+		Child(menu, "UnitParty").AddComponent<MMUnitPartyList>();
 		Fill(menu);
 		foreach (UIMenuCtrl c in ctrls)
 		{

@@ -159,10 +159,18 @@ public class MultiTests : EngineTest
 
 	static MultiEventManager Events() { return new GameObject("events").AddComponent<MultiEventManager>(); }
 
+	/// <summary>The multiplay quest's own manager, which the battle scene holds.</summary>
+	static MultiplayQuestManager Quest()
+	{
+		MultiplayQuestManager quest = Singleton<MultiplayQuestManager>.Instance;
+		return quest != null ? quest : new GameObject("MultiplayQuestManager").AddComponent<MultiplayQuestManager>();
+	}
+
 	[Fact]
 	public void AnEnemyDamageCommandIsPackedSentToAllAndHandledAsTheSameCommandButTheQuestsSyncReachesNoOneOffline()
 	{
 		MultiEventManager events = Events();
+		MultiplayQuestManager quest = Quest();
 		MultiEvCmdSyncEnemyDamage got = null;
 		events.SetCallback((NetEventID.Type)MultiEvCmd.SYNC_ENEMY_DAMAGE, c => got = c as MultiEvCmdSyncEnemyDamage);
 		MultiEvCmdSyncEnemyDamage sent = new MultiEvCmdSyncEnemyDamage();
@@ -174,10 +182,10 @@ public class MultiTests : EngineTest
 
 		// The quest's own damage sync goes to the others only: offline nobody, not this player either.
 		got = null;
-		Singleton<MultiplayQuestManager>.Instance.RequestEvent_SyncEnemyDamage(7, 50, 10, MultiDefines.DamageType.PartyAttack);
+		quest.RequestEvent_SyncEnemyDamage(7, 50, 10, MultiDefines.DamageType.PartyAttack);
 		Assert.Null(got);
 		Object.DestroyImmediate(events.gameObject);
-		Singleton<MultiplayQuestManager>.Instance.RequestEvent_SyncEnemyDamage(7, 50, 10, MultiDefines.DamageType.PartyAttack);
+		quest.RequestEvent_SyncEnemyDamage(7, 50, 10, MultiDefines.DamageType.PartyAttack);
 	}
 
 	[Fact]
@@ -206,7 +214,7 @@ public class MultiTests : EngineTest
 		MultiPlayerData p = new MultiPlayerData();
 		p.Setup_WaitingToJoin(actorId);
 		p.ChangeGameState(MultiDefines.PlayerGameState.Normal);
-		Singleton<MultiplayQuestManager>.Instance.joinedPlayers.Add(p);
+		Quest().joinedPlayers.Add(p);
 		return p;
 	}
 
@@ -219,9 +227,10 @@ public class MultiTests : EngineTest
 	public void TheRestTimeAfterAClearShowsItsCutInAndSkipButtonAndEndsWhenItRunsOutOrIsSkipped()
 	{
 		MultiPlay(true);
+		Make<BattleManager>("BattleManager");
 		Player(-1);
 		Player(2);
-		Set(Singleton<QuestUIManager>.Instance, "m_ClearQuest", new GameObject("clear").AddComponent<UIGameClear>());
+		Set(new GameObject("QuestUIManager").AddComponent<QuestUIManager>(), "m_ClearQuest", new GameObject("clear").AddComponent<UIGameClear>());
 		MultiRestTimeManager rest = new GameObject("rest").AddComponent<MultiRestTimeManager>();
 		UIMultiSystemCutIn cutIn = Child<UIMultiSystemCutIn>(rest.gameObject, "cutin");
 		cutIn.gameObject.SetActive(false);

@@ -65,7 +65,6 @@ public class TreeTests : EngineTest, IDisposable
 		SaveDataManager.Load();
 		typeof(YorishiroTreeData).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
-		Singleton<ApplicationRTD.SceneManager>.Instance.LoadResident();
 		ComManager.CreateUUID("Tree", 1);
 		Assert.True(RunUntil(ComManager.IsEnd));
 		Assert.Equal(CommunicationRTD.PROC_CODE.OK, ComManager.m_LastError);
@@ -184,8 +183,9 @@ public class TreeTests : EngineTest, IDisposable
 		Assert.True(m_TreeModels[0].activeSelf);
 		Assert.False(m_TreeModels[1].activeSelf);
 
-		// The next visit finds every master up to date and downloads none.
+		// The next visit (the game started again, its residents made anew) finds every master up to date and downloads none.
 		Engine.Reset();
+		new GameObject("SceneManager").AddComponent<ApplicationRTD.SceneManager>().LoadResident();
 		BuildScene();
 		Assert.True(RunUntil(() => State(m_Scene) == "UPDATE"));
 		Assert.All(ComManager.m_MasterHash, changed => Assert.False(changed));
