@@ -318,35 +318,17 @@ public partial class ComManager
 	/// <summary>Reads a JSON answer (or the error text of a failed transfer).</summary>
 	private static void ChangeReturnValue( string text, string error )
 	{
-		m_ErrorMsg = null;
-		if( error != null ){
-			FailTransfer( error );
-			return;
-		}
-		ResponseResultCode head = null;
-		try{
-			head = JsonMapper.ToObject<ResponseResultCode>( text );
-		}catch( Exception e ){
-			FailTransfer( e.Message );
-			return;
-		}
-		if( head == null ){
-			FailTransfer( "empty answer" );
-			return;
-		}
-		SetResultCode( head );
-		if( m_LastError != PROC_CODE.OK ){
-			return;
-		}
-		try{
-			ReceiveJson( m_CurrentPHP, text );
-		}catch( Exception e ){
-			FailTransfer( e.Message );
-		}
+		ReadAnswer( error, () => JsonMapper.ToObject<ResponseResultCode>( text ), () => ReceiveJson( m_CurrentPHP, text ) );
 	}
 
 	/// <summary>Reads a MessagePack answer (or the body of a failed transfer).</summary>
 	private static void ChangeReturnValue( byte[] bytes, string error )
+	{
+		ReadAnswer( error, () => s_Packer.Unpack<ResponseResultCode>( bytes ), () => ReceiveMsgPack( m_CurrentPHP, bytes ) );
+	}
+
+	/// <summary>Takes the result code from the answer's head, then, on OK, the answer itself.</summary>
+	private static void ReadAnswer( string error, Func<ResponseResultCode> readHead, Action receive )
 	{
 		m_ErrorMsg = null;
 		if( error != null ){
@@ -355,7 +337,7 @@ public partial class ComManager
 		}
 		ResponseResultCode head = null;
 		try{
-			head = s_Packer.Unpack<ResponseResultCode>( bytes );
+			head = readHead();
 		}catch( Exception e ){
 			FailTransfer( e.Message );
 			return;
@@ -369,7 +351,7 @@ public partial class ComManager
 			return;
 		}
 		try{
-			ReceiveMsgPack( m_CurrentPHP, bytes );
+			receive();
 		}catch( Exception e ){
 			FailTransfer( e.Message );
 		}
