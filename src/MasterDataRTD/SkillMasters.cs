@@ -20,11 +20,11 @@ namespace MasterDataRTD
 	}
 
 	/// <summary>
-	/// One row of the active skill rank master: for a unit's active skill id, the skill id used in each level
-	/// band (0 where the unit has none).
+	/// The shape every skill rank master shares: for a unit's skill id, the skill id used in each
+	/// level band (0 where the unit has none).
 	/// </summary>
 	[System.Serializable]
-	public class ActiveSkillRankMaster
+	public class SkillRankMaster
 	{
 		public int		id;				// ランクID
 		public int		skill_01_09;		// Lv01-09 のスキルID
@@ -38,6 +38,15 @@ namespace MasterDataRTD
 		public int		skill_80_89;		// Lv80-89 のスキルID
 		public int		skill_90_99;		// Lv90-99 のスキルID
 		public int		skill_100;		// Lv100 のスキルID
+	}
+
+	/// <summary>
+	/// One row of the active skill rank master: for a unit's active skill id, the skill id used in each level
+	/// band (0 where the unit has none).
+	/// </summary>
+	[System.Serializable]
+	public class ActiveSkillRankMaster : SkillRankMaster
+	{
 	}
 
 	/// <summary>
@@ -67,20 +76,8 @@ namespace MasterDataRTD
 	/// band (0 where the unit has none).
 	/// </summary>
 	[System.Serializable]
-	public class PartySkillRankMaster
+	public class PartySkillRankMaster : SkillRankMaster
 	{
-		public int		id;				// ランクID
-		public int		skill_01_09;		// Lv01-09 のスキルID
-		public int		skill_10_19;		// Lv10-19 のスキルID
-		public int		skill_20_29;		// Lv20-29 のスキルID
-		public int		skill_30_39;		// Lv30-39 のスキルID
-		public int		skill_40_49;		// Lv40-49 のスキルID
-		public int		skill_50_59;		// Lv50-59 のスキルID
-		public int		skill_60_69;		// Lv60-69 のスキルID
-		public int		skill_70_79;		// Lv70-79 のスキルID
-		public int		skill_80_89;		// Lv80-89 のスキルID
-		public int		skill_90_99;		// Lv90-99 のスキルID
-		public int		skill_100;		// Lv100 のスキルID
 	}
 
 	/// <summary>
@@ -109,20 +106,8 @@ namespace MasterDataRTD
 	/// band (0 where the unit has none).
 	/// </summary>
 	[System.Serializable]
-	public class PanelSkillRankMaster
+	public class PanelSkillRankMaster : SkillRankMaster
 	{
-		public int		id;				// ランクID
-		public int		skill_01_09;		// Lv01-09 のスキルID
-		public int		skill_10_19;		// Lv10-19 のスキルID
-		public int		skill_20_29;		// Lv20-29 のスキルID
-		public int		skill_30_39;		// Lv30-39 のスキルID
-		public int		skill_40_49;		// Lv40-49 のスキルID
-		public int		skill_50_59;		// Lv50-59 のスキルID
-		public int		skill_60_69;		// Lv60-69 のスキルID
-		public int		skill_70_79;		// Lv70-79 のスキルID
-		public int		skill_80_89;		// Lv80-89 のスキルID
-		public int		skill_90_99;		// Lv90-99 のスキルID
-		public int		skill_100;		// Lv100 のスキルID
 	}
 
 	/// <summary>
@@ -161,19 +146,7 @@ namespace MasterDataRTD
 	/// band (0 where the unit has none).
 	/// </summary>
 	[System.Serializable]
-	public class LimitSkillRankMaster
+	public class LimitSkillRankMaster : SkillRankMaster
 	{
-		public int		id;				// ランクID
-		public int		skill_01_09;		// Lv01-09 のスキルID
-		public int		skill_10_19;		// Lv10-19 のスキルID
-		public int		skill_20_29;		// Lv20-29 のスキルID
-		public int		skill_30_39;		// Lv30-39 のスキルID
-		public int		skill_40_49;		// Lv40-49 のスキルID
-		public int		skill_50_59;		// Lv50-59 のスキルID
-		public int		skill_60_69;		// Lv60-69 のスキルID
-		public int		skill_70_79;		// Lv70-79 のスキルID
-		public int		skill_80_89;		// Lv80-89 のスキルID
-		public int		skill_90_99;		// Lv90-99 のスキルID
-		public int		skill_100;		// Lv100 のスキルID
 	}
 }
