@@ -106,7 +106,24 @@ static partial class Scenes
 		SceneKit.Fill( particles );
 
 		GameStatus status = SceneKit.Add<GameStatus>( root, "GameStatus" );
+		// The continue screen's shop (hidden until Buy): the battle shop with its product row
+		// template, its title's animation and its scroll bar's parts.
 		GameObject shop = SceneKit.Child( status.gameObject, "BattleShop" );
+		shop.SetActive( false );
+		shop.AddComponent<BoxCollider>();
+		BattleShopMenu shopMenu = SceneKit.On<BattleShopMenu>( shop );
+		BtnShopProduct row = SceneKit.Add<BtnShopProduct>( shop, "ShopItem" );
+		SceneKit.Fill( row );
+		SceneKit.Child( row.gameObject, "Button" ).AddComponent<UIButtonMessage>();
+		shopMenu.m_OriginalButton = row.transform;
+		SceneKit.Fill( shopMenu );
+		if( shopMenu.menuTitle.GetComponent<Animation>() == null )
+		{
+			shopMenu.menuTitle.AddComponent<Animation>();
+		}
+		UIScrollBar bar = SceneKit.Get<UIScrollBar>( shopMenu, "m_ScrollBar" );
+		bar.background = SceneKit.Add<UISprite>( bar.gameObject, "Background" );
+		bar.foreground = SceneKit.Add<UISprite>( bar.gameObject, "Foreground" );
 		SceneKit.Set( status, "m_ShopObject", shop );
 
 		SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
