@@ -6,8 +6,9 @@ using UnityEngine;
 /// The quest map on screen: one LevelPanel per cell under LevelOrigin, the view that scrolls so the
 /// party's cell stays in the centre, the guide shown while a field panel is held, and laying a
 /// panel's road from the party's cell and walking it. At start it loads the quest's map
-/// (LevelCellManager), its level data (the enemy logic and cut-in events stored by
-/// SaveDataManager.SaveLevelDataMasterDB) and, when the scene gives none, the road models.
+/// (LevelCellManager), its level data (the enemy tables, enemy logic and cut-in events stored by
+/// SaveDataManager.SaveLevelDataMasterDB; its enemy table becomes the quest's enemy arrangement)
+/// and, when the scene gives none, the road models.
 /// </summary>
 public class LevelPanelManager : Singleton<LevelPanelManager>
 {
@@ -64,6 +65,13 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 	{
 		int questId = ( ClientData.m_SelectedQuest != null ) ? ClientData.m_SelectedQuest.id : 0;
 		levelDataMaster = LoadLevelDataMaster( questId );
+		// The map's enemies come from the level data's enemy table.
+		if( levelDataMaster != null && levelDataMaster.enemy_table_master != null )
+		{
+			ClientData.m_EnemyTableMaster = levelDataMaster.enemy_table_master;
+			ClientData.m_EnemyTable = ClientData.GetEnemyTableMasterRecord( levelDataMaster.enemy_table_id );
+			ClientData.m_EnemyArrange = new MasterDataRTD.EnemyArrangeTable( ClientData.m_EnemyTable );
+		}
 
 		if( LevelOrigin == null )
 		{

@@ -3,14 +3,17 @@ using System.Collections.Generic;
 namespace MasterDataRTD
 {
 	/// <summary>
-	/// A quest's level data as the server sends it (with its id and hash): the enemies' attack
-	/// logic groups and the event cut-ins shown while scrolling the map.
+	/// A quest's level data as the server sends it (with its id and hash): its enemy tables and the
+	/// one the map uses, the enemies' attack logic groups and the event cut-ins shown while
+	/// scrolling the map.
 	/// </summary>
 	[System.Serializable]
 	public class LevelDataMaster
 	{
 		public int					level_data_id;		// レベルデーターID
 		public string				hash;				// データのハッシュ値
+		public int					enemy_table_id;		// 使用する敵テーブルID
+		public EnemyTableMaster[]	enemy_table_master;	// 敵テーブル
 		public LogicGroupData[]		logic_group_data;	// 敵の行動ロジック
 		public EventCutinMaster[]	event_cutin_master;	// イベントカットイン
 

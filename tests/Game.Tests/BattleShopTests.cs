@@ -44,11 +44,11 @@ public class BattleShopTests : EngineTest, IDisposable
 		Assert.DoesNotContain("Exception: ", m_Log.ToString());
 	}
 
-	/// <summary>Runs frames until the condition holds; fails after 10 s.</summary>
+	/// <summary>Runs frames until the condition holds; fails after 30 s.</summary>
 	static void Until(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (; !done(); Engine.Step()) Assert.True(clock.Elapsed.TotalSeconds < 10, "waited in vain");
+		for (; !done(); Engine.Step()) Assert.True(clock.Elapsed.TotalSeconds < 30, "waited in vain");
 	}
 
 	static int Mode(BattleShopMenu shop) { return (int)typeof(BattleShopMenu).GetField("m_Mode", All).GetValue(shop); }

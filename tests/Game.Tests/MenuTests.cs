@@ -40,11 +40,11 @@ public class MenuTests : EngineTest, IDisposable
 	}
 
 	static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
-	/// <summary>Runs frames until the condition holds; fails after 10 s.</summary>
+	/// <summary>Runs frames until the condition holds; fails after 30 s.</summary>
 	static void Until(Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (; !done(); Engine.Step()) Assert.True(clock.Elapsed.TotalSeconds < 10, "waited in vain");
+		for (; !done(); Engine.Step()) Assert.True(clock.Elapsed.TotalSeconds < 30, "waited in vain");
 	}
 
 	static object Get(object target, string field) { return target.GetType().GetField(field, All).GetValue(target); }

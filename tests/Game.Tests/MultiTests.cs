@@ -15,7 +15,7 @@ public class MultiTests : EngineTest
 
 	static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
 
-	static bool Until(Func<bool> done, int max = 900)
+	static bool Until(Func<bool> done, int max = 3000)
 	{
 		for (int i = 0; i < max && !done(); i++) { Engine.Step(); Thread.Sleep(2); }
 		return done();

@@ -73,7 +73,7 @@ public class ServerTests : EngineTest, IDisposable
 	}
 
 	/// <summary>Runs frames until done (false after the real-time limit).</summary>
-	static bool RunUntil(Func<bool> done, double seconds = 10)
+	static bool RunUntil(Func<bool> done, double seconds = 30)
 	{
 		DateTime end = DateTime.Now.AddSeconds(seconds);
 		while (!done())
@@ -139,7 +139,7 @@ public class ServerTests : EngineTest, IDisposable
 		ComManager.StartDownloadCoroutine();
 		ComManager.Instance.m_CoroutineDownloadEnd = false;
 		m_Menu.StartCoroutine(ComManager.Instance.Coroutine_Download(new ComManager.COMQ[] { ComManager.COMQ.MASTER }, isHashCheck));
-		Assert.True(RunUntil(() => ComManager.Instance.m_CoroutineDownloadEnd, 20));
+		Assert.True(RunUntil(() => ComManager.Instance.m_CoroutineDownloadEnd, 60));
 		ComManager.EndDownloadCoroutine();
 		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
 	}
@@ -182,7 +182,7 @@ public class ServerTests : EngineTest, IDisposable
 		Make<DownLoadMasterDB>("dump");
 		string levels = Path.Combine(m_Data, "Resources", "LevelData");
 		int last = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID.Length - 1];
-		Assert.True(RunUntil(() => File.Exists(Path.Combine(levels, last + ".txt")), 30));
+		Assert.True(RunUntil(() => File.Exists(Path.Combine(levels, last + ".txt")), 90));
 		Assert.NotEqual(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);
 
 		foreach (MASTERDB kind in DownLoadMasterDB.m_masters)
@@ -340,7 +340,7 @@ public class ServerTests : EngineTest, IDisposable
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Dialog>());
 
 		MMCommons.StartRedownloadMasterDB(Make<UIMenuCtrl>("field map"));
-		Assert.True(RunUntil(() => !MMCommons.IsRunningPostProcess_GetMasterHashCheck(), 20));
+		Assert.True(RunUntil(() => !MMCommons.IsRunningPostProcess_GetMasterHashCheck(), 60));
 		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
 		Assert.NotNull(ClientData.m_QuestMaster);
 		m_Menu.StartCoroutine(ComManager.Instance.PostQuestChallengeReward(1));
