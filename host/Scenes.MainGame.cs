@@ -74,13 +74,15 @@ static partial class Scenes
 		counters.UICamera = SceneKit.Add<Camera>( counters.gameObject, "UICamera" );
 		SceneKit.Fill( counters );
 
-		// The quest UI: one set per quest system (RTD, DvG), each with its anchors; no prefab names.
+		// The quest UI: one set per quest system (RTD, DvG), each with its anchors; of the prefabs only
+		// the start banner is named.
 		QuestUIManager questUI = SceneKit.Add<QuestUIManager>( root, "QuestUIManager" );
 		QuestUIManager.UISet[] sets = new QuestUIManager.UISet[QuestSystems];
 		for( int i = 0; i < sets.Length; i++ )
 		{
 			sets[i] = new QuestUIManager.UISet();
 			SceneKit.Defaults( sets[i] );
+			sets[i].m_StartQuest = StartQuestName;
 			foreach( string anchor in new[] { "m_AncRoot", "m_AncStartQuest", "m_AncClearQuest", "m_AncGameOver", "m_AncAppearBoss", "m_AncAppearDragon", "m_AncComboEval" } )
 			{
 				SceneKit.Set( sets[i], anchor, SceneKit.Child( questUI.gameObject, ( (GlobalDefines.E_QUEST_SYSTEM_TYPE)i ) + anchor.Substring( 5 ) ).transform );

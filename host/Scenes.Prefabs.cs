@@ -6,6 +6,8 @@ using UnityEngine;
 static partial class Scenes
 {
 	static GameObject s_PrefabHolder;
+	const string UIQuestPath = "Prefab/UI/Quest/";	// QuestUIManager's UI folder
+	const string StartQuestName = "StartQuest";
 
 	static void RegisterPrefabs()
 	{
@@ -15,6 +17,18 @@ static partial class Scenes
 
 		// The main menu's tutorial arrow.
 		Prefab<TutoArrowMenu>( "Prefab/UI/Tutorial/Menu/Tutorial_Arrow" );
+
+		// The battle's tutorial: its message window, the arrow and the tapping finger.
+		Prefab<TutorialDialog>( "Prefab/UI/Dialog_tutorial" );
+		Prefab<TutoArrowBattle>( "Prefab/UI/Tutorial/Battle/Tutorial_Here_Arrow" );
+		Prefab<TutoArrowBattle>( "Prefab/UI/Tutorial/Battle/Tutorial_Tap_Arrow" );
+
+		// The quest start banner (the quest UI's start of either quest system): it shows the quest's
+		// name over its animation, then goes.
+		UIStageStart start = Prefab<UIStageStart>( UIQuestPath + StartQuestName );
+		start.m_AnimRoot = SceneKit.Anim( start.gameObject, AnimLength, "quest_start" );
+		start.m_AnimRoot.clip = start.m_AnimRoot.GetClip( "quest_start" );
+		start.m_ContinueDisplayAfterAnimating = false;
 	}
 
 	/// <summary>A prefab holding a T (the engine's load defaults and blank widgets filled), registered for its path.</summary>

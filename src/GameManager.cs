@@ -1,8 +1,10 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The quest scene's manager: it builds the quest's party, and keeps which quest system the scene
+/// The quest scene's manager: it builds the quest's party and starts the quest (field state, quest
+/// UI and its start banner, tutorial, selectable panels), and keeps which quest system the scene
 /// plays (RTD or DvG), where the main camera is and whether it moved this frame (for billboards),
 /// the enemy model bundles read so far, and the white screen mask that flashes over the scene.
 /// </summary>
@@ -57,6 +59,7 @@ public class GameManager : Singleton<GameManager>
 	/// </summary>
 	private void Start()
 	{
+		StartCoroutine(StartQuest());
 		// A party left from an earlier quest scene is replaced.
 		if (ClientData.m_BattleParty == null)
 		{
@@ -68,6 +71,39 @@ public class GameManager : Singleton<GameManager>
 		if (ClientData.m_SelectedQuest != null)
 		{
 			panelSkill.InitParam();
+		}
+	}
+
+	/// <summary>
+	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
+	/// the field state, the quest UI of this quest system and its start banner, the tutorial's
+	/// dialog and arrows and its field-start hook, then the panels made ready and selectable.
+	/// </summary>
+	private IEnumerator StartQuest()
+	{
+		yield return null;
+		AppSingleton<GameStatusManager.StatusManager>.Instance.ChangeGameState(GameStatusManager.GameState.GameStateField);
+		QuestUIManager questUI = Singleton<QuestUIManager>.Instance;
+		if (questUI != null)
+		{
+			QuestUIManager.Init();
+			questUI.PlayQuestStart();
+		}
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		if (tutorial != null)
+		{
+			tutorial.Init();
+			if (ClientData.m_SelectedQuest != null)
+			{
+				tutorial.FieldEvent_First();
+			}
+		}
+		SelectPanelManager select = Singleton<SelectPanelManager>.Instance;
+		if (select != null)
+		{
+			select.InitPanel();
+			select.RestoreFinish = true;
+			select.EnableSelect();
 		}
 	}
 

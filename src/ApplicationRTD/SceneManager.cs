@@ -15,6 +15,8 @@ namespace ApplicationRTD
 		{
 			base.Awake();
 			DontDestroyOnLoad( gameObject );
+			// A new scene manager has no load in progress.
+			isLoaded = true;
 		}
 
 		/// <summary>
