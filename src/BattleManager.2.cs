@@ -589,11 +589,11 @@ public sealed partial class BattleManager
 		UpdateFade();
 		UpdateVibration();
 
-		if (m_TutorialEvent != null)
+		// The tutorial's event runs every frame while it holds the battle (its message waits to be
+		// answered) until it hands the battle back.
+		if (m_WaitTutorial && m_TutorialEvent != null)
 		{
-			Handler ev = m_TutorialEvent;
-			m_TutorialEvent = null;
-			ev();
+			m_TutorialEvent();
 		}
 
 		if (TimeStopFlg && m_Sequence == BattleSequence.Idle)
@@ -619,6 +619,7 @@ public sealed partial class BattleManager
 			if (m_SeqTimer <= 0.0f)
 			{
 				m_Sequence = BattleSequence.Idle;
+				StartTutorialTurn();
 			}
 			break;
 		case BattleSequence.PartyPanelAttack:
@@ -657,6 +658,10 @@ public sealed partial class BattleManager
 		case BattleSequence.ChangeToMovePhase:
 			EndBattle();
 			m_Sequence = BattleSequence.Idle;
+			if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+			{
+				Singleton<TutorialManager>.Instance.FieldEvent_BattleEnd();
+			}
 			break;
 		case BattleSequence.UseActiveSkill:
 			m_FinishCount = Mathf.Max(m_FinishCount, GlobalDefines.BattleFinishFirstCount);
@@ -1151,10 +1156,12 @@ public sealed partial class BattleManager
 		SelectBattlePanelLength = 0;
 		RefreshTurnCounter();
 		m_Sequence = BattleSequence.Idle;
+		StartTutorialTurn();
 	}
 
 	private void SeqKillEnemy()
 	{
+		bool boss = (m_targetEnemy != null && m_targetEnemy.IsBoss);
 		if (m_targetEnemy != null)
 		{
 			m_BattleChallengeData.m_Data.Add_KnockDown_EnemyCount();
@@ -1162,5 +1169,22 @@ public sealed partial class BattleManager
 		}
 		PassiveSkillManager.OnKillEnemy();
 		m_Sequence = BattleSequence.ChangeToMovePhase;
+		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest.
+		if (boss && Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		{
+			ChangeSeqToTutorialEvent_ForTuto(Singleton<TutorialManager>.Instance.TutorialEvent_BeatBoss);
+		}
+	}
+
+	/// <summary>
+	/// A tutorial quest's party turn begins (the battle started or came back to the party): the
+	/// tutorial holds the battle until it hands it back.
+	/// </summary>
+	private void StartTutorialTurn()
+	{
+		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		{
+			ChangeSeqToTutorialEvent_ForTuto(Singleton<TutorialManager>.Instance.TutorialEvent_Battle);
+		}
 	}
 }

@@ -77,7 +77,8 @@ public class GameManager : Singleton<GameManager>
 	/// <summary>
 	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
 	/// the field state, the quest UI of this quest system and its start banner, the tutorial's
-	/// dialog and arrows and its field-start hook, then the panels made ready and selectable.
+	/// dialog and arrows and its field-start hook, then the panels made ready and selectable, and
+	/// the tutorial's first move end.
 	/// </summary>
 	private IEnumerator StartQuest()
 	{
@@ -104,6 +105,14 @@ public class GameManager : Singleton<GameManager>
 			select.InitPanel();
 			select.RestoreFinish = true;
 			select.EnableSelect();
+		}
+		// The party stands on its start cell: the tutorial takes that as the end of the first move
+		// (after the panels are selectable, so a message that must be answered locks them, and a
+		// frame later, when the panel rows have found their right-end panels).
+		if (tutorial != null && ClientData.m_SelectedQuest != null)
+		{
+			yield return null;
+			tutorial.FieldEvent_MoveEnd();
 		}
 	}
 

@@ -54,6 +54,10 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 	// 移動中に順に中央へ寄せるマス
 	private Queue<Vector2> m_MovePath = new Queue<Vector2>( 8 );
 	private List<GameObject> m_GuidObjects = new List<GameObject>( 4 );
+	// パネルの道を歩いている(移動開始から移動終了まで)
+	private bool mb_Walking = false;
+	// 移動終了後、チュートリアルのフィールド開始をまだ伝えていない
+	private bool mb_TutoFieldStart = false;
 
 	protected override void OnDestroy()
 	{
@@ -235,6 +239,7 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		}
 		m_GuidObjects.Clear();
 		m_MovePath.Clear();
+		mb_Walking = false;
 	}
 
 	void Update()
@@ -262,6 +267,17 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 			LevelCellManager cellManager = Singleton<LevelCellManager>.Instance;
 			MoveCenter( cellManager.CurrentX, cellManager.bossStartCellY, true );
 		}
+		else if( !mb_Scrolling && mb_Walking )
+		{
+			// The last cell of the road is reached: the move is over.
+			mb_Walking = false;
+			if( IsTutorialActive() )
+			{
+				Singleton<TutorialManager>.Instance.FieldEvent_MoveEnd();
+				mb_TutoFieldStart = true;
+			}
+		}
+		UpdateTutorial();
 
 		if( LevelOrigin != null )
 		{
@@ -499,6 +515,45 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		{
 			m_MovePath.Enqueue( path[i] );
 		}
+		mb_Walking = true;
+		if( IsTutorialActive() )
+		{
+			Singleton<TutorialManager>.Instance.FieldEvent_MoveStart();
+		}
+	}
+
+	/// <summary>The quest's tutorial is in the scene and set up (its dialog made).</summary>
+	private static bool IsTutorialActive()
+	{
+		return Singleton<TutorialManager>.Instance != null && TutorialManager.m_TutoDialog != null && ClientData.m_SelectedQuest != null;
+	}
+
+	/// <summary>
+	/// While the party stands (not walking) and the tutorial's last must-close message is answered,
+	/// the field start after a move is told to the tutorial once, and the panel selection hook runs
+	/// every frame (its timed steps count down there).
+	/// </summary>
+	private void UpdateTutorial()
+	{
+		if( mb_Walking || m_MovePath.Count > 0 || !IsTutorialActive() )
+		{
+			return;
+		}
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		if( !tutorial.IsEnd() )
+		{
+			return;
+		}
+		if( mb_TutoFieldStart )
+		{
+			mb_TutoFieldStart = false;
+			tutorial.FieldEvent_First();
+			if( !tutorial.IsEnd() )
+			{
+				return;
+			}
+		}
+		tutorial.FieldEvent_SelectPanel();
 	}
 
 	/// <summary>True when the cell is next to the party's and the party's road leads into it.</summary>

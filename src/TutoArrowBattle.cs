@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The tutorial's pointer in battle and on the field: SetUp puts it on the target for a step (a
 /// tap finger on panels, icons and the skill dialog, an arrow on the soul, life and turn displays,
-/// a slide finger for linking panels), plays the step's animation and shows it.
+/// a slide finger for linking panels), follows the target while it moves, plays the step's
+/// animation and shows it.
 /// </summary>
 public class TutoArrowBattle : MonoBehaviour
 {
@@ -48,6 +49,8 @@ public class TutoArrowBattle : MonoBehaviour
 	private Animation m_Animation = null;
 
 	private E_EVENT_STEP m_Step = E_EVENT_STEP.PANEL_FIRST;
+	// 指している対象(パネルは整列で動くので追いかける)
+	private Transform m_Target = null;
 
 	public E_EVENT_STEP step
 	{
@@ -65,12 +68,23 @@ public class TutoArrowBattle : MonoBehaviour
 	void OnDestroy()
 	{
 		m_Animation = null;
+		m_Target = null;
+	}
+
+	/// <summary>The pointer stays on its target while the target moves (panels slide into place).</summary>
+	void LateUpdate()
+	{
+		if( m_Target != null )
+		{
+			transform.position = m_Target.position + STEP_OFFSET[(int)m_Step];
+		}
 	}
 
 	/// <summary>Shows the pointer on the target for the step.</summary>
 	public void SetUp( E_EVENT_STEP eventStep, Transform target )
 	{
 		m_Step = eventStep;
+		m_Target = target;
 		if( target != null )
 		{
 			transform.position = target.position + STEP_OFFSET[(int)eventStep];
