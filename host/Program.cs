@@ -39,21 +39,12 @@ static class Program
 				Console.Error.WriteLine("host: no scene " + scene + "; scenes: " + string.Join(", ", Engine.SceneOrder));
 				return 2;
 			}
-			if (scene != Scenes.First)
-			{
-				// As if come from the title: its scene manager loads the resident objects.
-				Scenes.SceneManagerObject().LoadResident();
-				Scenes.FillResident();
-			}
-			WayIn.Enter(scene, server != null);
-			Debug.Log("host: loading " + scene);
-			Engine.LoadNow(scene);
+			Scenes.Enter(scene, server != null);
 			int run = 0;
 			while (run < frames && !Engine.QuitRequested)
 			{
-				Engine.Step();
+				Scenes.Step();
 				run++;
-				Scenes.FillResident();
 			}
 			Debug.Log("host: ran " + run + " frames in scene " + Application.loadedLevelName + (Engine.QuitRequested ? "; the game quit" : ""));
 		}

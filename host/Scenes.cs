@@ -17,10 +17,34 @@ static partial class Scenes
 	{
 		RegisterParts();
 		RegisterPrefabs();
+		Engine.SceneOrder.Clear();
 		Engine.SceneOrder.AddRange( new[] { "TITLE", "MAIN_MENU", "MAIN_GAME", "YorishiroTree" } );
 		Engine.Scenes["TITLE"] = BuildTitle;
 		Engine.Scenes["MAIN_MENU"] = BuildMainMenu;
 		Engine.Scenes["MAIN_GAME"] = BuildMainGame;
 		Engine.Scenes["YorishiroTree"] = BuildTree;
+	}
+
+	/// <summary>
+	/// Enters a scene as the game reaches it: another scene than the first finds the resident
+	/// objects the title's scene manager made, and WayIn brings its player (and quest); then it loads.
+	/// </summary>
+	public static void Enter( string scene, bool ownServer )
+	{
+		if( scene != First )
+		{
+			SceneManagerObject().LoadResident();
+			FillResident();
+		}
+		WayIn.Enter( scene, ownServer );
+		Debug.Log( "host: loading " + scene );
+		Engine.LoadNow( scene );
+	}
+
+	/// <summary>One frame of the engine, then the resident objects' parts the resident prefab holds.</summary>
+	public static void Step()
+	{
+		Engine.Step();
+		FillResident();
 	}
 }

@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A test of the program as the start joins it: its own stand-in server and data folder, the start's
+/// scene builders registered, a scene entered the start's way (Scenes.Enter) and frames run as the
+/// start runs them. The test fails when the game logged an exception.
+/// </summary>
+public abstract class SceneTest : EngineTest, IDisposable
+{
+	protected readonly GameServer Server;
+	readonly StringWriter m_Log = new StringWriter();
+	readonly TextWriter m_Out = Console.Out;
+	readonly string m_Data = Path.Combine(Path.GetTempPath(), "scenetest-" + Guid.NewGuid().ToString("N"));
+
+	protected SceneTest()
+	{
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_Data);
+		Server = GameServer.Start(0);
+		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);
+		SaveDataManager.Load();
+		Scenes.Register();
+		Console.SetOut(m_Log);
+	}
+
+	public virtual void Dispose()
+	{
+		Console.SetOut(m_Out);
+		Engine.Reset();
+		Resources.ClearRegistered();
+		Server.Stop();
+		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, null);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
+		Assert.DoesNotContain("Exception: ", m_Log.ToString());
+	}
+
+	/// <summary>What the game logged so far.</summary>
+	protected string Log { get { return m_Log.ToString(); } }
+
+	protected static void Enter(string scene)
+	{
+		Scenes.Enter(scene, true);
+		Scenes.Step();
+	}
+
+	protected static void Frames(int n) { for (int i = 0; i < n; i++) Scenes.Step(); }
+
+	/// <summary>Runs frames until the condition holds; fails after 30 s.</summary>
+	protected static void Until(Func<bool> done)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		for (; !done(); Scenes.Step()) Assert.True(clock.Elapsed.TotalSeconds < 30, "waited in vain");
+	}
+}
