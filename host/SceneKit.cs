@@ -184,22 +184,38 @@ static class SceneKit
 
 	static void Fill( Component c, int depth, string[] skip )
 	{
-		foreach( FieldInfo f in SerializedFields( c.GetType() ) )
+		Fill( c, c, depth, skip );
+	}
+
+	/// <summary>
+	/// Fills the fields of target (the component or a serializable part of it) under the component's
+	/// object. Dialog fields stay empty: the game opens those dialogs at run time.
+	/// </summary>
+	static void Fill( Component c, object target, int depth, string[] skip )
+	{
+		foreach( FieldInfo f in SerializedFields( target.GetType() ) )
 		{
-			if( Array.IndexOf( skip, f.Name ) >= 0 || f.IsDefined( typeof( HideInInspector ), true )
-				|| !ReferenceEquals( f.GetValue( c ), null ) )
+			object value = f.GetValue( target );
+			if( Array.IndexOf( skip, f.Name ) >= 0 || f.IsDefined( typeof( HideInInspector ), true ) || typeof( Dialog ).IsAssignableFrom( f.FieldType ) )
 			{
 				continue;
 			}
-			if( IsLeaf( f.FieldType ) )
+			if( !ReferenceEquals( value, null ) )
 			{
-				f.SetValue( c, Placeholder( c.gameObject, f.Name, f.FieldType ) );
+				if( IsPlainSerializable( f.FieldType ) )
+				{
+					Fill( c, value, depth, skip );
+				}
+			}
+			else if( IsLeaf( f.FieldType ) )
+			{
+				f.SetValue( target, Placeholder( c.gameObject, f.Name, f.FieldType ) );
 			}
 			else if( depth > 0 && IsScenePart( f.FieldType ) && !f.FieldType.IsAssignableFrom( c.GetType() ) )
 			{
 				Component part = Part( c.gameObject, f.Name, f.FieldType );
 				Fill( part, depth - 1, new string[0] );
-				f.SetValue( c, part );
+				f.SetValue( target, part );
 			}
 		}
 	}

@@ -13,6 +13,7 @@ static partial class Scenes
 	const int QuestSystems = 2;			// GlobalDefines.E_QUEST_SYSTEM_TYPE
 	const int PanelEffectRing = 8;		// ParticleManager plays slots 0-7 in turn
 	const int AttributeStepRing = 3;	// and 0-2 for the attribute step
+	const int TurnDigits = 2;			// UITurnCounter shows up to two digits
 
 	/// <summary>n scene parts of T, each with its fields filled.</summary>
 	static T[] Filled<T>( GameObject parent, string name, int n ) where T : Component
@@ -29,7 +30,9 @@ static partial class Scenes
 	static void BuildMainGame()
 	{
 		GameObject root = SceneKit.Root( "MAIN_GAME" );
-		SceneKit.MainCamera( root );
+		Camera cam = SceneKit.MainCamera( root );
+		// The touches: the cursor casts the camera's ray and sends the touched panel its messages.
+		SceneKit.Add<CursorManager>( root, "CursorManager" ).ViewCamera = cam;
 		GameObject prefabs = SceneKit.Child( root, "Prefabs" );
 
 		GameManager game = SceneKit.Add<GameManager>( root, "GameManager" );
@@ -66,6 +69,9 @@ static partial class Scenes
 		UILifeEnemy life = SceneKit.Part<UILifeEnemy>( battle.gameObject, "MonsterLife" );
 		SceneKit.Fill( life );
 		battle.MonsterLife = new UILifeEnemy[] { life };
+		UITurnCounter turn = SceneKit.Add<UITurnCounter>( battle.gameObject, "TurnCounter" );
+		turn.NumberSprites = SceneKit.Many<UIAlignedSprite>( turn.gameObject, "Number", TurnDigits );
+		battle.TurnCounter = turn.gameObject.AddComponent<TurnCounter>();
 		SceneKit.Fill( battle );
 
 		SceneKit.Add<EnemyManager>( root, "EnemyManager" );
@@ -74,8 +80,8 @@ static partial class Scenes
 		counters.UICamera = SceneKit.Add<Camera>( counters.gameObject, "UICamera" );
 		SceneKit.Fill( counters );
 
-		// The quest UI: one set per quest system (RTD, DvG), each with its anchors; of the prefabs only
-		// the start banner is named.
+		// The quest UI: one set per quest system (RTD, DvG), each with its anchors and the names of
+		// its prefabs (Scenes.Prefabs.cs).
 		QuestUIManager questUI = SceneKit.Add<QuestUIManager>( root, "QuestUIManager" );
 		QuestUIManager.UISet[] sets = new QuestUIManager.UISet[QuestSystems];
 		for( int i = 0; i < sets.Length; i++ )
@@ -83,6 +89,18 @@ static partial class Scenes
 			sets[i] = new QuestUIManager.UISet();
 			SceneKit.Defaults( sets[i] );
 			sets[i].m_StartQuest = StartQuestName;
+			sets[i].m_ClearQuest = ClearQuestName;
+			sets[i].m_GameOver = GameOverName;
+			sets[i].m_AppearBoss = AppearBossName;
+			sets[i].m_AppearDragon = AppearDragonName;
+			sets[i].m_AppearBossRush = AppearBossRushName;
+			sets[i].m_ComboEval = ComboEvalName;
+			sets[i].m_ClearEffect = ClearEffectName;
+			SceneKit.Set( sets[i], "m_Emergency", EmergencyName );
+			SceneKit.Set( sets[i], "m_DamageCounter_Party", DamagePartyName );
+			SceneKit.Set( sets[i], "m_DamageCounter_Enemy", DamageEnemyName );
+			SceneKit.Set( sets[i], "m_TotalDamage", TotalDamageName );
+			SceneKit.Set( sets[i], "m_DamageNumber", DamageNumberName );
 			foreach( string anchor in new[] { "m_AncRoot", "m_AncStartQuest", "m_AncClearQuest", "m_AncGameOver", "m_AncAppearBoss", "m_AncAppearDragon", "m_AncComboEval" } )
 			{
 				SceneKit.Set( sets[i], anchor, SceneKit.Child( questUI.gameObject, ( (GlobalDefines.E_QUEST_SYSTEM_TYPE)i ) + anchor.Substring( 5 ) ).transform );
@@ -105,18 +123,23 @@ static partial class Scenes
 		particles.m_EffectDiv2 = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectDiv2_", PanelEffectRing );
 		particles.m_EffectDiv3 = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectDiv3_", PanelEffectRing );
 		particles.m_EffectAttributeStep = SceneKit.Many<ParticleSystem>( particles.gameObject, "EffectAttributeStep", AttributeStepRing );
+		particles.m_EffectTrack = SceneKit.Add<ParticleSystem>( particles.gameObject, "EffectTrack" );
+		SceneKit.Anim( SceneKit.Child( particles.m_EffectTrack.gameObject, "Marker" ), AnimLength, "track" );
 		SceneKit.Fill( particles );
 
 		GameStatus status = SceneKit.Add<GameStatus>( root, "GameStatus" );
 		// The continue screen's shop (hidden until Buy): the battle shop with its product row
-		// template, its title's animation and its scroll bar's parts.
+		// template (normal and sale looks; its button sends PushButton to the shop), its title's
+		// animation and its scroll bar's parts.
 		GameObject shop = SceneKit.Child( status.gameObject, "BattleShop" );
 		shop.SetActive( false );
 		shop.AddComponent<BoxCollider>();
 		BattleShopMenu shopMenu = SceneKit.On<BattleShopMenu>( shop );
 		BtnShopProduct row = SceneKit.Add<BtnShopProduct>( shop, "ShopItem" );
 		SceneKit.Fill( row );
-		SceneKit.Child( row.gameObject, "Button" ).AddComponent<UIButtonMessage>();
+		UIButtonMessage buy = SceneKit.Child( row.gameObject, "Button" ).AddComponent<UIButtonMessage>();
+		buy.target = shop;
+		buy.functionName = "PushButton";
 		shopMenu.m_OriginalButton = row.transform;
 		SceneKit.Fill( shopMenu );
 		if( shopMenu.menuTitle.GetComponent<Animation>() == null )

@@ -510,9 +510,42 @@ namespace GameServerStandIn
 			call.User.QuestOrders.Add(new QuestOrder { QuestId = questId, HelperUserId = helper, HelperUnitId = Json.Int(call.Req, "helper_unit_id"), Date = call.Now });
 			return Ok(new JsonObject
 			{
-				["enemy_info"] = new JsonArray(),
+				["enemy_info"] = EnemyInfo(questId),
 				["player"] = PlayerJson(call.User, call.Now),
 			});
+		}
+
+		/// <summary>
+		/// The enemies a quest order places: each cell of the quest's map whose enemy (bits 0-4, 1-23)
+		/// is in the enemy table its level data uses, shown, with the rewards its enemy master gives.
+		/// </summary>
+		JsonArray EnemyInfo(int questId)
+		{
+			JsonArray list = new JsonArray();
+			JsonObject level = m_Data.Level(questId);
+			if (level == null) return list;
+			HashSet<int> placed = new HashSet<int>();
+			foreach (JsonNode t in Json.Arr(level, "enemy_table_master") ?? new JsonArray())
+			{
+				if (Json.Int(t as JsonObject, "id") != Json.Int(level, "enemy_table_id")) continue;
+				foreach (JsonNode e in Json.Arr(t as JsonObject, "enemies") ?? new JsonArray()) placed.Add(Json.Int(e as JsonObject, "enemy_id"));
+			}
+			List<int[]> map = m_Data.CellMap(questId);
+			for (int x = 0; x < map.Count; x++)
+			{
+				for (int y = 0; y < map[x].Length; y++)
+				{
+					int enemy = map[x][y] & 31;
+					if (enemy == 0 || enemy >= 24 || !placed.Contains(enemy)) continue;
+					JsonObject master = m_Data.Find("ENEMY_UNIT_MASTER", "id", enemy) ?? new JsonObject();
+					list.Add(new JsonObject
+					{
+						["x"] = x, ["y"] = y, ["flag"] = true,
+						["unit_exp"] = Json.Int(master, "unit_exp"), ["unit_attack"] = Json.Int(master, "unit_attack"), ["unit_life"] = Json.Int(master, "unit_life"),
+					});
+				}
+			}
+			return list;
 		}
 
 		/// <summary>Each quest's NEW flag goes to its bit (the quest's flag_no) in quest_new_flags.</summary>

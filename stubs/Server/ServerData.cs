@@ -41,8 +41,11 @@ namespace GameServerStandIn
 		/// <summary>The products on sale, as Data/Products.json lists them.</summary>
 		public readonly JsonArray Products;
 
+		readonly string m_Dir;
+
 		public ServerData(string dir)
 		{
+			m_Dir = dir;
 			if (!Directory.Exists(dir)) throw new DirectoryNotFoundException("the stand-in server's data is not at " + dir);
 			foreach (string name in MasterNames)
 			{
@@ -101,6 +104,24 @@ namespace GameServerStandIn
 			JsonObject copy = (JsonObject)level.DeepClone();
 			copy["hash"] = m_LevelHashes[id];
 			return copy;
+		}
+
+		/// <summary>
+		/// The quest's cell map, as the game ships it (Level/CellMap_&lt;quest&gt;.txt, else the default
+		/// Level/CellMap.txt): rows of packed cell values; '#' lines are comments.
+		/// </summary>
+		public List<int[]> CellMap(int questId)
+		{
+			string path = Path.Combine(m_Dir, "Level", "CellMap_" + questId + ".txt");
+			if (!File.Exists(path)) path = Path.Combine(m_Dir, "Level", "CellMap.txt");
+			List<int[]> rows = new List<int[]>();
+			foreach (string line in File.ReadAllLines(path))
+			{
+				string t = line.Trim();
+				if (t.Length == 0 || t[0] == '#') continue;
+				rows.Add(Array.ConvertAll(t.Split(','), v => { int n; int.TryParse(v.Trim(), out n); return n; }));
+			}
+			return rows;
 		}
 
 		public JsonObject Product(string productId)

@@ -124,9 +124,15 @@ namespace UnityEngine
 		/// <summary>Test and start hook: Load of this path (any type the asset is) gives this asset.</summary>
 		public static void Register(string path, Object asset) { s_Registered[Normalize(path)] = asset; }
 
+		static readonly Dictionary<string, Func<string, Object>> s_Folders = new Dictionary<string, Func<string, Object>>();
+
+		/// <summary>Start hook: a folder of alike assets; Load of a path in it not registered itself gives make(name), kept.</summary>
+		public static void RegisterFolder(string folder, Func<string, Object> make) { s_Folders[Normalize(folder)] = make; }
+
 		/// <summary>Test hook: forgets registered assets and cached placeholders.</summary>
 		public static void ClearRegistered()
 		{
+			s_Folders.Clear();
 			s_Registered.Clear();
 			s_Cache.Clear();
 		}
@@ -141,6 +147,9 @@ namespace UnityEngine
 		{
 			string key = Normalize(path);
 			Object asset;
+			Func<string, Object> make;
+			if (!s_Registered.ContainsKey(key) && key.Contains('/') && s_Folders.TryGetValue(key.Substring(0, key.LastIndexOf('/')), out make))
+				Register(key, make(Placeholders.LastPart(key)));
 			if (s_Registered.TryGetValue(key, out asset) && asset && (systemTypeInstance == null || systemTypeInstance.IsInstanceOfType(asset)))
 				return asset;
 			string cacheKey = key + "|" + (systemTypeInstance == null ? "" : systemTypeInstance.FullName);

@@ -36,7 +36,9 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, null);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
-		Assert.DoesNotContain("Exception: ", m_Log.ToString());
+		string log = m_Log.ToString();
+		int at = log.IndexOf("Exception: ");
+		Assert.True(at < 0, at < 0 ? "" : log.Substring(at, Math.Min(2000, log.Length - at)));
 	}
 
 	/// <summary>What the game logged so far.</summary>
