@@ -30,7 +30,12 @@ public class BattleSceneTests : SceneTest
 	public void AFieldPanelTappedMovesThePartyAndTheMapHoldsItsEnemies()
 	{
 		EnterQuest();
-		Assert.NotEmpty(Object.FindObjectsOfType<Enemy>());
+		// Quest 80000's level data uses the enemy table of enemies 1-3: the server's order places them
+		// on the map's enemy cells, each at a level within its table's range.
+		Enemy[] enemies = Object.FindObjectsOfType<Enemy>();
+		Assert.NotEmpty(enemies);
+		Assert.All(enemies, e => Assert.InRange(e.EnemyID, 1, 3));
+		Assert.All(ClientData.m_LastGetEnemyInfo, i => Assert.Contains(enemies, e => e.CellIndexX == i.x && e.CellIndexY == i.y));
 		int x = LevelCellManager.Instance.CurrentX, y = LevelCellManager.Instance.CurrentY;
 		SelectPanel pressed = m_Board.m_RightEndPanels[0];
 		Touch(pressed, "OnButtonDown");

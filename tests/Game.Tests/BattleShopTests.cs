@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Reflection;
-using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
@@ -10,94 +8,24 @@ using Xunit;
 /// it, against the stand-in server and the unpaying billing stand-in. A test also fails when the
 /// game logged an exception.
 /// </summary>
-public class BattleShopTests : EngineTest, IDisposable
+public class BattleShopTests : SceneTest
 {
 	const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-	readonly GameServer m_Server;
-	readonly StringWriter m_Log = new StringWriter();
-	readonly TextWriter m_Out = Console.Out;
-	readonly string m_OldServer = Environment.GetEnvironmentVariable("GAME_SERVER");
-
-	public BattleShopTests()
-	{
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "battleshoptests-" + Guid.NewGuid().ToString("N")));
-		m_Server = GameServer.Start(0);
-		Environment.SetEnvironmentVariable("GAME_SERVER", m_Server.Address);
-		Console.SetOut(m_Log);
-		// A new player on the server who has done the tutorial, signed up on this device.
-		ApplicationRTD.SceneManager.isLoaded = true;
-		typeof(ComManager).GetField("m_SeqEnd", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
-		SaveDataManager.Load();
-		ComManager.CreateAPIToken();
-		ComManager.CreateUUID("tester", GlobalDefines.MainUnitNumber[0]);
-		Until(ComManager.IsEnd);
-		Assert.Equal(CommunicationRTD.PROC_CODE.OK, ComManager.m_LastError);
-	}
-
-	public void Dispose()
-	{
-		Console.SetOut(m_Out);
-		m_Server.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", m_OldServer);
-		Directory.Delete(Application.persistentDataPath, true);
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
-		Assert.DoesNotContain("Exception: ", m_Log.ToString());
-	}
-
-	/// <summary>Runs frames until the condition holds; fails after 30 s.</summary>
-	static void Until(Func<bool> done)
-	{
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		for (; !done(); Engine.Step()) Assert.True(clock.Elapsed.TotalSeconds < 30, "waited in vain");
-	}
 
 	static int Mode(BattleShopMenu shop) { return (int)typeof(BattleShopMenu).GetField("m_Mode", All).GetValue(shop); }
 
-	static GameObject Child(Component parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		return go;
-	}
-
-	/// <summary>Gives the object's empty serialized fields (and those of its serializable parts) a child each.</summary>
-	static void Fill(object target, Component owner)
-	{
-		for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
-		{
-			foreach (FieldInfo f in t.GetFields(All))
-			{
-				Type ft = f.FieldType;
-				object v = f.GetValue(target);
-				if (ft == typeof(Dialog) || (v != null && !(v is UnityEngine.Object o && o == null))) continue;
-				if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
-				else if (ft == typeof(GameObject)) f.SetValue(target, Child(owner, f.Name));
-				else if (ft == typeof(Renderer)) f.SetValue(target, Child(owner, f.Name).AddComponent<MeshRenderer>());
-				else if (typeof(Component).IsAssignableFrom(ft)) f.SetValue(target, Child(owner, f.Name).AddComponent(ft));
-				else if (ft.IsClass && ft.IsSerializable && ft != typeof(string)) { object part = Activator.CreateInstance(ft, true); Fill(part, owner); f.SetValue(target, part); }
-			}
-		}
-	}
-
-	/// <summary>The continue screen with its (inactive) battle shop, the shop's parts and its product row template.</summary>
+	/// <summary>The battle scene as the start builds it: its continue screen and (inactive) battle shop.</summary>
 	static BattleShopMenu Scene(out GameStatus status)
 	{
-		status = Make<GameStatus>("GameStatus");
-		GameObject go = Child(status, "BattleShop");
-		go.SetActive(false);
-		go.AddComponent<BoxCollider>();
-		BattleShopMenu shop = go.AddComponent<BattleShopMenu>();
-		BtnShopProduct row = Child(shop, "ShopItem").AddComponent<BtnShopProduct>();
-		Fill(row, row);
-		Child(row, "Button").AddComponent<UIButtonMessage>();
-		shop.m_OriginalButton = row.transform;
-		Fill(shop, shop);
-		shop.menuTitle.AddComponent<Animation>();
-		UIScrollBar bar = (UIScrollBar)typeof(BattleShopMenu).GetField("m_ScrollBar", All).GetValue(shop);
-		bar.background = Child(bar, "Background").AddComponent<UISprite>();
-		bar.foreground = Child(bar, "Foreground").AddComponent<UISprite>();
-		typeof(GameStatus).GetField("m_ShopObject", All).SetValue(status, go);
-		return shop;
+		Enter("MAIN_GAME");
+		status = UnityEngine.Object.FindObjectOfType<GameStatus>();
+		return ((GameObject)typeof(GameStatus).GetField("m_ShopObject", All).GetValue(status)).GetComponent<BattleShopMenu>();
+	}
+
+	/// <summary>A tap on a product row's button.</summary>
+	static void Tap(Transform row)
+	{
+		row.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
 	}
 
 	static Dialog Waiting()
@@ -133,11 +61,11 @@ public class BattleShopTests : EngineTest, IDisposable
 		Assert.Equal(new[] { "001", "002", "003" }, shop.m_List.ConvertAll(q => q.m_Transform.name));
 		Assert.True(shop.m_List.TrueForAll(q => q.m_Purchase));
 
-		shop.PushButton(Child(shop.m_List[1].m_Transform, "002"));
+		Tap(shop.m_List[1].m_Transform);
 		Engine.Step();
 		Assert.NotEqual(5700, Mode(shop));
 		Until(() => ShopWaits(shop));
-		Assert.Contains("purchase failed (1): The purchase was not paid: quartz_10", m_Log.ToString());
+		Assert.Contains("purchase failed (1): The purchase was not paid: quartz_10", Log);
 		Assert.False(Singleton<StoreManager>.Instance.paymentSuccess);
 		Assert.Equal(paid, ClientData.m_ComPlayerData.total_paid_point);
 
@@ -170,11 +98,11 @@ public class BattleShopTests : EngineTest, IDisposable
 		ClientData.m_ComPlayerData.payment_total = 9000;
 		shop.UpdatePurchaseFlag();
 		Assert.Equal(new[] { true, true, false }, shop.m_List.ConvertAll(q => q.m_Purchase));
-		shop.PushButton(Child(shop.m_List[2].m_Transform, "003"));
+		Tap(shop.m_List[2].m_Transform);
 		Dialog over = Waiting();
 		Assert.Equal(GameText.Get("DLG_PURCHASE_CEILING_OVER"), over.Messages[0].text);
 		over.OnButton1();
 		Until(() => ShopWaits(shop));
-		Assert.DoesNotContain("purchase failed", m_Log.ToString());
+		Assert.DoesNotContain("purchase failed", Log);
 	}
 }

@@ -16,12 +16,11 @@ public class BattleTests : EngineTest
 		Scene();
 	}
 
-	// What the quest scene holds for a battle: a camera, the counter prefabs, the panels, the battle, its enemy and skills.
+	// What the quest scene holds for a battle: a camera, the start's prefabs (counters), the panels, the battle, its enemy and skills.
 	void Scene()
 	{
 		new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-		Resources.Register("Prefab/UI/HealCounter", CounterPrefab<UIHealCounter>());
-		Resources.Register("Prefab/UI/SoulSubCounter", CounterPrefab<UISoulSubCounter>());
+		Scenes.Register();
 		ClientData.m_SelectedQuest = null;
 		ClientData.m_ActiveSkillMaster = new ActiveSkillMaster[0];
 		m_Panels = Make<BattlePanelManager>("panels");
@@ -36,24 +35,6 @@ public class BattleTests : EngineTest
 		Make<LevelCellManager>("cells");
 		Make<TreasureManager>("treasures");
 		Make<UIManager>("ui").UICamera = Make<Camera>("ui camera");
-	}
-
-	// The scene's counter prefabs: a digit sprite and a highlight animation (a prefab asset never wakes).
-	static GameObject CounterPrefab<T>() where T : UICounterBasic
-	{
-		GameObject shelf = new GameObject("assets");
-		shelf.SetActive(false);
-		GameObject p = new GameObject(typeof(T).Name);
-		p.transform.parent = shelf.transform;
-		T c = p.AddComponent<T>();
-		UIAlignedSprite digit = new GameObject("digit").AddComponent<UIAlignedSprite>();
-		Animation get = new GameObject("get").AddComponent<Animation>();
-		digit.transform.parent = get.transform.parent = p.transform;
-		Set(c, "m_RootSprite", digit);
-		Set(c, "m_ListSprite", new List<UIAlignedSprite> { digit });
-		Set(c, "m_AnimGet", new[] { get });
-		Set(c, "m_EffectGet", new ParticleSystem[0]);
-		return p;
 	}
 
 	static void Set(object o, string field, object value)

@@ -419,13 +419,7 @@ public class MultiTests : EngineTest
 		MultiPlay(true);
 		Events();
 		Player(NetworkUtil.GetActorID());
-		GameObject plate = new GameObject("UIRoomMemberPanel");
-		plate.SetActive(false);
-		UIRoomMemberPanel prefab = plate.AddComponent<UIRoomMemberPanel>();
-		Set(prefab, "m_Balloon", new GameObject("balloon"));
-		Set(prefab, "m_StampSprite", Get<GameObject>(prefab, "m_Balloon").AddComponent<UISprite>());
-		Get<GameObject>(prefab, "m_Balloon").transform.parent = plate.transform;
-		Resources.Register("Prefab/UI/Quest/UIRoomMemberPanel", plate);
+		Scenes.Register();
 		GameObject go = new GameObject("members");
 		go.SetActive(false);
 		Set(go.AddComponent<UIMultiplayRoomMemberStatus>(), "m_MessageLabel", go.AddComponent<UILabel>());
