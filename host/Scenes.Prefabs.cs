@@ -52,7 +52,9 @@ static partial class Scenes
 		{
 			Prefab<UIDamageCounter>( UIQuestPath + counter ).TimeToLive = CounterLife;
 		}
-		Prefab<UITotalDamageBase>( UIQuestPath + TotalDamageName ).TimeToLive = CounterLife;
+		UITotalDamageDsg total = Prefab<UITotalDamageDsg>( UIQuestPath + TotalDamageName );
+		total.TimeToLive = CounterLife;
+		SceneKit.Get<UISprite>( total, "m_NumberUnit" ).gameObject.AddComponent<UINumberAnimationBase>();
 		Prefab<UINumberAnimationBase>( UIQuestPath + DamageNumberName ).gameObject.AddComponent<UIAlignedSprite>();
 		Prefab<UIRoomMemberPanel>( UIQuestPath + "UIRoomMemberPanel" );
 

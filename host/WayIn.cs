@@ -12,6 +12,9 @@ static class WayIn
 	const string PlayerName = "Player";
 	const int StepFrames = 200000;		// a step not done by then is given up
 
+	/// <summary>The quest MAIN_GAME is entered with: the first tutorial quest, as a new user's first.</summary>
+	public static int Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
+
 	public static void Enter( string scene, bool ownServer )
 	{
 		if( scene == Scenes.First )
@@ -62,7 +65,7 @@ static class WayIn
 		}
 		Debug.Log( "host: way in: download " + ComManager.m_LastError + " after " + frames + " frames" );
 
-		ClientData.LD_SetupTutorialQuest( GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0] );
+		ClientData.LD_SetupTutorialQuest( Quest );
 		if( ClientData.m_SelectedQuest == null )
 		{
 			return;

@@ -693,7 +693,19 @@ public sealed partial class BattleManager
 			{
 				EndBattle();
 				FadeIn(GAME_OVER_FADE_TIME);
+				Singleton<QuestUIManager>.Instance.PlayClearQuest();
+				Singleton<ComManager>.Instance.ClearQuest(ClientData.m_SelectedQuest.id);
+				m_Sequence = BattleSequence.ChangeToClearQuestPhase_Sub2;
+			}
+			break;
+		case BattleSequence.ChangeToClearQuestPhase_Sub2:
+			// The banner is played out and the server has the clear: the result is shown where the
+			// quest was chosen (the first tutorial quest goes on in the title).
+			if (!Singleton<QuestUIManager>.Instance.IsPlayClearQuest() && ComManager.IsEnd())
+			{
+				ClientData.m_BattleWin = (ComManager.m_LastError == CommunicationRTD.PROC_CODE.OK);
 				m_Sequence = BattleSequence.Idle;
+				ApplicationRTD.SceneManager.ChangeScene(ClientData.m_SelectedQuest.id == GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0] ? GlobalDefines.SCENE_INDEX.TITLE : GlobalDefines.SCENE_INDEX.MAIN_MENU);
 			}
 			break;
 		case BattleSequence.ChangeToGameOverPhase:
@@ -703,8 +715,26 @@ public sealed partial class BattleManager
 		case BattleSequence.ChangeToGameOverPhase_Sub1:
 			if (!FadePlaying())
 			{
+				Singleton<QuestUIManager>.Instance.PlayGameOver();
+				Singleton<GameStatus>.Instance.OpenContinueDialog();
+				m_Sequence = BattleSequence.PartyResurrection;
+			}
+			break;
+		case BattleSequence.PartyResurrection:
+			// The continue screen's answer: continuing revives the party at full life and the battle
+			// goes on; giving up ends the quest.
+			if (Singleton<GameStatus>.Instance.continueResult == GameStatus.ContinueResult.Continue)
+			{
+				Singleton<QuestUIManager>.Instance.StopGameOver();
+				Party.FluctuationLife(-Party.GetMaxLife(), false);
+				FadeIn(GAME_OVER_FADE_TIME);
+				m_Sequence = BattleSequence.ReturnToPartyTurn;
+			}
+			else if (Singleton<GameStatus>.Instance.continueResult == GameStatus.ContinueResult.GiveUp)
+			{
 				EndBattle();
 				m_Sequence = BattleSequence.Idle;
+				ApplicationRTD.SceneManager.ChangeScene(GlobalDefines.SCENE_INDEX.MAIN_MENU);
 			}
 			break;
 		default:
@@ -747,6 +777,7 @@ public sealed partial class BattleManager
 	private void StartBattle(Enemy enemy)
 	{
 		m_InBattle = true;
+		AppSingleton<GameStatusManager.StatusManager>.Instance.ChangeGameState(GameStatusManager.GameState.GameStateBattle);
 		m_targetEnemy = enemy;
 		for (int i = 0; i < m_Enemies.Length; i++)
 		{
@@ -810,6 +841,11 @@ public sealed partial class BattleManager
 			Singleton<PanelSkillManager>.Instance.UnlimitedWeapon_End();
 		}
 		m_InBattle = false;
+		AppSingleton<GameStatusManager.StatusManager>.Instance.ChangeGameState(GameStatusManager.GameState.GameStateField);
+		if (Singleton<SelectPanelManager>.Instance != null)
+		{
+			Singleton<SelectPanelManager>.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
+		}
 		m_HasUI = false;
 		m_targetEnemy = null;
 		m_targetUISet = null;
@@ -1156,6 +1192,10 @@ public sealed partial class BattleManager
 		SelectBattlePanelLength = 0;
 		RefreshTurnCounter();
 		m_Sequence = BattleSequence.Idle;
+		if (Singleton<SelectPanelManager>.Instance != null)
+		{
+			Singleton<SelectPanelManager>.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
+		}
 		StartTutorialTurn();
 	}
 
@@ -1168,7 +1208,7 @@ public sealed partial class BattleManager
 			m_targetEnemy.Killed();
 		}
 		PassiveSkillManager.OnKillEnemy();
-		m_Sequence = BattleSequence.ChangeToMovePhase;
+		m_Sequence = boss ? BattleSequence.ChangeToClearQuestPhase : BattleSequence.ChangeToMovePhase;
 		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest.
 		if (boss && Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
 		{

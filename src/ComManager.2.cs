@@ -450,6 +450,18 @@ public partial class ComManager
 			}
 			break;
 
+		case PHP.ADRS_CLEAR_QUEST:
+			{
+				ResponseClearQuest3 res = JsonMapper.ToObject<ResponseClearQuest3>( json );
+				ClientData.QuestResultData result = new ClientData.QuestResultData();
+				result.m_QuestID = ClientData.m_SelectedQuest.id;
+				result.m_GetExp = res.result.get_exp;
+				result.m_GetMoney = res.result.get_money;
+				ClientData.m_QuestResult = new List<ClientData.QuestResultData> { result };
+				CopyPlayer( res.result.player, now );
+			}
+			break;
+
 		case PHP.ADRS_CHANGE_USER_NAME:
 		case PHP.ADRS_NOTIFY_TUTORIAL_PROGRESS:
 		case PHP.ADRS_ENTRY_TUTORIAL_UNIT:
@@ -1104,6 +1116,16 @@ public partial class ComManager
 	/// Starts a quest (with the helper's user and unit, 0 for none); the enemies the server placed
 	/// go to ClientData.m_LastGetEnemyInfo.
 	/// </summary>
+	/// <summary>Reports the quest cleared; the reward goes to ClientData.m_QuestResult.</summary>
+	public void ClearQuest( int questID )
+	{
+		StartCoroutine( Sequence( PHP.ADRS_CLEAR_QUEST, () => {
+			RequestClearQuest3 req = new RequestClearQuest3( RetryCount, m_Token );
+			req.quest_id = questID;
+			m_ReqJson = JsonMapper.ToJson( req );
+		} ) );
+	}
+
 	public void OrderQuest( int questID, int helperUserID, int helperUnitID )
 	{
 		StartCoroutine( Sequence( PHP.ADRS_ORDER_QUEST, () => {

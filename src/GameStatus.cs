@@ -77,7 +77,7 @@ public class GameStatus : Singleton<GameStatus>
 		m_ContinueDialog = null;
 		switch( button )
 		{
-		case DlgButton.Ok:
+		case DlgButton.Button1:
 			m_ContinueResult = ContinueResult.Continue;
 			break;
 		case DlgButton.Button3:

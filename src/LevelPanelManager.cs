@@ -56,6 +56,7 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 	private List<GameObject> m_GuidObjects = new List<GameObject>( 4 );
 	// パネルの道を歩いている(移動開始から移動終了まで)
 	private bool mb_Walking = false;
+	private bool mb_BossAppeared = false;
 	// 移動終了後、チュートリアルのフィールド開始をまだ伝えていない
 	private bool mb_TutoFieldStart = false;
 
@@ -271,6 +272,7 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		{
 			// The last cell of the road is reached: the move is over.
 			mb_Walking = false;
+			Encounter();
 			if( IsTutorialActive() )
 			{
 				Singleton<TutorialManager>.Instance.FieldEvent_MoveEnd();
@@ -282,6 +284,34 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		if( LevelOrigin != null )
 		{
 			LevelOrigin.transform.localPosition = m_OriginHome - m_CenterOffset;
+		}
+	}
+
+	/// <summary>
+	/// The end of a move: past the boss line the level's boss appears on the party's cell (once),
+	/// and an enemy on the party's cell becomes the battle enemy.
+	/// </summary>
+	private void Encounter()
+	{
+		LevelCellManager cellManager = Singleton<LevelCellManager>.Instance;
+		int x = cellManager.CurrentX, y = cellManager.CurrentY;
+		LevelPanel panel = GetLevelPanel( x, y, false );
+		if( panel == null )
+		{
+			return;
+		}
+		bool boss = false;
+		if( !mb_BossAppeared && cellManager.IsOverBossLine( y ) && ClientData.m_EnemyArrange != null && ClientData.m_EnemyArrange.bossList.Count > 0 )
+		{
+			mb_BossAppeared = true;
+			MasterDataRTD.BossRushArrange bossArrange = ClientData.m_EnemyArrange.bossList[0];
+			MasterDataRTD.EnemyArrange arrange = new MasterDataRTD.EnemyArrange { enemy_id = bossArrange.enemy_id, lv_min = bossArrange.level, lv_max = bossArrange.level, enemyData = bossArrange.enemyData };
+			boss = Singleton<EnemyManager>.Instance.AddBoss( bossArrange.enemy_id, arrange, x, y, panel.GetPosition(), 0 ) != null;
+			Singleton<QuestUIManager>.Instance.PlayBossAppear( false );
+		}
+		if( boss || panel.HasEnemy() )
+		{
+			Singleton<EnemyManager>.Instance.SetCurrentBattleEnemy( x, y );
 		}
 	}
 

@@ -36,6 +36,7 @@ public static class PHP
 
 	// クエスト
 	public const string ADRS_ORDER_QUEST					= "/rtd/order_quest.php";
+	public const string ADRS_CLEAR_QUEST					= "/rtd/clear_quest3.php";
 	public const string ADRS_SAVE_QUEST_NEW_FLAGS			= "/rtd/save_quest_new_flags.php";
 	public const string ADRS_QUEST_AREA_NEW_FLAG			= "/rtd/quest_area_new_flag.php";
 	public const string ADRS_QUEST_FIELD_NEW_FLAG			= "/rtd/quest_field_new_flag.php";

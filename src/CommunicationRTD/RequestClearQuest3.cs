@@ -3,13 +3,14 @@ using System;
 namespace CommunicationRTD
 {
 	/// <summary>
-	/// The quest-clear report; MultiChatInfo is its record of one chat sent in a multiplay quest
-	/// (ClientData.m_MultiKpi_Chat collects them). Declares no fields of its own yet, so only the
-	/// RequestCommon data goes out.
+	/// The quest-clear report: the quest cleared. MultiChatInfo is its record of one chat sent in a
+	/// multiplay quest (ClientData.m_MultiKpi_Chat collects them).
 	/// </summary>
 	[Serializable]
 	public class RequestClearQuest3 : RequestCommon
 	{
+		public int	quest_id;
+
 		[Serializable]
 		public class MultiChatInfo
 		{
@@ -19,5 +20,18 @@ namespace CommunicationRTD
 			: base( retryCount, requestToken )
 		{
 		}
+	}
+
+	/// <summary>The cleared quest's reward (exp and money) and the player's status with it.</summary>
+	public class ResponseClearQuest3 : ResponseCommon
+	{
+		public struct Result
+		{
+			public uint				get_exp;
+			public uint				get_money;
+			public ComPlayerData	player;
+		}
+
+		public Result result;
 	}
 }

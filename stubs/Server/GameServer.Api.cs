@@ -42,6 +42,7 @@ namespace GameServerStandIn
 			Add("/rtd/get_map_event_reward.php", GetMapEventReward);
 
 			Add("/rtd/order_quest.php", OrderQuest);
+			Add("/rtd/clear_quest3.php", ClearQuest);
 			Add("/rtd/save_quest_new_flags.php", SaveQuestNewFlags);
 			Add("/rtd/quest_area_new_flag.php", call => SaveNewFlags(call, "area_id", call.User.AreaNewFlags));
 			Add("/rtd/quest_field_new_flag.php", call => SaveNewFlags(call, "field_id", call.User.FieldNewFlags));
@@ -513,6 +514,33 @@ namespace GameServerStandIn
 				["enemy_info"] = EnemyInfo(questId),
 				["player"] = PlayerJson(call.User, call.Now),
 			});
+		}
+
+		/// <summary>
+		/// A cleared quest, which must be the last one ordered: its clear flag (the quest's flag_no) is
+		/// set, and the enemies its order placed give their masters' soul_pt as exp and gold_pt as
+		/// money; the rank rises while the exp reaches the next rank's.
+		/// </summary>
+		Answer ClearQuest(Call call)
+		{
+			int questId = Json.Int(call.Req, "quest_id");
+			JsonObject quest = m_Data.Find("QUEST_MASTER", "id", questId);
+			List<QuestOrder> orders = call.User.QuestOrders;
+			if (quest == null || orders.Count == 0 || orders[orders.Count - 1].QuestId != questId) return Fail(Code.ERROR, "quest not ordered: " + questId);
+			int bit = Json.Int(quest, "flag_no");
+			if (bit >= 0 && bit < call.User.ClearFlags.Length * 8) call.User.ClearFlags[bit >> 3] |= (byte)(1 << (bit & 7));
+			int exp = 0, money = 0;
+			foreach (JsonNode e in EnemyInfo(questId))
+			{
+				JsonObject cell = (JsonObject)e;
+				JsonObject master = m_Data.Find("ENEMY_UNIT_MASTER", "id", m_Data.CellMap(questId)[Json.Int(cell, "x")][Json.Int(cell, "y")] & 31);
+				exp += Json.Int(master, "soul_pt");
+				money += Json.Int(master, "gold_pt");
+			}
+			call.User.Exp += exp;
+			call.User.Money += money;
+			for (JsonObject next; (next = m_Data.Find("USER_RANK_MASTER", "rank", call.User.Rank + 1)) != null && call.User.Exp >= Json.Int(next, "exp");) call.User.Rank++;
+			return Ok(new JsonObject { ["get_exp"] = exp, ["get_money"] = money, ["player"] = PlayerJson(call.User, call.Now) });
 		}
 
 		/// <summary>

@@ -5,10 +5,20 @@ using Xunit;
 /// <summary>The battle scene (MAIN_GAME) as the start builds it, with quest 80000 ordered, played with a user's taps.</summary>
 public class BattleSceneTests : SceneTest
 {
+	const int WalkFrames = 60;
 	SelectPanelManager m_Board;
 
-	void EnterQuest()
+	public override void Dispose()
 	{
+		WayIn.Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
+		base.Dispose();
+	}
+
+	static bool InBattle { get { return AppSingleton<GameStatusManager.StatusManager>.Instance.CurrentGameState == GameStatusManager.GameState.GameStateBattle; } }
+
+	void EnterQuest(int quest = 80000)
+	{
+		WayIn.Quest = quest;
 		Enter("MAIN_GAME");
 		m_Board = Object.FindObjectOfType<SelectPanelManager>();
 		Until(() => m_Board.RestoreFinish && m_Board.CanSelect());
@@ -42,5 +52,73 @@ public class BattleSceneTests : SceneTest
 		Touch(pressed, "OnButtonUpDragging");
 		Frames(60);
 		Assert.NotEqual(new[] { x, y }, new[] { LevelCellManager.Instance.CurrentX, LevelCellManager.Instance.CurrentY });
+	}
+
+	/// <summary>A tap on a panel (down and up on it): on the field it moves the party, in a battle it sends a chain of one.</summary>
+	static void Tap(SelectPanel panel)
+	{
+		Touch(panel, "OnButtonDown");
+		if (CursorManager.Instance.DraggingObject != null) Touch(panel, "OnButtonUpDragging");
+	}
+
+	/// <summary>Taps the first panel whenever the board takes one, until done; fails after 40 s.</summary>
+	void PlayUntil(System.Func<bool> done)
+	{
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 40, "waited in vain: soul " + Party.Soul + ", life " + Party.Life + " seq " + typeof(BattleManager).GetField("m_Sequence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<BattleManager>.Instance) + " clear " + typeof(SelectPanelManager).GetField("selectedPanelClearIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Board) + " can " + m_Board.CanSelect() + " enemy " + Singleton<EnemyManager>.Instance.GetEncountEnemy()?.Life);
+			if (m_Board.CanSelect() && !Dialog.IsOpenDialog() && (!InBattle || Singleton<BattleManager>.Instance.IsWaitPartyInput()))
+			{
+				Tap(m_Board.m_RightEndPanels[0]);
+				Frames(InBattle ? 1 : WalkFrames);	// a user taps the field again once the party has walked
+			}
+			Frames(1);
+		}
+	}
+
+	[Fact]
+	public void AQuestIsPlayedThroughItsBattlesAndBossToItsResultInTheMenu()
+	{
+		EnterQuest(1001);
+		long money = ClientData.m_ComPlayerData.game_money;
+		// A move that ends on an enemy starts the battle; chains beat it and the field comes back.
+		PlayUntil(() => InBattle);
+		Assert.NotNull(Singleton<EnemyManager>.Instance.GetEncountEnemy());
+		Assert.False(m_Board.IsFieldMode());
+		PlayUntil(() => !InBattle);
+		Assert.True(m_Board.IsFieldMode());
+		Until(() => m_Board.CanSelect());
+		// Past the boss line the boss appears; beaten, the clear goes to the server and the menu shows the result.
+		PlayUntil(() => Singleton<EnemyManager>.Instance.GetEncountEnemy() != null && Singleton<EnemyManager>.Instance.GetEncountEnemy().IsBoss);
+		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
+		Assert.True(ClientData.m_BattleWin);
+		Assert.Equal(1001, ClientData.m_QuestResult[0].m_QuestID);
+		Assert.True(ClientData.m_QuestResult[0].m_GetMoney > 0);
+		Assert.Equal(money + ClientData.m_QuestResult[0].m_GetMoney, ClientData.m_ComPlayerData.game_money);
+	}
+
+	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
+	static Dialog ContinueDialog()
+	{
+		return System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.Messages[0].text == GameText.Get("DLG_CONTINUE"));
+	}
+
+	[Fact]
+	public void AFallenPartyContinuesRevivedOrGivesUpToTheMenu()
+	{
+		EnterQuest(1002);
+		// The ogre's blow takes the party's life: the game over and its continue screen.
+		PlayUntil(() => ContinueDialog() != null);
+		Assert.Equal(0, Party.Life);
+		ContinueDialog().OnButton1();
+		Until(() => Party.Life == Party.GetMaxLife() && Singleton<BattleManager>.Instance.IsWaitPartyInput());
+		Assert.True(InBattle);
+		Assert.True(m_Board.CanSelect());
+		// Fallen again, giving up leaves the quest for the menu.
+		PlayUntil(() => ContinueDialog() != null);
+		ContinueDialog().OnButton2();
+		Until(() => Application.loadedLevelName == "MAIN_MENU");
+		Assert.False(ClientData.m_BattleWin);
 	}
 }
