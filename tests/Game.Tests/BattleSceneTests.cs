@@ -121,4 +121,36 @@ public class BattleSceneTests : SceneTest
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.False(ClientData.m_BattleWin);
 	}
+
+	static float[] Shown(Component counter)
+	{
+		UIAlignedSprite[] digits = System.Array.FindAll(counter.GetComponentsInChildren<UIAlignedSprite>(), d => d.enabled);
+		return System.Array.ConvertAll(digits, d => d.Offset.y);
+	}
+
+	[Fact]
+	public void TheQuestsBannersAndCountersPlayFromTheScenesPrefabs()
+	{
+		EnterQuest();
+		QuestUIManager ui = Singleton<QuestUIManager>.Instance;
+		Assert.Equal(ClientData.m_SelectedQuest.name, ui.GetComponentInChildren<UIStageStart>(true).GetComponentInChildren<UILabel>(true).text);
+		ui.PlayClearQuest();
+		Assert.True(ui.GetComponentInChildren<UIGameClear>().m_AnimRoot.IsPlaying("quest_clear"));
+		Frames(40);
+		Assert.False(ui.IsPlayClearQuest());
+		ui.StopClearQuest();
+		ui.PlayGameOver();
+		Assert.True(ui.GetComponentInChildren<UIGameOver>().m_AnimRoot.IsPlaying("quest_gameover"));
+
+		// A digit d shows frame 10 - d, ones digit first; the counter goes after its life.
+		UIDamageCounterBase damage = UICounterFactory.DamageCreate(1234, Vector3.zero, 0.1f, false, false);
+		Frames(5);
+		Assert.Equal(new[] { 6f, 7f, 8f, 9f }, Shown(damage));
+		Party.FluctuationLife(100, false);
+		Party.HealLifeSkill(60, true);
+		UIHealCounter heal = Object.FindObjectOfType<UIHealCounter>();
+		Assert.NotNull(heal);
+		Frames(90);
+		Assert.True(damage == null && heal == null);
+	}
 }
