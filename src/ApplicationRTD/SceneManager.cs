@@ -44,7 +44,8 @@ namespace ApplicationRTD
 		}
 
 		/// <summary>
-		/// Makes the resident objects that live through every scene, under this one.
+		/// Makes the resident objects that live through every scene, under this one, and fills the
+		/// masters still empty from those the app ships.
 		/// </summary>
 		public void LoadResident()
 		{
@@ -64,6 +65,7 @@ namespace ApplicationRTD
 			AddResident<SocialManager>();
 			AddResident<PlayGameServicesManager>();
 			AddResident<MultiplayGameManager>();
+			ClientData.LoadShippedMasters();
 		}
 
 		private void AddResident<T>() where T : MonoBehaviour

@@ -15,11 +15,18 @@ public abstract class SceneTest : EngineTest, IDisposable
 	protected readonly GameServer Server;
 	readonly StringWriter m_Log = new StringWriter();
 	readonly TextWriter m_Out = Console.Out;
-	readonly string m_Data = Path.Combine(Path.GetTempPath(), "scenetest-" + Guid.NewGuid().ToString("N"));
+	// Set before EngineTest makes the resident objects, which read what the data folder keeps.
+	readonly string m_Data = OwnDataFolder();
+
+	static string OwnDataFolder()
+	{
+		string folder = Path.Combine(Path.GetTempPath(), "scenetest-" + Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", folder);
+		return folder;
+	}
 
 	protected SceneTest()
 	{
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", m_Data);
 		Server = GameServer.Start(0);
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);
 		SaveDataManager.Load();
