@@ -484,7 +484,7 @@ public partial class ClientData
 
 	/// <summary>
 	/// Selects a tutorial quest. A party not set yet (no unit in the active party) is seated from
-	/// the owned units first.
+	/// the owned units first; a new user, who holds none yet, gets the party of the starter chosen.
 	/// </summary>
 	public static void LD_SetupTutorialQuest(int quest_id)
 	{
@@ -510,7 +510,29 @@ public partial class ClientData
 		}
 		if (emptyParty)
 		{
+			if (m_PlayerUnits == null || m_PlayerUnits.Count == 0)
+			{
+				SetFirstPlayerUnits();
+			}
 			CreateDummyPartyInfo();
+		}
+	}
+
+	/// <summary>
+	/// The units of the starter chosen in the tutorial (its index kept as FIRST_UNIT_ID, its party
+	/// in firstPlayerUnit) as the player's, at instance ids and party places 1 to 3.
+	/// </summary>
+	private static void SetFirstPlayerUnits()
+	{
+		FirstPlayerUnit first = firstPlayerUnit[MySharedPreferencesCall.getInt("FIRST_UNIT_ID")];
+		m_PlayerUnits = new List<MasterDataRTD.UnitData>();
+		for (int i = 0; i < first.ids.Length; i++)
+		{
+			MasterDataRTD.UnitData unit = new MasterDataRTD.UnitData();
+			unit.SetLevelData(first.ids[i], first.levels[i]);
+			unit.instance_id = (ulong)(i + 1);
+			unit.member_id = i + 1;
+			m_PlayerUnits.Add(unit);
 		}
 	}
 

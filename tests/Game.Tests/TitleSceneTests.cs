@@ -56,4 +56,43 @@ public class TitleSceneTests : SceneTest
 		Assert.Equal(ClientData.firstPlayerUnit[1].ids[0], panel.unit.master.id);
 		Assert.Equal("I" + ClientData.firstPlayerUnit[1].ids[0], panel.icon.spriteName);
 	}
+
+	/// <summary>The party seen, then the name asked for, entered and confirmed.</summary>
+	static string GiveName(string name)
+	{
+		Ok();
+		Ok();
+		Until(() => Field<Dialog>("m_NameInputDialog").dmode == Dialog.Mode.Stay);
+		Field<UILabel>("m_NameInputField").text = name;
+		Ok();
+		return Ok();
+	}
+
+	[Fact]
+	public void SignUpGrantsTheStarterSeenAndTheFirstQuestTakesItsParty()
+	{
+		PickStarter(2);
+		GiveName("Newbie");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(80000, ClientData.m_SelectedQuest.id);
+		Assert.Equal(ClientData.firstPlayerUnit[2].ids, Array.ConvertAll(ClientData.m_BattleParty, c => c == null ? 0 : c.m_UnitMaster.id)[0..3]);
+
+		ComManager.Instance.StartCoroutine(ComManager.Instance.GetUnits());
+		Until(() => ComManager.IsEnd() && ClientData.m_PlayerUnits.Count == 1);
+		Assert.Equal(GlobalDefines.MainUnitNumber[2], ClientData.m_PlayerUnits[0].unit_id);
+		Assert.Equal(ClientData.firstPlayerUnit[2].ids[0], GlobalDefines.MainUnitNumber[2]);
+	}
+
+	[Fact]
+	public void AnEmptyNameIsAskedForAgainAndSignsNobodyUp()
+	{
+		PickStarter(0);
+		Assert.Equal(GameText.Get("INST_NAME_ERROR"), GiveName(""));
+		Assert.Equal(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);
+		Until(() => Field<Dialog>("m_NameInputDialog").dmode == Dialog.Mode.Stay);
+		Field<UILabel>("m_NameInputField").text = "Second";
+		Ok();
+		Ok();
+		Until(() => ClientData.m_ComPlayerData.user_name == "Second");
+	}
 }
