@@ -123,6 +123,23 @@ public class Installer : UIBase {
 
 //============================================================
 	/// <summary>
+	/// Where the tutorial goes on when the title is loaded again, from the player's progress: the
+	/// first tutorial quest cleared and its message not yet seen (progress 12), mode 100; the
+	/// tutorial gacha drawn and the closing message not yet seen (progress 13), mode 200.
+	/// </summary>
+	public override void Reset()
+	{
+		base.Reset();
+		int progress = ( ClientData.m_ComPlayerData != null ) ? ClientData.m_ComPlayerData.tutorial_flags : 0;
+		if ( ClientData.IsNewTutoGachaEnd() && ( progress & ( 1 << 13 ) ) == 0 ) {
+			m_Mode = 200;
+		} else if ( ClientData.GetClearQuest( 80000 ) && ( progress & ( 1 << 12 ) ) == 0 ) {
+			m_Mode = 100;
+		}
+	}
+
+//============================================================
+	/// <summary>
 	/// キャッシュ破棄処理
 	/// </summary>
 	private void Destroy()
