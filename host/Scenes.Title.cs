@@ -1,12 +1,14 @@
 // The TITLE scene: the tutorial for a new user (Installer) with its dialogs, the four starter
-// characters to choose from, the party panels, the name input and the guide's talks. The scene
-// manager is there too; Installer has it load the resident objects.
+// characters to choose from, the party panels, the name input, the guide's talks and the title's
+// illustrations (TitleIllustManager). The scene manager is there too; Installer has it load the
+// resident objects.
 using UnityEngine;
 
 static partial class Scenes
 {
 	const int StarterCount = 4;	// GlobalDefines.MainUnitNumber, FIRST_UNIT_ANIM
 	const int StarterPartySize = 3;	// ClientData.FirstPlayerUnit.ids
+	const float IllustLoopLength = 3f;	// seconds of the title illustrations' loop
 
 	static void BuildTitle()
 	{
@@ -68,11 +70,26 @@ static partial class Scenes
 		// Backgrounds, logo, labels, the navigator characters shown with the dialogs.
 		SceneKit.Fill( inst );
 
+		// The title's illustrations: the loop's animation, and two illustrations, each in a holder
+		// the manager moves in depth.
+		TitleIllustManager illust = SceneKit.Add<TitleIllustManager>( root, "TitleIllust" );
+		SceneKit.Set( illust, "m_ManageAnim", Looped( illust.gameObject, "title_loop", IllustLoopLength ) );
+		SceneKit.Set( illust, "m_Anim1", Looped( SceneKit.Child( SceneKit.Child( illust.gameObject, "Illust1" ), "Anim" ), "title_illust1", AnimLength ) );
+		SceneKit.Set( illust, "m_Anim2", Looped( SceneKit.Child( SceneKit.Child( illust.gameObject, "Illust2" ), "Anim" ), "title_illust2", AnimLength ) );
+
 		// Shown only when the flow comes to them.
 		select.SetActive( false );
 		nameRoot.SetActive( false );
 		SceneKit.Get<Dialog>( inst, "m_NameInputMsg" ).gameObject.SetActive( false );
 
 		root.SetActive( true );
+	}
+
+	/// <summary>An Animation whose one clip is the one it plays by default.</summary>
+	static Animation Looped( GameObject go, string clip, float length )
+	{
+		Animation anim = SceneKit.Anim( go, length, clip );
+		anim.clip = anim.GetClip( clip );
+		return anim;
 	}
 }

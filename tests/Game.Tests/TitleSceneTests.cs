@@ -136,4 +136,17 @@ public class TitleSceneTests : SceneTest
 		Assert.Equal(GameText.Get("INST_GOOD_LUCK"), BackToTitleThenMenu(200));
 		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 13));
 	}
+
+	[Fact]
+	public void TheTitleIllustrationsLoop()
+	{
+		Enter("TITLE");
+		Animation loop = (Animation)typeof(TitleIllustManager).GetField("m_ManageAnim", All).GetValue(UnityEngine.Object.FindObjectOfType<TitleIllustManager>());
+		Frames(1);
+		Assert.True(loop.isPlaying);
+		float end = Time.time + loop.clip.length;
+		Until(() => Time.time > end);
+		Frames(1);
+		Assert.True(loop.isPlaying);
+	}
 }
