@@ -60,6 +60,13 @@ static partial class Scenes
 			menu.m_MenuCtrls[i] = screen;
 		}
 
+		// The Etc menu's tree item: a button whose name the menu reads.
+		MMEtcMenu etc = (MMEtcMenu)Array.Find( menu.m_MenuCtrls, c => c is MMEtcMenu );
+		UIButtonMessage tree = SceneKit.Add<UIButtonMessage>( etc.gameObject, "Button_tree" );
+		tree.gameObject.AddComponent<BoxCollider>();
+		tree.target = etc.gameObject;
+		tree.functionName = "PushButton";
+
 		// The header, the party panel (its touches turned off while the frame handles a press) and
 		// the story talks.
 		SceneKit.Fill( SceneKit.Add<MMHeaderController>( ui, "MMHeaderController" ) );

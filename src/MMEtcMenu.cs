@@ -2,9 +2,10 @@ using UnityEngine;
 
 /// <summary>
 /// The "etc" top menu: presents, the unit library, news, options, support, help, data transfer,
-/// name change and the way back to the title. A pressed button goes to the screen whose keyword
-/// its name holds; "title" asks whether to return to the title and, on yes, fades out and loads
-/// it. IsReturnTitle is true from that question until the title scene replaces the menu.
+/// name change, the Yorishiro tree and the way back to the title. A pressed button goes to the
+/// screen whose keyword its name holds; "tree" fades out and loads the tree scene, come to from the
+/// main menu; "title" asks whether to return to the title and, on yes, fades out and loads it.
+/// IsReturnTitle is true from that question until the title scene replaces the menu.
 /// </summary>
 public class MMEtcMenu : UIMenuCtrl
 {
@@ -14,6 +15,7 @@ public class MMEtcMenu : UIMenuCtrl
 	private const int MODE_TITLE_ASK	= 200;
 	private const int MODE_TITLE_FADE	= 201;
 	private const int MODE_TITLE_LOAD	= 202;
+	private const int MODE_TREE_FADE	= 300;
 
 	// Button name keywords and the screens they lead to; the first keyword found wins.
 	private static readonly string[] BUTTON_KEYS =
@@ -94,6 +96,12 @@ public class MMEtcMenu : UIMenuCtrl
 					m_Dialog = Dialog.Open2B( "DLG_RETURN_TITLE", "BTN_HAI", "BTN_IIE" );
 					m_Mode = MODE_TITLE_ASK;
 				}
+				else if( hit.Contains( "tree" ) )
+				{
+					SceneYorishiroTree.SetLoginType( SceneYorishiroTree.eLoginType.MAIN_MENU );
+					Singleton<ResidentManager>.Instance.FadeOut( 0.5f, Dialog.eLoadingType.NORMAL );
+					m_Mode = MODE_TREE_FADE;
+				}
 				else
 				{
 					for( int i = 0; i < BUTTON_KEYS.Length; i++ )
@@ -138,8 +146,17 @@ public class MMEtcMenu : UIMenuCtrl
 			}
 			break;
 
+		case MODE_TREE_FADE:
+			if( Singleton<ResidentManager>.Instance.isEffectEnd )
+			{
+				// The tree scene fades itself in.
+				ApplicationRTD.SceneManager.ChangeScene( GlobalDefines.SCENE_INDEX.YorishiroTree, false );
+				m_Mode = MODE_TITLE_LOAD;
+			}
+			break;
+
 		case MODE_TITLE_LOAD:
-			// Stays until the title scene replaces this one.
+			// Stays until the next scene replaces this one.
 			break;
 		}
 	}
