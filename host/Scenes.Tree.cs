@@ -1,17 +1,20 @@
 // The "YorishiroTree" scene: SceneYorishiroTree with its UI, tree and chibi managers, the star box,
 // the places the chibi lords stand on (children of the chibi position root), and the field that
-// turns the sky. The chibi and fruit prefabs are left to the managers, which make plain ones.
+// turns the sky, the tree's models, and the camera back from the tree. The chibi and fruit prefabs
+// are left to the managers, which make plain ones.
 using UnityEngine;
 
 static partial class Scenes
 {
 	const int ChibiPlaces = 8;
 	const float ChibiPlaceRadius = 3f;
+	const int TreeModels = 5;		// one per level of the stand-in's SPIRITS_TREE rows
+	static readonly Vector3 TreeCameraPlace = new Vector3( 0f, 2f, -12f );	// back from the tree, looking at it
 
 	static void BuildTree()
 	{
 		GameObject root = SceneKit.Root( "YorishiroTree" );
-		SceneKit.MainCamera( root );
+		SceneKit.MainCamera( root ).transform.position = TreeCameraPlace;
 
 		SceneYorishiroTree scene = SceneKit.Add<SceneYorishiroTree>( root, "SceneYorishiroTree" );
 
@@ -27,6 +30,10 @@ static partial class Scenes
 
 		// Star box, skies, camera animation, touch effect, and the UI, tree and chibi managers.
 		SceneKit.Fill( scene );
+
+		// The tree's blank models, one per level, which TreeManager swaps on a level-up.
+		TreeManager tree = SceneKit.Get<TreeManager>( scene, "m_TreeManager" );
+		SceneKit.Set( tree, "m_TreeModels", SceneKit.Objects( tree.gameObject, "TreeModel", TreeModels ) );
 
 		YTFieldManager field = SceneKit.Add<YTFieldManager>( root, "YTFieldManager" );
 		SceneKit.Fill( field );

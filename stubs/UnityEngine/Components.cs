@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's built-in components: Renderer, MeshRenderer, SkinnedMeshRenderer,
-// MeshFilter, Collider, BoxCollider, Camera, AudioSource and ParticleSystem, and
-// UnityEngine.Rendering.ShadowCastingMode. Nothing is drawn, heard or simulated: renderers keep their
+// MeshFilter, Collider, BoxCollider (with their world bounds), Camera, AudioSource and ParticleSystem,
+// and UnityEngine.Rendering.ShadowCastingMode. Nothing is drawn, heard or simulated: renderers keep their
 // materials (one blank material to start with), the camera's projection maths is computed for real
 // on the fixed Screen size, and sounds and particle systems count as playing from Play until Stop or
 // until their length has passed in Time.time (looping ones until Stop).
@@ -156,6 +156,9 @@ namespace UnityEngine
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
 		public bool isTrigger { get; set; }
+
+		/// <summary>The world-space box round the collider: a point at its transform here.</summary>
+		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 
 	public class BoxCollider : Collider
@@ -163,6 +166,22 @@ namespace UnityEngine
 		public Vector3 center { get; set; } = Vector3.zero;
 
 		public Vector3 size { get; set; } = Vector3.one;
+
+		/// <summary>The world-space box round the box's eight corners as its transform places them.</summary>
+		public override Bounds bounds
+		{
+			get
+			{
+				Vector3 half = size * 0.5f;
+				Bounds b = new Bounds(transform.TransformPoint(center - half), Vector3.zero);
+				for (int i = 1; i < 8; i++)
+				{
+					Vector3 corner = new Vector3((i & 1) != 0 ? half.x : -half.x, (i & 2) != 0 ? half.y : -half.y, (i & 4) != 0 ? half.z : -half.z);
+					b.Encapsulate(transform.TransformPoint(center + corner));
+				}
+				return b;
+			}
+		}
 	}
 
 	/// <summary>

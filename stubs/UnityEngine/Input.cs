@@ -2,7 +2,7 @@
 // Physics.Raycast and RaycastHit. There is no device: nothing is pressed or touched unless a test
 // says so through Input's public Set... methods. Held keys, held mouse buttons, touches and the mouse
 // position stay until changed; a key or button "down" or "up" holds for one frame only: the frame
-// running when it was set, or else the next frame Engine.Step runs. Raycasts hit nothing. The
+// running when it was set, or else the next frame Engine.Step runs. Raycasts hit colliders' bounds. The
 // location service is never enabled by the user and stays Stopped.
 using System;
 using System.Collections.Generic;
@@ -208,39 +208,43 @@ namespace UnityEngine
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
-	/// <summary>Raycasts hit nothing: false, with the hit left empty.</summary>
+	/// <summary>
+	/// Raycasts hit the bounds of the enabled colliders of active objects on the mask's layers: the
+	/// nearest within the distance, its point where the ray enters the bounds.
+	/// </summary>
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
 
-		public static bool Raycast(Ray ray) { return false; }
+		public static bool Raycast(Ray ray) { return Raycast(ray, Mathf.Infinity); }
 
-		public static bool Raycast(Ray ray, float maxDistance) { return false; }
+		public static bool Raycast(Ray ray, float maxDistance) { return Raycast(ray, maxDistance, DefaultRaycastLayers); }
 
-		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { return false; }
+		public static bool Raycast(Ray ray, float maxDistance, int layerMask) { RaycastHit hit; return Raycast(ray, out hit, maxDistance, layerMask); }
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity); }
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+		{
+			hitInfo = new RaycastHit();
+			bool hit = false;
+			foreach (Collider c in Object.FindObjectsOfType<Collider>())
+			{
+				float distance;
+				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0 || !c.bounds.IntersectRay(ray, out distance)) continue;
+				if (distance > maxDistance || (hit && distance >= hitInfo.distance)) continue;
+				hitInfo = new RaycastHit { collider = c, distance = distance, point = ray.GetPoint(distance), normal = -ray.direction };
+				hit = true;
+			}
+			return hit;
+		}
 
-		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction) { return Raycast(new Ray(origin, direction)); }
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance) { return Raycast(new Ray(origin, direction), maxDistance); }
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return false; }
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
-
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-
-		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
-
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask) { return new RaycastHit[0]; }
+		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask) { return Raycast(new Ray(origin, direction), maxDistance, layerMask); }
 	}
 }

@@ -35,11 +35,61 @@ public class TreeSceneTests : SceneTest
 
 	static YorishiroTreeUIManager UI { get { return Object.FindObjectOfType<YorishiroTreeUIManager>(); } }
 
+	/// <summary>A touch where the camera shows the object.</summary>
+	static void Touch(Component c)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(c.transform.position);
+		Input.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(screen.x, screen.y) });
+		Frames(1);
+		Input.SetTouches();
+	}
+
+	/// <summary>Presses a button (1 to 4) of the open dialog once it waits for one.</summary>
+	static void Press(int button)
+	{
+		Dialog open = null;
+		Until(() => (open = Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
+		open.SendMessage("OnButton" + button);
+		Until(() => open == null || open.dmode == Dialog.Mode.Deactive);
+	}
+
+	public override void Dispose()
+	{
+		Input.ResetInput();
+		base.Dispose();
+	}
+
 	[Fact]
 	public void TheEtcMenusTreeItemLoadsTheTreeWhoseWayBackIsTheMenu()
 	{
 		ToTree();
 		UI.OnTouch_UIButtonToRTD();
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
+	}
+
+	[Fact]
+	public void ATouchPicksTheFruitTouchedAndTheTreeShowsItsLevelsModel()
+	{
+		ToTree();
+		StarFruit[] fruits = Object.FindObjectsOfType<StarFruit>();
+		Assert.True(fruits.Length > 1);
+		Touch(fruits[1]);
+		Assert.True(fruits[1].IsHarvest());
+		Assert.False(fruits[0].IsHarvest());
+		Transform tree = Object.FindObjectOfType<TreeManager>().transform;
+		Assert.Equal(new[] { true, false, false, false, false }, Array.ConvertAll(new[] { 0, 1, 2, 3, 4 }, i => tree.Find("TreeModel" + i).gameObject.activeSelf));
+	}
+
+	[Fact]
+	public void ATouchOnASpiritOpensItsStatus()
+	{
+		ToTree();
+		UI.OnTouch_UIButtonAddChibishiro();
+		Press(3);
+		Press(1);
+		Until(() => State(Tree) == "UPDATE" && ComManager.IsEnd() && !Dialog.IsOpenDialog() && !UI.IsUIAction());
+		Touch(Object.FindObjectOfType<ChibiAI>());
+		Until(() => typeof(YorishiroTreeUIManager).GetField("m_DialogType", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(UI).ToString() == "STATUS");
+		Press(4);
 	}
 }
