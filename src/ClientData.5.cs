@@ -983,8 +983,7 @@ public partial class ClientData
 	public static bool LoadKeptMaster(MasterDataRTD.MASTERDB kind, string keptPath)
 	{
 		string hash;
-		byte[] kept = System.IO.File.Exists(keptPath) ? System.IO.File.ReadAllBytes(keptPath) : new byte[0];
-		return ReadMasterOfKind(kind, null, null, kept, out hash);
+		return ReadMasterOfKind(kind, null, null, keptPath, out hash);
 	}
 
 	/// <summary>
@@ -996,10 +995,18 @@ public partial class ClientData
 	{
 		foreach (MASTERDB kind in DownLoadMasterDB.m_masters)
 		{
-			SaveDataManager.GetMasterHash(kind);
 			TextAsset shipped = Resources.Load("DataBaseBin/" + kind + "_Msg", typeof(TextAsset)) as TextAsset;
-			string hash;
-			ReadMasterOfKind(kind, null, null, shipped != null ? shipped.bytes : new byte[0], out hash);
+			if (shipped == null || shipped.bytes.Length == 0)
+			{
+				continue;
+			}
+			// A master kept on this machine is read back first.
+			SaveDataManager.GetMasterHash(kind);
+			if (!IsLoadedMasterDB(kind))
+			{
+				string hash;
+				ReadMasterOfKind(kind, null, shipped.bytes, null, out hash);
+			}
 		}
 	}
 
@@ -1007,7 +1014,7 @@ public partial class ClientData
 	/// Reads a master answer into the list of its kind (see ReadMaster). False when it cannot be
 	/// read or the kind has no master list.
 	/// </summary>
-	private static bool ReadMasterOfKind(MasterDataRTD.MASTERDB kind, string result, byte[] resultBytes, byte[] kept, out string hash)
+	private static bool ReadMasterOfKind(MasterDataRTD.MASTERDB kind, string result, byte[] resultBytes, string keptPath, out string hash)
 	{
 		hash = null;
 		bool ok;
@@ -1015,55 +1022,55 @@ public partial class ClientData
 		{
 			switch (kind)
 			{
-			case MASTERDB.USER_RANK_MASTER:					ok = ReadMaster(kind, result, resultBytes, kept, ref m_UserRankMaster, out hash); break;
-			case MASTERDB.UNIT_MASTER:						ok = ReadMaster(kind, result, resultBytes, kept, ref m_UnitMaster, out hash); break;
-			case MASTERDB.PARTY_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_PartySkillMaster, out hash); break;
-			case MASTERDB.PARTY_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_PartySkillRankMaster, out hash); break;
-			case MASTERDB.ACTIVE_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_ActiveSkillMaster, out hash); break;
-			case MASTERDB.ACTIVE_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_ActiveSkillRankMaster, out hash); break;
+			case MASTERDB.USER_RANK_MASTER:					ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_UserRankMaster, out hash); break;
+			case MASTERDB.UNIT_MASTER:						ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_UnitMaster, out hash); break;
+			case MASTERDB.PARTY_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_PartySkillMaster, out hash); break;
+			case MASTERDB.PARTY_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_PartySkillRankMaster, out hash); break;
+			case MASTERDB.ACTIVE_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_ActiveSkillMaster, out hash); break;
+			case MASTERDB.ACTIVE_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_ActiveSkillRankMaster, out hash); break;
 			case MASTERDB.ENEMY_UNIT_MASTER:
 				MasterDataRTD.EnemyUnitMaster[] enemyMaster = m_EnemyUnitMaster;
-				ok = ReadMaster(kind, result, resultBytes, kept, ref m_EnemyUnitMaster, out hash);
+				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_EnemyUnitMaster, out hash);
 				// 敵データは新しいマスターから作り直す
 				if (m_EnemyUnitMaster != enemyMaster)
 				{
 					m_Enemies = null;
 				}
 				break;
-			case MASTERDB.QUEST_MASTER:						ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestMaster, out hash); break;
-			case MASTERDB.GACHA_ITEM_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_GachaItemMaster, out hash); break;
+			case MASTERDB.QUEST_MASTER:						ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestMaster, out hash); break;
+			case MASTERDB.GACHA_ITEM_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_GachaItemMaster, out hash); break;
 			case MASTERDB.SHOP_PRODUCT_MASTER:
-			case MASTERDB.SHOP_PRODUCT_MASTER_ANDROID:		ok = ReadMaster(kind, result, resultBytes, kept, ref m_ShopProductMaster, out hash); break;
-			case MASTERDB.LOGIN_BONUS_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_MonthlyLoginBonusMaster, out hash); break;
-			case MASTERDB.SEQUENCE_LOGIN_BONUS_MASTER:		ok = ReadMaster(kind, result, resultBytes, kept, ref m_SequenceLoginBonusMaster, out hash); break;
-			case MASTERDB.GLOBAL_PARAM_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_GlobalParamsMaster, out hash); break;
-			case MASTERDB.QUEST_CHALLENGE_MASTER:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestChallengeMaster, out hash); break;
-			case MASTERDB.QUEST_CHALLENGE_REWARD_MASTER:	ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestChallengeRewardMaster, out hash); break;
-			case MASTERDB.SP_EVENT_MASTER:					ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpEventMaster, out hash); break;
-			case MASTERDB.PANEL_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_PanelSkillMaster, out hash); break;
-			case MASTERDB.PANEL_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_PanelSkillRankMaster, out hash); break;
-			case MASTERDB.ACCESSORY_MASTER:					ok = ReadMaster(kind, result, resultBytes, kept, ref m_AccessoryMaster, out hash); break;
-			case MASTERDB.LIMIT_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_LimitSkillMaster, out hash); break;
-			case MASTERDB.LIMIT_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_LimitSkillRankMaster, out hash); break;
-			case MASTERDB.TALK_DIALOG_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_TalkDialogHeaderMaster, out hash); break;
-			case MASTERDB.QUEST_AREA_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestAreaMaster, out hash); break;
-			case MASTERDB.QUEST_FIELD_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestFieldMaster, out hash); break;
-			case MASTERDB.QUEST_WORLD_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestWorldMaster, out hash); break;
-			case MASTERDB.MAP_EVENT_MASTER:					ok = ReadMaster(kind, result, resultBytes, kept, ref m_MapEventMaster, out hash); break;
-			case MASTERDB.MAIN_ASSET_BUNDLE_MASTER:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_MainAssetBundleMaster, out hash); break;
-			case MASTERDB.QUEST_ASSET_BUNDLE_MASTER:		ok = ReadMaster(kind, result, resultBytes, kept, ref m_QuestAssetBundleMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE:						ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsTreeMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_NUTS:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsNutsMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_NUTS_POS:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsNutsPositionMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_ADD:					ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsAddMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_COLLECTION:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsCollectionMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_ACTION:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsActionMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_CHIBI_POS:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsPositionMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_PARAM:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsParamMaster, out hash); break;
-			case MASTERDB.SPIRITS_TREE_NUTS_QUEUE:			ok = ReadMaster(kind, result, resultBytes, kept, ref m_SpiritsNutsQueueMaster, out hash); break;
-			case MASTERDB.MULTI_QUEST_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_MultiQuestMaster, out hash); break;
-			case MASTERDB.MULTI_CONTRIBUTION_MASTER:		ok = ReadMaster(kind, result, resultBytes, kept, ref m_MultiContributionMaster, out hash); break;
-			case MASTERDB.MULTI_REWARD_MASTER:				ok = ReadMaster(kind, result, resultBytes, kept, ref m_MultiRewardMaster, out hash); break;
+			case MASTERDB.SHOP_PRODUCT_MASTER_ANDROID:		ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_ShopProductMaster, out hash); break;
+			case MASTERDB.LOGIN_BONUS_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_MonthlyLoginBonusMaster, out hash); break;
+			case MASTERDB.SEQUENCE_LOGIN_BONUS_MASTER:		ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SequenceLoginBonusMaster, out hash); break;
+			case MASTERDB.GLOBAL_PARAM_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_GlobalParamsMaster, out hash); break;
+			case MASTERDB.QUEST_CHALLENGE_MASTER:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestChallengeMaster, out hash); break;
+			case MASTERDB.QUEST_CHALLENGE_REWARD_MASTER:	ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestChallengeRewardMaster, out hash); break;
+			case MASTERDB.SP_EVENT_MASTER:					ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpEventMaster, out hash); break;
+			case MASTERDB.PANEL_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_PanelSkillMaster, out hash); break;
+			case MASTERDB.PANEL_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_PanelSkillRankMaster, out hash); break;
+			case MASTERDB.ACCESSORY_MASTER:					ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_AccessoryMaster, out hash); break;
+			case MASTERDB.LIMIT_SKILL_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_LimitSkillMaster, out hash); break;
+			case MASTERDB.LIMIT_SKILL_RANK_MASTER:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_LimitSkillRankMaster, out hash); break;
+			case MASTERDB.TALK_DIALOG_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_TalkDialogHeaderMaster, out hash); break;
+			case MASTERDB.QUEST_AREA_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestAreaMaster, out hash); break;
+			case MASTERDB.QUEST_FIELD_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestFieldMaster, out hash); break;
+			case MASTERDB.QUEST_WORLD_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestWorldMaster, out hash); break;
+			case MASTERDB.MAP_EVENT_MASTER:					ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_MapEventMaster, out hash); break;
+			case MASTERDB.MAIN_ASSET_BUNDLE_MASTER:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_MainAssetBundleMaster, out hash); break;
+			case MASTERDB.QUEST_ASSET_BUNDLE_MASTER:		ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_QuestAssetBundleMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE:						ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsTreeMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_NUTS:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsNutsMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_NUTS_POS:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsNutsPositionMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_ADD:					ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsAddMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_COLLECTION:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsCollectionMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_ACTION:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsActionMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_CHIBI_POS:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsPositionMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_PARAM:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsParamMaster, out hash); break;
+			case MASTERDB.SPIRITS_TREE_NUTS_QUEUE:			ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_SpiritsNutsQueueMaster, out hash); break;
+			case MASTERDB.MULTI_QUEST_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_MultiQuestMaster, out hash); break;
+			case MASTERDB.MULTI_CONTRIBUTION_MASTER:		ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_MultiContributionMaster, out hash); break;
+			case MASTERDB.MULTI_REWARD_MASTER:				ok = ReadMaster(kind, result, resultBytes, keptPath, ref m_MultiRewardMaster, out hash); break;
 			default:
 				Debug.LogError(">SaveMasterData: no master list : " + kind);
 				return false;
@@ -1079,23 +1086,23 @@ public partial class ClientData
 
 	/// <summary>
 	/// Reads one master answer: the entry of the kind (else the first one) replaces the list when
-	/// it changed; its hash is given back either way. With kept the answer is a kept copy (none
-	/// when empty), read only while the list is empty.
+	/// it changed; its hash is given back either way. With keptPath the answer is the file kept
+	/// there, read only while the list is empty.
 	/// </summary>
-	private static bool ReadMaster<T>(MasterDataRTD.MASTERDB kind, string result, byte[] resultBytes, byte[] kept, ref T[] master, out string hash)
+	private static bool ReadMaster<T>(MasterDataRTD.MASTERDB kind, string result, byte[] resultBytes, string keptPath, ref T[] master, out string hash)
 	{
 		hash = null;
-		if (kept != null)
+		if (keptPath != null)
 		{
 			if (master != null)
 			{
 				return true;
 			}
-			if (kept.Length == 0)
+			if (!System.IO.File.Exists(keptPath))
 			{
 				return false;
 			}
-			resultBytes = kept;
+			resultBytes = System.IO.File.ReadAllBytes(keptPath);
 			result = System.Text.Encoding.UTF8.GetString(resultBytes);
 		}
 		ResponseGetMaster<T> response;
