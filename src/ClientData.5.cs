@@ -484,7 +484,7 @@ public partial class ClientData
 
 	/// <summary>
 	/// Selects a tutorial quest. A party not set yet (no unit in the active party) is seated from
-	/// the owned units first.
+	/// the owned units first; a new user, who holds none yet, gets the party of the starter chosen.
 	/// </summary>
 	public static void LD_SetupTutorialQuest(int quest_id)
 	{
@@ -510,7 +510,29 @@ public partial class ClientData
 		}
 		if (emptyParty)
 		{
+			if (m_PlayerUnits == null || m_PlayerUnits.Count == 0)
+			{
+				SetFirstPlayerUnits();
+			}
 			CreateDummyPartyInfo();
+		}
+	}
+
+	/// <summary>
+	/// The units of the starter chosen in the tutorial (its index kept as FIRST_UNIT_ID, its party
+	/// in firstPlayerUnit) as the player's, at instance ids and party places 1 to 3.
+	/// </summary>
+	private static void SetFirstPlayerUnits()
+	{
+		FirstPlayerUnit first = firstPlayerUnit[MySharedPreferencesCall.getInt("FIRST_UNIT_ID")];
+		m_PlayerUnits = new List<MasterDataRTD.UnitData>();
+		for (int i = 0; i < first.ids.Length; i++)
+		{
+			MasterDataRTD.UnitData unit = new MasterDataRTD.UnitData();
+			unit.SetLevelData(first.ids[i], first.levels[i]);
+			unit.instance_id = (ulong)(i + 1);
+			unit.member_id = i + 1;
+			m_PlayerUnits.Add(unit);
 		}
 	}
 
@@ -962,6 +984,30 @@ public partial class ClientData
 	{
 		string hash;
 		return ReadMasterOfKind(kind, null, null, keptPath, out hash);
+	}
+
+	/// <summary>
+	/// Fills each master still empty after those kept on this machine from the one the app ships
+	/// (Resources/DataBaseBin/&lt;kind&gt;_Msg, as DownLoadMasterDB writes them), so the title and the
+	/// first tutorial quest have masters before any download.
+	/// </summary>
+	public static void LoadShippedMasters()
+	{
+		foreach (MASTERDB kind in DownLoadMasterDB.m_masters)
+		{
+			TextAsset shipped = Resources.Load("DataBaseBin/" + kind + "_Msg", typeof(TextAsset)) as TextAsset;
+			if (shipped == null || shipped.bytes.Length == 0)
+			{
+				continue;
+			}
+			// A master kept on this machine is read back first.
+			SaveDataManager.GetMasterHash(kind);
+			if (!IsLoadedMasterDB(kind))
+			{
+				string hash;
+				ReadMasterOfKind(kind, null, shipped.bytes, null, out hash);
+			}
+		}
 	}
 
 	/// <summary>

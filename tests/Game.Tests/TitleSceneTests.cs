@@ -1,0 +1,152 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A new user's tutorial from the TITLE scene as the start loads it: the taps on its dialogs, a
+/// starter picked, a name given.
+/// </summary>
+public class TitleSceneTests : SceneTest
+{
+	const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+	// A new app: no masters, player or units yet (set before the resident objects are made).
+	readonly bool m_NewApp = NewApp();
+
+	static bool NewApp()
+	{
+		ClientData.ClearMasterData();
+		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
+		ClientData.m_PlayerUnits = null;
+		ClientData.m_PartyInfo = null;
+		return true;
+	}
+
+	static Installer Inst { get { return UnityEngine.Object.FindObjectOfType<Installer>(); } }
+	static int Mode { get { return (int)typeof(UIBase).GetField("m_Mode", All).GetValue(Inst); } }
+	static T Field<T>(string name) { return (T)typeof(Installer).GetField(name, All).GetValue(Inst); }
+
+	/// <summary>Waits for a dialog that takes a press and presses its first button; gives its message.</summary>
+	static string Ok()
+	{
+		Dialog open = null;
+		Until(() => (open = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
+		string text = open.Messages[0].text;
+		open.OnButton1();
+		return text;
+	}
+
+	/// <summary>The title's first taps: past the welcome, a starter picked, up to its party's review.</summary>
+	static void PickStarter(int starter)
+	{
+		Enter("TITLE");
+		Ok();
+		Until(() => Mode == 2 && Field<Dialog>("m_SelectDialog").dmode == Dialog.Mode.Stay);
+		Inst.SendMessage("TouchChara_" + starter);
+		Ok();
+		Until(() => Field<Dialog>("m_PartyDialog").dmode == Dialog.Mode.Stay);
+	}
+
+	[Fact]
+	public void ReviewShowsTheChosenStarterFromTheShippedMasters()
+	{
+		PickStarter(1);
+		UnitPanel panel = Field<UnitPanel[]>("m_UnitPanels")[0];
+		Assert.Equal(ClientData.firstPlayerUnit[1].ids[0], panel.unit.master.id);
+		Assert.Equal("I" + ClientData.firstPlayerUnit[1].ids[0], panel.icon.spriteName);
+	}
+
+	/// <summary>The party seen, then the name asked for, entered and confirmed.</summary>
+	static string GiveName(string name)
+	{
+		Ok();
+		Ok();
+		Until(() => Field<Dialog>("m_NameInputDialog").dmode == Dialog.Mode.Stay);
+		Field<UILabel>("m_NameInputField").text = name;
+		Ok();
+		return Ok();
+	}
+
+	[Fact]
+	public void SignUpGrantsTheStarterSeenAndTheFirstQuestTakesItsParty()
+	{
+		PickStarter(2);
+		GiveName("Newbie");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(80000, ClientData.m_SelectedQuest.id);
+		Assert.Equal(ClientData.firstPlayerUnit[2].ids, Array.ConvertAll(ClientData.m_BattleParty, c => c == null ? 0 : c.m_UnitMaster.id)[0..3]);
+
+		ComManager.Instance.StartCoroutine(ComManager.Instance.GetUnits());
+		Until(() => ComManager.IsEnd() && ClientData.m_PlayerUnits.Count == 1);
+		Assert.Equal(GlobalDefines.MainUnitNumber[2], ClientData.m_PlayerUnits[0].unit_id);
+		Assert.Equal(ClientData.firstPlayerUnit[2].ids[0], GlobalDefines.MainUnitNumber[2]);
+	}
+
+	[Fact]
+	public void AnEmptyNameIsAskedForAgainAndSignsNobodyUp()
+	{
+		PickStarter(0);
+		Assert.Equal(GameText.Get("INST_NAME_ERROR"), GiveName(""));
+		Assert.Equal(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);
+		Until(() => Field<Dialog>("m_NameInputDialog").dmode == Dialog.Mode.Stay);
+		Field<UILabel>("m_NameInputField").text = "Second";
+		Ok();
+		Ok();
+		Until(() => ClientData.m_ComPlayerData.user_name == "Second");
+	}
+
+	/// <summary>A new user's taps up to the first tutorial quest's battle.</summary>
+	static void ToFirstQuest()
+	{
+		PickStarter(3);
+		GiveName("Newbie");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+	}
+
+	/// <summary>The title loaded again, as the battle's end loads it; its first message is answered and the menu loads.</summary>
+	static string BackToTitleThenMenu(int mode)
+	{
+		ApplicationRTD.SceneManager.ChangeScene(GlobalDefines.SCENE_INDEX.TITLE);
+		Until(() => Application.loadedLevelName == "TITLE" && Inst != null);
+		Frames(1);
+		Assert.Equal(mode, Mode);
+		string text = Ok();
+		Until(() => Application.loadedLevelName == "MAIN_MENU");
+		return text;
+	}
+
+	[Fact]
+	public void TheFirstQuestClearedTheTitleSaysSoAndGoesToTheMenu()
+	{
+		ToFirstQuest();
+		// The clear as the quest's end records it in the player's clear flags (quest 80000: flag 0).
+		ClientData.m_ComPlayerData.quest_clear_flags[0] |= 1;
+		Assert.Equal(GameText.Get("INST_BATTLE_RESULT"), BackToTitleThenMenu(100));
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 12));
+	}
+
+	[Fact]
+	public void TheTutorialGachaDrawnTheTitleSaysGoodLuckAndGoesToTheMenu()
+	{
+		ToFirstQuest();
+		ClientData.m_ComPlayerData.quest_clear_flags[0] |= 1;
+		BackToTitleThenMenu(100);
+		ClientData.SetNewTutoCompFlag(GlobalDefines.E_TUTO_NEW_500.RARE_GACHA);
+		Assert.Equal(GameText.Get("INST_GOOD_LUCK"), BackToTitleThenMenu(200));
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 13));
+	}
+
+	[Fact]
+	public void TheTitleIllustrationsLoop()
+	{
+		Enter("TITLE");
+		Animation loop = (Animation)typeof(TitleIllustManager).GetField("m_ManageAnim", All).GetValue(UnityEngine.Object.FindObjectOfType<TitleIllustManager>());
+		Frames(1);
+		Assert.True(loop.isPlaying);
+		float end = Time.time + loop.clip.length;
+		Until(() => Time.time > end);
+		Frames(1);
+		Assert.True(loop.isPlaying);
+	}
+}
