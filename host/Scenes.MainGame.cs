@@ -114,10 +114,7 @@ static partial class Scenes
 		shop.SetActive( false );
 		shop.AddComponent<BoxCollider>();
 		BattleShopMenu shopMenu = SceneKit.On<BattleShopMenu>( shop );
-		BtnShopProduct row = SceneKit.Add<BtnShopProduct>( shop, "ShopItem" );
-		SceneKit.Fill( row );
-		SceneKit.Child( row.gameObject, "Button" ).AddComponent<UIButtonMessage>();
-		shopMenu.m_OriginalButton = row.transform;
+		shopMenu.m_OriginalButton = ProductRow( SceneKit.Child( shop, "ShopItem" ), shop ).transform;
 		SceneKit.Fill( shopMenu );
 		if( shopMenu.menuTitle.GetComponent<Animation>() == null )
 		{

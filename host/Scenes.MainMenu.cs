@@ -56,9 +56,13 @@ static partial class Scenes
 		for( int i = 0; i < MenuScreens.Length; i++ )
 		{
 			UIMenuCtrl screen = (UIMenuCtrl)SceneKit.Add( screens, MenuScreens[i].Name, MenuScreens[i] );
-			SceneKit.Fill( screen, "m_AnimationObj" );
+			SceneKit.Fill( screen, "m_AnimationObj", "m_ScreenCloud" );
 			menu.m_MenuCtrls[i] = screen;
 		}
+
+		// The quartz shop's product row template, on the object its field holds.
+		MMShopQuartz quartz = (MMShopQuartz)Array.Find( menu.m_MenuCtrls, c => c is MMShopQuartz );
+		ProductRow( quartz.m_OriginalButton.gameObject, quartz.gameObject );
 
 		// The header, the party panel (its touches turned off while the frame handles a press) and
 		// the story talks.
@@ -69,6 +73,14 @@ static partial class Scenes
 		// Labels, sprites, panels, transforms, the maps, cloud and header; the tutorial arrow and
 		// the first icons are made or found at run time.
 		SceneKit.Fill( menu, "m_TutoArrowObj", "m_FirstFieldIconTrans", "m_FirstAreaIconTrans" );
+		// The maps and the multiplayer intro share the menu's one screen cloud.
+		foreach( UIMenuCtrl screen in menu.m_MenuCtrls )
+		{
+			if( screen is MMWorldMap || screen is MMFieldMap || screen is MMMultiIntro )
+			{
+				SceneKit.Set( screen, "m_ScreenCloud", SceneKit.Get<UIScreenCloud>( menu, "m_ScreenCloud" ) );
+			}
+		}
 
 		// Shown by MainMenu.Start; the screens by MainMenu's start-up (Init).
 		foreach( UIMenuCtrl screen in menu.m_MenuCtrls )

@@ -113,6 +113,26 @@ static partial class Scenes
 		return (Dialog)PlacedDialog( parent, name, typeof( Dialog ) );
 	}
 
+	/// <summary>
+	/// A shop's product row template on the object: its labels, backgrounds, normal and sale parts
+	/// and its "Button" child, whose tap sends PushButton to the shop.
+	/// </summary>
+	static BtnShopProduct ProductRow( GameObject row, GameObject shop )
+	{
+		BtnShopProduct product = SceneKit.On<BtnShopProduct>( row );
+		SceneKit.Fill( product );
+		foreach( string part in new[] { "m_Normal_UI", "m_Sale_UI" } )
+		{
+			object setting = SceneKit.Get<object>( product, part );
+			SceneKit.Set( setting, "m_Atlas", SceneKit.Placeholder( row, part + "_Atlas", typeof( UIAtlas ) ) );
+			SceneKit.Set( setting, "m_SpriteStar", SceneKit.Placeholder( row, part + "_Star", typeof( UISprite ) ) );
+		}
+		UIButtonMessage button = SceneKit.Child( row, "Button" ).AddComponent<UIButtonMessage>();
+		button.target = shop;
+		button.functionName = "PushButton";
+		return product;
+	}
+
 	/// <summary>A number shown in digit sprites: the first digit (the others are copied from it) and the pop-in animation.</summary>
 	static Component Counter( GameObject parent, string name, Type type )
 	{

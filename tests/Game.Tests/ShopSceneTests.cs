@@ -1,0 +1,77 @@
+using System;
+using UnityEngine;
+using Xunit;
+using M = UIMainMenu.MENU_MODE;
+
+/// <summary>
+/// The shops played from the start's MAIN_MENU scene against the stand-in server and the unpaying
+/// billing stand-in.
+/// </summary>
+public class ShopSceneTests : SceneTest
+{
+	/// <summary>The main menu entered the start's way, its login bonus and news taken, waiting on the world map.</summary>
+	static MainMenu Menu()
+	{
+		// A new start of the app: the menu's first download is still to come.
+		MainMenu.m_FirstDownload = false;
+		Enter("MAIN_MENU");
+		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
+		Until(() =>
+		{
+			if (bonus.IsOpen() && SceneKit.Get<object>(bonus, "m_eProgress").ToString() == "UPDATE") bonus.ClickOK();
+			MMLogin login = Screen<MMLogin>();
+			if (login != null && login.m_TitleInfo.GetState() == TitleInfo.E_STATE.Open) login.m_TitleInfo.OnClose();
+			return Idle();
+		});
+		return MainMenu.Instance;
+	}
+
+	static T Screen<T>() where T : UIMenuCtrl
+	{
+		return MainMenu.Instance == null ? null : (T)Array.Find(MainMenu.Instance.m_MenuCtrls, c => c is T);
+	}
+
+	static bool Idle()
+	{
+		MainMenu menu = MainMenu.Instance;
+		return menu != null && menu.m_MenuMode == M.WORLD_MAP && menu.IsMenuChangeEnable();
+	}
+
+	static int Mode(UIBase ui) { return SceneKit.Get<int>(ui, "m_Mode"); }
+
+	/// <summary>The quartz shop opened from the menu, waiting for a tap on its product rows.</summary>
+	static MMShopQuartz QuartzShop(MainMenu menu)
+	{
+		menu.ClickQuartz();
+		MMShopQuartz shop = Screen<MMShopQuartz>();
+		Until(() => Waits(shop));
+		return shop;
+	}
+
+	static bool Waits(MMShopQuartz shop) { return shop.menuActive && Mode(shop) == 5700 && !Dialog.IsOpenDialog(); }
+
+	/// <summary>A tap on a product row's button.</summary>
+	static void Tap(ShopQuartz.Quartz row) { row.m_Transform.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick"); }
+
+	[Fact]
+	public void QuartzShopListsTheProductsInRows()
+	{
+		MMShopQuartz shop = QuartzShop(Menu());
+		Assert.Equal(new[] { "1 Quartz", "10 Quartz", "Sale: 30 Quartz" }, shop.m_List.ConvertAll(q => q.m_BtnObj.m_StrName.text));
+		Assert.Equal(new[] { "ShopItem_01", "ShopItem_02", "ShopItem_03" }, shop.m_List.ConvertAll(q => q.m_Transform.name));
+	}
+
+	[Fact]
+	public void AnUnpaidPurchaseGivesNothingAndTheListStays()
+	{
+		MMShopQuartz shop = QuartzShop(Menu());
+		int quartz = ClientData.m_ComPlayerData.total_paid_point;
+		Tap(shop.m_List[1]);
+		Frames(1);
+		Assert.False(Waits(shop));
+		Until(() => Waits(shop));
+		Assert.Contains("The purchase was not paid: quartz_10", Log);
+		Assert.Equal(quartz, ClientData.m_ComPlayerData.total_paid_point);
+		Assert.Equal(3, shop.m_List.Count);
+	}
+}
