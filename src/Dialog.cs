@@ -8,9 +8,9 @@ using UnityEngine;
 /// poll dmode and read button. The states run Deactive -> Open (opening animation) -> Stay
 /// (waiting for a press) -> Close_Wait (closing animation) -> Close -> ClosingFinished -> Wait ->
 /// Deactive. A press, Close or CloseRequest starts the closing, and each state lasts at least one
-/// frame, so a caller that polls once a frame sees every one of them. A closed dialog stays,
-/// hidden and Deactive, so a caller that kept it still reads its state and button; those made by
-/// an Open call go with their scene.
+/// frame, so a caller that polls once a frame sees every one of them. A dialog made by an Open
+/// call is destroyed in the frame after it became Deactive, so a caller that kept it reads it as
+/// gone (== null) from then on, as on the engine; a placed dialog stays, hidden and Deactive.
 /// </summary>
 public class Dialog : MonoBehaviour
 {
@@ -72,6 +72,7 @@ public class Dialog : MonoBehaviour
 	private bool		m_UseWall = true;
 	private bool		m_CloseRequest;
 	private bool		m_Ready;
+	private bool		m_Made;			// made by an Open call
 	private Animation	m_Animation;
 
 	// What each button slot returns. A placed dialog answers Ok and Cancel on its first two.
@@ -107,8 +108,16 @@ public class Dialog : MonoBehaviour
 	void Update()
 	{
 		// A state is never left in the frame it was entered.
-		if( m_Mode == Mode.Deactive || Time.frameCount <= m_ModeFrame )
+		if( Time.frameCount <= m_ModeFrame )
 		{
+			return;
+		}
+		if( m_Mode == Mode.Deactive )
+		{
+			if( m_Made )
+			{
+				Destroy( gameObject );
+			}
 			return;
 		}
 
@@ -162,6 +171,7 @@ public class Dialog : MonoBehaviour
 	{
 		GameObject go = new GameObject( "Dialog" );
 		Dialog dlg = go.AddComponent<Dialog>();
+		dlg.m_Made = true;
 		dlg.SetTexts( type, new string[] { mes1, mes2, mes3 }, new string[] { btn1, btn2, btn3, btn4 } );
 		dlg.m_UseWall = useWall;
 		dlg.OpenInternal();

@@ -39,7 +39,9 @@ public class ShellTests : EngineTest
 		Input.SetMouseButton(0, true);
 		Engine.Step();
 		Input.ResetInput();
-		Assert.Equal(2, Object.FindObjectsOfType<Dialog>().Length);
+		// The closed one is gone; a new one is open.
+		Assert.True(dlg == null);
+		Assert.Single(Object.FindObjectsOfType<Dialog>());
 	}
 
 	[Fact]

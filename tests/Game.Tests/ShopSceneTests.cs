@@ -53,6 +53,21 @@ public class ShopSceneTests : SceneTest
 	/// <summary>A tap on a product row's button.</summary>
 	static void Tap(ShopQuartz.Quartz row) { row.m_Transform.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick"); }
 
+	/// <summary>The dialog that waits for a press.</summary>
+	static Dialog Shown()
+	{
+		Dialog found = null;
+		Until(() => (found = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.GetComponentInChildren<UIButtonMessage>() != null)) != null);
+		return found;
+	}
+
+	/// <summary>Presses the dialog's first button; gives its message.</summary>
+	static string Answer(Dialog dlg)
+	{
+		dlg.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+		return dlg.Messages[0].text;
+	}
+
 	[Fact]
 	public void QuartzShopListsTheProductsInRows()
 	{
@@ -73,5 +88,22 @@ public class ShopSceneTests : SceneTest
 		Assert.Contains("The purchase was not paid: quartz_10", Log);
 		Assert.Equal(quartz, ClientData.m_ComPlayerData.total_paid_point);
 		Assert.Equal(3, shop.m_List.Count);
+	}
+
+	[Fact]
+	public void StoppedPurchasesShowTheirMessage()
+	{
+		MainMenu menu = Menu();
+		// A purchase left the shop's last dialog closed, then the player comes back.
+		MMShopQuartz shop = QuartzShop(menu);
+		Tap(shop.m_List[0]);
+		Frames(1);
+		Until(() => Waits(shop));
+		menu.ClickTabbar_Area();
+		Until(Idle);
+		Server.PurchaseStop = true;
+		menu.ClickQuartz();
+		Assert.Equal("purchases are stopped", Answer(Shown()));
+		Until(() => menu.m_MenuMode == M.SHOP_MENU && !shop.gameObject.activeSelf);
 	}
 }
