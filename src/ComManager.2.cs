@@ -77,6 +77,7 @@ public partial class ComManager
 		MASTERDB.MAP_EVENT_MASTER,
 		MASTERDB.MAIN_ASSET_BUNDLE_MASTER,
 		MASTERDB.QUEST_ASSET_BUNDLE_MASTER,
+		MASTERDB.SHOP_PRODUCT_MASTER_ANDROID,
 	};
 
 	//****************************************

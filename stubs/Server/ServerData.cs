@@ -58,6 +58,21 @@ namespace GameServerStandIn
 				m_LevelHashes[id] = Md5(Encoding.UTF8.GetBytes(o.ToJsonString()));
 			}
 			Products = (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "Products.json")));
+			// The shop product master (the quartz each product gives) is the products' own.
+			JsonArray shop = new JsonArray();
+			foreach (JsonNode p in Products)
+			{
+				JsonObject o = (JsonObject)p;
+				shop.Add(new JsonObject
+				{
+					["id"] = shop.Count + 1,
+					["product_id"] = Json.Str(o, "product_id"),
+					["price"] = Json.Int(o, "price"),
+					["point"] = Json.Int(o, "point"),
+					["free_point"] = Json.Int(o, "free_point"),
+				});
+			}
+			m_Masters["SHOP_PRODUCT_MASTER_ANDROID"] = new Master { Rows = shop, Hash = Md5(Encoding.UTF8.GetBytes(shop.ToJsonString())) };
 		}
 
 		static string Md5(byte[] bytes)

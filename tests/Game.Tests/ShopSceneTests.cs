@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using M = UIMainMenu.MENU_MODE;
@@ -74,6 +75,9 @@ public class ShopSceneTests : SceneTest
 		MMShopQuartz shop = QuartzShop(Menu());
 		Assert.Equal(new[] { "1 Quartz", "10 Quartz", "Sale: 30 Quartz" }, shop.m_List.ConvertAll(q => q.m_BtnObj.m_StrName.text));
 		Assert.Equal(new[] { "ShopItem_01", "ShopItem_02", "ShopItem_03" }, shop.m_List.ConvertAll(q => q.m_Transform.name));
+		// The quartz each gives, from the shop product master downloaded with the menu's masters.
+		Assert.Equal(new[] { 1, 10, 30 }, new[] { 0, 1, 2 }.Select(ClientData.GetQuartzNum));
+		Assert.Equal(new[] { 0, 1, 5 }, new[] { 0, 1, 2 }.Select(ClientData.GetFreeQuartzNum));
 	}
 
 	[Fact]
