@@ -166,6 +166,7 @@ namespace UnityEngine
 			s_Behaviours.Clear();
 			s_DestroyQueue.Clear();
 			s_PendingScene = null;
+			Application.loadedLevelName = "";
 			QuitRequested = false;
 			Time.Reset();
 		}

@@ -44,6 +44,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
 		string log = m_Log.ToString();
+		System.IO.File.WriteAllText("/tmp/scenetest.log", log);
 		int at = log.IndexOf("Exception: ");
 		Assert.True(at < 0, at < 0 ? "" : log.Substring(at, Math.Min(2000, log.Length - at)));
 	}
