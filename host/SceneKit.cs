@@ -246,7 +246,7 @@ static class SceneKit
 			else if( type == typeof( UITweener ) ) made = typeof( TweenAlpha );
 			return Part( parent, name, made );
 		}
-		if( type == typeof( Texture ) )
+		if( type == typeof( Texture ) || type == typeof( Texture2D ) )
 		{
 			return new Texture2D( 2, 2 );
 		}

@@ -1,6 +1,8 @@
 // The MAIN_MENU scene: MainMenu with its frame (player info, menu title, tab bar, under message,
-// back and help buttons, header, party panel, story talks), the world and field maps, the cloud cover, and the menu screens
-// it switches between (m_MenuCtrls), one per UIMenuCtrl screen in src.
+// back and help buttons, header, party panel, story talks), the world and field maps, the cloud cover
+// the map screens share, the map event dialog and the event icon, and the menu screens it switches
+// between (m_MenuCtrls): one per UIMenuCtrl screen in src, and plain button menus for the tab menus
+// and the quest result, whose modes no screen in src owns.
 using System;
 using UnityEngine;
 
@@ -29,15 +31,18 @@ static partial class Scenes
 		menu.m_HelpButton = help;
 		menu.m_HelpButtonCollider = help.AddComponent<BoxCollider>();
 
-		// The header, whose labels and bars DisplayHeader finds by name.
+		// The header, whose labels and bars DisplayHeader finds by name, with its controller on it.
 		GameObject header = SceneKit.Child( ui, "PanelHeader" );
 		menu.m_PanelHeader = header.transform;
 		foreach( string name in new[] { "Label_username", "Label_quartz", "Label_coin" } )
 		{
 			SceneKit.Add<UILabel>( header, name );
 		}
-		SceneKit.Add<UISlider>( header, "bar_Stamina" );
-		SceneKit.Add<UISlider>( header, "bar_EXP" );
+		MMHeaderController headerCtrl = SceneKit.On<MMHeaderController>( header );
+		headerCtrl.m_QuartzLabel = header.transform.Find( "Label_quartz" ).GetComponent<UILabel>();
+		headerCtrl.m_APBar = SceneKit.Add<UISlider>( header, "bar_Stamina" );
+		headerCtrl.m_ExpBar = SceneKit.Add<UISlider>( header, "bar_EXP" );
+		SceneKit.Fill( headerCtrl );
 
 		// The tab bar's buttons and the helper dialog's two parts.
 		GameObject tabbar = SceneKit.Child( ui, "IconTabbar" );
@@ -50,25 +55,46 @@ static partial class Scenes
 		}
 		menu.m_HelperDialog = SceneKit.Objects( ui, "HelperDialog", 2 );
 
-		// The menu screens, each on its own object.
+		// The menu screens, each on its own object; the unit list shows its list (built by its own
+		// Awake) as its sub screen.
 		GameObject screens = SceneKit.Child( ui, "Menus" );
-		menu.m_MenuCtrls = new UIMenuCtrl[MenuScreens.Length];
+		menu.m_MenuCtrls = new UIMenuCtrl[MenuScreens.Length + PlainMenus.Length];
 		for( int i = 0; i < MenuScreens.Length; i++ )
 		{
 			UIMenuCtrl screen = (UIMenuCtrl)SceneKit.Add( screens, MenuScreens[i].Name, MenuScreens[i] );
-			SceneKit.Fill( screen, "m_AnimationObj" );
+			if( screen is MMUnitView )
+			{
+				UIMenuCtrl list = SceneKit.Add<UIMenuCtrl>( screen.gameObject, "UnitList" );
+				( (MMUnitView)screen ).m_UnitList = list.gameObject.AddComponent<MMUnitList>();
+				screen.m_SubMenuCtrl = list;
+			}
+			SceneKit.Fill( screen, "m_AnimationObj", "m_ScreenCloud" );
 			menu.m_MenuCtrls[i] = screen;
 		}
+		for( int i = 0; i < PlainMenus.Length; i++ )
+		{
+			menu.m_MenuCtrls[MenuScreens.Length + i] = PlainMenu( screens, ui, PlainMenus[i] );
+		}
 
-		// The header, the party panel (its touches turned off while the frame handles a press) and
-		// the story talks.
-		SceneKit.Fill( SceneKit.Add<MMHeaderController>( ui, "MMHeaderController" ) );
+		// The party panel (its touches turned off while the frame handles a press), the story
+		// talks, the map event dialog and the event icon over the maps.
 		SceneKit.Add<MMUnitPartyList>( ui, "UnitParty" );
 		SceneKit.Add<UITalkManager>( root, "UITalkManager" );
+		MapEventDialog( ui );
+		UIUtil.SpecialIcon eventIcon = SceneKit.Add<UIUtil.SpecialIcon>( ui, "EventIcon" );
+		eventIcon.gameObject.AddComponent<BoxCollider>();
+		SceneKit.Add<UISprite>( eventIcon.gameObject, "Icon" );
 
-		// Labels, sprites, panels, transforms, the maps, cloud and header; the tutorial arrow and
-		// the first icons are made or found at run time.
+		// Labels, sprites, panels, transforms, the maps and cloud (the map screens share its
+		// cloud); the tutorial arrow and the first icons are made or found at run time.
 		SceneKit.Fill( menu, "m_TutoArrowObj", "m_FirstFieldIconTrans", "m_FirstAreaIconTrans" );
+		foreach( UIMenuCtrl screen in menu.m_MenuCtrls )
+		{
+			if( screen is MMWorldMap || screen is MMFieldMap || screen is MMMultiIntro )
+			{
+				SceneKit.Set( screen, "m_ScreenCloud", SceneKit.Get<UIScreenCloud>( menu, "m_ScreenCloud" ) );
+			}
+		}
 
 		// Shown by MainMenu.Start; the screens by MainMenu's start-up (Init).
 		foreach( UIMenuCtrl screen in menu.m_MenuCtrls )
@@ -80,5 +106,55 @@ static partial class Scenes
 		SceneKit.Get<UIScreenCloud>( menu, "m_ScreenCloud" ).gameObject.SetActive( false );
 
 		root.SetActive( true );
+	}
+
+	/// <summary>
+	/// The menus whose modes no screen of src owns: their mode, where back goes (their own mode
+	/// for a tab's top menu, which has no back button) and their buttons, each calling MainMenu's
+	/// handler of its name.
+	/// </summary>
+	static readonly object[][] PlainMenus =
+	{
+		new object[] { UIMainMenu.MENU_MODE.UNIT_MENU, UIMainMenu.MENU_MODE.UNIT_MENU, "UnitView" },
+		new object[] { UIMainMenu.MENU_MODE.SHOP_MENU, UIMainMenu.MENU_MODE.SHOP_MENU, "ClickQuartz", "ClickStamina", "ClickFriendPlus", "ClickAccessorySlotPlus" },
+		new object[] { UIMainMenu.MENU_MODE.GACHA_MENU, UIMainMenu.MENU_MODE.GACHA_MENU, "ClickNormalGacha", "ClickRareGacha" },
+		new object[] { UIMainMenu.MENU_MODE.FRIEND_MENU, UIMainMenu.MENU_MODE.FRIEND_MENU, "ClickFriendSearch" },
+		new object[] { UIMainMenu.MENU_MODE.QUEST_RESULT, UIMainMenu.MENU_MODE.SELECT_QUEST },
+	};
+
+	static UIMenuCtrl PlainMenu( GameObject parent, GameObject mainMenu, object[] entry )
+	{
+		UIMenuCtrl screen = SceneKit.Add<UIMenuCtrl>( parent, entry[0].ToString() );
+		screen.m_MyMode = (UIMainMenu.MENU_MODE)entry[0];
+		screen.m_BackMode = (UIMainMenu.MENU_MODE)entry[1];
+		for( int i = 2; i < entry.Length; i++ )
+		{
+			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( screen.gameObject, (string)entry[i] );
+			button.gameObject.AddComponent<BoxCollider>();
+			button.target = mainMenu;
+			button.functionName = (string)entry[i];
+		}
+		return screen;
+	}
+
+	/// <summary>The map event dialog: its window, texts, OK and cancel buttons and its open and close animations.</summary>
+	static void MapEventDialog( GameObject parent )
+	{
+		UIMapEventDialog dialog = SceneKit.Add<UIMapEventDialog>( parent, "MapEventDialog" );
+		SceneKit.Set( dialog, "m_AnimationObject", SceneKit.Anim( dialog.gameObject, AnimLength, "dialog_open", "dialog_close" ) );
+		SceneKit.Set( dialog, "m_OpenAnimation", "dialog_open" );
+		SceneKit.Set( dialog, "m_CloseAnimation", "dialog_close" );
+		GameObject window = SceneKit.Child( dialog.gameObject, "Root" );
+		SceneKit.Set( dialog, "m_RootObject", window );
+		foreach( string name in new[] { "OnButton_OK", "OnButton_Cancel" } )
+		{
+			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( window, name );
+			button.gameObject.AddComponent<BoxCollider>();
+			SceneKit.Add<UILabel>( button.gameObject, "Label" );
+			button.target = dialog.gameObject;
+			button.functionName = name;
+			SceneKit.Set( dialog, name == "OnButton_OK" ? "m_ButtonOK" : "m_ButtonCancel", button.gameObject );
+		}
+		SceneKit.Fill( dialog );
 	}
 }

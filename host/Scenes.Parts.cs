@@ -77,6 +77,7 @@ static partial class Scenes
 		UILoginBonusDialog dialog = (UILoginBonusDialog)SceneKit.Add( parent, name, type );
 		GameObject go = dialog.gameObject;
 		SceneKit.Anim( go, AnimLength, "dialog_open", "dialog_close" );
+		go.AddComponent<UIPanel>();
 		UIDraggablePanel scroll = SceneKit.Add<UIDraggablePanel>( go, "DraggablePanel" );
 		scroll.gameObject.AddComponent<UIPanel>();
 		SceneKit.Set( dialog, "m_DraggablePanel", scroll );

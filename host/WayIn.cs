@@ -1,6 +1,7 @@
 // How the start enters a scene other than the first (`--scene NAME`): as the game reaches it, with
 // the game's own calls. MAIN_MENU and YorishiroTree need a signed-up player (without one they go
-// back to the title): one is signed up as the tutorial does, with the first starter unit. Against
+// back to the title): one is signed up as the tutorial does, with the first starter unit; MAIN_MENU's
+// player is past the tutorial, as the field map's last tutorial step leaves one. Against
 // the start's own stand-in server (new each run) a saved player is unknown, so a new one is always
 // signed up then. MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
 // the first tutorial quest is set up, its level data fetched and ordered, as the tutorial does
@@ -22,6 +23,11 @@ static class WayIn
 		if( ownServer || SaveDataManager.m_UUID == SaveDataManager.UUID_NA )
 		{
 			SignUp();
+		}
+		if( scene == GlobalDefines.SCENE_INDEX.MAIN_MENU.ToString() )
+		{
+			SaveDataManager.m_Tutorial = GlobalDefines.PREFS_TUTO_COMP;
+			SaveDataManager.Save();
 		}
 		if( scene == GlobalDefines.SCENE_INDEX.MAIN_GAME.ToString() )
 		{

@@ -174,6 +174,34 @@ public class UIMenuCtrl : UIBase
 		m_WaitClose = true;
 	}
 
+	/// <summary>
+	/// A screen with no code of its own (a tab's menu of buttons that call MainMenu): it opens once
+	/// no other screen is closing, takes taps once open, and closes when asked. Screens with code
+	/// run their own Update instead; a sub screen (no mode of its own) is shown and hidden by its
+	/// screen.
+	/// </summary>
+	void Update()
+	{
+		if( !BaseUpdate() || UIMainMenu.MENU_MODE.BACK == m_MyMode )
+		{
+			return;
+		}
+		if( 0 == m_Mode && 0 == m_CloseMenuCount )
+		{
+			Open();
+			m_Mode = 1;
+		}
+		else if( 1 == m_Mode && !openRequest )
+		{
+			menuActive = true;
+			m_Mode = 2;
+		}
+		else if( 2 == m_Mode && closeRequest )
+		{
+			Close( true );
+		}
+	}
+
 	protected virtual void LateUpdate()
 	{
 		if( m_Opening && !IsAnimationPlaying( OPEN_ANIMATION ) )

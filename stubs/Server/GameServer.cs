@@ -126,6 +126,15 @@ namespace GameServerStandIn
 		/// <summary>The product list answers PURCHASE_STOP while set.</summary>
 		public bool PurchaseStop { get; set; }
 
+		/// <summary>Gives a player count units of the kind, as a long-time player holds them.</summary>
+		public void GiveUnits(uint userId, int unitId, int count)
+		{
+			lock (m_Lock)
+			{
+				for (int i = 0; i < count; i++) m_State.FindUser(userId).AddUnit(unitId, 1);
+			}
+		}
+
 		/// <summary>Starts a server on 127.0.0.1:port (0 for a free port), with the shipped data.</summary>
 		public static GameServer Start(int port)
 		{

@@ -1,0 +1,115 @@
+using System;
+using UnityEngine;
+using Xunit;
+using M = UIMainMenu.MENU_MODE;
+
+/// <summary>
+/// The main menu as the start builds it, played with a user's taps: a player past the tutorial
+/// (as `--scene MAIN_MENU` brings one) logs in, takes the day's bonus and the news, and uses the
+/// map, the tabs and their screens.
+/// </summary>
+public class MainMenuSceneTests : SceneTest
+{
+	static MainMenu Menu { get { return MainMenu.Instance; } }
+
+	static void Shows(M mode) { Until(() => Menu.m_MenuMode == mode && Menu.IsMenuChangeEnable()); }
+
+	static void Escape()
+	{
+		Input.SetKeyDown(KeyCode.Escape);
+		Frames(1);
+		Input.SetKeyUp(KeyCode.Escape);
+	}
+
+	/// <summary>The dialog waiting for an answer (waits for one unless told not to).</summary>
+	static Dialog Asked(bool wait = true)
+	{
+		Func<Dialog> find = () => Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
+		if (wait) Until(() => find() != null);
+		return find();
+	}
+
+	static void Tap(string button) { GameObject.Find(button).SendMessage("OnClick"); }
+
+	/// <summary>Enters the menu and takes the login's bonus and news, up to the world map.</summary>
+	static void ToMap()
+	{
+		Enter("MAIN_MENU");
+		LogIn();
+	}
+
+	static void LogIn()
+	{
+		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
+		Until(bonus.IsOpen);
+		bonus.ClickOK();
+		TitleInfo news = null;
+		Until(() => (news = UnityEngine.Object.FindObjectOfType<TitleInfo>()) != null && news.GetState() == TitleInfo.E_STATE.Open);
+		news.OnClose();
+		Shows(M.WORLD_MAP);
+	}
+
+	[Fact]
+	public void EachTabOpensItsScreenAndBackReturns()
+	{
+		ToMap();
+		Action back = () => { Assert.True(Menu.m_BackButton.activeSelf); Assert.True(Menu.ClickMenuTitle_Back()); };
+		foreach ((Action tab, M top, string button, M screen, Action leave) in new (Action, M, string, M, Action)[]
+		{
+			(Menu.ClickTabbar_Unit, M.UNIT_MENU, "UnitView", M.UNIT_VIEW, back),
+			// The stamina shop finds the stamina full and says so; its OK goes back.
+			(Menu.ClickTabbar_Shop, M.SHOP_MENU, "ClickStamina", M.SHOP_AP, () => Asked().OnButton1()),
+			(Menu.ClickTabbar_Friend, M.FRIEND_MENU, "ClickFriendSearch", M.FRIEND_SEARCH, back),
+			(Menu.ClickTabbar_Gacha, M.GACHA_MENU, null, M.GACHA_MENU, null),
+			(Menu.ClickTabbar_Etc, M.ETC_MENU, null, M.ETC_MENU, null),
+		})
+		{
+			tab();
+			Shows(top);
+			Assert.False(Menu.m_BackButton.activeSelf);
+			if (button == null) continue;
+			Tap(button);
+			Until(() => Menu.m_MenuMode == screen && (Menu.IsMenuChangeEnable() || Asked(false) != null));
+			leave();
+			Shows(top);
+		}
+		Menu.ClickTabbar_Area();
+		Shows(M.WORLD_MAP);
+	}
+
+	[Fact]
+	public void EscapeAsksToReturnToTheTitle()
+	{
+		ToMap();
+		Escape();
+		Dialog ask = Asked();
+		Assert.Equal(GameText.Get("DLG_RETURN_TITLE"), ask.Messages[0].text);
+		ask.OnButton2();
+		Frames(100);
+		Assert.Equal("MAIN_MENU", Application.loadedLevelName);
+		Assert.True(Menu.IsMenuChangeEnable());
+
+		Escape();
+		Asked().OnButton1();
+		Until(() => Application.loadedLevelName == "TITLE");
+	}
+
+	[Fact]
+	public void UnitListPagesThroughTwoPages()
+	{
+		Enter("MAIN_MENU");
+		Server.GiveUnits(ClientData.m_ComPlayerData.user_id, GlobalDefines.MainUnitNumber[0], GlobalDefines.UnitList_UsePagingCount);
+		LogIn();
+		Menu.ClickTabbar_Unit();
+		Shows(M.UNIT_MENU);
+		Tap("UnitView");
+		Shows(M.UNIT_VIEW);
+		MMUnitList list = UnityEngine.Object.FindObjectOfType<MMUnitList>();
+		Assert.Equal("1/2", list.m_PageLabel.text);
+		list.m_NextPageButton.SendMessage("OnClick");
+		Assert.Equal("2/2", list.m_PageLabel.text);
+		Assert.Single(list.m_PagingGrid.GetComponentsInChildren<UnitPanel>());
+		list.m_NextPageButton.SendMessage("OnClick");
+		Assert.Equal("1/2", list.m_PageLabel.text);
+	}
+}
