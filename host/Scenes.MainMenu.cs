@@ -11,7 +11,7 @@ static partial class Scenes
 	/// <summary>The menu screens the main menu holds (every UIMenuCtrl screen in src but the unit library's).</summary>
 	static readonly Type[] MenuScreens =
 	{
-		typeof( MMLogin ), typeof( MMWorldMap ), typeof( MMFieldMap ), typeof( MMMultiIntro ), typeof( MMMultiFieldMap ),
+		typeof( MMLogin ), typeof( MMWorldMap ), typeof( MMFieldMap ), typeof( MMQuestList ), typeof( MMMultiIntro ), typeof( MMMultiFieldMap ),
 		typeof( MMUnitView ), typeof( MMShopQuartz ), typeof( MMShopAP ), typeof( MMShopFriend ), typeof( MMShopAccessorySlot ),
 		typeof( MMFriendSearch ), typeof( MMEtcMenu ), typeof( MMEtcUnitLibrary ), typeof( MMHelpMenu ), typeof( MMHelpOther ),
 	};
@@ -67,6 +67,10 @@ static partial class Scenes
 				UIMenuCtrl list = SceneKit.Add<UIMenuCtrl>( screen.gameObject, "UnitList" );
 				( (MMUnitView)screen ).m_UnitList = list.gameObject.AddComponent<MMUnitList>();
 				screen.m_SubMenuCtrl = list;
+			}
+			if( screen is MMQuestList )
+			{
+				QuestListButton( (MMQuestList)screen );
 			}
 			SceneKit.Fill( screen, "m_AnimationObj", "m_ScreenCloud" );
 			menu.m_MenuCtrls[i] = screen;
@@ -135,6 +139,18 @@ static partial class Scenes
 			button.functionName = (string)entry[i];
 		}
 		return screen;
+	}
+
+	/// <summary>The quest list's grid and the button copied for each quest: its label, its press sent to the list.</summary>
+	static void QuestListButton( MMQuestList list )
+	{
+		list.m_Grid = SceneKit.Add<UIGrid>( list.gameObject, "Grid" );
+		UIButtonMessage button = SceneKit.Add<UIButtonMessage>( list.m_Grid.gameObject, "QuestButton" );
+		button.gameObject.AddComponent<BoxCollider>();
+		SceneKit.Add<UILabel>( button.gameObject, "Label" );
+		button.target = list.gameObject;
+		button.functionName = "PushButton";
+		list.m_OriginalButton = button.gameObject;
 	}
 
 	/// <summary>The map event dialog: its window, texts, OK and cancel buttons and its open and close animations.</summary>

@@ -95,6 +95,21 @@ public class MainMenuSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void AnAreasQuestListOrdersAQuestAndTheBattleLoads()
+	{
+		ToMap();
+		Tap("Field_1");
+		Shows(M.FIELD_MAP);
+		Tap("Area_1");
+		Shows(M.SELECT_QUEST);
+		Assert.Equal("Asagi's trial", GameObject.Find("Quest_80003").GetComponentInChildren<UILabel>().text);
+		Tap("Quest_80003");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(80003, ClientData.m_SelectedQuest.id);
+		Assert.Equal(CommunicationRTD.PROC_CODE.OK, ComManager.m_LastError);
+	}
+
+	[Fact]
 	public void UnitListPagesThroughTwoPages()
 	{
 		Enter("MAIN_MENU");
