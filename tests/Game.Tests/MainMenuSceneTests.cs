@@ -12,6 +12,9 @@ public class MainMenuSceneTests : SceneTest
 {
 	static MainMenu Menu { get { return MainMenu.Instance; } }
 
+	/// <summary>The map a new run of the program opens on, whatever map an earlier test left.</summary>
+	public MainMenuSceneTests() { ClientData.m_useLastMapWorld = true; }
+
 	static void Shows(M mode) { Until(() => Menu.m_MenuMode == mode && Menu.IsMenuChangeEnable()); }
 
 	static void Escape()
