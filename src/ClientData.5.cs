@@ -757,8 +757,7 @@ public partial class ClientData
 
 	/// <summary>
 	/// A login is needed when asked for, when there is no login data, or (with the time stamp
-	/// check) when the server's day has gone past the day of the last login; that last case is
-	/// remembered as a time stamp login.
+	/// check) when the server's day has gone past the day of the last login.
 	/// </summary>
 	public static bool IsNeedLogin()
 	{
@@ -766,18 +765,30 @@ public partial class ClientData
 		{
 			return true;
 		}
+		return IsLoginDayPassed();
+	}
+
+	private static bool IsLoginDayPassed()
+	{
 		if (!mb_LoginTimestampCheck || string.IsNullOrEmpty(m_PlayerLogin.sv_local_now_date))
 		{
 			return false;
 		}
-		int tomorrow = ToTimeStamp(GetLoginTime().Date.AddDays(1));
-		if (ToTimeStamp(GetNowTime_from_Login()) < tomorrow)
+		return ToTimeStamp(GetNowTime_from_Login()) >= ToTimeStamp(GetLoginTime().Date.AddDays(1));
+	}
+
+	/// <summary>
+	/// As the login is sent: one that only the day change asks for is remembered as a time stamp
+	/// login.
+	/// </summary>
+	public static void SetTimeStampLogin()
+	{
+		if (mb_RequestLogin || m_PlayerLogin == null || !IsLoginDayPassed())
 		{
-			return false;
+			return;
 		}
-		m_PreTommorowTimeStamp = tomorrow;
+		m_PreTommorowTimeStamp = ToTimeStamp(GetLoginTime().Date.AddDays(1));
 		mb_ReLoginTimeStamp = true;
-		return true;
 	}
 
 	/// <summary>

@@ -400,6 +400,10 @@ public partial class ComManager
 		case PHP.ADRS_LOGIN:
 			ClientData.m_PlayerLogin = JsonMapper.ToObject<ResponseLogin>( json ).result;
 			ClientData.m_PlayerLoginTime = now;
+			if( ClientData.m_ComPlayerData != null && ClientData.m_PlayerLogin != null ){
+				ClientData.m_ComPlayerData.login_days = ClientData.m_PlayerLogin.login_days;
+				ClientData.m_ComPlayerData.sequence_login_days = ClientData.m_PlayerLogin.sequence_login_days;
+			}
 			s_LoginRealTime = (int)Time.realtimeSinceStartup;
 			break;
 
@@ -856,6 +860,7 @@ public partial class ComManager
 	//****************************************
 	public IEnumerator Login()
 	{
+		ClientData.SetTimeStampLogin();
 		return Sequence( PHP.ADRS_LOGIN, () => {
 			m_DelayDialogText = GameText.Get( "LD_CHECK" );
 			m_ReqJson = JsonMapper.ToJson( new RequestLogin( RetryCount, m_Token ) );

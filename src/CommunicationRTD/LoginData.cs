@@ -12,6 +12,7 @@ namespace CommunicationRTD
 	{
 		public string	sv_local_now_date;		// サーバーのローカル現在時刻
 		public int		login_days;				// 累計ログイン日数
+		public int		sequence_login_days;	// 連続ログイン日数
 		public bool		login_bonus;			// ログインボーナスがあるか
 		public bool		review_bonus;			// レビューボーナスを受け取ったか
 		public int		friend_point;			// フレンドポイント(受け取り後の合計)

@@ -121,6 +121,7 @@ namespace GameServerStandIn
 			{
 				["sv_local_now_date"] = Json.Date(call.Now),
 				["login_days"] = u.LoginDays,
+				["sequence_login_days"] = u.SeqLoginDays,
 				["login_bonus"] = newDay,
 				["review_bonus"] = u.ReviewBonus,
 				["friend_point"] = u.FriendPoint,

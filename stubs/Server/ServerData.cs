@@ -1,5 +1,6 @@
 // Stands in for the game's server: the data it ships (Data/, see Data/README.md). Masters are
-// known by the game's MASTERDB numbering; each one's hash is the MD5 of its file.
+// known by the game's MASTERDB numbering; each one's hash is the MD5 of its file (of the monthly
+// login bonus, of its rows for the month the server started in).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,6 +49,7 @@ namespace GameServerStandIn
 			{
 				string path = Path.Combine(dir, "Masters", name + ".json");
 				byte[] bytes = File.Exists(path) ? File.ReadAllBytes(path) : Encoding.UTF8.GetBytes("[]");
+				if (name == MonthlyBonus) bytes = ThisMonth(bytes, DateTime.Now);
 				m_Masters[name] = new Master { Rows = (JsonArray)JsonNode.Parse(bytes), Hash = Md5(bytes) };
 			}
 			foreach (JsonNode level in (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "LevelData.json"))))
@@ -58,6 +60,26 @@ namespace GameServerStandIn
 				m_LevelHashes[id] = Md5(Encoding.UTF8.GetBytes(o.ToJsonString()));
 			}
 			Products = (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "Products.json")));
+		}
+
+		const string MonthlyBonus = "LOGIN_BONUS_MASTER";
+
+		/// <summary>
+		/// The monthly login bonus as the server offers it this month: its file gives each row's day
+		/// of the month, the game reads a date ("2013-6-8"); days past the month's end are left out.
+		/// </summary>
+		static byte[] ThisMonth(byte[] bytes, DateTime now)
+		{
+			JsonArray rows = new JsonArray();
+			foreach (JsonNode n in (JsonArray)JsonNode.Parse(bytes))
+			{
+				JsonObject row = (JsonObject)n.DeepClone();
+				int day = Json.Int(row, "day");
+				if (day < 1 || day > DateTime.DaysInMonth(now.Year, now.Month)) continue;
+				row["day"] = now.Year + "-" + now.Month + "-" + day;
+				rows.Add(row);
+			}
+			return Encoding.UTF8.GetBytes(rows.ToJsonString());
 		}
 
 		static string Md5(byte[] bytes)

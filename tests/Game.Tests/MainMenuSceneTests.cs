@@ -12,8 +12,12 @@ public class MainMenuSceneTests : SceneTest
 {
 	static MainMenu Menu { get { return MainMenu.Instance; } }
 
-	/// <summary>The map a new run of the program opens on, whatever map an earlier test left.</summary>
-	public MainMenuSceneTests() { ClientData.m_useLastMapWorld = true; }
+	/// <summary>A new run of the program: no login yet, the world map first, whatever an earlier test left.</summary>
+	public MainMenuSceneTests()
+	{
+		ClientData.m_PlayerLogin = null;
+		ClientData.m_useLastMapWorld = true;
+	}
 
 	static void Shows(M mode) { Until(() => Menu.m_MenuMode == mode && Menu.IsMenuChangeEnable()); }
 
@@ -46,10 +50,43 @@ public class MainMenuSceneTests : SceneTest
 		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
 		Until(bonus.IsOpen);
 		bonus.ClickOK();
+		Asked().OnButton1();	// the login streak's bonus
 		TitleInfo news = null;
 		Until(() => (news = UnityEngine.Object.FindObjectOfType<TitleInfo>()) != null && news.GetState() == TitleInfo.E_STATE.Open);
 		news.OnClose();
 		Shows(M.WORLD_MAP);
+	}
+
+	[Fact]
+	public void TheLoginShowsTheMonthsBonusRowsAndTheStreakDay()
+	{
+		Enter("MAIN_MENU");
+		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
+		Func<LoginBonusIcon[]> days = () => Array.FindAll(bonus.GetComponentsInChildren<LoginBonusIcon>(true), d => d.name != "DayIcon");
+		Until(() => days().Length > 0);
+		Frames(10);
+		Assert.Equal(10, days().Length);
+		Assert.Equal("1", SceneKit.Get<UILabel>(bonus, "m_LabelLoginDays").text);
+		Assert.Equal("1", bonus.m_ContinuityDays.text);
+		Assert.Equal(string.Format(GameText.Get("LOGINBONUS_1_1"), 100), SceneKit.Get<UILabel>(bonus, "m_LabelPresent").text);
+		bonus.ClickOK();
+		Assert.Equal("Day 1 in a row: your units' life +10%.", Asked().Messages[0].text);
+		Assert.Equal(1, ClientData.m_ComPlayerData.sequence_login_days);
+	}
+
+	[Fact]
+	public void ADayChangeOnTheMapLogsInAgain()
+	{
+		ToMap();
+		// The login was just before midnight, and the player keeps the map open past it.
+		TimeSpan since = ClientData.GetNowTime_from_Login() - ClientData.GetLoginTime();
+		ClientData.m_PlayerLogin.sv_local_now_date = (DateTime.Today - since).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+		Frames(10);
+		Assert.Equal(M.WORLD_MAP, Menu.m_MenuMode);
+		Until(() => Menu.m_MenuMode == M.LOGIN);
+		Shows(M.WORLD_MAP);
+		Assert.Equal(DateTime.Now.Date, ClientData.GetLoginTime().Date);
+		Assert.False(ClientData.TimeStampLogin);
 	}
 
 	[Fact]

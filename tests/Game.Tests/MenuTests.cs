@@ -150,9 +150,9 @@ public class MenuTests : EngineTest, IDisposable
 		}
 		ResidentManager resident = Singleton<ResidentManager>.Instance;
 		resident.m_isOpenInfo = false;
-		// The resident makes the login bonus dialog bare: its parts as its prefab holds them.
-		Fill(resident.m_UILoginBonusDialog);
-		resident.m_UILoginBonusDialog.gameObject.AddComponent<Animation>();
+		// The resident makes the login bonus dialog bare: the start's, with its parts as its prefab holds them.
+		Scenes.Register();
+		Scenes.FillResident();
 		root.SetActive(true);
 		return menu;
 	}
@@ -175,7 +175,11 @@ public class MenuTests : EngineTest, IDisposable
 	{
 		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
 		Until(() => Idle(menu) || bonus.IsOpen());
-		if (bonus.IsOpen()) bonus.ClickOK();
+		if (bonus.IsOpen())
+		{
+			bonus.ClickOK();
+			Answer(OpenDialog());	// the login streak's bonus
+		}
 		Until(() => Idle(menu));
 		return menu;
 	}
@@ -233,6 +237,7 @@ public class MenuTests : EngineTest, IDisposable
 		Frames(100);
 		Assert.Equal(M.LOGIN, menu.m_MenuMode);
 		bonus.ClickOK();
+		Answer(OpenDialog());
 		Shows(menu, M.WORLD_MAP);
 		Assert.Equal(DateTime.Now.Date, SaveDataManager.m_LoginBonusChkTime.Date);
 
