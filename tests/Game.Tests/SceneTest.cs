@@ -44,7 +44,6 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
 		if (Directory.Exists(m_Data)) Directory.Delete(m_Data, true);
 		string log = m_Log.ToString();
-		System.IO.File.WriteAllText("/tmp/scenetest.log", log);
 		int at = log.IndexOf("Exception: ");
 		Assert.True(at < 0, at < 0 ? "" : log.Substring(at, Math.Min(2000, log.Length - at)));
 	}
@@ -56,6 +55,29 @@ public abstract class SceneTest : EngineTest, IDisposable
 	{
 		Scenes.Enter(scene, true);
 		Scenes.Step();
+	}
+
+	/// <summary>
+	/// The main menu as a new run of the program enters it the start's way, past its login (the
+	/// bonus dialog, the streak bonus, the news) on the world map.
+	/// </summary>
+	protected static MainMenu EnterMenu()
+	{
+		ClientData.m_PlayerLogin = null;
+		ClientData.m_useLastMapWorld = true;
+		MainMenu.m_FirstDownload = false;
+		Enter("MAIN_MENU");
+		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
+		Until(bonus.IsOpen);
+		bonus.ClickOK();
+		Dialog streak = null;
+		Until(() => (streak = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
+		streak.OnButton1();
+		TitleInfo news = null;
+		Until(() => (news = UnityEngine.Object.FindObjectOfType<TitleInfo>()) != null && news.GetState() == TitleInfo.E_STATE.Open);
+		news.OnClose();
+		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.WORLD_MAP && MainMenu.Instance.IsMenuChangeEnable());
+		return MainMenu.Instance;
 	}
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Scenes.Step(); }

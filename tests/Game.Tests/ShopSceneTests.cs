@@ -10,22 +10,7 @@ using M = UIMainMenu.MENU_MODE;
 /// </summary>
 public class ShopSceneTests : SceneTest
 {
-	/// <summary>The main menu entered the start's way, its login bonus and news taken, waiting on the world map.</summary>
-	static MainMenu Menu()
-	{
-		// A new start of the app: the menu's first download is still to come.
-		MainMenu.m_FirstDownload = false;
-		Enter("MAIN_MENU");
-		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
-		Until(() =>
-		{
-			if (bonus.IsOpen() && SceneKit.Get<object>(bonus, "m_eProgress").ToString() == "UPDATE") bonus.ClickOK();
-			MMLogin login = Screen<MMLogin>();
-			if (login != null && login.m_TitleInfo.GetState() == TitleInfo.E_STATE.Open) login.m_TitleInfo.OnClose();
-			return Idle();
-		});
-		return MainMenu.Instance;
-	}
+	static MainMenu Menu() { return EnterMenu(); }
 
 	static T Screen<T>() where T : UIMenuCtrl
 	{

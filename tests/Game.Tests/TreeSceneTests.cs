@@ -21,11 +21,7 @@ public class TreeSceneTests : SceneTest
 	/// <summary>The main menu past its login bonus, the Etc menu, its tree item: the tree scene up and taking touches.</summary>
 	static void ToTree()
 	{
-		Enter("MAIN_MENU");
-		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
-		Until(bonus.IsOpen);
-		bonus.ClickOK();
-		Until(() => Menu.m_MenuMode == UIMainMenu.MENU_MODE.WORLD_MAP);
+		EnterMenu();
 		// The Etc menu as its buttons open it (the tab bar waits for the world map, which takes no input yet).
 		Menu.EtcMenu();
 		Until(() => Menu.m_MenuMode == UIMainMenu.MENU_MODE.ETC_MENU && UIMenuCtrl.m_OpenMenuCount == 0);
