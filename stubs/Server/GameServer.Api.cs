@@ -13,6 +13,7 @@ namespace GameServerStandIn
 		const int SystemFlagMovedAway = 1;		// SYSTEM_FLAG.COM_SERIAL_USR
 		const int NameMax = 12;
 		const int ApRecoverSec = 300;
+		const int FriendPointPerHelp = 10;	// to a player whose unit helped in another's quest
 
 		void RegisterRoutes()
 		{
@@ -103,6 +104,14 @@ namespace GameServerStandIn
 		Answer Login(Call call)
 		{
 			User u = call.User;
+			// The helps since the last login: the other players' quest orders that named this player.
+			int helps = 0;
+			foreach (User other in m_State.Users.Values)
+			{
+				foreach (QuestOrder o in other.QuestOrders) if (o.HelperUserId == u.Id && o.Date > u.LastLogin) helps++;
+			}
+			int received = helps * FriendPointPerHelp;
+			u.FriendPoint += received;
 			DateTime today = call.Now.Date;
 			bool newDay = u.LastLogin.Date < today;
 			if (newDay)
@@ -125,9 +134,9 @@ namespace GameServerStandIn
 				["login_bonus"] = newDay,
 				["review_bonus"] = u.ReviewBonus,
 				["friend_point"] = u.FriendPoint,
-				["received_friend_point"] = 0,
-				["help_count"] = 0,
-				["quest_challenge_state"] = new JsonArray(),
+				["received_friend_point"] = received,
+				["help_count"] = helps,
+				["quest_challenge_state"] = ChallengeJson(u),
 				["quest_challenge_reward_state"] = RewardStateJson(u),
 				["unit_collection"] = collection,
 			});
@@ -205,7 +214,7 @@ namespace GameServerStandIn
 			JsonObject rank = m_Data.Find("USER_RANK_MASTER", "rank", u.Rank);
 			JsonObject next = m_Data.Find("USER_RANK_MASTER", "rank", u.Rank + 1);
 			if (rank != null) expCur = u.Exp - Json.Int(rank, "exp");
-			if (next != null) expNext = Json.Int(next, "exp") - u.Exp;
+			if (rank != null && next != null) expNext = Json.Int(next, "exp") - Json.Int(rank, "exp");
 
 			return new JsonObject
 			{
@@ -233,11 +242,21 @@ namespace GameServerStandIn
 				["tutorial_flags"] = u.TutorialFlags,
 				["quest_clear_flags"] = Json.Bytes(u.ClearFlags),
 				["quest_new_flags"] = Json.Bytes(u.NewFlags),
-				["quest_challenge_state"] = new JsonArray(),
+				["quest_challenge_state"] = ChallengeJson(u),
 				["quest_challenge_reward_state"] = RewardStateJson(u),
 				["remaining_sec"] = remaining,
 				["system_flag"] = 0,
 			};
+		}
+
+		static JsonArray ChallengeJson(User u)
+		{
+			JsonArray a = new JsonArray();
+			foreach (KeyValuePair<(int Quest, int Challenge), int> c in u.Challenges)
+			{
+				a.Add(new JsonObject { ["quest_id"] = c.Key.Quest, ["challenge_id"] = c.Key.Challenge, ["state"] = c.Value });
+			}
+			return a;
 		}
 
 		static JsonArray RewardStateJson(User u)
@@ -480,7 +499,7 @@ namespace GameServerStandIn
 			return Ok(new JsonObject { ["quest_challenge_reward_state"] = RewardStateJson(call.User) });
 		}
 
-		/// <summary>100 money to the present box per visit, up to the event's limit.</summary>
+		/// <summary>The event's reward (its master's present) to the present box per visit, up to the event's limit.</summary>
 		Answer GetMapEventReward(Call call)
 		{
 			uint id = (uint)Json.Long(call.Req, "map_event_id");
@@ -492,7 +511,7 @@ namespace GameServerStandIn
 			if (!limited || count < Json.Int(ev, "max_count"))
 			{
 				call.User.MapEventCount[id] = count + 1;
-				Give(call.User, 2, 100, 0, call.Now);
+				Give(call.User, Json.Int(ev, "present_type"), (uint)Json.Long(ev, "present_param_0"), (uint)Json.Long(ev, "present_param_1"), call.Now);
 			}
 			JsonArray list = new JsonArray();
 			foreach (KeyValuePair<uint, int> c in call.User.MapEventCount) list.Add(new JsonObject { ["id"] = c.Key, ["count"] = c.Value });

@@ -96,6 +96,7 @@ namespace GameServerStandIn
 		public byte[] ClearFlags = new byte[1024];
 		public byte[] NewFlags = new byte[1024];
 		public Dictionary<int, int> RewardState = new Dictionary<int, int>();	// 報酬ID -> 1
+		public Dictionary<(int Quest, int Challenge), int> Challenges = new Dictionary<(int, int), int>();	// -> 1: cleared
 		public bool ReviewBonus;
 		public string MovePassword;
 
