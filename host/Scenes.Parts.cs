@@ -1,7 +1,7 @@
 // Scene parts whose code takes more than blank fields, as the scenes' prefabs hold them: a placed
 // dialog's window, labels and buttons; a counter's first digit sprite and its animation; the
 // battle's chain and combo displays with their animations; the login bonus dialog and its icon
-// template. SceneKit.Fill and SceneKit.Part use them for fields of these types. Also the scene
+// template; a map event's icon. SceneKit.Fill and SceneKit.Part use them for fields of these types. Also the scene
 // manager object that makes the resident objects, and the resident login bonus dialog's parts.
 using System;
 using UnityEngine;
@@ -17,6 +17,22 @@ static partial class Scenes
 		SceneKit.Parts[typeof( Combo )] = ComboPart;
 		SceneKit.Parts[typeof( UILoginBonusDialog )] = LoginBonusDialog;
 		SceneKit.Parts[typeof( LoginBonusIcon )] = LoginBonusIconPart;
+		SceneKit.Parts[typeof( UIMapEventIcon )] = MapEventIconPart;
+	}
+
+	/// <summary>A map event's icon: its collider, the sprite its colour goes to and its in, loop, touch and out clips.</summary>
+	static Component MapEventIconPart( GameObject parent, string name, Type type )
+	{
+		UIMapEventIcon icon = (UIMapEventIcon)SceneKit.Add( parent, name, type );
+		icon.gameObject.AddComponent<BoxCollider>();
+		SceneKit.Set( icon, "m_ColorChangeSprite", new[] { SceneKit.Add<UISprite>( icon.gameObject, "Icon" ) } );
+		Animation anim = SceneKit.Anim( icon.gameObject, AnimLength, "icon_in", "icon_loop", "icon_touch", "icon_out" );
+		foreach( string clip in new[] { "In", "Loop", "Touch", "Out" } )
+		{
+			SceneKit.Set( icon, "m_Anim" + clip, anim.GetClip( "icon_" + clip.ToLower() ) );
+		}
+		SceneKit.Fill( icon );
+		return icon;
 	}
 
 	const int PresentTypes = 5;		// LoginBonusIcon.m_PresentType 0..4; its icon slot 5 is the stamp

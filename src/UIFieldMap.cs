@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// The field map behind the map screens: the chosen field's open areas as icons (UIAreaIcon, the
 /// multiplayer kind for the multiplayer field) and, on its edge, a way to each other open field of
-/// the same world (TOUCH_MOVEICON, pointing where that field lies on the world map). The statics
+/// the same world (TOUCH_MOVEICON, pointing where that field lies on the world map), and the field's
+/// map events (UIMapEventIcon). The statics
 /// act on the one field map of the scene: zooms between world, field and area, icon effects, and
 /// showing it. Setup makes the field the last map used (ClientData.m_useLastMapWorld false) and
 /// keeps the icons when the same field is set up again unless forced.
@@ -27,6 +28,8 @@ public class UIFieldMap : UIMapBase
 	/// <summary>The icon of a multiplayer area (a UIMultiAreaIcon); the plain one when not set.</summary>
 	public UIAreaIcon m_MultiAreaIconTemplate = null;
 	public UIMapIcon m_MoveIconTemplate = null;
+	/// <summary>The icon of a map event.</summary>
+	public UIMapEventIcon m_MapEventIconTemplate = null;
 	/// <summary>How far from the map's centre the ways to other fields sit.</summary>
 	public float m_MoveIconDistance = 280f;
 
@@ -50,9 +53,8 @@ public class UIFieldMap : UIMapBase
 	}
 
 	/// <summary>
-	/// Puts the field's icons on the map; areaFunc gets the taps on areas and ways. mapEventFunc
-	/// would get those on map events, but the map event master gives an event no field or place, so
-	/// no map event icon is put on a field.
+	/// Puts the field's icons on the map; areaFunc gets the taps on areas and ways, mapEventFunc
+	/// those on the field's map events (an event done as often as it may be is left out).
 	/// </summary>
 	public static void Setup( uint fieldId, WorldMap.TouchIconEvent areaFunc, WorldMap.TouchIconEvent mapEventFunc, bool forceUpdate, bool isMulti = false )
 	{
@@ -88,6 +90,11 @@ public class UIFieldMap : UIMapBase
 				{
 					moveIcon.Setup( moveIcon.m_Type, moveIcon.m_Id, null, areaFunc );
 				}
+				UIMapEventIcon eventIcon = m_Icons[i].GetComponent<UIMapEventIcon>();
+				if( null != eventIcon )
+				{
+					eventIcon.SetFunction( mapEventFunc );
+				}
 			}
 			return;
 		}
@@ -114,6 +121,28 @@ public class UIFieldMap : UIMapBase
 		if( !isMulti )
 		{
 			CreateMoveIcons( field, areaFunc );
+			CreateMapEventIcons( fieldId, mapEventFunc );
+		}
+	}
+
+	/// <summary>The field's map events, each at its place, fading in after a while.</summary>
+	private void CreateMapEventIcons( uint fieldId, WorldMap.TouchIconEvent func )
+	{
+		MasterDataRTD.MapEventMaster[] events = ClientData.m_MapEventMaster;
+		for( int i = 0; null != events && i < events.Length; i++ )
+		{
+			MasterDataRTD.MapEventMaster ev = events[i];
+			if( null == ev || ev.parent_field_id != fieldId
+				|| ( 1 == ev.event_type && ClientData.GetMapEventCount( ev.id ) >= ev.max_count ) )
+			{
+				continue;
+			}
+			Vector3 pos = new Vector3( ev.icon_pos_x, ev.icon_pos_y, 0f );
+			ConvertMapPos( ref pos );
+			UIMapEventIcon icon = CreateIcon( m_MapEventIconTemplate, "MapEvent_" + ev.id, pos );
+			icon.Setup( ev.icon_type, ev.id, false );
+			icon.SetFunction( func );
+			icon.PlayInAnim();
 		}
 	}
 

@@ -63,13 +63,16 @@ namespace MasterDataRTD
 	}
 
 	/// <summary>
-	/// One row of the map event master: an event placed on a field map, its icon, dialog and
-	/// how often it can be done.
+	/// One row of the map event master: an event placed on a field map (its field and where its
+	/// icon sits, as an area's), its icon, dialog and how often it can be done.
 	/// </summary>
 	[System.Serializable]
 	public class MapEventMaster
 	{
 		public uint		id;					// マップイベントID
+		public uint		parent_field_id;	// 所属フィールドID
+		public int		icon_pos_x;			// アイコン位置X
+		public int		icon_pos_y;			// アイコン位置Y
 		public int		event_type;			// イベントの種類(1:回数制限あり)
 		public string	icon;				// アイコン名
 		public int		icon_type;			// アイコンの色

@@ -150,6 +150,30 @@ public class MainMenuSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void AMapEventIconOpensItsDialogAndAPlacedRewardComesAsAPresent()
+	{
+		ToMap();
+		Tap("Field_1");
+		Shows(M.FIELD_MAP);
+		UIMapEventDialog dialog = UnityEngine.Object.FindObjectOfType<UIMapEventDialog>();
+		Func<string, Collider> icon = name => GameObject.Find(name).GetComponent<Collider>();
+		Until(() => icon("MapEvent_1").enabled);
+		Tap("MapEvent_1");
+		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		Assert.Equal("A chest lies on the road.", SceneKit.Get<UILabel>(dialog, "m_Text1").text);
+		Tap("OnButton_Cancel");
+		Shows(M.FIELD_MAP);
+
+		Until(() => icon("MapEvent_2").enabled);
+		Tap("MapEvent_2");
+		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		Tap("OnButton_OK");
+		Until(() => ClientData.m_Presents != null && ClientData.m_Presents.Count == 1 && Menu.IsMenuChangeEnable());
+		Assert.Equal(1, ClientData.m_Presents[0].present_type);
+		Assert.Equal(2u, ClientData.m_Presents[0].present_param_0);
+	}
+
+	[Fact]
 	public void UnitListPagesThroughTwoPages()
 	{
 		Enter("MAIN_MENU");
