@@ -117,7 +117,10 @@ public class MMQuestList : UIMenuCtrl
 		}
 	}
 
-	/// <summary>One button per open quest of the area, in the masters' order; the area's name as the title.</summary>
+	/// <summary>
+	/// One button per open quest of the area, in the masters' order; the area's name as the title.
+	/// A map event's list (ClientData.m_QuestGroupType) stays empty: no quest master names its event.
+	/// </summary>
 	private void SetupList()
 	{
 		for (int i = 0; i < m_Buttons.Count; i++) {
@@ -127,7 +130,7 @@ public class MMQuestList : UIMenuCtrl
 		m_OriginalButton.SetActive(false);
 
 		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		if (null == area) {
+		if (null == area || ClientData.eQuestGroup.AREA_MASTER != ClientData.m_QuestGroupType) {
 			return;
 		}
 		m_ForceTitle = area.master.name;
