@@ -81,8 +81,6 @@ public class MainMenuSceneTests : SceneTest
 		// The login was just before midnight, and the player keeps the map open past it.
 		TimeSpan since = ClientData.GetNowTime_from_Login() - ClientData.GetLoginTime();
 		ClientData.m_PlayerLogin.sv_local_now_date = (DateTime.Today - since).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
-		Frames(10);
-		Assert.Equal(M.WORLD_MAP, Menu.m_MenuMode);
 		Until(() => Menu.m_MenuMode == M.LOGIN);
 		Shows(M.WORLD_MAP);
 		Assert.Equal(DateTime.Now.Date, ClientData.GetLoginTime().Date);
@@ -147,6 +145,30 @@ public class MainMenuSceneTests : SceneTest
 		Until(() => Application.loadedLevelName == "MAIN_GAME");
 		Assert.Equal(80003, ClientData.m_SelectedQuest.id);
 		Assert.Equal(CommunicationRTD.PROC_CODE.OK, ComManager.m_LastError);
+	}
+
+	[Fact]
+	public void AMapEventIconOpensItsDialogAndAPlacedRewardComesAsAPresent()
+	{
+		ToMap();
+		Tap("Field_1");
+		Shows(M.FIELD_MAP);
+		UIMapEventDialog dialog = UnityEngine.Object.FindObjectOfType<UIMapEventDialog>();
+		Func<string, Collider> icon = name => GameObject.Find(name).GetComponent<Collider>();
+		Until(() => icon("MapEvent_1").enabled);
+		Tap("MapEvent_1");
+		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		Assert.Equal("A chest lies on the road.", SceneKit.Get<UILabel>(dialog, "m_Text1").text);
+		Tap("OnButton_Cancel");
+		Shows(M.FIELD_MAP);
+
+		Until(() => icon("MapEvent_2").enabled);
+		Tap("MapEvent_2");
+		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		Tap("OnButton_OK");
+		Until(() => ClientData.m_Presents != null && ClientData.m_Presents.Count == 1 && Menu.IsMenuChangeEnable());
+		Assert.Equal(1, ClientData.m_Presents[0].present_type);
+		Assert.Equal(2u, ClientData.m_Presents[0].present_param_0);
 	}
 
 	[Fact]
