@@ -92,6 +92,7 @@ public class BattleSceneTests : SceneTest
 		// Past the boss line the boss appears; beaten, the clear goes to the server and the menu shows the result.
 		PlayUntil(() => Singleton<EnemyManager>.Instance.GetEncountEnemy() != null && Singleton<EnemyManager>.Instance.GetEncountEnemy().IsBoss);
 		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
+		Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT);
 		Assert.True(ClientData.m_BattleWin);
 		Assert.Equal(1001, ClientData.m_QuestResult[0].m_QuestID);
 		Assert.True(ClientData.m_QuestResult[0].m_GetMoney > 0);
