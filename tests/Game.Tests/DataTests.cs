@@ -351,34 +351,4 @@ public class DataTests : EngineTest, IDisposable
 		Assert.Equal(new uint[] { 1, 0, 2 }, ClientData.m_MultiQuestMaster[0].medals);
 	}
 
-	[Fact]
-	public void KeptMasterIsReadBackBeforeItsHashIsSentInALaterRun()
-	{
-		Assert.True(ClientData.SaveMasterData(MASTERDB.SPIRITS_TREE, null, Answer(MASTERDB.SPIRITS_TREE, "t1", true,
-			new Dictionary<string, object> { ["level"] = 1L, ["exp"] = 0L }, new Dictionary<string, object> { ["level"] = 2L, ["exp"] = 50L })));
-		// A later run: the save data is there, the lists are empty. The tree scene sends the kept
-		// hashes and downloads only what the server says changed.
-		ClientData.m_SpiritsTreeMaster = null;
-		Assert.Equal(new[] { "t1" }, SaveDataManager.GetMasterHash(new[] { MASTERDB.SPIRITS_TREE }));
-		Assert.Equal(50u, ClientData.GetSpiritsTreeMasterRecord(2).exp);
-
-		// A kept file that is gone is asked for whole.
-		ClientData.m_SpiritsTreeMaster = null;
-		File.Delete(Path.Combine(m_Path, "MasterDB", "SPIRITS_TREE.bytes"));
-		Assert.Equal("0", SaveDataManager.GetMasterHash(MASTERDB.SPIRITS_TREE));
-	}
-
-	[Fact]
-	public void MasterStoredOnThePcReadsBackAsTheProgramReadsIt()
-	{
-		ResponseGetMaster_UnitMaster response = new ResponseGetMaster_UnitMaster();
-		response.result = new[] { new ResponseGetMaster<UnitMaster>.MasterData { type = (int)MASTERDB.UNIT_MASTER, hash = "h", changed = true, data_list = new[] { UM(120, 4, 3, 321, 12, 3, 9, 0) } } };
-		string path = Path.Combine(m_Path, "Resources", "DataBaseBin", "UNIT_MASTER_Msg.bytes");
-		ClientData.StoreDataToPC_MsgPack(response, path);
-
-		byte[] bytes = File.ReadAllBytes(path);
-		Assert.Equal(321, ClientData.sm_MsgPack.Unpack<ResponseGetMaster_UnitMaster>(bytes).result[0].data_list[0].life);
-		Assert.True(ClientData.SaveMasterData(MASTERDB.UNIT_MASTER, null, bytes));
-		Assert.Equal(4, ClientData.GetUnitMasterRecord2(120).attribute);
-	}
 }

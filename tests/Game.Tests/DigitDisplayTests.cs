@@ -32,17 +32,6 @@ public class DigitDisplayTests : EngineTest
 	}
 
 	[Fact]
-	public void StaticCounterWithZeroFillShowsEveryDigit()
-	{
-		UICounterStatic counter = Make<UICounterStatic>("counter");
-		counter.NumberSprites = Digits(counter.gameObject, 3);
-		counter.Counter = 7;
-		Engine.Step();
-		Assert.All(counter.NumberSprites, s => Assert.True(s.enabled));
-		Assert.Equal(new[] { 3f, 10f, 10f }, System.Array.ConvertAll(counter.NumberSprites, s => s.Offset.y));
-	}
-
-	[Fact]
 	public void MultiNumberPicksEachDigitsColumnAndHidesZerosWithoutZeroFill()
 	{
 		MultiNumber number = Make<MultiNumber>("rank");

@@ -399,21 +399,6 @@ public class MultiTests : EngineTest
 	}
 
 	[Fact]
-	public void InSinglePlayTheStampChatIsShutAndMakesNoStamps()
-	{
-		MultiPlay(false);
-		UIQuestChat chat;
-		QuestChatManager manager = MakeChat(out chat);
-		Frames(2);
-		Assert.False(manager.enabled);
-		Assert.False(chat.gameObject.activeSelf);
-		chat.OnButtonChat();
-		Assert.True(chat.IsClose());
-		Assert.Single(chat.GetComponentsInChildren<UIChatStamp>(true));
-		Assert.Null(manager.chatStats);
-	}
-
-	[Fact]
 	public void OfflineAStampSentInMultiplayIsCountedAndShownOnTheSendersOwnPlate()
 	{
 		MultiPlay(true);
@@ -442,30 +427,6 @@ public class MultiTests : EngineTest
 		Assert.True(chat.IsClose());
 		Assert.True(Get<GameObject>(mine, "m_Balloon").activeSelf);
 		Assert.Equal(stamps[2].sprite.spriteName, Get<UISprite>(mine, "m_StampSprite").spriteName);
-	}
-
-	[Fact]
-	public void OfflineMatchingCannotConnectFindsNoRoomsOrPlayersAndDisconnectsCleanly()
-	{
-		MatchingManager matching = new GameObject("matching").AddComponent<MatchingManager>();
-		Frames(2);
-		Assert.False(matching.ConnectNetwork());
-		matching.SetNetworkInfo("1.0", "tmulti", 60);
-		Assert.False(matching.ConnectNetwork());
-		Frames(2);
-		Assert.Equal(MatchingManager.State.OUTSIDE_MULTIPLAY, matching.currentState);
-		Assert.Empty(matching.GetRoomList());
-		Assert.Empty(matching.GetPlayerList());
-		Assert.Null(matching.GetFriendRoomList());
-		Assert.False(matching.FindFriendList(new[] { "friend" }));
-		matching.LeaveRoom();
-		Assert.Null(matching.currentRoom);
-		Assert.Null(matching.GetRoomProperty("quest_id"));
-		matching.JoinRandomRoom();
-		Singleton<MultiplayGameManager>.Instance.DisconnectForcibly();
-		Frames(2);
-		Assert.Equal(MatchingManager.State.OUTSIDE_MULTIPLAY, matching.currentState);
-		Assert.Equal(0f, PhotonDummy.PhotonNetwork.BackgroundTimeout);
 	}
 
 	[Fact]

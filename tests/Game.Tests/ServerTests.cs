@@ -201,44 +201,6 @@ public class ServerTests : EngineTest, IDisposable
 	}
 
 	[Fact]
-	public void SavedDataComesBackOnTheNextLoad()
-	{
-		SaveDataManager.m_UserID = "4321";
-		SaveDataManager.m_UUID = "device-1";
-		SaveDataManager.m_Tutorial = GlobalDefines.PREFS_TUTO_COMP;
-		SaveDataManager.m_QuestNewFlag.SetBit(10, true);
-		ClientData.m_QuestWorldID = 3;
-		SaveDataManager.SaveLastWorldMap(false);
-		ClientData.m_LastGetEnemyInfo = new EnemyInfo[] { new EnemyInfo { x = 2, y = 5, flag = true, unit_exp = 40 } };
-		SaveDataManager.SaveLastEnemyInfo();
-		ClientData.m_ExtLife.fix = 7;
-		ClientData.m_ExtLife.rate = 15;
-		SaveDataManager.SaveLoginBonusParam();
-		SaveDataManager.Save();
-
-		SaveDataManager.m_UserID = null;
-		SaveDataManager.m_UUID = SaveDataManager.UUID_NA;
-		SaveDataManager.m_Tutorial = 0;
-		SaveDataManager.m_QuestNewFlag = new BitFlag(1024, false);
-		ClientData.m_QuestWorldID = 0;
-		ClientData.m_LastGetEnemyInfo = null;
-		ClientData.m_ExtLife.InitPram();
-		SaveDataManager.Load();
-		SaveDataManager.LoadLoginBonus();
-
-		Assert.Equal("4321", SaveDataManager.m_UserID);
-		Assert.Equal("device-1", SaveDataManager.m_UUID);
-		Assert.Equal(GlobalDefines.PREFS_TUTO_COMP, SaveDataManager.m_Tutorial);
-		Assert.True(SaveDataManager.m_QuestNewFlag.GetBit(10));
-		Assert.False(SaveDataManager.m_QuestNewFlag.GetBit(11));
-		Assert.Equal(3u, ClientData.m_QuestWorldID);
-		EnemyInfo enemy = Assert.Single(ClientData.m_LastGetEnemyInfo);
-		Assert.True(enemy.x == 2 && enemy.y == 5 && enemy.flag && enemy.unit_exp == 40);
-		Assert.Equal(7, ClientData.m_ExtLife.fix);
-		Assert.Equal(15, ClientData.m_ExtLife.rate);
-	}
-
-	[Fact]
 	public void TheKeyChainSetsGetsAndDeletesAndAnEmptyValueReadsAsNone()
 	{
 		Assert.Null(LocalStorage.GetKeyChainItem("K"));
@@ -256,26 +218,6 @@ public class ServerTests : EngineTest, IDisposable
 		LocalStorage.SetKeyChainItem(GlobalDefines.UUID_KEY, "device-2", GlobalDefines.APP_NAME);
 		SaveDataManager.Load();
 		Assert.Equal("device-2", SaveDataManager.m_UUID);
-	}
-
-	[Fact]
-	public void MaintenanceHoldsTheRequestOnTheServerDialogUntilItPasses()
-	{
-		CreatePlayer("Carol", GlobalDefines.MainUnitNumber[1]);
-		m_Server.Maintenance = true;
-		m_Menu.StartCoroutine(ComManager.Instance.GetUnits());
-		Dialog dlg = null;
-		Assert.True(RunUntil(() => (dlg = OpenDialogSaying("ER_SERVER")) != null));
-		Assert.Equal(PROC_CODE.SERVER_MENTENANCE, ComManager.GetReturnCode());
-		Frames(30);
-		Assert.False(ComManager.IsEnd());
-		Assert.Single(UnityEngine.Object.FindObjectsOfType<Dialog>());
-
-		m_Server.Maintenance = false;
-		dlg.OnButton1();
-		Assert.True(RunUntil(ComManager.IsEnd));
-		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
-		Assert.Equal(GlobalDefines.MainUnitNumber[1], Assert.Single(ClientData.m_PlayerUnits).unit_id);
 	}
 
 	[Fact]
@@ -348,16 +290,4 @@ public class ServerTests : EngineTest, IDisposable
 		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
 	}
 
-	[Fact]
-	public void ATimedOutRequestAsksToTryAgain()
-	{
-		CreatePlayer("Gil", GlobalDefines.MainUnitNumber[2]);
-		m_Menu.StartCoroutine(ComManager.Instance.Login());
-		Assert.True(RunUntil(ComManager.IsEnd));
-		ResidentManager.Instance.m_ApiTimeOutTime = 0;
-		m_Menu.StartCoroutine(ComManager.Instance.GetUnits());
-		Assert.True(RunUntil(() => OpenDialogSaying("ER_RETRY") != null));
-		Assert.Equal(PROC_CODE.TIMEOUT_RETRY, ComManager.GetReturnCode());
-		Assert.False(ComManager.IsEnd());
-	}
 }

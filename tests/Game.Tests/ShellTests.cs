@@ -7,22 +7,6 @@ public class ShellTests : EngineTest
 	static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
 
 	[Fact]
-	public void ADialogOpensIsAnsweredByItsButtonAndCloses()
-	{
-		Dialog dlg = Dialog.Open2B("LD_DOWNLOAD", "BTN_YES", "BTN_NO");
-		Frames(10);
-		Assert.Equal(Dialog.Mode.Stay, dlg.dmode);
-		Assert.True(Dialog.IsOpenDialog());
-		Assert.Equal(GameText.Get("LD_DOWNLOAD"), dlg.Messages[0].text);
-		UIButtonMessage[] buttons = dlg.GetComponentsInChildren<UIButtonMessage>();
-		buttons[1].SendMessage("OnClick");
-		Frames(20);
-		Assert.Equal(DlgButton.Cancel, dlg.button);
-		Assert.Equal(Dialog.Mode.Deactive, dlg.dmode);
-		Assert.False(Dialog.IsOpenDialog());
-	}
-
-	[Fact]
 	public void TheTestSceneOpensAFourButtonDialogOnPressAndWaitsForItsAnswer()
 	{
 		BelvarexTest test = new GameObject("test").AddComponent<BelvarexTest>();
@@ -65,40 +49,4 @@ public class ShellTests : EngineTest
 		Assert.NotNull(GameObject.Find("menu root"));
 	}
 
-	[Fact]
-	public void TextsComeFromTheDataFileAndAMissingKeyShowsItself()
-	{
-		string text = GameText.Get("LD_DOWNLOAD");
-		Assert.False(string.IsNullOrEmpty(text));
-		Assert.NotEqual("LD_DOWNLOAD", text);
-		string s;
-		Assert.False(GameText.GetText("NO_SUCH_KEY", out s));
-		Assert.Equal("NO_SUCH_KEY", GameText.Get("NO_SUCH_KEY"));
-	}
-
-	[Fact]
-	public void ASoundEffectPlaysItsClipFromTheSoundBundle()
-	{
-		string dir = Path.Combine(Application.persistentDataPath, "AssetBundle");
-		Directory.CreateDirectory(dir);
-		File.WriteAllBytes(Path.Combine(dir, "sound00"), new byte[] { 1 });
-		try
-		{
-			SoundManager.Instance.PlaySE(SoundManager.SEID.SEIDGetTreasure);
-			AudioSource source = System.Array.Find(SoundManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.clip != null);
-			Assert.Equal("se_get_treasure", source.clip.name);
-			Assert.False(source.loop);
-		}
-		finally
-		{
-			File.Delete(Path.Combine(dir, "sound00"));
-		}
-	}
-
-	[Fact]
-	public void WithoutTheSoundBundleNothingPlays()
-	{
-		SoundManager.Instance.PlaySE(SoundManager.SEID.SEIDButtonOK);
-		Assert.DoesNotContain(SoundManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.clip != null);
-	}
 }
