@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
@@ -8,7 +9,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// The Yorishiro tree scene, built as a scene would hold it, against the stand-in server: each test
+/// The Yorishiro tree scene as the start builds it, against the stand-in server: each test
 /// gets its own server (on a copy of the shipped data, changed where a test says), its own data
 /// folder and a new player.
 /// </summary>
@@ -27,6 +28,11 @@ public class TreeTests : EngineTest, IDisposable
 	YorishiroTreeUIManager m_UI;
 	GameObject[] m_TreeModels;
 	Transform[] m_Spots;
+
+	public TreeTests()
+	{
+		Scenes.Register();
+	}
 
 	public void Dispose()
 	{
@@ -77,38 +83,21 @@ public class TreeTests : EngineTest, IDisposable
 		return dir;
 	}
 
-	/// <summary>The scene as its file holds it: the main camera, the scene root with its managers and the chibi spots.</summary>
+	/// <summary>The tree scene as the start builds and loads it: its spirits' spots, its tree models.</summary>
 	void BuildScene()
 	{
-		GameObject cam = new GameObject("Main Camera");
-		cam.tag = "MainCamera";
-		cam.AddComponent<Camera>();
-		cam.transform.position = new Vector3(0f, 2f, -20f);
+		Engine.LoadNow("YorishiroTree");
+		Find();
+	}
 
-		GameObject root = new GameObject("SceneYorishiroTree");
-		root.SetActive(false);
-		GameObject spots = new GameObject("ChibiPos");
-		spots.transform.parent = root.transform;
-		m_Spots = new Transform[3];
-		for (int i = 0; i < m_Spots.Length; i++)
-		{
-			m_Spots[i] = new GameObject("pos" + i).transform;
-			m_Spots[i].parent = spots.transform;
-			m_Spots[i].position = new Vector3(3f * i - 3f, -1f, 1f);
-		}
-		m_TreeModels = new[] { new GameObject("tree1"), new GameObject("tree2") };
-		foreach (GameObject model in m_TreeModels) model.transform.parent = root.transform;
-
-		m_Scene = root.AddComponent<SceneYorishiroTree>();
-		m_UI = root.AddComponent<YorishiroTreeUIManager>();
-		TreeManager tree = root.AddComponent<TreeManager>();
-		Set(tree, "m_TreeModels", m_TreeModels);
-		Set(m_Scene, "m_ChibiPosRoot", spots);
-		Set(m_Scene, "m_UIManager", m_UI);
-		Set(m_Scene, "m_ChibishiroManager", root.AddComponent<ChibishiroManager>());
-		Set(m_Scene, "m_TreeManager", tree);
-		root.AddComponent<YTFieldManager>();
-		root.SetActive(true);
+	void Find()
+	{
+		m_Scene = Object.FindObjectOfType<SceneYorishiroTree>();
+		if (m_Scene == null) return;
+		m_UI = Object.FindObjectOfType<YorishiroTreeUIManager>();
+		m_TreeModels = (GameObject[])typeof(TreeManager).GetField("m_TreeModels", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<TreeManager>());
+		GameObject spots = (GameObject)typeof(SceneYorishiroTree).GetField("m_ChibiPosRoot", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_Scene);
+		m_Spots = spots.GetComponentsInChildren<Transform>().Where(t => t != spots.transform).ToArray();
 	}
 
 	void OpenScene(Action<string> edit = null)
@@ -343,7 +332,6 @@ public class TreeTests : EngineTest, IDisposable
 	{
 		bool menu = false;
 		Engine.Scenes["MAIN_MENU"] = () => menu = true;
-		Engine.Scenes["YorishiroTree"] = BuildScene;
 		OpenScene();
 		SceneYorishiroTree.RequestAddChibishiro(1);
 		WaitUpdate();
@@ -355,7 +343,7 @@ public class TreeTests : EngineTest, IDisposable
 		Assert.Empty(Data.m_GetFruitList);
 
 		Application.LoadLevel("YorishiroTree");
-		Assert.True(RunUntil(() => m_Scene != null && State(m_Scene) == "UPDATE" && Chibis().Length == 1));
+		Assert.True(RunUntil(() => { Find(); return m_Scene != null && State(m_Scene) == "UPDATE" && Chibis().Length == 1; }));
 		Assert.Contains(m_Spots, spot => spot.position == Chibis()[0].transform.position);
 	}
 }
