@@ -1,8 +1,8 @@
 // The MAIN_MENU scene: MainMenu with its frame (player info, menu title, tab bar, under message,
 // back and help buttons, header, party panel, story talks), the world and field maps, the cloud cover
-// the map screens share, the map event dialog and the event icon, and the menu screens it switches
-// between (m_MenuCtrls): one per UIMenuCtrl screen in src, and plain button menus for the tab menus
-// and the quest result, whose modes no screen in src owns.
+// the map screens share, the map event dialog, the event and multiplayer icons, and the menu screens
+// it switches between (m_MenuCtrls): one per UIMenuCtrl screen in src, and plain button menus for
+// the tab menus and the quest result, whose modes no screen in src owns.
 using System;
 using UnityEngine;
 
@@ -12,6 +12,7 @@ static partial class Scenes
 	static readonly Type[] MenuScreens =
 	{
 		typeof( MMLogin ), typeof( MMWorldMap ), typeof( MMFieldMap ), typeof( MMQuestList ), typeof( MMMultiIntro ), typeof( MMMultiFieldMap ),
+		typeof( MMMultiQuestSelect ), typeof( MMMultiRoomSelect ),
 		typeof( MMUnitView ), typeof( MMShopQuartz ), typeof( MMShopAP ), typeof( MMShopFriend ), typeof( MMShopAccessorySlot ),
 		typeof( MMFriendSearch ), typeof( MMEtcMenu ), typeof( MMEtcUnitLibrary ), typeof( MMHelpMenu ), typeof( MMHelpOther ),
 	};
@@ -70,7 +71,18 @@ static partial class Scenes
 			}
 			if( screen is MMQuestList )
 			{
-				QuestListButton( (MMQuestList)screen );
+				MMQuestList list = (MMQuestList)screen;
+				list.m_OriginalButton = ListRow( screen, out list.m_Grid, true );
+			}
+			if( screen is MMMultiQuestSelect )
+			{
+				MMMultiQuestSelect list = (MMMultiQuestSelect)screen;
+				list.m_OriginalButton = ListRow( screen, out list.m_Grid, true );
+			}
+			if( screen is MMMultiRoomSelect )
+			{
+				MMMultiRoomSelect list = (MMMultiRoomSelect)screen;
+				list.m_OriginalRow = ListRow( screen, out list.m_Grid, false );
 			}
 			SceneKit.Fill( screen, "m_AnimationObj", "m_ScreenCloud" );
 			menu.m_MenuCtrls[i] = screen;
@@ -97,13 +109,19 @@ static partial class Scenes
 		ProductRow( quartz.m_OriginalButton.gameObject, quartz.gameObject );
 
 		// The party panel (its touches turned off while the frame handles a press), the story
-		// talks, the map event dialog and the event icon over the maps.
+		// talks, the map event dialog and the event and multiplayer icons over the maps.
 		SceneKit.Add<MMUnitPartyList>( ui, "UnitParty" );
 		SceneKit.Add<UITalkManager>( root, "UITalkManager" );
 		MapEventDialog( ui );
 		UIUtil.SpecialIcon eventIcon = SceneKit.Add<UIUtil.SpecialIcon>( ui, "EventIcon" );
 		eventIcon.gameObject.AddComponent<BoxCollider>();
 		SceneKit.Add<UISprite>( eventIcon.gameObject, "Icon" );
+		// The multiplayer icon leads to the multiplayer field (the one MMMultiFieldMap opens).
+		UIUtil.SpecialIcon multiIcon = SceneKit.Add<UIUtil.SpecialIcon>( ui, "MultiIcon" );
+		multiIcon.m_Kind = UIUtil.eSpecialIcon.MULTI;
+		multiIcon.m_FieldId = 100;
+		multiIcon.gameObject.AddComponent<BoxCollider>();
+		SceneKit.Add<UISprite>( multiIcon.gameObject, "Icon" );
 
 		// Labels, sprites, panels, transforms, the maps and cloud (the map screens share its
 		// cloud); the tutorial arrow and the first icons are made or found at run time.
@@ -158,16 +176,23 @@ static partial class Scenes
 		return screen;
 	}
 
-	/// <summary>The quest list's grid and the button copied for each quest: its label, its press sent to the list.</summary>
-	static void QuestListButton( MMQuestList list )
+	/// <summary>
+	/// A list screen's grid and the row copied for each entry, with its label; a button's press is
+	/// sent to the screen.
+	/// </summary>
+	static GameObject ListRow( UIMenuCtrl screen, out UIGrid grid, bool button )
 	{
-		list.m_Grid = SceneKit.Add<UIGrid>( list.gameObject, "Grid" );
-		UIButtonMessage button = SceneKit.Add<UIButtonMessage>( list.m_Grid.gameObject, "QuestButton" );
-		button.gameObject.AddComponent<BoxCollider>();
-		SceneKit.Add<UILabel>( button.gameObject, "Label" );
-		button.target = list.gameObject;
-		button.functionName = "PushButton";
-		list.m_OriginalButton = button.gameObject;
+		grid = SceneKit.Add<UIGrid>( screen.gameObject, "Grid" );
+		GameObject row = SceneKit.Child( grid.gameObject, "Row" );
+		SceneKit.Add<UILabel>( row, "Label" );
+		if( button )
+		{
+			UIButtonMessage message = row.AddComponent<UIButtonMessage>();
+			row.AddComponent<BoxCollider>();
+			message.target = screen.gameObject;
+			message.functionName = "PushButton";
+		}
+		return row;
 	}
 
 	/// <summary>The map event dialog: its window, texts, OK and cancel buttons and its open and close animations.</summary>

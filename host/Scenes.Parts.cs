@@ -1,8 +1,9 @@
 // Scene parts whose code takes more than blank fields, as the scenes' prefabs hold them: a placed
 // dialog's window, labels and buttons; a counter's first digit sprite and its animation; the
 // battle's chain and combo displays with their animations; the login bonus dialog and its icon
-// template; a map event's icon. SceneKit.Fill and SceneKit.Part use them for fields of these types. Also the scene
-// manager object that makes the resident objects, and the resident login bonus dialog's parts.
+// template; a map event's icon; the field map's multiplayer area icon. SceneKit.Fill and
+// SceneKit.Part use them for fields of these types. Also the scene manager object that makes the
+// resident objects, and the resident login bonus dialog's parts.
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -18,6 +19,37 @@ static partial class Scenes
 		SceneKit.Parts[typeof( UILoginBonusDialog )] = LoginBonusDialog;
 		SceneKit.Parts[typeof( LoginBonusIcon )] = LoginBonusIconPart;
 		SceneKit.Parts[typeof( UIMapEventIcon )] = MapEventIconPart;
+		SceneKit.Parts[typeof( UIFieldMap )] = FieldMapPart;
+	}
+
+	/// <summary>The field map, whose multiplayer area icon template is a multiplayer area's icon.</summary>
+	static Component FieldMapPart( GameObject parent, string name, Type type )
+	{
+		UIFieldMap map = (UIFieldMap)SceneKit.Add( parent, name, type );
+		map.m_MultiAreaIconTemplate = MultiAreaIcon( map.gameObject, "m_MultiAreaIconTemplate" );
+		SceneKit.Fill( map );
+		return map;
+	}
+
+	/// <summary>
+	/// A multiplayer area's icon: its collider, an icon (with its sprite) for each difficulty (10, 20,
+	/// 30), the glow sprite with its alpha tween; its name, rest time and particles blank.
+	/// </summary>
+	static UIMultiAreaIcon MultiAreaIcon( GameObject parent, string name )
+	{
+		UIMultiAreaIcon icon = SceneKit.Add<UIMultiAreaIcon>( parent, name );
+		icon.gameObject.AddComponent<BoxCollider>();
+		GameObject[] difficulty = SceneKit.Objects( icon.gameObject, "Difficulty", 3 );
+		foreach( GameObject d in difficulty )
+		{
+			SceneKit.Add<UISprite>( d, "Icon" );
+		}
+		SceneKit.Set( icon, "m_DifficultyIcons", difficulty );
+		UISprite light = SceneKit.Add<UISprite>( icon.gameObject, "LightEffect" );
+		light.gameObject.AddComponent<TweenAlpha>();
+		SceneKit.Set( icon, "m_LightEffect", light );
+		SceneKit.Fill( icon );
+		return icon;
 	}
 
 	/// <summary>A map event's icon: its collider, the sprite its colour goes to and its in, loop, touch and out clips.</summary>

@@ -65,6 +65,7 @@ namespace ApplicationRTD
 			AddResident<SocialManager>();
 			AddResident<PlayGameServicesManager>();
 			AddResident<MultiplayGameManager>();
+			AddResident<NetworkLib.MatchingManager>();
 			ClientData.LoadShippedMasters();
 		}
 

@@ -125,6 +125,8 @@ public class MultiTests : EngineTest
 		MainMenu menu;
 		MMMultiIntro intro = IntroWaitingForInput(out menu);
 		Assert.Equal(MMMultiIntro.MULTIPLAY_MASTERS.Length, ComManager.m_MasterHash.Length);
+		// The multiplayer field has closed.
+		ClientData.m_QuestFieldMaster = Array.FindAll(ClientData.m_QuestFieldMaster ?? new MasterDataRTD.QuestFieldMaster[0], f => f.id != 100);
 		intro.OnButtonHost();
 		Assert.True(Until(() => Shown() != null));
 		Assert.False(intro.gameObject.activeSelf);
@@ -447,7 +449,7 @@ public class MultiTests : EngineTest
 	[Fact]
 	public void OfflineMatchingCannotConnectFindsNoRoomsOrPlayersAndDisconnectsCleanly()
 	{
-		MatchingManager matching = new GameObject("matching").AddComponent<MatchingManager>();
+		MatchingManager matching = MatchingManager.GetInstance();
 		Frames(2);
 		Assert.False(matching.ConnectNetwork());
 		matching.SetNetworkInfo("1.0", "tmulti", 60);
