@@ -48,6 +48,18 @@ public class MultiSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void DuringMultiplayerMaintenanceTheIconSaysSoAndTheMapStays()
+	{
+		EnterMenu();
+		Server.MultiMaintenance = true;
+		Tap("MultiIcon");
+		Assert.Equal(GameText.Get("MMM_ERROR_MAINTENANCE"), Asked().Messages[0].text);
+		Asked().OnButton1();
+		Until(() => Screen<MMWorldMap>().menuActive);
+		Assert.Equal(M.WORLD_MAP, Menu.m_MenuMode);
+	}
+
+	[Fact]
 	public void HostChoosesAnAreaAndAQuestWhichCannotConnectAndBackZoomsOutToTheField()
 	{
 		ToIntro().OnButtonHost();
@@ -73,6 +85,7 @@ public class MultiSceneTests : SceneTest
 		Assert.True(Menu.ClickMenuTitle_Back());
 		Shows(M.MULTI_FIELD_MAP);
 		Assert.Equal(M.MULTI_QUEST_SELECT, Menu.m_BeforeMode);
+		Until(() => Screen<MMMultiFieldMap>().menuActive);
 	}
 
 	[Fact]
