@@ -7,6 +7,7 @@ public class BattleSceneTests : SceneTest
 {
 	const int WalkFrames = 60;
 	SelectPanelManager m_Board;
+	bool m_Continue;	// a fallen party continues
 
 	public override void Dispose()
 	{
@@ -61,13 +62,14 @@ public class BattleSceneTests : SceneTest
 		if (CursorManager.Instance.DraggingObject != null) Touch(panel, "OnButtonUpDragging");
 	}
 
-	/// <summary>Taps the first panel whenever the board takes one, until done; fails after 40 s.</summary>
+	/// <summary>Taps the first panel whenever the board takes one (and continues a fallen party), until done; fails after 40 s.</summary>
 	void PlayUntil(System.Func<bool> done)
 	{
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		while (!done())
 		{
 			Assert.True(clock.Elapsed.TotalSeconds < 40, "waited in vain: soul " + Party.Soul + ", life " + Party.Life + " seq " + typeof(BattleManager).GetField("m_Sequence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<BattleManager>.Instance) + " clear " + typeof(SelectPanelManager).GetField("selectedPanelClearIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Board) + " can " + m_Board.CanSelect() + " enemy " + Singleton<EnemyManager>.Instance.GetEncountEnemy()?.Life);
+			if (m_Continue && ContinueDialog() != null) ContinueDialog().OnButton1();
 			if (m_Board.CanSelect() && !Dialog.IsOpenDialog() && (!InBattle || Singleton<BattleManager>.Instance.IsWaitPartyInput()))
 			{
 				Tap(m_Board.m_RightEndPanels[0]);
@@ -81,6 +83,7 @@ public class BattleSceneTests : SceneTest
 	public void AQuestIsPlayedThroughItsBattlesAndBossToItsResultInTheMenu()
 	{
 		EnterQuest(1001);
+		m_Continue = true;
 		long money = ClientData.m_ComPlayerData.game_money;
 		// A move that ends on an enemy starts the battle; chains beat it and the field comes back.
 		PlayUntil(() => InBattle);

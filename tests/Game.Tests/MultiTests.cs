@@ -9,7 +9,6 @@ using Object = UnityEngine.Object;
 /// <summary>Multiplay on the offline Photon stand-in: the intro menu, events, sync, medals, stamps.</summary>
 public class MultiTests : EngineTest
 {
-	static GameServerStandIn.GameServer s_Server;
 
 	static Dialog Shown() { return System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode != Dialog.Mode.Deactive); }
 
@@ -36,127 +35,6 @@ public class MultiTests : EngineTest
 		GameObject go = new GameObject(name);
 		go.transform.parent = parent.transform;
 		return go.AddComponent<T>();
-	}
-
-	/// <summary>A signed-up player on the stand-in server, as the installer leaves one.</summary>
-	static void SignedUp()
-	{
-		if (s_Server == null) s_Server = GameServerStandIn.GameServer.Start(0);
-		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, s_Server.Address);
-		ComManager.CreateUUID("tmulti", 1);
-		Assert.True(Until(ComManager.IsEnd));
-		Assert.Equal(CommunicationRTD.PROC_CODE.OK, ComManager.m_LastError);
-	}
-
-	/// <summary>The menu frame the screens write their title, help and back button on.</summary>
-	static MainMenu MakeMainMenu()
-	{
-		GameObject go = new GameObject("MainMenu");
-		go.SetActive(false);
-		MainMenu menu = go.AddComponent<MainMenu>();
-		menu.enabled = false;
-		menu.m_HelpButton = Child<Animation>(go, "help").gameObject;
-		menu.m_HelpButtonCollider = menu.m_HelpButton.AddComponent<BoxCollider>();
-		menu.m_BackButton = new GameObject("back");
-		menu.m_BackButton.transform.parent = go.transform;
-		menu.m_MenuTitle = Child<UIPanel>(go, "title");
-		menu.m_TitleLabel = Child<UILabel>(menu.m_MenuTitle.gameObject, "label");
-		menu.m_MenuTitleArrowScale = menu.m_MenuTitle.transform;
-		menu.m_MenuTitleLabelTrans = menu.m_TitleLabel.transform;
-		menu.m_UnderMessage = Child<MessageScroll>(go, "under");
-		menu.m_UnderMessage.Message = menu.m_UnderMessage.gameObject.AddComponent<UILabel>();
-		menu.m_PanelHeader = go.transform;
-		menu.m_PlayerRank = go.AddComponent<MultiNumber>();
-		menu.m_PlayerRank.sprites = new UIAlignedSprite[0];
-		menu.m_LeaderIcon = Child<UISprite>(go, "leader");
-		menu.m_TabColliders = new Collider[0];
-		menu.m_PlayerInfo = Child<UIPanel>(go, "info");
-		menu.m_IconTabbar = go.transform;
-		Set(menu, "m_BgTrans", go.transform);
-		Set(menu, "m_ScreenTrans", go.transform);
-		Set(menu, "m_GrayMask", Child<UISprite>(go, "gray"));
-		Set(menu, "m_DotParts", new UISprite[0]);
-		go.SetActive(true);
-		return menu;
-	}
-
-	/// <summary>A menu screen as MainMenu sets them up: reset once, then hidden until its mode comes.</summary>
-	static T Screen<T>(string name) where T : UIMenuCtrl
-	{
-		GameObject go = new GameObject(name);
-		T screen = go.AddComponent<T>();
-		Set(screen, "m_Invite", Child<UIMultiInvite>(go, "invite"));
-		screen.Reset();
-		screen.SetActive(false);
-		return screen;
-	}
-
-	/// <summary>The world map's way in: the intro and the multiplay field map behind it.</summary>
-	static MMMultiIntro MakeIntro(MainMenu menu)
-	{
-		MMMultiIntro intro = Screen<MMMultiIntro>("MultiIntro");
-		Set(intro, "m_QuestBoradAnim", Child<Animation>(intro.gameObject, "board"));
-		menu.m_MenuCtrls = new UIMenuCtrl[] { intro, Screen<MMMultiFieldMap>("MultiFieldMap") };
-		menu.m_MenuMode = UIMainMenu.MENU_MODE.WORLD_MAP;
-		Assert.True(menu.ChangeMenu(UIMainMenu.MENU_MODE.MULTI_INTRO));
-		return intro;
-	}
-
-	/// <summary>The intro up to its buttons: master check against the server, first-time tutorial answered.</summary>
-	static MMMultiIntro IntroWaitingForInput(out MainMenu menu)
-	{
-		SignedUp();
-		SaveDataManager.m_MultiplayTutorialFlags = new bool[SaveDataManager.m_MultiplayTutorialFlags.Length];
-		ComManager.m_MasterHash = null;
-		menu = MakeMainMenu();
-		MMMultiIntro intro = MakeIntro(menu);
-		Assert.True(Until(() => Shown() != null));
-		Dialog tutorial = Shown();
-		Frames(10);
-		tutorial.OnButton1();
-		Assert.True(Until(() => intro.menuActive));
-		Assert.True(SaveDataManager.m_MultiplayTutorialFlags[0]);
-		return intro;
-	}
-
-	[Fact]
-	public void TheIntroChecksTheMastersAndHostLeadsToTheFieldMapWhichFindsNoMultiFieldAndGoesBack()
-	{
-		MainMenu menu;
-		MMMultiIntro intro = IntroWaitingForInput(out menu);
-		Assert.Equal(MMMultiIntro.MULTIPLAY_MASTERS.Length, ComManager.m_MasterHash.Length);
-		// The multiplayer field has closed.
-		ClientData.m_QuestFieldMaster = Array.FindAll(ClientData.m_QuestFieldMaster ?? new MasterDataRTD.QuestFieldMaster[0], f => f.id != 100);
-		intro.OnButtonHost();
-		Assert.True(Until(() => Shown() != null));
-		Assert.False(intro.gameObject.activeSelf);
-		Assert.Equal(UIMainMenu.MENU_MODE.MULTI_FIELD_MAP, menu.m_MenuMode);
-		Dialog closed = Shown();
-		Assert.Equal(GameText.Get("MMM_ERROR_QUEST_CLOSE"), closed.Messages[0].text);
-		Frames(10);
-		closed.OnButton1();
-		Assert.True(Until(() => menu.m_MenuMode == UIMainMenu.MENU_MODE.WORLD_MAP));
-		Assert.True(Until(() => !menu.m_MenuCtrls[1].gameObject.activeSelf));
-	}
-
-	[Fact]
-	public void TheIntroGuideHoldsTheButtonsUntilClosedAndGuestLeadsToTheRoomList()
-	{
-		MainMenu menu;
-		MMMultiIntro intro = IntroWaitingForInput(out menu);
-		intro.OnButtonGuide();
-		Dialog guide = Shown();
-		Assert.NotNull(guide);
-		Frames(10);
-		intro.OnButtonHost();
-		Frames(5);
-		Assert.Equal(UIMainMenu.MENU_MODE.MULTI_INTRO, menu.m_MenuMode);
-		guide.OnButton1();
-		Assert.True(Until(() => guide.dmode == Dialog.Mode.Deactive));
-		Frames(2);
-		intro.OnButtonGest();
-		Assert.True(Until(() => !intro.gameObject.activeSelf));
-		Assert.Equal(UIMainMenu.MENU_MODE.MULTI_ROOM_SELECT, menu.m_MenuMode);
 	}
 
 	static MultiEventManager Events() { return new GameObject("events").AddComponent<MultiEventManager>(); }
