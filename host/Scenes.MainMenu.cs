@@ -29,15 +29,18 @@ static partial class Scenes
 		menu.m_HelpButton = help;
 		menu.m_HelpButtonCollider = help.AddComponent<BoxCollider>();
 
-		// The header, whose labels and bars DisplayHeader finds by name.
+		// The header, whose labels and bars DisplayHeader finds by name, with its controller on it.
 		GameObject header = SceneKit.Child( ui, "PanelHeader" );
 		menu.m_PanelHeader = header.transform;
 		foreach( string name in new[] { "Label_username", "Label_quartz", "Label_coin" } )
 		{
 			SceneKit.Add<UILabel>( header, name );
 		}
-		SceneKit.Add<UISlider>( header, "bar_Stamina" );
-		SceneKit.Add<UISlider>( header, "bar_EXP" );
+		MMHeaderController headerCtrl = SceneKit.On<MMHeaderController>( header );
+		headerCtrl.m_QuartzLabel = header.transform.Find( "Label_quartz" ).GetComponent<UILabel>();
+		headerCtrl.m_APBar = SceneKit.Add<UISlider>( header, "bar_Stamina" );
+		headerCtrl.m_ExpBar = SceneKit.Add<UISlider>( header, "bar_EXP" );
+		SceneKit.Fill( headerCtrl );
 
 		// The tab bar's buttons and the helper dialog's two parts.
 		GameObject tabbar = SceneKit.Child( ui, "IconTabbar" );
@@ -60,20 +63,14 @@ static partial class Scenes
 			menu.m_MenuCtrls[i] = screen;
 		}
 
-		// The quartz shop's product row template, on the object its field holds.
-		MMShopQuartz quartz = (MMShopQuartz)Array.Find( menu.m_MenuCtrls, c => c is MMShopQuartz );
-		ProductRow( quartz.m_OriginalButton.gameObject, quartz.gameObject );
-
-		// The header, the party panel (its touches turned off while the frame handles a press) and
-		// the story talks.
-		SceneKit.Fill( SceneKit.Add<MMHeaderController>( ui, "MMHeaderController" ) );
+		// The party panel (its touches turned off while the frame handles a press) and the story
+		// talks.
 		SceneKit.Add<MMUnitPartyList>( ui, "UnitParty" );
 		SceneKit.Add<UITalkManager>( root, "UITalkManager" );
 
-		// Labels, sprites, panels, transforms, the maps, cloud and header; the tutorial arrow and
-		// the first icons are made or found at run time.
+		// Labels, sprites, panels, transforms, the maps and cloud (the map screens share its
+		// cloud); the tutorial arrow and the first icons are made or found at run time.
 		SceneKit.Fill( menu, "m_TutoArrowObj", "m_FirstFieldIconTrans", "m_FirstAreaIconTrans" );
-		// The maps and the multiplayer intro share the menu's one screen cloud.
 		foreach( UIMenuCtrl screen in menu.m_MenuCtrls )
 		{
 			if( screen is MMWorldMap || screen is MMFieldMap || screen is MMMultiIntro )
@@ -90,6 +87,10 @@ static partial class Scenes
 		SceneKit.Get<UIWorldMap>( menu, "m_WorldMap" ).gameObject.SetActive( false );
 		SceneKit.Get<UIFieldMap>( menu, "m_FieldMap" ).gameObject.SetActive( false );
 		SceneKit.Get<UIScreenCloud>( menu, "m_ScreenCloud" ).gameObject.SetActive( false );
+
+		// The quartz shop's product row template, on the object its field holds.
+		MMShopQuartz quartz = (MMShopQuartz)Array.Find( menu.m_MenuCtrls, c => c is MMShopQuartz );
+		ProductRow( quartz.m_OriginalButton.gameObject, quartz.gameObject );
 
 		root.SetActive( true );
 	}

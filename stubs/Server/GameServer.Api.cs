@@ -507,6 +507,11 @@ namespace GameServerStandIn
 			if (m_Data.Find("QUEST_MASTER", "id", questId) == null) return Fail(Code.ERROR, "no such quest: " + questId);
 			int helper = Json.Int(call.Req, "helper_user_id");
 			if (helper != 0 && m_State.FindUser((uint)helper) == null) return Fail(Code.NO_USER, "no such helper");
+			// The quest's stamina (its row's ap; none given, none spent), after what has recovered.
+			int ap = Json.Int(m_Data.Find("QUEST_MASTER", "id", questId), "ap");
+			PlayerJson(call.User, call.Now);
+			if (call.User.ActionPoint < ap) return Fail(Code.ERROR, "not enough stamina");
+			call.User.ActionPoint -= ap;
 			call.User.QuestOrders.Add(new QuestOrder { QuestId = questId, HelperUserId = helper, HelperUnitId = Json.Int(call.Req, "helper_unit_id"), Date = call.Now });
 			return Ok(new JsonObject
 			{

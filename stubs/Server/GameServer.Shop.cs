@@ -1,7 +1,9 @@
 // Stands in for the game's server: the shop. Stamina and slots are paid with quartz (free quartz
 // first); quartz products are listed from Data/Products.json, a purchase is allowed (bill begin)
-// and then waits for the store's receipt, which this stand-in cannot check with any store: every
-// receipt is refused as unpaid (INVALID_PURCHASE).
+// and then waits for the store's receipt, which this stand-in cannot check with any store: a
+// receipt naming the allowed bill's product grants its quartz and adds its price to the player's
+// payment total; any other is refused as unpaid (INVALID_PURCHASE). Billing itself (the Prime31
+// stand-in) answers unpaid, so a receipt comes only from a purchase a test made pass.
 using System;
 using System.Globalization;
 using System.Text.Json.Nodes;
@@ -14,7 +16,7 @@ namespace GameServerStandIn
 		const int MaxFriendLimit = 100;
 		const int MaxFriendStep = 5;
 		const int MaxAccessoryLimit = 200;
-		const int MaxAccessoryStep = 10;
+		const int MaxAccessoryStep = 5;
 
 		void RegisterShopRoutes()
 		{
@@ -103,15 +105,15 @@ namespace GameServerStandIn
 			});
 		}
 
-		JsonArray QuartzJson(User u)
+		JsonObject QuartzJson(User u)
 		{
-			return new JsonArray(new JsonObject
+			return new JsonObject
 			{
 				["total_paid_point"] = u.Quartz,
 				["paid_point"] = u.PaidPoint,
 				["free_paid_point"] = u.FreePoint,
 				["payment_total"] = u.PaymentTotal,
-			});
+			};
 		}
 
 		/// <summary>Allows buying a product on sale at its price; the bill then waits for its receipt.</summary>
@@ -123,17 +125,36 @@ namespace GameServerStandIn
 			if (end.HasValue && end.Value < call.Now) return Fail(Code.PURCHASE_OUT_OF_PERIOD, "the sale is over");
 			if (RestBuyCount(p, call.User) == 0) return Fail(Code.PURCHASE_OVER_LIMIT, "bought as often as allowed");
 			call.User.PendingBill = new Bill { ProductId = Json.Str(p, "product_id"), Date = call.Now };
-			return Ok(QuartzJson(call.User));
+			return Ok(new JsonArray(QuartzJson(call.User)));
 		}
 
 		/// <summary>
-		/// A store receipt: there is no store here to confirm any payment, so the bill counts as
-		/// unpaid and is dropped.
+		/// A store receipt (the purchase's JSON as signed_data): one naming the product of the bill
+		/// begun grants that product's quartz and adds its price to payment_total; the bill is done
+		/// either way.
 		/// </summary>
 		Answer GooglePlayBillPoint(Call call)
 		{
-			call.User.PendingBill = null;
-			return Fail(Code.INVALID_PURCHASE, "the payment could not be confirmed");
+			User u = call.User;
+			Bill bill = u.PendingBill;
+			u.PendingBill = null;
+			JsonObject receipt = null;
+			try
+			{
+				receipt = JsonNode.Parse(Json.Str(call.Req, "signed_data") ?? "null") as JsonObject;
+			}
+			catch (System.Text.Json.JsonException)
+			{
+			}
+			if (bill == null || Json.Str(receipt, "productId") != bill.ProductId) return Fail(Code.INVALID_PURCHASE, "the payment could not be confirmed");
+			JsonObject p = m_Data.Product(bill.ProductId);
+			u.PaidPoint += Json.Int(p, "point");
+			u.FreePoint += Json.Int(p, "free_point");
+			u.PaymentTotal += Json.Int(p, "price");
+			int bought;
+			u.Bought.TryGetValue(bill.ProductId, out bought);
+			u.Bought[bill.ProductId] = bought + 1;
+			return Ok(QuartzJson(u));
 		}
 
 		Answer PurchaseCancel(Call call)

@@ -303,7 +303,7 @@ public class MenuTests : EngineTest, IDisposable
 	/// <summary>A shop of slots bought with a quartz: its confirmation taken, the server's answer shown, back to the shops.</summary>
 	[Theory]
 	[InlineData(M.SHOP_FRIEND_PLUS, typeof(MMShopFriend), "DLG_FR_SUCCESS", 25)]
-	[InlineData(M.SHOP_ACCESSORY_SLOT_PLUS, typeof(MMShopAccessorySlot), "DLG_AC_SUCCESS", 60)]
+	[InlineData(M.SHOP_ACCESSORY_SLOT_PLUS, typeof(MMShopAccessorySlot), "DLG_AC_SUCCESS", 55)]
 	public void SlotShopsBuySlotsForAQuartz(M mode, Type screen, string done, int slots)
 	{
 		SignUp();

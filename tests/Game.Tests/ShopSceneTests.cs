@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Prime31;
 using UnityEngine;
 using Xunit;
 using M = UIMainMenu.MENU_MODE;
@@ -51,6 +52,9 @@ public class ShopSceneTests : SceneTest
 
 	static bool Waits(MMShopQuartz shop) { return shop.menuActive && Mode(shop) == 5700 && !Dialog.IsOpenDialog(); }
 
+	/// <summary>Runs frames until the menu shows the mode and takes a change again.</summary>
+	static void Shows(M mode) { Until(() => MainMenu.Instance.m_MenuMode == mode && MainMenu.Instance.IsMenuChangeEnable()); }
+
 	/// <summary>A tap on a product row's button.</summary>
 	static void Tap(ShopQuartz.Quartz row) { row.m_Transform.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick"); }
 
@@ -58,7 +62,7 @@ public class ShopSceneTests : SceneTest
 	static Dialog Shown()
 	{
 		Dialog found = null;
-		Until(() => (found = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.GetComponentInChildren<UIButtonMessage>() != null)) != null);
+		Until(() => (found = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None && d.GetComponentInChildren<UIButtonMessage>() != null)) != null);
 		return found;
 	}
 
@@ -109,5 +113,68 @@ public class ShopSceneTests : SceneTest
 		menu.ClickQuartz();
 		Assert.Equal("purchases are stopped", Answer(Shown()));
 		Until(() => menu.m_MenuMode == M.SHOP_MENU && !shop.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void APurchaseTheStorePassesGrantsItsQuartz()
+	{
+		MainMenu menu = Menu();
+		MMShopQuartz shop = QuartzShop(menu);
+		int quartz = ClientData.m_ComPlayerData.total_paid_point;
+		Tap(shop.m_List[1]);
+		// The store's answer, raised after billing refused and before the shop reads it.
+		Until(() => Mode(shop) == 5800);
+		GoogleIABManager.RaisePurchaseSucceeded(new GooglePurchase { productId = "quartz_10", orderId = "GPA.1", originalJson = "{\"orderId\":\"GPA.1\",\"productId\":\"quartz_10\"}", signature = "sig1" });
+		Assert.Equal(string.Format(GameText.Get("DLG_BOUGHT_STONE"), 11), Answer(Shown()));
+		Until(() => Waits(shop));
+		Assert.Equal(quartz + 11, ClientData.m_ComPlayerData.total_paid_point);
+		Assert.Equal(1000, ClientData.m_ComPlayerData.payment_total);
+		Assert.Equal((quartz + 11).ToString(), menu.m_PanelHeader.Find("Label_quartz").GetComponent<UILabel>().text.Trim());
+	}
+
+	[Fact]
+	public void StaminaBoughtAfterAQuestWasOrderedRefillsIt()
+	{
+		MainMenu menu = Menu();
+		Singleton<ComManager>.Instance.OrderQuest(1001, 0, 0);
+		Until(ComManager.IsEnd);
+		Assert.Equal(20, ClientData.m_ComPlayerData.action_point);
+		menu.ClickStamina();
+		Assert.Equal(GameText.Get("DLG_AP_RECOVER"), Answer(Shown()));
+		Assert.Equal(GameText.Get("DLG_AP_RECOVERD"), Answer(Shown()));
+		Assert.Equal(30, ClientData.m_ComPlayerData.action_point);
+		Assert.Equal(4, ClientData.m_ComPlayerData.total_paid_point);
+	}
+
+	[Fact]
+	public void AnAccessorySlotPurchaseAddsFiveSlots()
+	{
+		MainMenu menu = Menu();
+		int slots = ClientData.m_ComPlayerData.max_accessory;
+		menu.ClickAccessorySlotPlus();
+		Assert.Equal(string.Format(GameText.Get("DLG_AC_CONFIRM"), 5), Answer(Shown()));
+		Assert.Equal(string.Format(GameText.Get("DLG_AC_SUCCESS"), slots + 5), Answer(Shown()));
+		Assert.Equal(slots + 5, ClientData.m_ComPlayerData.max_accessory);
+	}
+
+	[Fact]
+	public void WithoutQuartzASlotShopAsksToBuySomeAndSpendsNothing()
+	{
+		MainMenu menu = Menu();
+		// The new player's 5 quartz go on friend slots.
+		for (int i = 0; i < 5; i++)
+		{
+			menu.ClickFriendPlus();
+			Answer(Shown());
+			Answer(Shown());
+			Shows(M.SHOP_MENU);
+		}
+		int friends = ClientData.m_ComPlayerData.max_friend;
+		Assert.Equal(0, ClientData.m_ComPlayerData.total_paid_point);
+		menu.ClickFriendPlus();
+		Assert.Equal(GameText.Get("DLG_FR_NO_QUARTZ"), Answer(Shown()));
+		Assert.Equal(GameText.Get("DLG_AGECOMF_MESSAGE"), Answer(Shown()));
+		Assert.Equal(friends, ClientData.m_ComPlayerData.max_friend);
+		Assert.Equal(0, ClientData.m_ComPlayerData.total_paid_point);
 	}
 }
