@@ -39,7 +39,8 @@ public class AndroidDeviceInfo : Singleton<AndroidDeviceInfo> {
 	{
 		// Only one instance may live: a second copy destroys its own GameObject and returns before
 		// base.Awake can register it.
-		if(Singleton<AndroidDeviceInfo>.Instance != null)
+		// Instance finds this one itself while it wakes; another is a copy.
+		if(Singleton<AndroidDeviceInfo>.Instance != this)
 		{
 			UnityEngine.Object.Destroy(gameObject);
 			return;

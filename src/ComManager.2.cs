@@ -86,6 +86,7 @@ public partial class ComManager
 	public static PROC_CODE		m_LastError			= PROC_CODE.OK;		// 最後の通信の結果
 	public static string		m_ErrorMsg			= null;				// サーバーのエラーメッセージ
 	public static string		m_Result			= null;				// マスターの応答(JSON)
+	public static string		m_MovePassword		= null;				// the password MakePassword got, for moving the save
 	public static byte[]		m_ResultBytes		= null;				// マスターの応答(MessagePack)
 	public static bool[]		m_MasterHash		= null;				// ハッシュ確認: マスター毎の更新有無
 	public static bool			m_DelayDialogLock	= false;			// trueの間は通信中ダイアログを出さない
@@ -472,6 +473,10 @@ public partial class ComManager
 			}
 			break;
 
+		case PHP.ADRS_MAKE_PASSWORD:
+			m_MovePassword = (string)JsonMapper.ToObject( json )["result"]["password"];
+			break;
+
 		case PHP.ADRS_MOVE_SAVE_DATA:
 			{
 				ResponseMoveSaveData res = JsonMapper.ToObject<ResponseMoveSaveData>( json );
@@ -661,11 +666,42 @@ public partial class ComManager
 					yield return new WaitForSeconds( 0.01f );
 				}
 			}
+			// A save moved to another device, as every sequence's authorization checks it.
+			if( m_LastError == PROC_CODE.OK && Util.CHK_BIT( ClientData.m_ComPlayerData.system_flag, SYSTEM_FLAG.COM_SERIAL_USR ) ){
+				m_LastError = PROC_CODE.MOVE_DATA_FAILD;
+				yield return StartCoroutine( ReturnToTitleMovedAway() );
+			}
 		}
 		else{
 			m_LastError = PROC_CODE.OK;
 		}
 		m_SeqEnd = true;
+	}
+
+	/// <summary>
+	/// This device's save went to another device: says so, clears the save here and goes back to
+	/// the title (as SequenceCoroutine_Common does after its authorization).
+	/// </summary>
+	private IEnumerator ReturnToTitleMovedAway()
+	{
+		Dialog dialog = Dialog.Open1B( "ETC_MOVE_DATA_ALREADY", "BTN_OK", true );
+		while( (int)dialog.dmode != (int)Dialog.Mode.Deactive ){
+			yield return new WaitForSeconds( 0.01f );
+		}
+		ClearOnMigrateSaveData();
+		if( Singleton<GameManager>.Instance != null ){
+			Singleton<GameManager>.Instance.ClearAssetBundleData();
+		}
+		Singleton<AndroidDeviceInfo>.Instance.DeleteSaveFile();
+		Singleton<ResidentManager>.Instance.ClosedDialog_All();
+		Singleton<ResidentManager>.Instance.FadeOut( 1.0f, Dialog.eLoadingType.NORMAL );
+		while( Singleton<ResidentManager>.Instance.isEffectEnd == false ){
+			yield return new WaitForSeconds( 0.01f );
+		}
+		ClientData.m_ComPlayerDataTime = DateTime.MinValue;
+		ClientData.m_ComPlayerData = new ComPlayerData();
+		OnReturnToTitleScene();
+		ApplicationRTD.SceneManager.ChangeScene( GlobalDefines.SCENE_INDEX.TITLE, false );
 	}
 
 	/// <summary>

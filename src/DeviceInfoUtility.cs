@@ -37,11 +37,12 @@ public static class DeviceInfoUtility
 	public static void FileInit( string fileName, string dirPath )
 	{
 		string dir = FullPath( dirPath );
-		s_KeyChainPath = Path.Combine( dir, fileName + KEYCHAIN_EXT );
+		// Kept inside the data folder, so it moves with it (GAME_DATA_PATH).
+		s_KeyChainPath = Path.GetRelativePath( Application.persistentDataPath, Path.Combine( dir, fileName + KEYCHAIN_EXT ) );
 		try
 		{
 			Directory.CreateDirectory( dir );
-			if( !File.Exists( s_KeyChainPath ) )
+			if( !File.Exists( KeyChainPath() ) )
 			{
 				WriteKeyChain( new Dictionary<string, string>() );
 			}
@@ -189,7 +190,7 @@ public static class DeviceInfoUtility
 	{
 		if( s_KeyChainPath != null )
 		{
-			return s_KeyChainPath;
+			return FullPath( s_KeyChainPath );
 		}
 		return Path.Combine( Application.persistentDataPath, KEYCHAIN_FILE_NAME + KEYCHAIN_EXT );
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Application, RuntimePlatform, SystemLanguage, Screen, SystemInfo and
-// PlayerPrefs. The game runs as a desktop player (not Android, not the editor) on a fixed 640x1136
+// PlayerPrefs. The game runs as on its phone: an Android player (not the editor) on a fixed 640x1136
 // screen. Its data folder is the env var GAME_DATA_PATH when set, else "unity-game-data" under the
 // system temp folder, created on first use; PlayerPrefs live in a JSON file in that folder, written
 // on every change. Scene loads go through Engine.LoadScene; Quit sets Engine.QuitRequested.
@@ -62,19 +62,11 @@ namespace UnityEngine
 
 		public static string temporaryCachePath { get { return dataPath; } }
 
-		public static RuntimePlatform platform
-		{
-			get
-			{
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return RuntimePlatform.WindowsPlayer;
-				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) return RuntimePlatform.OSXPlayer;
-				return RuntimePlatform.LinuxPlayer;
-			}
-		}
+		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		public static bool isEditor { get { return false; } }
 
-		public static bool isMobilePlatform { get { return false; } }
+		public static bool isMobilePlatform { get { return true; } }
 
 		public static string version { get { return "10.0.0"; } }
 

@@ -12,7 +12,7 @@ using M = UIMainMenu.MENU_MODE;
 public class ShopSceneTests : SceneTest
 {
 	/// <summary>The main menu entered the start's way, its login bonus and news taken, waiting on the world map.</summary>
-	static MainMenu Menu()
+	internal static MainMenu Menu()
 	{
 		// A new start of the app: the menu's first download is still to come.
 		MainMenu.m_FirstDownload = false;
