@@ -8,9 +8,10 @@ using UnityEngine.Networking;
 /// Holds the downloadable asset bundles: unit and enemy models (by DLC number), sounds (by resource
 /// index), unit and accessory icon atlases (by atlas number) and cut-in pictures (by icon name). A
 /// bundle is read from the local copy under persistentDataPath/AssetBundle, or downloaded from
-/// m_AssetBundleURL. Models, icons and cut-ins with no copy anywhere are blank bundles whose assets
-/// are placeholders; a missing sound bundle stays missing. The single-download coroutines report
-/// through singlePhase.
+/// m_AssetBundleURL, or when the scene left it empty from the ASSET_BUNDLE_URL setting, else from the
+/// game server's /assetbundle folder.
+/// Models, icons and cut-ins with no copy anywhere are blank bundles whose assets are placeholders;
+/// a missing sound bundle stays missing. The single-download coroutines report through singlePhase.
 /// </summary>
 public class AssetBundleLoader : Singleton<AssetBundleLoader>
 {
@@ -40,7 +41,12 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 	private const string CUTIN_FILE_PREFIX = "cutin_";
 	private const float SOUND_TIME_OUT = 60f;
 
-	/// <summary>Address of the folder the bundles are downloaded from; empty when there is no server.</summary>
+	/// <summary>The name of the setting (environment variable) that holds the bundles' folder address.</summary>
+	public const string SETTING_ASSET_BUNDLE_URL = "ASSET_BUNDLE_URL";
+	/// <summary>The bundles' folder on the game server when the setting is not given.</summary>
+	public const string DEFAULT_FOLDER = "/assetbundle";
+
+	/// <summary>Address of the folder the bundles are downloaded from; when empty, FolderURL finds it.</summary>
 	public string m_AssetBundleURL = string.Empty;
 
 	/// <summary>State of the last single download.</summary>
@@ -58,6 +64,22 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 	{
 		base.Awake();
 		DontDestroyOnLoad( gameObject );
+	}
+
+	/// <summary>The bundles' folder: m_AssetBundleURL when set, else the setting, else the game server's folder.</summary>
+	private string FolderURL()
+	{
+		string url = m_AssetBundleURL;
+		if( string.IsNullOrEmpty( url ) )
+		{
+			url = System.Environment.GetEnvironmentVariable( SETTING_ASSET_BUNDLE_URL );
+		}
+		if( string.IsNullOrEmpty( url ) )
+		{
+			string host = ComManager.HostName;
+			url = ( host.Contains( "://" ) ? host : "http://" + host ) + DEFAULT_FOLDER;
+		}
+		return url.TrimEnd( '/' );
 	}
 
 	/// <summary>
@@ -193,13 +215,7 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 	{
 		m_SinglePhase = E_LOAD_STEP.LOADING;
 		string fileName = UNIT_FILE_PREFIX + id.ToString( "D3" );
-		if( string.IsNullOrEmpty( m_AssetBundleURL ) )
-		{
-			m_SinglePhase = E_LOAD_STEP.ERROR;
-			yield break;
-		}
-
-		UnityWebRequest request = new UnityWebRequest( m_AssetBundleURL.TrimEnd( '/' ) + "/" + fileName );
+		UnityWebRequest request = new UnityWebRequest( FolderURL() + "/" + fileName );
 		request.downloadHandler = toUnitLibrary ? (DownloadHandler)new AssetBundleDownLoadHandler( id ) : new DownloadHandlerBuffer();
 		request.SendWebRequest();
 		float elapsed = 0f;
@@ -380,19 +396,13 @@ public class AssetBundleLoader : Singleton<AssetBundleLoader>
 	}
 
 	/// <summary>
-	/// Downloads one bundle file into m_DownloadBytes. On failure singlePhase becomes ERROR (also
-	/// when there is no server address) or TIME_OUT; on success it is left as it was.
+	/// Downloads one bundle file into m_DownloadBytes. On failure singlePhase becomes ERROR or
+	/// TIME_OUT; on success it is left as it was.
 	/// </summary>
 	private IEnumerator Download( string fileName, float timeOut )
 	{
 		m_DownloadBytes = null;
-		if( string.IsNullOrEmpty( m_AssetBundleURL ) )
-		{
-			m_SinglePhase = E_LOAD_STEP.ERROR;
-			yield break;
-		}
-
-		UnityWebRequest request = UnityWebRequest.Get( m_AssetBundleURL.TrimEnd( '/' ) + "/" + fileName );
+		UnityWebRequest request = UnityWebRequest.Get( FolderURL() + "/" + fileName );
 		request.SendWebRequest();
 		float elapsed = 0f;
 		while( !request.isDone )

@@ -233,6 +233,7 @@ namespace GameServerStandIn
 		Reply Answer(HttpListenerRequest request)
 		{
 			string path = request.Url.AbsolutePath;
+			if (path.StartsWith(BundleFolder + "/", StringComparison.Ordinal)) return Bundle(request.HttpMethod, path.Substring(BundleFolder.Length + 1));
 			Route route;
 			if (!m_Routes.TryGetValue(path, out route)) return Text(404, "no such API: " + path);
 			if (request.HttpMethod != "POST") return Text(405, "POST only");

@@ -167,6 +167,8 @@ namespace UnityEngine
 			s_DestroyQueue.Clear();
 			s_PendingScene = null;
 			QuitRequested = false;
+			Application.loadedLevelName = "";
+			Application.loadedLevel = -1;
 			Time.Reset();
 		}
 	}

@@ -59,4 +59,15 @@ public class ServicesTests : SceneTest
 		Assert.Equal(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);
 		Assert.False(File.Exists(keyChain));
 	}
+
+	[Fact]
+	public void TheTreesSoundBundleDownloadsFromTheServerAndIsKept()
+	{
+		Enter("YorishiroTree");
+		string kept = Path.Combine(Application.persistentDataPath, "AssetBundle", "sound14");
+		Until(() => File.Exists(kept));
+		Until(() => Singleton<AssetBundleLoader>.Instance.singlePhase == AssetBundleLoader.E_LOAD_STEP.FINISH);
+		Assert.NotNull(Singleton<AssetBundleLoader>.Instance.GetSoundAssetBundle(14));
+		Until(ComManager.IsEnd);
+	}
 }
