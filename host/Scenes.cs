@@ -2,7 +2,7 @@
 // file would hold, with the serialized fields their code uses filled by blank placeholder objects.
 // Scenes themselves are not written. Each builder makes its objects under an inactive root, fills
 // them, then activates the root, so Awake sees the fields. Scenes.Title.cs, Scenes.MainMenu.cs,
-// Scenes.MainGame.cs and Scenes.Tree.cs hold the builders, Scenes.Parts.cs the parts they share,
+// Scenes.MainGame.cs, Scenes.Tree.cs and Scenes.UnitLibrary.cs hold the builders, Scenes.Parts.cs the parts they share,
 // Scenes.Prefabs.cs the prefabs the game loads by path.
 using UnityEngine;
 
@@ -18,11 +18,12 @@ static partial class Scenes
 		RegisterParts();
 		RegisterPrefabs();
 		Engine.SceneOrder.Clear();
-		Engine.SceneOrder.AddRange( new[] { "TITLE", "MAIN_MENU", "MAIN_GAME", "YorishiroTree" } );
+		Engine.SceneOrder.AddRange( new[] { "TITLE", "MAIN_MENU", "MAIN_GAME", "YorishiroTree", UnitLibrary } );
 		Engine.Scenes["TITLE"] = BuildTitle;
 		Engine.Scenes["MAIN_MENU"] = BuildMainMenu;
 		Engine.Scenes["MAIN_GAME"] = BuildMainGame;
 		Engine.Scenes["YorishiroTree"] = BuildTree;
+		Engine.Scenes[UnitLibrary] = BuildUnitLibrary;
 	}
 
 	/// <summary>

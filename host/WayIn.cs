@@ -5,7 +5,8 @@
 // the start's own stand-in server (new each run) a saved player is unknown, so a new one is always
 // signed up then. MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
 // the first tutorial quest is set up, its level data fetched and ordered, as the tutorial does
-// before it loads the battle. Frames run meanwhile (the server answers in real time).
+// before it loads the battle. The unit library's player has played: the masters and units are
+// downloaded and kept. Frames run meanwhile (the server answers in real time).
 using UnityEngine;
 
 static class WayIn
@@ -33,6 +34,10 @@ static class WayIn
 		{
 			OrderTutorialQuest();
 		}
+		else if( scene == Scenes.UnitLibrary )
+		{
+			Download();
+		}
 	}
 
 	/// <summary>The tutorial's sign-up (Installer modes 53 and 4).</summary>
@@ -54,8 +59,8 @@ static class WayIn
 		ClientData.ReadyIcons();
 	}
 
-	/// <summary>The masters and units (as the main menu's first download), then the tutorial's quest launch (Installer modes 7 to 9).</summary>
-	static void OrderTutorialQuest()
+	/// <summary>The masters and units, as the main menu's first download keeps them.</summary>
+	static void Download()
 	{
 		ComManager com = Singleton<ComManager>.Instance;
 		ComManager.COMQ[] steps = { ComManager.COMQ.SESSION, ComManager.COMQ.MASTER, ComManager.COMQ.UNIT };
@@ -67,6 +72,13 @@ static class WayIn
 			frames++;
 		}
 		Debug.Log( "host: way in: download " + ComManager.m_LastError + " after " + frames + " frames" );
+	}
+
+	/// <summary>The masters and units (as the main menu's first download), then the tutorial's quest launch (Installer modes 7 to 9).</summary>
+	static void OrderTutorialQuest()
+	{
+		ComManager com = Singleton<ComManager>.Instance;
+		Download();
 
 		ClientData.LD_SetupTutorialQuest( GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0] );
 		if( ClientData.m_SelectedQuest == null )

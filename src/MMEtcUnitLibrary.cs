@@ -1,14 +1,22 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The unit library screen. WaitClick is true once it has opened and waits for a press (the
-/// library scene fades in then). A pressed unit panel shows that unit's detail through the parent
-/// menu's UnitDetail.
+/// The unit library screen: the library's released units (SaveDataManager's unit collection), one
+/// unit panel each at the highest level reached, in the shared unit list shown as its sub screen.
+/// WaitClick is true once it has opened and waits for a press (the library scene fades in then). A
+/// pressed unit panel shows that unit's detail through the parent menu's UnitDetail.
 /// </summary>
 public class MMEtcUnitLibrary : UIMenuCtrl
 {
 	/// <summary>True while the library is open and takes presses.</summary>
 	public static bool WaitClick = false;
+
+	/// <summary>The list the units are shown in.</summary>
+	public MMUnitList m_UnitList = null;
+
+	/// <summary>The panels shown, in the collection's order.</summary>
+	public List<UnitPanel> m_List = new List<UnitPanel>();
 
 	public override void Reset()
 	{
@@ -35,6 +43,7 @@ public class MMEtcUnitLibrary : UIMenuCtrl
 		case 0:
 			if( m_CloseMenuCount == 0 )
 			{
+				SetUnitList();
 				Open();
 				m_Mode++;
 			}
@@ -67,5 +76,51 @@ public class MMEtcUnitLibrary : UIMenuCtrl
 			}
 			break;
 		}
+	}
+
+	/// <summary>One panel per released unit of the collection: the template first, then its copies.</summary>
+	private void SetUnitList()
+	{
+		if( null != m_SubMenuCtrl )
+		{
+			m_SubMenuCtrl.SetActive( true );
+		}
+		m_UnitList.UseOriginalButton( MMUnitList.USE_ORIGINAL_BUTTON.ORIGINAL_BUTTON_UNIT );
+		m_UnitList.UsePagingList( false );
+		Transform original = m_UnitList.GetActiveOriginalButton();
+		foreach( UnitPanel panel in m_List )
+		{
+			if( panel.transform != original )
+			{
+				Destroy( panel.gameObject );
+			}
+		}
+		m_List.Clear();
+
+		CommunicationRTD.UnitCollection[] collection = SaveDataManager.m_LocalKeep_UnitCollection;
+		for( int i = 0; null != collection && i < collection.Length; ++i )
+		{
+			if( null == collection[i] || !collection[i].IsRelease() )
+			{
+				continue;
+			}
+			Transform button = original;
+			if( m_List.Count > 0 )
+			{
+				button = Instantiate( original, Vector3.zero, Quaternion.identity ) as Transform;
+				button.parent = original.parent;
+				button.localScale = Vector3.one;
+			}
+			MasterDataRTD.UnitData unit = new MasterDataRTD.UnitData();
+			unit.unit_id = (int)collection[i].unit_id;
+			unit.level = (int)collection[i].level;
+			unit.master = ClientData.GetUnitMasterRecord( unit.unit_id );
+			UnitPanel panel = button.GetComponentInChildren<UnitPanel>();
+			panel.Setup( unit, 0, false, false, false, UnitPanel.FUNC.DETAIL );
+			panel.ReadyButton( m_List.Count, "Unit", gameObject, null, null );
+			button.name = string.Format( "{0:000}", m_List.Count );
+			m_List.Add( panel );
+		}
+		m_UnitList.GetActiveGrid().repositionNow = true;
 	}
 }

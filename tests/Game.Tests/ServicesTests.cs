@@ -70,4 +70,17 @@ public class ServicesTests : SceneTest
 		Assert.NotNull(Singleton<AssetBundleLoader>.Instance.GetSoundAssetBundle(14));
 		Until(ComManager.IsEnd);
 	}
+
+	[Fact]
+	public void TheUnitLibraryListsThePlayersUnitsAndKeepsTheirBundles()
+	{
+		Enter(Scenes.UnitLibrary);
+		Until(() => UnitViewModeMenu.m_UpdateStep == UnitViewModeMenu.E_STATE.WAIT_TOUCH);
+		MMEtcUnitLibrary library = UnityEngine.Object.FindObjectOfType<MMEtcUnitLibrary>();
+		Until(() => MMEtcUnitLibrary.WaitClick);
+		Assert.Equal(new[] { GlobalDefines.MainUnitNumber[0] }, library.m_List.ConvertAll(p => p.unit.unit_id));
+		Assert.Equal(ClientData.GetUnitMasterRecord(GlobalDefines.MainUnitNumber[0]).name, library.m_List[0].unit.master.name);
+		Assert.True(File.Exists(SaveDataManager.GetPath_LocalKeepUnitAssetBundle(0)));
+		Assert.True(SaveDataManager.m_UnitLibraryDataAllLoaded);
+	}
 }
