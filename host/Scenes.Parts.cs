@@ -17,6 +17,7 @@ static partial class Scenes
 		SceneKit.Parts[typeof( Combo )] = ComboPart;
 		SceneKit.Parts[typeof( UILoginBonusDialog )] = LoginBonusDialog;
 		SceneKit.Parts[typeof( LoginBonusIcon )] = LoginBonusIconPart;
+		SceneKit.Parts[typeof( MultiNumber )] = RankNumber;
 	}
 
 	const int PresentTypes = 5;		// LoginBonusIcon.m_PresentType 0..4; its icon slot 5 is the stamp
@@ -142,6 +143,17 @@ static partial class Scenes
 		SceneKit.Get<System.Collections.Generic.List<UIAlignedSprite>>( counter, "m_ListSprite" ).Add( digit );
 		SceneKit.Set( counter, "m_AnimGet", new Animation[] { SceneKit.Anim( counter.gameObject, AnimLength, "get" ) } );
 		return counter;
+	}
+
+	const int RankDigits = 3;
+
+	/// <summary>A rank shown in digit sprites, the ones digit first.</summary>
+	static Component RankNumber( GameObject parent, string name, Type type )
+	{
+		MultiNumber number = (MultiNumber)SceneKit.Add( parent, name, type );
+		number.sprites = SceneKit.Many<UIAlignedSprite>( number.gameObject, "Digit", RankDigits );
+		SceneKit.Fill( number );
+		return number;
 	}
 
 	/// <summary>The chain display: its number and soul sprites and the in, attack and out animations.</summary>

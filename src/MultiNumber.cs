@@ -26,9 +26,9 @@ public class MultiNumber : MonoBehaviour
 			uv = sprites[ i ].Offset;
 			// A negative v gives a negative remainder here, which becomes a negative UV offset.
 			e = v % 10;
-			// Without zeroFill every zero digit is hidden, including inner zeros: 105 shows as 1,
-			// blank, 5.
-			if( zeroFill || e > 0 )
+			// Without zeroFill only the zeros above the highest digit are hidden: 105 on four
+			// sprites shows blank, 1, 0, 5.
+			if( zeroFill || v > 0 )
 				sprites[ i ].enabled = true;
 			else
 				sprites[ i ].enabled = false;

@@ -43,13 +43,16 @@ public class DigitDisplayTests : EngineTest
 	}
 
 	[Fact]
-	public void MultiNumberPicksEachDigitsColumnAndHidesZerosWithoutZeroFill()
+	public void MultiNumberPicksEachDigitsColumnAndHidesLeadingZerosWithoutZeroFill()
 	{
 		MultiNumber number = Make<MultiNumber>("rank");
-		number.sprites = Digits(number.gameObject, 3);
+		number.sprites = Digits(number.gameObject, 4);
 		number.SetNumber(105);
-		Assert.Equal(new[] { 5f, 0f, 1f }, System.Array.ConvertAll(number.sprites, s => s.Offset.x));
-		Assert.Equal(new[] { true, false, true }, System.Array.ConvertAll(number.sprites, s => s.enabled));
+		Assert.Equal(new[] { 5f, 0f, 1f, 0f }, System.Array.ConvertAll(number.sprites, s => s.Offset.x));
+		Assert.Equal(new[] { true, true, true, false }, System.Array.ConvertAll(number.sprites, s => s.enabled));
+		number.zeroFill = true;
+		number.SetNumber(105);
+		Assert.All(number.sprites, s => Assert.True(s.enabled));
 	}
 
 	[Fact]

@@ -83,4 +83,18 @@ public class ServicesTests : SceneTest
 		Assert.True(File.Exists(SaveDataManager.GetPath_LocalKeepUnitAssetBundle(0)));
 		Assert.True(SaveDataManager.m_UnitLibraryDataAllLoaded);
 	}
+
+	[Fact]
+	public void TheHeadersRankShowsAllItsDigits()
+	{
+		MainMenu menu = ShopSceneTests.Menu();
+		Func<bool[]> shown = () => Array.ConvertAll(menu.m_PlayerRank.sprites, s => s.enabled);
+		ClientData.m_ComPlayerData.rank = 10;
+		menu.DisplayHeader();
+		Assert.Equal(new[] { true, true, false }, shown());
+		ClientData.m_ComPlayerData.rank = 105;
+		menu.DisplayHeader();
+		Assert.Equal(new[] { true, true, true }, shown());
+		Assert.Equal(new[] { 5f, 0f, 1f }, Array.ConvertAll(menu.m_PlayerRank.sprites, s => s.Offset.x));
+	}
 }
