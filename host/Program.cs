@@ -4,9 +4,10 @@
 // quits or for the number of frames given on the command line, and the engine's log goes to the
 // console. The TITLE scene's Installer has its scene manager load the resident objects; after each
 // frame the start fills the parts of them that the resident prefab would hold (Scenes.FillResident).
-// `--scene NAME` starts at another scene (MAIN_MENU, MAIN_GAME, YorishiroTree, UnitLibrary) instead of the first,
-// entered as the game reaches it: the scene manager is made and loads the resident objects, as
-// the title would, then WayIn brings a signed-up player and, for the battle, an ordered quest.
+// `--scene NAME` starts at another scene (MAIN_MENU, MAIN_GAME, YorishiroTree, UnitLibrary) instead
+// of the first, entered as the game reaches it: the scene manager is made and loads the resident
+// objects, as the title would, then WayIn brings a signed-up player and, for the battle, an ordered
+// quest.
 // A GAME_SERVER setting that names a port on 127.0.0.1 (or localhost) gets the stand-in on that
 // port; one that names another host is used as it is, with no stand-in.
 using System;

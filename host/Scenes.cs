@@ -2,8 +2,8 @@
 // file would hold, with the serialized fields their code uses filled by blank placeholder objects.
 // Scenes themselves are not written. Each builder makes its objects under an inactive root, fills
 // them, then activates the root, so Awake sees the fields. Scenes.Title.cs, Scenes.MainMenu.cs,
-// Scenes.MainGame.cs, Scenes.Tree.cs and Scenes.UnitLibrary.cs hold the builders, Scenes.Parts.cs the parts they share,
-// Scenes.Prefabs.cs the prefabs the game loads by path.
+// Scenes.MainGame.cs, Scenes.Tree.cs and Scenes.UnitLibrary.cs hold the builders, Scenes.Parts.cs
+// the parts they share, Scenes.Prefabs.cs the prefabs the game loads by path.
 using UnityEngine;
 
 static partial class Scenes

@@ -8,10 +8,10 @@ using UnityEngine.Networking;
 /// Holds the downloadable asset bundles: unit and enemy models (by DLC number), sounds (by resource
 /// index), unit and accessory icon atlases (by atlas number) and cut-in pictures (by icon name). A
 /// bundle is read from the local copy under persistentDataPath/AssetBundle, or downloaded from
-/// m_AssetBundleURL, or when the scene left it empty from the ASSET_BUNDLE_URL setting, else from the
-/// game server's /assetbundle folder.
-/// Models, icons and cut-ins with no copy anywhere are blank bundles whose assets are placeholders;
-/// a missing sound bundle stays missing. The single-download coroutines report through singlePhase.
+/// m_AssetBundleURL (when the scene left it empty: the ASSET_BUNDLE_URL setting, else the game
+/// server's /assetbundle folder). Models, icons and cut-ins with no copy anywhere are blank bundles
+/// whose assets are placeholders; a missing sound bundle stays missing. The single-download
+/// coroutines report through singlePhase.
 /// </summary>
 public class AssetBundleLoader : Singleton<AssetBundleLoader>
 {
