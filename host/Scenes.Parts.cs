@@ -13,11 +13,11 @@ static partial class Scenes
 	{
 		SceneKit.Parts[typeof( Dialog )] = PlacedDialog;
 		SceneKit.Parts[typeof( UICounterBasic )] = Counter;
+		SceneKit.Parts[typeof( MultiNumber )] = RankNumber;
 		SceneKit.Parts[typeof( Chain )] = ChainPart;
 		SceneKit.Parts[typeof( Combo )] = ComboPart;
 		SceneKit.Parts[typeof( UILoginBonusDialog )] = LoginBonusDialog;
 		SceneKit.Parts[typeof( LoginBonusIcon )] = LoginBonusIconPart;
-		SceneKit.Parts[typeof( MultiNumber )] = RankNumber;
 	}
 
 	const int PresentTypes = 5;		// LoginBonusIcon.m_PresentType 0..4; its icon slot 5 is the stamp
