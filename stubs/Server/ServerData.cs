@@ -50,6 +50,12 @@ namespace GameServerStandIn
 				byte[] bytes = File.Exists(path) ? File.ReadAllBytes(path) : Encoding.UTF8.GetBytes("[]");
 				m_Masters[name] = new Master { Rows = (JsonArray)JsonNode.Parse(bytes), Hash = Md5(bytes) };
 			}
+			// A unit's icon is named "I" and its id (as UnitMaster.GetIconSpriteName names it) unless its row names one.
+			foreach (JsonNode row in m_Masters["UNIT_MASTER"].Rows)
+			{
+				JsonObject unit = (JsonObject)row;
+				if (string.IsNullOrEmpty(Json.Str(unit, "icon_name"))) unit["icon_name"] = "I" + Json.Int(unit, "id");
+			}
 			foreach (JsonNode level in (JsonArray)JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "LevelData.json"))))
 			{
 				JsonObject o = (JsonObject)level;
