@@ -14,8 +14,10 @@ public class ShopSceneTests : SceneTest
 	/// <summary>The main menu entered the start's way, its login bonus and news taken, waiting on the world map.</summary>
 	internal static MainMenu Menu()
 	{
-		// A new start of the app: the menu's first download is still to come.
+		// A new start of the app: the menu's first download and the login still to come, on the world map.
 		MainMenu.m_FirstDownload = false;
+		ClientData.m_PlayerLogin = null;
+		ClientData.m_useLastMapWorld = true;
 		Enter("MAIN_MENU");
 		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
 		Until(() =>
@@ -23,6 +25,8 @@ public class ShopSceneTests : SceneTest
 			if (bonus.IsOpen() && SceneKit.Get<object>(bonus, "m_eProgress").ToString() == "UPDATE") bonus.ClickOK();
 			MMLogin login = Screen<MMLogin>();
 			if (login != null && login.m_TitleInfo.GetState() == TitleInfo.E_STATE.Open) login.m_TitleInfo.OnClose();
+			// The login's own notes (a login streak's bonus) are taken as they come.
+			if (MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == M.LOGIN && Waiting() != null) Answer(Waiting());
 			return Idle();
 		});
 		return MainMenu.Instance;
@@ -58,12 +62,17 @@ public class ShopSceneTests : SceneTest
 	/// <summary>A tap on a product row's button.</summary>
 	static void Tap(ShopQuartz.Quartz row) { row.m_Transform.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick"); }
 
+	/// <summary>The dialog waiting for a press, or null.</summary>
+	static Dialog Waiting()
+	{
+		return Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None && d.GetComponentInChildren<UIButtonMessage>() != null);
+	}
+
 	/// <summary>The dialog that waits for a press.</summary>
 	static Dialog Shown()
 	{
-		Dialog found = null;
-		Until(() => (found = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None && d.GetComponentInChildren<UIButtonMessage>() != null)) != null);
-		return found;
+		Until(() => Waiting() != null);
+		return Waiting();
 	}
 
 	/// <summary>Presses the dialog's first button; gives its message.</summary>
