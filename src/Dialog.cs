@@ -8,9 +8,12 @@ using UnityEngine;
 /// poll dmode and read button. The states run Deactive -> Open (opening animation) -> Stay
 /// (waiting for a press) -> Close_Wait (closing animation) -> Close -> ClosingFinished -> Wait ->
 /// Deactive. A press, Close or CloseRequest starts the closing, and each state lasts at least one
-/// frame, so a caller that polls once a frame sees every one of them. A dialog made by an Open
-/// call is destroyed in the frame after it became Deactive, so a caller that kept it reads it as
-/// gone (== null) from then on, as on the engine; a placed dialog stays, hidden and Deactive.
+/// frame, so a caller that polls once a frame sees every one of them. A notice with no button
+/// (connecting, loading), which its caller closes, is destroyed in the frame after it became
+/// Deactive, so a caller that kept it reads it as gone (== null) from then on, as on the engine.
+/// Other dialogs stay, hidden and Deactive, so a caller that kept one still reads its state and
+/// button (the title waits on its closed name check through the sign-up); those made by an Open
+/// call go with their scene.
 /// </summary>
 public class Dialog : MonoBehaviour
 {
@@ -72,7 +75,7 @@ public class Dialog : MonoBehaviour
 	private bool		m_UseWall = true;
 	private bool		m_CloseRequest;
 	private bool		m_Ready;
-	private bool		m_Made;			// made by an Open call
+	private bool		m_Notice;		// a notice with no button made by an Open call: goes once closed
 	private Animation	m_Animation;
 
 	// What each button slot returns. A placed dialog answers Ok and Cancel on its first two.
@@ -114,7 +117,7 @@ public class Dialog : MonoBehaviour
 		}
 		if( m_Mode == Mode.Deactive )
 		{
-			if( m_Made )
+			if( m_Notice )
 			{
 				Destroy( gameObject );
 			}
@@ -171,7 +174,7 @@ public class Dialog : MonoBehaviour
 	{
 		GameObject go = new GameObject( "Dialog" );
 		Dialog dlg = go.AddComponent<Dialog>();
-		dlg.m_Made = true;
+		dlg.m_Notice = type == DlgType.NoButton;
 		dlg.SetTexts( type, new string[] { mes1, mes2, mes3 }, new string[] { btn1, btn2, btn3, btn4 } );
 		dlg.m_UseWall = useWall;
 		dlg.OpenInternal();

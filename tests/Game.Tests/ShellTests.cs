@@ -39,9 +39,7 @@ public class ShellTests : EngineTest
 		Input.SetMouseButton(0, true);
 		Engine.Step();
 		Input.ResetInput();
-		// The closed one is gone; a new one is open.
-		Assert.True(dlg == null);
-		Assert.Single(Object.FindObjectsOfType<Dialog>());
+		Assert.Equal(2, Object.FindObjectsOfType<Dialog>().Length);
 	}
 
 	[Fact]
