@@ -104,10 +104,6 @@ static partial class Scenes
 		SceneKit.Set( search, "m_InputDialog", PlacedDialog( search.gameObject, "InputDialog" ) );
 		SceneKit.Set( search, "m_ResultDialog", PlacedDialog( search.gameObject, "ResultDialog" ) );
 
-		// The quartz shop's product row template, on the object its field holds.
-		MMShopQuartz quartz = (MMShopQuartz)Array.Find( menu.m_MenuCtrls, c => c is MMShopQuartz );
-		ProductRow( quartz.m_OriginalButton.gameObject, quartz.gameObject );
-
 		// The party panel (its touches turned off while the frame handles a press), the story
 		// talks, the map event dialog and the event and multiplayer icons over the maps.
 		SceneKit.Add<MMUnitPartyList>( ui, "UnitParty" );
@@ -126,7 +122,6 @@ static partial class Scenes
 		// Labels, sprites, panels, transforms, the maps and cloud (the map screens share its
 		// cloud); the tutorial arrow and the first icons are made or found at run time.
 		SceneKit.Fill( menu, "m_TutoArrowObj", "m_FirstFieldIconTrans", "m_FirstAreaIconTrans" );
-		// The maps and the multiplayer intro share the menu's one screen cloud.
 		foreach( UIMenuCtrl screen in menu.m_MenuCtrls )
 		{
 			if( screen is MMWorldMap || screen is MMFieldMap || screen is MMMultiIntro )
@@ -143,6 +138,10 @@ static partial class Scenes
 		SceneKit.Get<UIWorldMap>( menu, "m_WorldMap" ).gameObject.SetActive( false );
 		SceneKit.Get<UIFieldMap>( menu, "m_FieldMap" ).gameObject.SetActive( false );
 		SceneKit.Get<UIScreenCloud>( menu, "m_ScreenCloud" ).gameObject.SetActive( false );
+
+		// The quartz shop's product row template, on the object its field holds.
+		MMShopQuartz quartz = (MMShopQuartz)Array.Find( menu.m_MenuCtrls, c => c is MMShopQuartz );
+		ProductRow( quartz.m_OriginalButton.gameObject, quartz.gameObject );
 
 		root.SetActive( true );
 	}

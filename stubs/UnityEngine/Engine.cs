@@ -168,6 +168,8 @@ namespace UnityEngine
 			s_PendingScene = null;
 			Application.loadedLevelName = "";
 			QuitRequested = false;
+			Application.loadedLevelName = "";
+			Application.loadedLevel = -1;
 			Time.Reset();
 		}
 	}
