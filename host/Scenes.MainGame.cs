@@ -150,18 +150,34 @@ static partial class Scenes
 
 		// The rest of the quest's managers the scene holds: the map's cells, road models, treasures,
 		// field objects and gimmicks; the skills; the player's status display; the enemies'
-		// comments; the multiplayer quest; the tutorial (with its character icons); the last
+		// comments; the multiplayer quest; the tutorial; the last
 		// quest's farewell (which turns itself off in any other quest).
 		foreach( System.Type manager in new[]
 		{
 			typeof( LevelCellManager ), typeof( WayModelManager ), typeof( TreasureManager ), typeof( FieldObjectManager ),
 			typeof( MapGimmickManager ), typeof( PanelSkillManager ), typeof( ActiveSkillManager ), typeof( LimitSkillManager ),
 			typeof( UIStatusManager ), typeof( CommentManager ), typeof( MultiplayQuestManager ), typeof( TutorialManager ),
-			typeof( UIIconManager ), typeof( LastQuestManager_V990 ),
+			typeof( LastQuestManager_V990 ),
 		} )
 		{
 			SceneKit.Fill( SceneKit.Add( root, manager.Name, manager ) );
 		}
+
+		// The party's icons, one per member: a tap on an icon's button opens its unit's skill dialog
+		// (the active skill's, or the limit skill's with its animations and a colour per level).
+		UIIconManager icons = SceneKit.Add<UIIconManager>( root, "UIIconManager" );
+		icons.charaIcon = new UICharacterIcon[GlobalDefines.PartyMemberMax];
+		for( int i = 0; i < icons.charaIcon.Length; i++ )
+		{
+			icons.charaIcon[i] = SceneKit.Add<UICharacterIcon>( icons.gameObject, "CharaIcon" + i );
+			icons.charaIcon[i].m_ButtonCollider = icons.charaIcon[i].gameObject.AddComponent<BoxCollider>();
+			SceneKit.Fill( icons.charaIcon[i] );
+		}
+		UILimitSkillDialog limitDialog = root.GetComponentInChildren<LimitSkillManager>( true ).Dialog;
+		SceneKit.Anim( limitDialog.gameObject, AnimLength, "skill_open", "skill" );
+		limitDialog.m_HeaderBgColor = new Color[] { Color.white, Color.white, Color.white };
+		limitDialog.m_HeaderDotColor = limitDialog.m_HeaderBgColor;
+		limitDialog.gameObject.SetActive( false );
 
 		prefabs.SetActive( false );
 		shop.SetActive( false );

@@ -76,7 +76,7 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
-	/// the field state, the quest UI of this quest system and its start banner, the tutorial's
+	/// the field state, the quest UI of this quest system and its start banner, the party's icons, the tutorial's
 	/// dialog and arrows and its field-start hook, then the panels made ready and selectable, and
 	/// the tutorial's first move end.
 	/// </summary>
@@ -89,6 +89,12 @@ public class GameManager : Singleton<GameManager>
 		{
 			QuestUIManager.Init();
 			questUI.PlayQuestStart();
+		}
+		// The party's icons show the party's units.
+		UIIconManager icons = Singleton<UIIconManager>.Instance;
+		for (int i = 0; icons != null && i < icons.charaIcon.Length; i++)
+		{
+			icons.charaIcon[i].Init(i);
 		}
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
 		if (tutorial != null)

@@ -327,6 +327,33 @@ public class UICharacterIcon : MonoBehaviour
 		}
 	}
 
+	// アイコンのボタン: 光っているユニットのスキルダイアログを開く
+	void OnClick()
+	{
+		if( m_Chara == null || m_Chara.CharaData.CheckState( CharacterData.StateBit.SealSkill ) )
+		{
+			return;
+		}
+		switch( m_SkillType )
+		{
+		case E_SKILL_TYPE.ACTIVE:
+			ActiveSkillManager actManager = Singleton<ActiveSkillManager>.Instance;
+			if( actManager.CanOpenSkillDialog() && actManager.CheckSkill( PartyNumber, m_Chara.CharaData.m_AsMaster, false, false, false ) )
+			{
+				actManager.Dialog.Open( PartyNumber );
+			}
+			break;
+		case E_SKILL_TYPE.LIMIT:
+			LimitSkillManager limitManager = Singleton<LimitSkillManager>.Instance;
+			if( limitManager.CanOpenSkillDialog() && limitManager.CheckUseAnySkill( PartyNumber ) )
+			{
+				limitManager.Dialog.gameObject.SetActive( true );
+				limitManager.Dialog.Open( PartyNumber );
+			}
+			break;
+		}
+	}
+
 	void LateUpdate(){
 		EffectUpdateFlg = false;
 	}

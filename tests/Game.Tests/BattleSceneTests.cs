@@ -98,6 +98,28 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(money + ClientData.m_QuestResult[0].m_GetMoney, ClientData.m_ComPlayerData.game_money);
 	}
 
+	[Fact]
+	public void ALitUnitIconTappedOpensItsSkillWhoseUsePaysTheSoulAndHitsTheEnemy()
+	{
+		EnterQuest(1001);
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && Party.Soul >= 3);
+		// The leader's Flame Strike (200 damage for 3 soul) lights its icon while the party may act.
+		UICharacterIcon icon = UIIconManager.Instance.charaIcon[0];
+		Frames(1);
+		Assert.True(icon.EffectSprite.alpha > 0f);
+		icon.m_ButtonCollider.gameObject.SendMessage("OnClick");
+		UISkillDialog dialog = Singleton<ActiveSkillManager>.Instance.Dialog;
+		Assert.False(dialog.IsClose());
+		Assert.False(m_Board.CanSelect());
+		Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+		int soul = Party.Soul, life = enemy.Life;
+		dialog.ExecSkill();
+		Assert.Equal(soul - 3, Party.Soul);
+		Assert.Equal(System.Math.Max(0, life - 200), enemy.Life);
+		Assert.Equal(1, Party.GetCharacterData(0).GetActiveSkillCount());
+		Until(() => dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
+	}
+
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
 	static Dialog ContinueDialog()
 	{
