@@ -704,6 +704,11 @@ public sealed partial class BattleManager
 			if (!Singleton<QuestUIManager>.Instance.IsPlayClearQuest() && ComManager.IsEnd())
 			{
 				ClientData.m_BattleWin = (ComManager.m_LastError == CommunicationRTD.PROC_CODE.OK);
+				// A cleared quest leaves nothing to resume.
+				if (ClientData.m_BattleWin)
+				{
+					SaveDataManager.SaveFuncGameRestoreClear();
+				}
 				m_Sequence = BattleSequence.Idle;
 				ApplicationRTD.SceneManager.ChangeScene(ClientData.m_SelectedQuest.id == GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0] ? GlobalDefines.SCENE_INDEX.TITLE : GlobalDefines.SCENE_INDEX.MAIN_MENU);
 			}
@@ -1197,6 +1202,7 @@ public sealed partial class BattleManager
 			Singleton<SelectPanelManager>.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
 		}
 		StartTutorialTurn();
+		SaveDataManager.SaveFuncGameRestore();
 	}
 
 	private void SeqKillEnemy()

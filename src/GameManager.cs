@@ -72,6 +72,22 @@ public class GameManager : Singleton<GameManager>
 		{
 			panelSkill.InitParam();
 		}
+		// A resumed quest: the units' skill state, the party's life and soul, the skill buffs
+		// and the panel skills come back as saved.
+		if (SaveDataManager.CheckGameRestoreActive())
+		{
+			SaveGameRestore restore = SaveDataManager.m_GameRestore;
+			for (int i = 0; i < Party.GetUnitNum(); i++)
+			{
+				if (restore.m_MemberRestoreData[i] != null)
+				{
+					restore.m_MemberRestoreData[i].Restore(Party.GetCharacterData(i));
+				}
+			}
+			Party.Restore(restore.m_PartyLifeNow, restore.m_PartySoul);
+			Singleton<ActiveSkillManager>.Instance.skillEffect.Restore(restore);
+			panelSkill.RestorePanelSkill();
+		}
 	}
 
 	/// <summary>
@@ -109,8 +125,24 @@ public class GameManager : Singleton<GameManager>
 		if (select != null)
 		{
 			select.InitPanel();
+			select.RestorePanel();
 			select.RestoreFinish = true;
 			select.EnableSelect();
+		}
+		// A quest resumed on an enemy's cell goes back into its battle, the enemy as saved.
+		if (SaveDataManager.CheckGameRestoreActive())
+		{
+			SaveGameRestore restore = SaveDataManager.m_GameRestore;
+			LevelCellManager cells = Singleton<LevelCellManager>.Instance;
+			Enemy enemy = Singleton<EnemyManager>.Instance.GetEnemy(cells.CurrentX, cells.CurrentY);
+			if (enemy != null && enemy.IsAlive())
+			{
+				if (restore.m_EnemyActive != 0 && restore.m_EnemyPosX == enemy.CellIndexX && restore.m_EnemyPosY == enemy.CellIndexY)
+				{
+					enemy.SetupStatusAll(restore, true);
+				}
+				Singleton<EnemyManager>.Instance.SetCurrentBattleEnemy(enemy);
+			}
 		}
 		// The party stands on its start cell: the tutorial takes that as the end of the first move
 		// (after the panels are selectable, so a message that must be answered locks them, and a

@@ -117,6 +117,10 @@ public class LevelCellManager : Singleton<LevelCellManager>
 				// The index is set first: the enemy setup compares it with the server's enemy list.
 				cell.SetDummyCell( x, y );
 				cell.SetLevelCellData( new LevelCellData( dat ) );
+				if( SaveDataManager.CheckGameRestoreActive() )
+				{
+					RestoreCellUnit( cell );
+				}
 				m_Cells[x, y] = cell;
 
 				LevelCellData.AttributeType attr = cell.CellData.Attribute;
@@ -152,6 +156,20 @@ public class LevelCellManager : Singleton<LevelCellManager>
 			m_CurrentY = SaveDataManager.m_GameRestore.m_PartyPosY;
 			AlignLevelCell( ref m_CurrentX, ref m_CurrentY );
 			CurrentLevelCell.Way.SetFirstWay( SaveDataManager.m_GameRestore.m_WayBit );
+		}
+	}
+
+	/// <summary>A resumed quest: the cell gets back the enemy the save holds on it.</summary>
+	private static void RestoreCellUnit( LevelCell cell )
+	{
+		SaveCellUnit[] units = SaveDataManager.m_GameRestore.m_CellUnit;
+		for( int i = 0; units != null && i < units.Length; ++i )
+		{
+			if( units[i].m_UnitPosX == cell.IndexX && units[i].m_UnitPosY == cell.IndexY )
+			{
+				cell.EnemyID = units[i].m_UnitID;
+				cell.EnemyLevel = units[i].m_UnitLevel;
+			}
 		}
 	}
 

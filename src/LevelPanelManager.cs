@@ -273,6 +273,7 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 			// The last cell of the road is reached: the move is over.
 			mb_Walking = false;
 			Encounter();
+			SaveDataManager.SaveFuncGameRestore();
 			if( IsTutorialActive() )
 			{
 				Singleton<TutorialManager>.Instance.FieldEvent_MoveEnd();

@@ -110,6 +110,15 @@ public static class Party
 	}
 
 	/// <summary>
+	/// A resumed quest: the party's life and soul as they were saved.
+	/// </summary>
+	public static void Restore(int life, int soul)
+	{
+		s_Life = Mathf.Clamp(life, 0, GetMaxLife());
+		s_Soul = soul;
+	}
+
+	/// <summary>
 	/// Reads the party's life, heal power and per-class attack again from the unit party
 	/// (ClientData's party formulas, party skills included).
 	/// </summary>

@@ -99,6 +99,9 @@ public static partial class SaveDataManager
 	{
 		LoadLocal();
 		ApplyToClientData();
+		// A quest left halfway is read again from the data folder on its next check.
+		s_RestoreRead = false;
+		m_GameRestore = null;
 	}
 
 	public static void Save()

@@ -120,6 +120,40 @@ public class BattleSceneTests : SceneTest
 		Until(() => dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
 	}
 
+	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
+	string Snapshot()
+	{
+		string state = LevelCellManager.Instance.CurrentX + "," + LevelCellManager.Instance.CurrentY + " soul " + Party.Soul + " life " + Party.Life + " panels";
+		foreach (SelectPanel p in m_Board.GetPanels) state += " " + p.PanelData.CharacterClass + "/" + p.PanelData.WayIndex;
+		state += " enemies";
+		foreach (Enemy e in Singleton<EnemyManager>.Instance.enemyList) if (e.IsAlive()) state += " " + e.EnemyID + "@" + e.CellIndexX + "," + e.CellIndexY + ":" + e.Level + " " + e.Life + "/" + e.MaxLife;
+		return state;
+	}
+
+	[Fact]
+	public void AQuestLeftAfterTwoMovesIsResumedAsItWas()
+	{
+		EnterQuest(1001);
+		// Two moves: the second ends on an enemy.
+		for (int move = 0; move < 2; move++)
+		{
+			Tap(m_Board.m_RightEndPanels[0]);
+			Frames(WalkFrames);
+			Until(() => m_Board.CanSelect() || InBattle);
+		}
+		Assert.True(InBattle);
+		// In the battle a move ended in, the party's turn is saved too: the enemy's life after a chain.
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && Singleton<EnemyManager>.Instance.GetEncountEnemy().Life < Singleton<EnemyManager>.Instance.GetEncountEnemy().MaxLife);
+		string left = Snapshot();
+		Assert.True(ClientData.m_Battling);
+		// The program started again on the same data folder: the quest scene comes back as saved.
+		Scenes.Enter("MAIN_GAME", false);
+		Scenes.Step();
+		m_Board = Object.FindObjectOfType<SelectPanelManager>();
+		Until(() => m_Board.RestoreFinish && m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput());
+		Assert.Equal(left, Snapshot());
+	}
+
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
 	static Dialog ContinueDialog()
 	{
