@@ -15,6 +15,15 @@ static partial class Scenes
 	const int AttributeStepRing = 3;	// and 0-2 for the attribute step
 	const int TurnDigits = 2;			// UITurnCounter shows up to two digits
 
+	const int LastQuestMembers = 4;		// the last quest's farewell deletes four icons
+
+	/// <summary>An Animation on the object whose default clip is the named blank clip.</summary>
+	static void DefaultClip( GameObject go, string name )
+	{
+		Animation anim = SceneKit.Anim( go, AnimLength, name );
+		anim.clip = anim[name].clip;
+	}
+
 	/// <summary>n scene parts of T, each with its fields filled.</summary>
 	static T[] Filled<T>( GameObject parent, string name, int n ) where T : Component
 	{
@@ -150,14 +159,12 @@ static partial class Scenes
 
 		// The rest of the quest's managers the scene holds: the map's cells, road models, treasures,
 		// field objects and gimmicks; the skills; the player's status display; the enemies'
-		// comments; the multiplayer quest; the tutorial; the last
-		// quest's farewell (which turns itself off in any other quest).
+		// comments; the multiplayer quest; the tutorial.
 		foreach( System.Type manager in new[]
 		{
 			typeof( LevelCellManager ), typeof( WayModelManager ), typeof( TreasureManager ), typeof( FieldObjectManager ),
 			typeof( MapGimmickManager ), typeof( PanelSkillManager ), typeof( ActiveSkillManager ), typeof( LimitSkillManager ),
 			typeof( UIStatusManager ), typeof( CommentManager ), typeof( MultiplayQuestManager ), typeof( TutorialManager ),
-			typeof( LastQuestManager_V990 ),
 		} )
 		{
 			SceneKit.Fill( SceneKit.Add( root, manager.Name, manager ) );
@@ -173,6 +180,34 @@ static partial class Scenes
 			icons.charaIcon[i].m_ButtonCollider = icons.charaIcon[i].gameObject.AddComponent<BoxCollider>();
 			SceneKit.Fill( icons.charaIcon[i] );
 		}
+		// The last quest's farewell (which turns itself off in any other quest): the first four
+		// icons, deleted in turn (their holder's animations), a cut-in per icon under a holder whose
+		// animations play each one out, the cut-in's face and words, and the model's deletion.
+		LastQuestManager_V990 last = SceneKit.Add<LastQuestManager_V990>( root, "LastQuestManager_V990" );
+		UICharacterIcon[] deleted = new UICharacterIcon[LastQuestMembers];
+		System.Array.Copy( icons.charaIcon, deleted, LastQuestMembers );
+		SceneKit.Set( last, "m_DeleteIconObj", deleted );
+		GameObject cutIns = SceneKit.Child( last.gameObject, "LastCutIn" );
+		GameObject[] cutIn = new GameObject[LastQuestMembers];
+		for( int i = 0; i < LastQuestMembers; i++ )
+		{
+			SceneKit.Anim( cutIns, AnimLength, "LastCutin_out_0" + ( i + 1 ) );
+			SceneKit.Anim( icons.gameObject, AnimLength, "icon_delete_" + ( i + 1 ) );
+			cutIn[i] = SceneKit.Child( cutIns, "CutIn" + i );
+			DefaultClip( cutIn[i], "LastCutin_in" );
+		}
+		SceneKit.Set( last, "m_CutInObj", cutIn );
+		GameObject face = SceneKit.Child( cutIns, "Face" );
+		DefaultClip( face, "LastCutin_face" );
+		SceneKit.Set( last, "m_CutInSprite", SceneKit.Add<UISprite>( face, "CutInSprite" ) );
+		UILabel words = SceneKit.Add<UILabel>( cutIns, "CutInText" );
+		DefaultClip( words.gameObject, "LastCutin_text" );
+		SceneKit.Set( last, "m_CutInText", words );
+		GameObject deletion = SceneKit.Child( last.gameObject, "CharaModelDeleteController" );
+		DefaultClip( deletion, "chara_delete" );
+		SceneKit.Set( last, "m_CharaModelDeleteController", deletion );
+		SceneKit.Fill( last );
+
 		UILimitSkillDialog limitDialog = root.GetComponentInChildren<LimitSkillManager>( true ).Dialog;
 		SceneKit.Anim( limitDialog.gameObject, AnimLength, "skill_open", "skill" );
 		limitDialog.m_HeaderBgColor = new Color[] { Color.white, Color.white, Color.white };

@@ -92,7 +92,7 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
-	/// the field state, the quest UI of this quest system and its start banner, the party's icons, the tutorial's
+	/// the field state, the quest UI of this quest system and its start banner, the party's icons, the last quest's farewell, the tutorial's
 	/// dialog and arrows and its field-start hook, then the panels made ready and selectable, and
 	/// the tutorial's first move end.
 	/// </summary>
@@ -111,6 +111,11 @@ public class GameManager : Singleton<GameManager>
 		for (int i = 0; icons != null && i < icons.charaIcon.Length; i++)
 		{
 			icons.charaIcon[i].Init(i);
+		}
+		// The last quest: its farewell goes a phase on with each move.
+		if (ClientData.IsLastQuest())
+		{
+			Singleton<LastQuestManager_V990>.Instance.Initialize();
 		}
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
 		if (tutorial != null)

@@ -154,6 +154,19 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(left, Snapshot());
 	}
 
+	[Fact]
+	public void TheLastQuestsFirstMoveStartsItsFarewell()
+	{
+		EnterQuest(9900);
+		UISprite mask = SceneKit.Get<UISprite>(Singleton<GameManager>.Instance, "m_ScreenMask");
+		Assert.False(mask.enabled);
+		// The first move is the farewell's first phase: the screen flashes white.
+		Tap(m_Board.m_RightEndPanels[0]);
+		Assert.True(mask.enabled);
+		Assert.Equal(Color.white, mask.color);
+		Frames(WalkFrames);
+	}
+
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
 	static Dialog ContinueDialog()
 	{
