@@ -1224,13 +1224,22 @@ public sealed partial class BattleManager
 
 	/// <summary>
 	/// A tutorial quest's party turn begins (the battle started or came back to the party): the
-	/// tutorial holds the battle until it hands it back.
+	/// tutorial holds the battle until it hands it back; where it has no step for the turn (its
+	/// step stays and no message shows), the party keeps the turn.
 	/// </summary>
 	private void StartTutorialTurn()
 	{
-		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		if (tutorial != null && ClientData.IsTutorialQuest())
 		{
-			ChangeSeqToTutorialEvent_ForTuto(Singleton<TutorialManager>.Instance.TutorialEvent_Battle);
+			ChangeSeqToTutorialEvent_ForTuto(tutorial.TutorialEvent_Battle);
+			TutorialManager.TutorialEvent phase = tutorial.getPhase;
+			tutorial.TutorialEvent_Battle();
+			if (m_WaitTutorial && tutorial.getPhase == phase && tutorial.IsEnd() && (TutorialManager.m_TutoDialog == null || TutorialManager.m_TutoDialog.IsClosed()))
+			{
+				m_WaitTutorial = false;
+				m_TutorialEvent = null;
+			}
 		}
 	}
 }

@@ -36,7 +36,11 @@ public class PanelDeck
 		GlobalDefines.PANEL_ACTION_CLASS.Heal,
 	};
 
-	/// <summary>Deals the next panel, unlocked.</summary>
+	/// <summary>
+	/// Deals the next panel, unlocked. In a tutorial quest not cleared yet, whose battles take a
+	/// chain of every unlocked panel (SelectPanel), every panel is of the leader's class, so that
+	/// chain costs no soul.
+	/// </summary>
 	public Panel PopPanel()
 	{
 		if( m_WayPile.Count == 0 )
@@ -60,6 +64,10 @@ public class PanelDeck
 		last = m_ClassPile.Count - 1;
 		GlobalDefines.PANEL_ACTION_CLASS actClass = m_ClassPile[last];
 		m_ClassPile.RemoveAt( last );
+		if( ClientData.m_SelectedQuest != null && ClientData.IsTutorialQuest() && !ClientData.GetQuestClearFlag( ClientData.m_SelectedQuest.flag_no ) && Party.GetLeaderUnit() != null )
+		{
+			actClass = (GlobalDefines.PANEL_ACTION_CLASS)(int)Party.GetLeaderUnit().CharaData.ActClass;
+		}
 
 		return new Panel( wayIndex, actClass );
 	}

@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The battle scene (MAIN_GAME) as the start builds it, with quest 80000 ordered, played with a user's taps.</summary>
+/// <summary>The battle scene (MAIN_GAME) as the start builds it, with a quest ordered (the first tutorial quest unless chosen), played with a user's taps.</summary>
 public class BattleSceneTests : SceneTest
 {
 	const int WalkFrames = 60;
@@ -39,8 +39,8 @@ public class BattleSceneTests : SceneTest
 	[Fact]
 	public void AFieldPanelTappedMovesThePartyAndTheMapHoldsItsEnemies()
 	{
-		EnterQuest();
-		// Quest 80000's level data uses the enemy table of enemies 1-3: the server's order places them
+		EnterQuest(1001);
+		// Quest 1001's level data uses the enemy table of enemies 1-3: the server's order places them
 		// on the map's enemy cells, each at a level within its table's range.
 		Enemy[] enemies = Object.FindObjectsOfType<Enemy>();
 		Assert.NotEmpty(enemies);
@@ -165,6 +165,46 @@ public class BattleSceneTests : SceneTest
 		Assert.True(mask.enabled);
 		Assert.Equal(Color.white, mask.color);
 		Frames(WalkFrames);
+	}
+
+	/// <summary>A drag through every panel: the top row from its right end, then the bottom row back.</summary>
+	void ChainAll()
+	{
+		System.Collections.Generic.List<SelectPanel> path = new System.Collections.Generic.List<SelectPanel>();
+		for (SelectPanel p = m_Board.m_RightEndPanels[0]; p != null; p = p.LeftPanel) path.Add(p);
+		System.Collections.Generic.List<SelectPanel> bottom = new System.Collections.Generic.List<SelectPanel>();
+		for (SelectPanel p = m_Board.m_RightEndPanels[1]; p != null; p = p.LeftPanel) bottom.Insert(0, p);
+		path.AddRange(bottom);
+		Touch(path[0], "OnButtonDown");
+		foreach (SelectPanel p in path) Touch(p, "OnButtonHoldDragging");
+		Touch(path[path.Count - 1], "OnButtonUpDragging");
+	}
+
+	[Fact]
+	public void TheFirstTutorialQuestIsClearedByFollowingItsArrows()
+	{
+		EnterQuest();
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		TutoArrowBattle finger = SceneKit.Get<TutoArrowBattle>(tutorial, "m_Finger");
+		// The first message's finger points at the panel to tap.
+		Until(() => finger.gameObject.activeSelf);
+		SelectPanel pointed = SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>();
+		Assert.Same(m_Board.m_RightEndPanels[1], pointed);
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (Application.loadedLevelName == "MAIN_GAME")
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 40, "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
+			// Each message is answered; the panel a finger points at is tapped (else any), in the
+			// battle a chain of every panel.
+			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.ClickOK();
+			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
+			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput()) ChainAll();
+			Frames(1);
+		}
+		// The boss beaten, the clear is on the server and the title takes the tutorial on.
+		Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_1_STEP_11, tutorial.getPhase);
+		Assert.True(ClientData.m_BattleWin);
+		Assert.Equal("TITLE", Application.loadedLevelName);
 	}
 
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
