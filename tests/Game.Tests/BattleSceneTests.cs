@@ -93,6 +93,7 @@ public class BattleSceneTests : SceneTest
 		PlayUntil(() => Singleton<EnemyManager>.Instance.GetEncountEnemy() != null && Singleton<EnemyManager>.Instance.GetEncountEnemy().IsBoss);
 		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.True(ClientData.m_BattleWin);
+		Assert.False(SaveDataManager.CheckGameRestoreActive());	// nothing left to resume
 		Assert.Equal(1001, ClientData.m_QuestResult[0].m_QuestID);
 		Assert.True(ClientData.m_QuestResult[0].m_GetMoney > 0);
 		Assert.Equal(money + ClientData.m_QuestResult[0].m_GetMoney, ClientData.m_ComPlayerData.game_money);
@@ -190,6 +191,8 @@ public class BattleSceneTests : SceneTest
 		Until(() => finger.gameObject.activeSelf);
 		SelectPanel pointed = SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>();
 		Assert.Same(m_Board.m_RightEndPanels[1], pointed);
+		bool partChained = false;
+		int chains = 0;
 		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		while (Application.loadedLevelName == "MAIN_GAME")
 		{
@@ -198,10 +201,22 @@ public class BattleSceneTests : SceneTest
 			// battle a chain of every panel.
 			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.ClickOK();
 			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
-			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput()) ChainAll();
+			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !partChained)
+			{
+				// A chain short of every panel is refused and the party goes on.
+				Until(() => { Touch(m_Board.m_RightEndPanels[0], "OnButtonDown"); return CursorManager.Instance.DraggingObject != null; });
+				Touch(m_Board.m_RightEndPanels[0], "OnButtonUpDragging");
+				partChained = true;
+				Frames(1);
+				Assert.True(Singleton<BattleManager>.Instance.IsWaitPartyInput());
+				Assert.Equal(Singleton<EnemyManager>.Instance.GetEncountEnemy().MaxLife, Singleton<EnemyManager>.Instance.GetEncountEnemy().Life);
+			}
+			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput()) { ChainAll(); chains++; }
 			Frames(1);
 		}
-		// The boss beaten, the clear is on the server and the title takes the tutorial on.
+		// The boss outlasted a chain, so the tutorial, with no step left, gave the party its next turn;
+		// beaten, the clear is on the server and the title takes the tutorial on.
+		Assert.True(chains > 1);
 		Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_1_STEP_11, tutorial.getPhase);
 		Assert.True(ClientData.m_BattleWin);
 		Assert.Equal("TITLE", Application.loadedLevelName);
@@ -229,6 +244,7 @@ public class BattleSceneTests : SceneTest
 		ContinueDialog().OnButton2();
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.False(ClientData.m_BattleWin);
+		Assert.False(SaveDataManager.CheckGameRestoreActive());
 	}
 
 	static float[] Shown(Component counter)
