@@ -55,7 +55,7 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// Once the quest scene is up, the battle party given to the quest becomes the party and its
-	/// panel skills are gathered.
+	/// panel skills are gathered (in a resumed quest, with the state saved).
 	/// </summary>
 	private void Start()
 	{
@@ -92,8 +92,9 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
-	/// the field state, the quest UI of this quest system and its start banner, the party's icons, the last quest's farewell, the tutorial's
-	/// dialog and arrows and its field-start hook, then the panels made ready and selectable, and
+	/// the field state, the quest UI of this quest system and its start banner, the party's icons,
+	/// the last quest's farewell, the tutorial's dialog and arrows and its field-start hook, then the
+	/// panels made ready (as saved, in a resumed quest) and selectable, a resumed quest's battle, and
 	/// the tutorial's first move end.
 	/// </summary>
 	private IEnumerator StartQuest()
