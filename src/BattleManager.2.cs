@@ -704,6 +704,11 @@ public sealed partial class BattleManager
 			if (!Singleton<QuestUIManager>.Instance.IsPlayClearQuest() && ComManager.IsEnd())
 			{
 				ClientData.m_BattleWin = (ComManager.m_LastError == CommunicationRTD.PROC_CODE.OK);
+				// A cleared quest leaves nothing to resume.
+				if (ClientData.m_BattleWin)
+				{
+					SaveDataManager.SaveFuncGameRestoreClear();
+				}
 				m_Sequence = BattleSequence.Idle;
 				ApplicationRTD.SceneManager.ChangeScene(ClientData.m_SelectedQuest.id == GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0] ? GlobalDefines.SCENE_INDEX.TITLE : GlobalDefines.SCENE_INDEX.MAIN_MENU);
 			}
@@ -1197,6 +1202,7 @@ public sealed partial class BattleManager
 			Singleton<SelectPanelManager>.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
 		}
 		StartTutorialTurn();
+		SaveDataManager.SaveFuncGameRestore();
 	}
 
 	private void SeqKillEnemy()
@@ -1218,13 +1224,22 @@ public sealed partial class BattleManager
 
 	/// <summary>
 	/// A tutorial quest's party turn begins (the battle started or came back to the party): the
-	/// tutorial holds the battle until it hands it back.
+	/// tutorial holds the battle until it hands it back; where it has no step for the turn (its
+	/// step stays and no message shows), the party keeps the turn.
 	/// </summary>
 	private void StartTutorialTurn()
 	{
-		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		if (tutorial != null && ClientData.IsTutorialQuest())
 		{
-			ChangeSeqToTutorialEvent_ForTuto(Singleton<TutorialManager>.Instance.TutorialEvent_Battle);
+			ChangeSeqToTutorialEvent_ForTuto(tutorial.TutorialEvent_Battle);
+			TutorialManager.TutorialEvent phase = tutorial.getPhase;
+			tutorial.TutorialEvent_Battle();
+			if (m_WaitTutorial && tutorial.getPhase == phase && tutorial.IsEnd() && (TutorialManager.m_TutoDialog == null || TutorialManager.m_TutoDialog.IsClosed()))
+			{
+				m_WaitTutorial = false;
+				m_TutorialEvent = null;
+			}
 		}
 	}
 }

@@ -55,7 +55,7 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// Once the quest scene is up, the battle party given to the quest becomes the party and its
-	/// panel skills are gathered.
+	/// panel skills are gathered (in a resumed quest, with the state saved).
 	/// </summary>
 	private void Start()
 	{
@@ -72,12 +72,29 @@ public class GameManager : Singleton<GameManager>
 		{
 			panelSkill.InitParam();
 		}
+		// A resumed quest: the units' skill state, the party's life and soul, the skill buffs
+		// and the panel skills come back as saved.
+		if (SaveDataManager.CheckGameRestoreActive())
+		{
+			SaveGameRestore restore = SaveDataManager.m_GameRestore;
+			for (int i = 0; i < Party.GetUnitNum(); i++)
+			{
+				if (restore.m_MemberRestoreData[i] != null)
+				{
+					restore.m_MemberRestoreData[i].Restore(Party.GetCharacterData(i));
+				}
+			}
+			Party.Restore(restore.m_PartyLifeNow, restore.m_PartySoul);
+			Singleton<ActiveSkillManager>.Instance.skillEffect.Restore(restore);
+			panelSkill.RestorePanelSkill();
+		}
 	}
 
 	/// <summary>
 	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
-	/// the field state, the quest UI of this quest system and its start banner, the tutorial's
-	/// dialog and arrows and its field-start hook, then the panels made ready and selectable, and
+	/// the field state, the quest UI of this quest system and its start banner, the party's icons,
+	/// the last quest's farewell, the tutorial's dialog and arrows and its field-start hook, then the
+	/// panels made ready (as saved, in a resumed quest) and selectable, a resumed quest's battle, and
 	/// the tutorial's first move end.
 	/// </summary>
 	private IEnumerator StartQuest()
@@ -89,6 +106,17 @@ public class GameManager : Singleton<GameManager>
 		{
 			QuestUIManager.Init();
 			questUI.PlayQuestStart();
+		}
+		// The party's icons show the party's units.
+		UIIconManager icons = Singleton<UIIconManager>.Instance;
+		for (int i = 0; icons != null && i < icons.charaIcon.Length; i++)
+		{
+			icons.charaIcon[i].Init(i);
+		}
+		// The last quest: its farewell goes a phase on with each move.
+		if (ClientData.IsLastQuest())
+		{
+			Singleton<LastQuestManager_V990>.Instance.Initialize();
 		}
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
 		if (tutorial != null)
@@ -103,8 +131,24 @@ public class GameManager : Singleton<GameManager>
 		if (select != null)
 		{
 			select.InitPanel();
+			select.RestorePanel();
 			select.RestoreFinish = true;
 			select.EnableSelect();
+		}
+		// A quest resumed on an enemy's cell goes back into its battle, the enemy as saved.
+		if (SaveDataManager.CheckGameRestoreActive())
+		{
+			SaveGameRestore restore = SaveDataManager.m_GameRestore;
+			LevelCellManager cells = Singleton<LevelCellManager>.Instance;
+			Enemy enemy = Singleton<EnemyManager>.Instance.GetEnemy(cells.CurrentX, cells.CurrentY);
+			if (enemy != null && enemy.IsAlive())
+			{
+				if (restore.m_EnemyActive != 0 && restore.m_EnemyPosX == enemy.CellIndexX && restore.m_EnemyPosY == enemy.CellIndexY)
+				{
+					enemy.SetupStatusAll(restore, true);
+				}
+				Singleton<EnemyManager>.Instance.SetCurrentBattleEnemy(enemy);
+			}
 		}
 		// The party stands on its start cell: the tutorial takes that as the end of the first move
 		// (after the panels are selectable, so a message that must be answered locks them, and a

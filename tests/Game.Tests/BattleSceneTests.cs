@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The battle scene (MAIN_GAME) as the start builds it, with quest 80000 ordered, played with a user's taps.</summary>
+/// <summary>The battle scene (MAIN_GAME) as the start builds it, with a quest ordered (the first tutorial quest unless chosen), played with a user's taps.</summary>
 public class BattleSceneTests : SceneTest
 {
 	const int WalkFrames = 60;
@@ -40,8 +40,8 @@ public class BattleSceneTests : SceneTest
 	[Fact]
 	public void AFieldPanelTappedMovesThePartyAndTheMapHoldsItsEnemies()
 	{
-		EnterQuest();
-		// Quest 80000's level data uses the enemy table of enemies 1-3: the server's order places them
+		EnterQuest(1001);
+		// Quest 1001's level data uses the enemy table of enemies 1-3: the server's order places them
 		// on the map's enemy cells, each at a level within its table's range.
 		Enemy[] enemies = Object.FindObjectsOfType<Enemy>();
 		Assert.NotEmpty(enemies);
@@ -97,9 +97,133 @@ public class BattleSceneTests : SceneTest
 		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
 		Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT);
 		Assert.True(ClientData.m_BattleWin);
+		Assert.False(SaveDataManager.CheckGameRestoreActive());	// nothing left to resume
 		Assert.Equal(1001, ClientData.m_QuestResult[0].m_QuestID);
 		Assert.True(ClientData.m_QuestResult[0].m_GetMoney > 0);
 		Assert.Equal(money + ClientData.m_QuestResult[0].m_GetMoney, ClientData.m_ComPlayerData.game_money);
+	}
+
+	[Fact]
+	public void ALitUnitIconTappedOpensItsSkillWhoseUsePaysTheSoulAndHitsTheEnemy()
+	{
+		EnterQuest(1001);
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && Party.Soul >= 3);
+		// The leader's Flame Strike (200 damage for 3 soul) lights its icon while the party may act.
+		UICharacterIcon icon = UIIconManager.Instance.charaIcon[0];
+		Frames(1);
+		Assert.True(icon.EffectSprite.alpha > 0f);
+		icon.m_ButtonCollider.gameObject.SendMessage("OnClick");
+		UISkillDialog dialog = Singleton<ActiveSkillManager>.Instance.Dialog;
+		Assert.False(dialog.IsClose());
+		Assert.False(m_Board.CanSelect());
+		Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+		int soul = Party.Soul, life = enemy.Life;
+		dialog.ExecSkill();
+		Assert.Equal(soul - 3, Party.Soul);
+		Assert.Equal(System.Math.Max(0, life - 200), enemy.Life);
+		Assert.Equal(1, Party.GetCharacterData(0).GetActiveSkillCount());
+		Until(() => dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
+	}
+
+	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
+	string Snapshot()
+	{
+		string state = LevelCellManager.Instance.CurrentX + "," + LevelCellManager.Instance.CurrentY + " soul " + Party.Soul + " life " + Party.Life + " panels";
+		foreach (SelectPanel p in m_Board.GetPanels) state += " " + p.PanelData.CharacterClass + "/" + p.PanelData.WayIndex;
+		state += " enemies";
+		foreach (Enemy e in Singleton<EnemyManager>.Instance.enemyList) if (e.IsAlive()) state += " " + e.EnemyID + "@" + e.CellIndexX + "," + e.CellIndexY + ":" + e.Level + " " + e.Life + "/" + e.MaxLife;
+		return state;
+	}
+
+	[Fact]
+	public void AQuestLeftAfterTwoMovesIsResumedAsItWas()
+	{
+		EnterQuest(1001);
+		// Two moves: the second ends on an enemy.
+		for (int move = 0; move < 2; move++)
+		{
+			Tap(m_Board.m_RightEndPanels[0]);
+			Frames(WalkFrames);
+			Until(() => m_Board.CanSelect() || InBattle);
+		}
+		Assert.True(InBattle);
+		// In the battle a move ended in, the party's turn is saved too: the enemy's life after a chain.
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && Singleton<EnemyManager>.Instance.GetEncountEnemy().Life < Singleton<EnemyManager>.Instance.GetEncountEnemy().MaxLife);
+		string left = Snapshot();
+		Assert.True(ClientData.m_Battling);
+		// The program started again on the same data folder: the quest scene comes back as saved.
+		Scenes.Enter("MAIN_GAME", false);
+		Scenes.Step();
+		m_Board = Object.FindObjectOfType<SelectPanelManager>();
+		Until(() => m_Board.RestoreFinish && m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput());
+		Assert.Equal(left, Snapshot());
+	}
+
+	[Fact]
+	public void TheLastQuestsFirstMoveStartsItsFarewell()
+	{
+		EnterQuest(9900);
+		UISprite mask = SceneKit.Get<UISprite>(Singleton<GameManager>.Instance, "m_ScreenMask");
+		Assert.False(mask.enabled);
+		// The first move is the farewell's first phase: the screen flashes white.
+		Tap(m_Board.m_RightEndPanels[0]);
+		Assert.True(mask.enabled);
+		Assert.Equal(Color.white, mask.color);
+		Frames(WalkFrames);
+	}
+
+	/// <summary>A drag through every panel: the top row from its right end, then the bottom row back.</summary>
+	void ChainAll()
+	{
+		System.Collections.Generic.List<SelectPanel> path = new System.Collections.Generic.List<SelectPanel>();
+		for (SelectPanel p = m_Board.m_RightEndPanels[0]; p != null; p = p.LeftPanel) path.Add(p);
+		System.Collections.Generic.List<SelectPanel> bottom = new System.Collections.Generic.List<SelectPanel>();
+		for (SelectPanel p = m_Board.m_RightEndPanels[1]; p != null; p = p.LeftPanel) bottom.Insert(0, p);
+		path.AddRange(bottom);
+		Touch(path[0], "OnButtonDown");
+		foreach (SelectPanel p in path) Touch(p, "OnButtonHoldDragging");
+		Touch(path[path.Count - 1], "OnButtonUpDragging");
+	}
+
+	[Fact]
+	public void TheFirstTutorialQuestIsClearedByFollowingItsArrows()
+	{
+		EnterQuest();
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		TutoArrowBattle finger = SceneKit.Get<TutoArrowBattle>(tutorial, "m_Finger");
+		// The first message's finger points at the panel to tap.
+		Until(() => finger.gameObject.activeSelf);
+		SelectPanel pointed = SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>();
+		Assert.Same(m_Board.m_RightEndPanels[1], pointed);
+		bool partChained = false;
+		int chains = 0;
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		while (Application.loadedLevelName == "MAIN_GAME")
+		{
+			Assert.True(clock.Elapsed.TotalSeconds < 40, "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
+			// Each message is answered; the panel a finger points at is tapped (else any), in the
+			// battle a chain of every panel.
+			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.ClickOK();
+			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
+			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !partChained)
+			{
+				// A chain short of every panel is refused and the party goes on.
+				Until(() => { Touch(m_Board.m_RightEndPanels[0], "OnButtonDown"); return CursorManager.Instance.DraggingObject != null; });
+				Touch(m_Board.m_RightEndPanels[0], "OnButtonUpDragging");
+				partChained = true;
+				Frames(1);
+				Assert.True(Singleton<BattleManager>.Instance.IsWaitPartyInput());
+				Assert.Equal(Singleton<EnemyManager>.Instance.GetEncountEnemy().MaxLife, Singleton<EnemyManager>.Instance.GetEncountEnemy().Life);
+			}
+			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput()) { ChainAll(); chains++; }
+			Frames(1);
+		}
+		// The boss outlasted a chain, so the tutorial, with no step left, gave the party its next turn;
+		// beaten, the clear is on the server and the title takes the tutorial on.
+		Assert.True(chains > 1);
+		Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_1_STEP_11, tutorial.getPhase);
+		Assert.True(ClientData.m_BattleWin);
+		Assert.Equal("TITLE", Application.loadedLevelName);
 	}
 
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
@@ -124,6 +248,7 @@ public class BattleSceneTests : SceneTest
 		ContinueDialog().OnButton2();
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.False(ClientData.m_BattleWin);
+		Assert.False(SaveDataManager.CheckGameRestoreActive());
 	}
 
 	static float[] Shown(Component counter)
