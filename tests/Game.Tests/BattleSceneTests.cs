@@ -224,6 +224,16 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_1_STEP_11, tutorial.getPhase);
 		Assert.True(ClientData.m_BattleWin);
 		Assert.Equal("TITLE", Application.loadedLevelName);
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.quest_clear_flags[0] & 1);
+		// The title goes on at the quest's result (Installer mode 100), then to the menu.
+		Installer installer = null;
+		Until(() => (installer = Object.FindObjectOfType<Installer>()) != null && (int)typeof(UIBase).GetField("m_Mode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(installer) == 100);
+		Dialog result = null;
+		Until(() => (result = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
+		Assert.Equal(GameText.Get("INST_BATTLE_RESULT"), result.Messages[0].text);
+		result.OnButton1();
+		Until(() => Application.loadedLevelName == "MAIN_MENU");
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 12));
 	}
 
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>

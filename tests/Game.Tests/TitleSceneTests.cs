@@ -117,16 +117,6 @@ public class TitleSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void TheFirstQuestClearedTheTitleSaysSoAndGoesToTheMenu()
-	{
-		ToFirstQuest();
-		// The clear as the quest's end records it in the player's clear flags (quest 80000: flag 0).
-		ClientData.m_ComPlayerData.quest_clear_flags[0] |= 1;
-		Assert.Equal(GameText.Get("INST_BATTLE_RESULT"), BackToTitleThenMenu(100));
-		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 12));
-	}
-
-	[Fact]
 	public void TheTutorialGachaDrawnTheTitleSaysGoodLuckAndGoesToTheMenu()
 	{
 		ToFirstQuest();
