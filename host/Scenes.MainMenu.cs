@@ -99,6 +99,12 @@ static partial class Scenes
 		tree.target = etc.gameObject;
 		tree.functionName = "PushButton";
 
+		// The world map's world change button: a tap on its collider goes to OnWorldChange.
+		MMWorldMap world = (MMWorldMap)Array.Find( menu.m_MenuCtrls, c => c is MMWorldMap );
+		UIButtonMessage change = SceneKit.Get<Collider>( world, "m_WorldButtonCollision" ).gameObject.AddComponent<UIButtonMessage>();
+		change.target = world.gameObject;
+		change.functionName = "OnWorldChange";
+
 		// The friend search's placed dialogs: the ID input and the search result.
 		MMFriendSearch search = (MMFriendSearch)Array.Find( menu.m_MenuCtrls, c => c is MMFriendSearch );
 		SceneKit.Set( search, "m_InputDialog", PlacedDialog( search.gameObject, "InputDialog" ) );
