@@ -109,6 +109,14 @@ static partial class Scenes
 		MMFriendSearch search = (MMFriendSearch)Array.Find( menu.m_MenuCtrls, c => c is MMFriendSearch );
 		SceneKit.Set( search, "m_InputDialog", PlacedDialog( search.gameObject, "InputDialog" ) );
 		SceneKit.Set( search, "m_ResultDialog", PlacedDialog( search.gameObject, "ResultDialog" ) );
+		// Its SNS buttons: a tap goes to OnClickFaceBook or OnClickTwitter.
+		foreach( string sns in new[] { "FaceBook", "Twitter" } )
+		{
+			UIButtonMessage button = SceneKit.Get<GameObject>( search, "m_" + sns + "Button" ).AddComponent<UIButtonMessage>();
+			button.gameObject.AddComponent<BoxCollider>();
+			button.target = search.gameObject;
+			button.functionName = "OnClick" + sns;
+		}
 
 		// The party panel (its touches turned off while the frame handles a press), the story
 		// talks, the map event dialog and the event and multiplayer icons over the maps.

@@ -1,4 +1,5 @@
 using System;
+using Prime31;
 using UnityEngine;
 using Xunit;
 using M = UIMainMenu.MENU_MODE;
@@ -58,5 +59,29 @@ public class JobsTests : SceneTest
 		Tap("EventIcon");
 		Until(() => Menu.m_MenuMode == M.SELECT_AREA_EVENT && Menu.IsMenuChangeEnable());
 		Assert.False(icon.enabled);
+	}
+
+	/// <summary>
+	/// Nobody is signed in to the SNS stand-ins, so a share tap asks for the sign-in and posts
+	/// nothing; the plugins' sign-in answers post nothing either until the player taps again.
+	/// </summary>
+	[Fact]
+	public void TheSnsSharesAskForTheSignInAndPostNothingWhileNobodyIsSignedIn()
+	{
+		EnterMenu();
+		Menu.ClickTabbar_Friend();
+		Until(() => Menu.m_MenuMode == M.FRIEND_MENU && Menu.IsMenuChangeEnable());
+		Tap("ClickFriendSearch");
+		MMFriendSearch search = Screen<MMFriendSearch>();
+		Until(() => Menu.m_MenuMode == M.FRIEND_SEARCH && search.menuActive);
+		Func<bool> noDialog = () => !Array.Exists(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay);
+		Tap("m_TwitterButton");
+		Tap("m_FaceBookButton");
+		Frames(30);
+		Assert.True(noDialog());
+		TwitterManager.RaiseLoginSucceeded("player");
+		FacebookManager.RaiseSessionOpened();
+		Frames(30);
+		Assert.True(noDialog() && search.menuActive);
 	}
 }
