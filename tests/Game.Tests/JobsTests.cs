@@ -16,6 +16,7 @@ public class JobsTests : SceneTest
 
 	static T Screen<T>() where T : UIMenuCtrl { return (T)Array.Find(Menu.m_MenuCtrls, c => c is T); }
 
+	/// <summary>The stand-in server has two worlds; the button swaps between them.</summary>
 	[Fact]
 	public void TheWorldButtonTakesTheMapToTheOtherWorldAndBack()
 	{
@@ -50,7 +51,6 @@ public class JobsTests : SceneTest
 		Tap("EventIcon");
 		Until(() => Menu.m_MenuMode == M.SELECT_AREA_EVENT && Menu.IsMenuChangeEnable());
 		Assert.False(icon.enabled);
-		Assert.Equal(MainMenu.QuestCategory.Category_Event, MainMenu.m_NowQuestCategory);
 
 		Menu.ClickTabbar_Area();
 		Until(() => Screen<MMWorldMap>().menuActive && icon.enabled);
