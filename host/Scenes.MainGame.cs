@@ -4,8 +4,10 @@
 // them), the level map and its looks, the enemy manager, the quest UI (a set of anchors per quest
 // system), the damage counters, the cut-ins, the panel effects, the continue dialog's shop and the
 // battle menu, and the other managers of the quest (map cells, road models, treasures, skills,
-// status, comments, multiplayer, tutorial). Templates (the scene's prefabs) wait under an inactive object, as prefabs wait
+// status, comments, tutorial), and the multiplayer quest's (its manager, events, rest time, stamp
+// chat, members' plates, medal strip). Templates (the scene's prefabs) wait under an inactive object, as prefabs wait
 // outside a scene. The battle is entered with a quest ordered (WayIn does that for --scene).
+using System.Reflection;
 using UnityEngine;
 
 static partial class Scenes
@@ -16,6 +18,7 @@ static partial class Scenes
 	const int TurnDigits = 2;			// UITurnCounter shows up to two digits
 
 	const int LastQuestMembers = 4;		// the last quest's farewell deletes four icons
+	const int MedalSlots = 10;			// UIContribution's MEDAL_MAX
 
 	/// <summary>An Animation on the object whose default clip is the named blank clip.</summary>
 	static void DefaultClip( GameObject go, string name )
@@ -169,6 +172,38 @@ static partial class Scenes
 		{
 			SceneKit.Fill( SceneKit.Add( root, manager.Name, manager ) );
 		}
+
+		// The multiplayer quest's parts (in single play they turn themselves off): the event manager;
+		// the rest time after a clear, its cut-in and skip button hidden until shown; the stamp chat,
+		// whose stamps are copies of one base stamp that sends itself when tapped; the members'
+		// plates; the medal strip (its medals, and the cut-in's rows of 5 and 10 medals), which waits
+		// turned off until its Init turns it on in multiplay.
+		SceneKit.Add<MultiEventManager>( root, "MultiEventManager" );
+		MultiRestTimeManager rest = SceneKit.Add<MultiRestTimeManager>( root, "MultiRestTimeManager" );
+		SceneKit.Fill( rest );
+		SceneKit.Get<UIMultiSystemCutIn>( rest, "m_SystemCutInObj" ).gameObject.SetActive( false );
+		SceneKit.Get<GameObject>( rest, "m_SkipBtnObj" ).SetActive( false );
+		QuestChatManager chat = SceneKit.Add<QuestChatManager>( root, "QuestChatManager" );
+		SceneKit.Fill( chat );
+		SceneKit.Get<UIChatStamp>( chat.chatUI, "m_StampBase" ).gameObject.AddComponent<UIButtonMessage>().functionName = "SendStamp";
+		SceneKit.Fill( SceneKit.Add<UIMultiplayRoomMemberStatus>( root, "UIMultiplayRoomMemberStatus" ) );
+		UIContribution contribution = SceneKit.Add<UIContribution>( root, "UIContribution" );
+		contribution.enabled = false;
+		SceneKit.Fill( contribution );
+		System.Array medals = System.Array.CreateInstance( typeof( UIContribution ).GetNestedType( "Medal", BindingFlags.NonPublic ), MedalSlots );
+		for( int i = 0; i < MedalSlots; i++ )
+		{
+			object medal = System.Activator.CreateInstance( medals.GetType().GetElementType(), true );
+			UISprite sprite = SceneKit.Add<UISprite>( contribution.gameObject, "Medal" + i );
+			SceneKit.Set( medal, "m_MedalSprite", sprite );
+			SceneKit.Set( medal, "m_GetEffect", sprite.gameObject.AddComponent<ParticleSystem>() );
+			SceneKit.Set( medal, "m_GetAnim", SceneKit.Anim( sprite.gameObject, AnimLength, "mlt_coinGet" ) );
+			medals.SetValue( medal, i );
+		}
+		SceneKit.Set( contribution, "m_Medals", medals );
+		object medalCutIn = SceneKit.Get<object>( contribution, "m_MedalCutin" );
+		SceneKit.Set( medalCutIn, "m_CutinMedals_5", SceneKit.Many<UISprite>( contribution.gameObject, "CutinMedal5_", MedalSlots / 2 ) );
+		SceneKit.Set( medalCutIn, "m_CutinMedals_10", SceneKit.Many<UISprite>( contribution.gameObject, "CutinMedal10_", MedalSlots ) );
 
 		// The party's icons, one per member: a tap on an icon's button opens its unit's skill dialog
 		// (the active skill's, or the limit skill's with its animations and a colour per level).
