@@ -177,7 +177,7 @@ static partial class Scenes
 		// the rest time after a clear, its cut-in and skip button hidden until shown; the stamp chat,
 		// whose stamps are copies of one base stamp that sends itself when tapped; the members'
 		// plates; the medal strip (its medals, and the cut-in's rows of 5 and 10 medals), which waits
-		// turned off until its Init turns it on in multiplay.
+		// turned off until the quest start's Init turns it on in multiplay.
 		SceneKit.Add<MultiEventManager>( root, "MultiEventManager" );
 		MultiRestTimeManager rest = SceneKit.Add<MultiRestTimeManager>( root, "MultiRestTimeManager" );
 		SceneKit.Fill( rest );

@@ -92,7 +92,7 @@ public class GameManager : Singleton<GameManager>
 
 	/// <summary>
 	/// The quest start, a frame after the scene's managers ran their Start (the panels are made):
-	/// the field state, the quest UI of this quest system and its start banner, the party's icons,
+	/// the field state, the quest UI of this quest system and its start banner, the medal strip, the party's icons,
 	/// the last quest's farewell, the tutorial's dialog and arrows and its field-start hook, then the
 	/// panels made ready (as saved, in a resumed quest) and selectable, a resumed quest's battle, and
 	/// the tutorial's first move end.
@@ -107,6 +107,8 @@ public class GameManager : Singleton<GameManager>
 			QuestUIManager.Init();
 			questUI.PlayQuestStart();
 		}
+		// The multiplayer medal strip shows in a multiplay quest only.
+		UIContribution.Init();
 		// The party's icons show the party's units.
 		UIIconManager icons = Singleton<UIIconManager>.Instance;
 		for (int i = 0; icons != null && i < icons.charaIcon.Length; i++)
