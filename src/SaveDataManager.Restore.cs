@@ -80,6 +80,11 @@ public static partial class SaveDataManager
 			save.m_EnemyTurn = target.currentActionCnt;
 			save.m_EnemyAtkEnhanse = target.AttackEnhance;
 			save.m_EnemyDefEnhanse = target.DefenceEnhance;
+			save.m_EnemyAtkLogicGroupIndex = target.logicTrigger.logicDataIndex;
+			save.m_EnemyHealLogicGroupIndex = target.logicTrigger.HealLogicDataIndex;
+			save.m_EnemyAtkLogics = target.attackLogicManager.GetContinuousAttakPatternsRestore();
+			save.m_EnemyAtkLogicParams = target.attackLogicManager.GetAttackLogicRestoreParams();
+			save.m_LogicsAtkEnhances = target.attackLogicManager.GetAttackEnhancesOnRestore();
 		}
 		m_GameRestore = save;
 		s_RestoreRead = true;
