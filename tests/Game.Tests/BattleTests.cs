@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using P = GlobalDefines.PANEL_ACTION_CLASS;
 
-/// <summary>Battle rules in the start's battle scene (MAIN_GAME): the stand-in's quest 1003 puts its golem (1000 life, water, striking each turn, healing 40% once below half) on the first move.</summary>
+/// <summary>Battle rules in the start's battle scene (MAIN_GAME): the stand-in's quest 1003 puts its golem (1000 life, water, striking each turn, healing 40% once below half and from then on reflecting 20% of each hit) on the first move.</summary>
 public class BattleTests : SceneTest
 {
 	const int Golem = 1003;
@@ -51,13 +51,13 @@ public class BattleTests : SceneTest
 
 	int m_EnemyBefore, m_PartyBefore;
 
-	/// <summary>Taps a right end panel (either row), the class wanted when one holds it, turn by turn until one of that class was tapped; the enemy's and party's life before that turn are kept.</summary>
+	/// <summary>Taps a right end panel (either row), the class wanted when one holds it (else a heal), turn by turn until one of that class was tapped; the enemy's and party's life before that turn are kept.</summary>
 	void Turn(P want)
 	{
 		for (P tapped = P.All; tapped != want;)
 		{
 			Assert.True(Foe.IsAlive() && Party.Life > 0);
-			SelectPanel p = System.Array.Find(m_Board.m_RightEndPanels, e => e.PanelData.CharacterClass == want) ?? m_Board.m_RightEndPanels[0];
+			SelectPanel p = System.Array.Find(m_Board.m_RightEndPanels, e => e.PanelData.CharacterClass == want) ?? System.Array.Find(m_Board.m_RightEndPanels, e => e.PanelData.CharacterClass == P.Heal) ?? m_Board.m_RightEndPanels[0];
 			tapped = p.PanelData.CharacterClass;
 			m_EnemyBefore = Foe.Life;
 			m_PartyBefore = Party.Life;
@@ -102,10 +102,31 @@ public class BattleTests : SceneTest
 		Assert.Equal(life, Foe.Life);
 		Assert.Equal(count, Foe.currentActionCnt);
 		Assert.Equal(gauge, knight.limitPoint);
+		// The reflect that came with the heal comes back too: 20% of the hit, after the party's turn, and the strike.
+		Turn(P.Sword);
+		Assert.Equal(m_PartyBefore - 2 * knight.Attack / 5 - 10, Party.Life);
 		while (Foe.Life >= Foe.MaxLife / 2) Turn(P.Sword);
 		// Down below half again: the heal entry that already fired does not fire again.
 		Assert.Equal(m_EnemyBefore - 2 * knight.Attack, Foe.Life);
 		Assert.True(knight.limitPoint > gauge);
+	}
+
+	[Fact]
+	public void LifeThresholdsFireOnceWhenCrossedAndOneHitOverSeveralTakesTheLastEntry()
+	{
+		// Quest 1004's golem: below 80% it acts sooner, below 60% it takes soul, below 50% its counter hides.
+		EnterBattle(1004);
+		Enemy enemy = Foe;
+		enemy.AddDamage(100);
+		Assert.Equal(-1, enemy.logicTrigger.logicDataIndex);
+		enemy.AddDamage(150);
+		Assert.Equal(0, enemy.logicTrigger.logicDataIndex);
+		enemy.attackLogicManager.ClearAtkLogics();
+		enemy.AddDamage(10);
+		Assert.Null(enemy.attackLogicManager.GetAttackPatterns());
+		enemy.AddDamage(300);
+		Assert.Equal(2, enemy.logicTrigger.logicDataIndex);
+		Assert.Equal(new[] { Enemy.AttackPattern.INVISIBLE }, enemy.attackLogicManager.GetAttackPatterns());
 	}
 
 	[Fact]
