@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using P = GlobalDefines.PANEL_ACTION_CLASS;
 
-/// <summary>Battle rules in the start's battle scene (MAIN_GAME): the stand-in's quest 1003 puts its golem (1000 life, water, striking each turn, healing 40% once below half and from then on reflecting 20% of each hit) on the first move.</summary>
+/// <summary>Battle rules in the start's battle scene (MAIN_GAME): the stand-in's quest 1003 puts its golem (1000 life, water, striking each turn, healing 20% once below half and from then on reflecting 20% of each hit) on the first move.</summary>
 public class BattleTests : SceneTest
 {
 	const int Golem = 1003;
@@ -56,14 +56,14 @@ public class BattleTests : SceneTest
 	{
 		for (P tapped = P.All; tapped != want;)
 		{
-			Assert.True(Foe.IsAlive() && Party.Life > 0);
+			Assert.True(Foe.IsAlive() && Party.Life > 0, "enemy " + Foe.Life + ", party " + Party.Life);
 			SelectPanel p = System.Array.Find(m_Board.m_RightEndPanels, e => e.PanelData.CharacterClass == want) ?? System.Array.Find(m_Board.m_RightEndPanels, e => e.PanelData.CharacterClass == P.Heal) ?? m_Board.m_RightEndPanels[0];
 			tapped = p.PanelData.CharacterClass;
 			m_EnemyBefore = Foe.Life;
 			m_PartyBefore = Party.Life;
 			Tap(p);
 			Frames(1);
-			Until(() => Waiting || !Foe.IsAlive());
+			Until(() => Waiting || !Foe.IsAlive() || Party.Life == 0);
 		}
 	}
 
@@ -92,9 +92,9 @@ public class BattleTests : SceneTest
 		EnterBattle(Golem);
 		CharacterData knight = Party.GetCharacterData(0);
 		for (int was = int.MaxValue; Foe.Life < was;) { was = Foe.Life; Turn(P.Sword); }
-		// Below half the heal logic starts and heals 40% of 1000, after the party's turn.
+		// Below half the heal logic starts and heals 20% of 1000, after the party's turn.
 		Assert.True(m_EnemyBefore - 2 * knight.Attack < 500);
-		Assert.Equal(m_EnemyBefore - 2 * knight.Attack + 400, Foe.Life);
+		Assert.Equal(m_EnemyBefore - 2 * knight.Attack + 200, Foe.Life);
 		int life = Foe.Life, count = Foe.currentActionCnt, gauge = knight.limitPoint;
 		// The program started again on the same data folder: the battle comes back as the game saved it.
 		EnterBattle(Golem, true);
@@ -127,6 +127,35 @@ public class BattleTests : SceneTest
 		enemy.AddDamage(300);
 		Assert.Equal(2, enemy.logicTrigger.logicDataIndex);
 		Assert.Equal(new[] { Enemy.AttackPattern.INVISIBLE }, enemy.attackLogicManager.GetAttackPatterns());
+	}
+
+	[Fact]
+	public void AGuardAgainstShortChainsStopsATapAndLetsAChainOfThreeThrough()
+	{
+		// Quest 1005's golem guards from the battle's start against chains of fewer than three.
+		EnterBattle(1005);
+		Turn(P.Sword);
+		Assert.Equal(m_EnemyBefore, Foe.Life);
+		// A drag over the first three panels of the board's path (the top row from its right end, the bottom row back), once one is the knight's.
+		System.Collections.Generic.List<SelectPanel> row;
+		while (true)
+		{
+			row = new System.Collections.Generic.List<SelectPanel>();
+			for (SelectPanel p = m_Board.m_RightEndPanels[0]; p != null; p = p.LeftPanel) row.Add(p);
+			System.Collections.Generic.List<SelectPanel> bottom = new System.Collections.Generic.List<SelectPanel>();
+			for (SelectPanel p = m_Board.m_RightEndPanels[1]; p != null; p = p.LeftPanel) bottom.Insert(0, p);
+			row.AddRange(bottom);
+			row = row.GetRange(0, 3);
+			if (row.Exists(p => p.PanelData.CharacterClass == P.Sword)) break;
+			Turn(P.Heal);
+		}
+		int life = Foe.Life;
+		Touch(row[0], "OnButtonDown");
+		foreach (SelectPanel p in row) Touch(p, "OnButtonHoldDragging");
+		Touch(row[2], "OnButtonUpDragging");
+		Frames(1);
+		Until(() => Waiting);
+		Assert.True(Foe.Life < life);
 	}
 
 	[Fact]
