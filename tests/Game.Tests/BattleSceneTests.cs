@@ -25,18 +25,6 @@ public class BattleSceneTests : SceneTest
 		Until(() => m_Board.RestoreFinish && m_Board.CanSelect());
 	}
 
-	/// <summary>A touch on the panel, as the cursor sends it once its ray hits the panel's collider.</summary>
-	static void Touch(SelectPanel target, string message)
-	{
-		CursorManager cursor = CursorManager.Instance;
-		RaycastHit hit = new RaycastHit();
-		hit.collider = target.GetComponent<BoxCollider>();
-		hit.point = target.transform.position;
-		typeof(CursorManager).GetField("RayHit", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(cursor, hit);
-		cursor.IsRayHit = true;
-		(message == "OnButtonDown" ? target.gameObject : cursor.DraggingObject).SendMessage(message, cursor);
-	}
-
 	[Fact]
 	public void AFieldPanelTappedMovesThePartyAndTheMapHoldsItsEnemies()
 	{

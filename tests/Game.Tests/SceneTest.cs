@@ -80,6 +80,18 @@ public abstract class SceneTest : EngineTest, IDisposable
 		return MainMenu.Instance;
 	}
 
+	/// <summary>A touch on a battle panel, as the cursor sends it once its ray hits the panel's collider.</summary>
+	protected static void Touch(SelectPanel target, string message)
+	{
+		CursorManager cursor = CursorManager.Instance;
+		RaycastHit hit = new RaycastHit();
+		hit.collider = target.GetComponent<BoxCollider>();
+		hit.point = target.transform.position;
+		typeof(CursorManager).GetField("RayHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cursor, hit);
+		cursor.IsRayHit = true;
+		(message == "OnButtonDown" ? target.gameObject : cursor.DraggingObject).SendMessage(message, cursor);
+	}
+
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Scenes.Step(); }
 
 	/// <summary>Runs frames until the condition holds; fails after 30 s.</summary>
