@@ -91,7 +91,7 @@ public class MMMultiQuestSelect : UIMenuCtrl
 			}
 			else if (isClick)
 			{
-				MasterDataRTD.QuestMaster quest = FindQuest(lastHitObjName);
+				MasterDataRTD.QuestMaster quest = MMQuestList.FindQuest(lastHitObjName);
 				ResetButton();
 				if (null != quest)
 				{
@@ -158,42 +158,11 @@ public class MMMultiQuestSelect : UIMenuCtrl
 	/// <summary>One button per quest of the area, in the masters' order; the area's name as the title.</summary>
 	private void SetupList()
 	{
-		for (int i = 0; i < m_Buttons.Count; i++)
-		{
-			Destroy(m_Buttons[i]);
-		}
-		m_Buttons.Clear();
-		m_OriginalButton.SetActive(false);
-
 		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		if (null == area)
+		MMQuestList.SetupQuestButtons(area, m_OriginalButton, m_Grid, m_Buttons);
+		if (null != area)
 		{
-			return;
+			m_ForceTitle = area.master.name;
 		}
-		m_ForceTitle = area.master.name;
-		for (int i = 0; i < area.childMaster.Count; i++)
-		{
-			GameObject button = Instantiate(m_OriginalButton) as GameObject;
-			button.name = "Quest_" + area.childMaster[i].id;
-			button.transform.parent = m_Grid.transform;
-			button.transform.localScale = Vector3.one;
-			button.GetComponentInChildren<UILabel>(true).text = area.childMaster[i].name;
-			button.SetActive(true);
-			m_Buttons.Add(button);
-		}
-		m_Grid.Reposition();
-	}
-
-	private MasterDataRTD.QuestMaster FindQuest(string buttonName)
-	{
-		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		for (int i = 0; null != area && i < area.childMaster.Count; i++)
-		{
-			if (buttonName == "Quest_" + area.childMaster[i].id)
-			{
-				return area.childMaster[i];
-			}
-		}
-		return null;
 	}
 }

@@ -123,30 +123,41 @@ public class MMQuestList : UIMenuCtrl
 	/// </summary>
 	private void SetupList()
 	{
-		for (int i = 0; i < m_Buttons.Count; i++) {
-			Destroy(m_Buttons[i]);
-		}
-		m_Buttons.Clear();
-		m_OriginalButton.SetActive(false);
-
 		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		if (null == area || ClientData.eQuestGroup.AREA_MASTER != ClientData.m_QuestGroupType) {
-			return;
+		if (ClientData.eQuestGroup.AREA_MASTER != ClientData.m_QuestGroupType) {
+			area = null;
 		}
-		m_ForceTitle = area.master.name;
-		for (int i = 0; i < area.childMaster.Count; i++) {
-			GameObject button = Instantiate(m_OriginalButton) as GameObject;
+		SetupQuestButtons(area, m_OriginalButton, m_Grid, m_Buttons);
+		if (null != area) {
+			m_ForceTitle = area.master.name;
+		}
+	}
+
+	/// <summary>
+	/// The list's buttons made afresh from the hidden original: one per quest of the area (none
+	/// without an area), named "Quest_" and the quest's id, labelled with its name.
+	/// </summary>
+	internal static void SetupQuestButtons(UtilQuest.AreaMasterParam area, GameObject original, UIGrid grid, List<GameObject> buttons)
+	{
+		for (int i = 0; i < buttons.Count; i++) {
+			Destroy(buttons[i]);
+		}
+		buttons.Clear();
+		original.SetActive(false);
+		for (int i = 0; null != area && i < area.childMaster.Count; i++) {
+			GameObject button = Instantiate(original) as GameObject;
 			button.name = "Quest_" + area.childMaster[i].id;
-			button.transform.parent = m_Grid.transform;
+			button.transform.parent = grid.transform;
 			button.transform.localScale = Vector3.one;
 			button.GetComponentInChildren<UILabel>(true).text = area.childMaster[i].name;
 			button.SetActive(true);
-			m_Buttons.Add(button);
+			buttons.Add(button);
 		}
-		m_Grid.Reposition();
+		grid.Reposition();
 	}
 
-	private MasterDataRTD.QuestMaster FindQuest(string buttonName)
+	/// <summary>The quest of the chosen area whose button has this name, or null.</summary>
+	internal static MasterDataRTD.QuestMaster FindQuest(string buttonName)
 	{
 		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
 		for (int i = 0; null != area && i < area.childMaster.Count; i++) {
