@@ -26,6 +26,8 @@ namespace UnityEngine
 		public static float FrameTime = 1f / 30f;
 
 		public static bool QuitRequested { get; internal set; }
+		/// <summary>True while a web request's answer is still on its way (tests leave such frames out of their waits).</summary>
+		public static bool WebRequestsRunning { get { return System.Threading.Volatile.Read(ref Http.Running) > 0; } }
 
 		static string s_PendingScene;
 

@@ -50,13 +50,12 @@ public class BattleSceneTests : SceneTest
 		if (CursorManager.Instance.DraggingObject != null) Touch(panel, "OnButtonUpDragging");
 	}
 
-	/// <summary>Taps the first panel whenever the board takes one (and continues a fallen party), until done; fails after 40 s.</summary>
+	/// <summary>Taps the first panel whenever the board takes one (and continues a fallen party), until done; fails past the frame cap.</summary>
 	void PlayUntil(System.Func<bool> done)
 	{
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (!done())
+		for (int frames = 0; !done(); )
 		{
-			Assert.True(clock.Elapsed.TotalSeconds < 40, "waited in vain: soul " + Party.Soul + ", life " + Party.Life + " seq " + typeof(BattleManager).GetField("m_Sequence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<BattleManager>.Instance) + " clear " + typeof(SelectPanelManager).GetField("selectedPanelClearIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Board) + " can " + m_Board.CanSelect() + " enemy " + Singleton<EnemyManager>.Instance.GetEncountEnemy()?.Life);
+			Assert.True(Within(ref frames), "waited in vain: soul " + Party.Soul + ", life " + Party.Life + " seq " + typeof(BattleManager).GetField("m_Sequence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<BattleManager>.Instance) + " clear " + typeof(SelectPanelManager).GetField("selectedPanelClearIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Board) + " can " + m_Board.CanSelect() + " enemy " + Singleton<EnemyManager>.Instance.GetEncountEnemy()?.Life);
 			if (m_Continue && ContinueDialog() != null) ContinueDialog().OnButton1();
 			if (m_Board.CanSelect() && !Dialog.IsOpenDialog() && (!InBattle || Singleton<BattleManager>.Instance.IsWaitPartyInput()))
 			{
@@ -185,10 +184,9 @@ public class BattleSceneTests : SceneTest
 		Assert.Same(m_Board.m_RightEndPanels[1], pointed);
 		bool partChained = false;
 		int chains = 0;
-		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
-		while (Application.loadedLevelName == "MAIN_GAME")
+		for (int frames = 0; Application.loadedLevelName == "MAIN_GAME"; )
 		{
-			Assert.True(clock.Elapsed.TotalSeconds < 40, "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
+			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
 			// Each message is answered; the panel a finger points at is tapped (else any), in the
 			// battle a chain of every panel.
 			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.ClickOK();

@@ -17,6 +17,20 @@ public abstract class EngineTest
 		new GameObject("SceneManager").AddComponent<ApplicationRTD.SceneManager>().LoadResident();
 	}
 
+	/// <summary>Frames a wait may take, not counting those while a web request is on its way.</summary>
+	const int FrameCap = 50000;
+
+	/// <summary>
+	/// Counts one frame of a wait; false once the wait has taken FrameCap frames. A frame while a
+	/// web request is on its way is not counted and lets the server's threads run a moment.
+	/// </summary>
+	protected static bool Within(ref int frames)
+	{
+		if (!Engine.WebRequestsRunning) return ++frames < FrameCap;
+		System.Threading.Thread.Sleep(1);
+		return true;
+	}
+
 	protected static T Make<T>(string name) where T : Component
 	{
 		return new GameObject(name).AddComponent<T>();

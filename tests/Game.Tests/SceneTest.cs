@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using GameServerStandIn;
 using UnityEngine;
@@ -94,10 +93,9 @@ public abstract class SceneTest : EngineTest, IDisposable
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Scenes.Step(); }
 
-	/// <summary>Runs frames until the condition holds; fails after 30 s.</summary>
+	/// <summary>Runs frames until the condition holds; fails past the frame cap (Within).</summary>
 	protected static void Until(Func<bool> done)
 	{
-		Stopwatch clock = Stopwatch.StartNew();
-		for (; !done(); Scenes.Step()) Assert.True(clock.Elapsed.TotalSeconds < 30, "waited in vain");
+		for (int frames = 0; !done(); Scenes.Step()) Assert.True(Within(ref frames), "waited in vain");
 	}
 }

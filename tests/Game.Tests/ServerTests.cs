@@ -72,16 +72,10 @@ public class ServerTests : EngineTest, IDisposable
 		typeof(ComManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 	}
 
-	/// <summary>Runs frames until done (false after the real-time limit).</summary>
-	static bool RunUntil(Func<bool> done, double seconds = 30)
+	/// <summary>Runs frames until done (false past the frame cap).</summary>
+	static bool RunUntil(Func<bool> done)
 	{
-		DateTime end = DateTime.Now.AddSeconds(seconds);
-		while (!done())
-		{
-			if (DateTime.Now > end) return false;
-			Engine.Step();
-			Thread.Sleep(1);
-		}
+		for (int frames = 0; !done(); Engine.Step()) if (!Within(ref frames)) return false;
 		return true;
 	}
 
@@ -139,7 +133,7 @@ public class ServerTests : EngineTest, IDisposable
 		ComManager.StartDownloadCoroutine();
 		ComManager.Instance.m_CoroutineDownloadEnd = false;
 		m_Menu.StartCoroutine(ComManager.Instance.Coroutine_Download(new ComManager.COMQ[] { ComManager.COMQ.MASTER }, isHashCheck));
-		Assert.True(RunUntil(() => ComManager.Instance.m_CoroutineDownloadEnd, 60));
+		Assert.True(RunUntil(() => ComManager.Instance.m_CoroutineDownloadEnd));
 		ComManager.EndDownloadCoroutine();
 		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
 	}
@@ -182,7 +176,7 @@ public class ServerTests : EngineTest, IDisposable
 		Make<DownLoadMasterDB>("dump");
 		string levels = Path.Combine(m_Data, "Resources", "LevelData");
 		int last = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID.Length - 1];
-		Assert.True(RunUntil(() => File.Exists(Path.Combine(levels, last + ".txt")), 90));
+		Assert.True(RunUntil(() => File.Exists(Path.Combine(levels, last + ".txt"))));
 		Assert.NotEqual(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);
 
 		foreach (MASTERDB kind in DownLoadMasterDB.m_masters)
@@ -282,7 +276,7 @@ public class ServerTests : EngineTest, IDisposable
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Dialog>());
 
 		MMCommons.StartRedownloadMasterDB(Make<UIMenuCtrl>("field map"));
-		Assert.True(RunUntil(() => !MMCommons.IsRunningPostProcess_GetMasterHashCheck(), 60));
+		Assert.True(RunUntil(() => !MMCommons.IsRunningPostProcess_GetMasterHashCheck()));
 		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
 		Assert.NotNull(ClientData.m_QuestMaster);
 		m_Menu.StartCoroutine(ComManager.Instance.PostQuestChallengeReward(1));

@@ -117,16 +117,10 @@ public class TreeTests : EngineTest, IDisposable
 		return o.GetType().GetField("m_State", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o).ToString();
 	}
 
-	/// <summary>Runs frames until the condition holds (false after 45 s of real time).</summary>
+	/// <summary>Runs frames until the condition holds (false past the frame cap).</summary>
 	static bool RunUntil(Func<bool> done)
 	{
-		Stopwatch clock = Stopwatch.StartNew();
-		while (!done())
-		{
-			if (clock.Elapsed.TotalSeconds > 45) return false;
-			Engine.Step();
-			System.Threading.Thread.Sleep(1);
-		}
+		for (int frames = 0; !done(); Engine.Step()) if (!Within(ref frames)) return false;
 		return true;
 	}
 
