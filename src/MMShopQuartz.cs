@@ -193,10 +193,6 @@ public class MMShopQuartz : UIMenuCtrl {
 							break;
 
 						default:
-							// A connecting dialog left from an earlier retry is closed first.
-							if ( m_Dialog != null ) {
-								m_Dialog.Close ();
-							}
 							m_Dialog = Dialog.Open1B( "ER_RETRY", "BTN_OK", true );
 							m_ReturnSeq = ShopQuartz.E_SEQ_PURCHASE.GET_PRODUCT;
 							// Mode 9200 waits for this one retry dialog to close, then fetches

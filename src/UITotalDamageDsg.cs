@@ -151,13 +151,13 @@ public class UITotalDamageDsg : UITotalDamageBase
 		//-------------------------------------
 		int convLastUnit = 0;
 		// Counter is overwritten with the shortened value and the unit index, so the digit count
-		// below is taken of Counter, the shortened number.
+		// below is the count of the shortened number.
 		UITotalDamageDsg.ConvertDamageByInflation( m_CounterOriginal, out Counter, out convLastUnit );		
 		m_NumUnitIndex = convLastUnit;
 
 		//桁数を調べる
 		int count = 0 ;
-		count = CalcFigureNum( Counter );
+		count = CalcFigureNum();
 
 		if(Sprites.Count < count){
 
