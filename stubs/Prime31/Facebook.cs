@@ -1,5 +1,6 @@
 // Stand-in for Prime31's Facebook plugin (FacebookAndroid, FacebookManager). No session ever
-// opens: isSessionValid() is always false and every call changes nothing and raises no event.
+// opens: isSessionValid() is always false and every call changes nothing (a login screen asked for
+// is counted) and raises no event.
 // The FacebookManager events fire only when a test calls one of its Raise* methods.
 using System;
 using System.Collections.Generic;
@@ -28,11 +29,15 @@ namespace Prime31
 			return new List<object>();
 		}
 
+		/// <summary>Login screens asked for.</summary>
+		public static int LoginRequests;
+
 		/// <summary>
-		/// Opens no login screen and raises no event.
+		/// Counts the request; opens no login screen and raises no event.
 		/// </summary>
 		public static void loginWithPublishPermissions(string[] permissions)
 		{
+			LoginRequests++;
 		}
 
 		public static void logout()

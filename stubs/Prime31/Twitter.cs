@@ -1,5 +1,6 @@
 // Stand-in for Prime31's Twitter plugin (TwitterAndroid, TwitterManager). Nobody is ever logged
-// in: isLoggedIn() is always false and every call changes nothing and raises no event. The
+// in: isLoggedIn() is always false and every call changes nothing (a login screen asked for
+// is counted) and raises no event. The
 // TwitterManager events fire only when a test calls one of its Raise* methods.
 using System;
 
@@ -19,11 +20,15 @@ namespace Prime31
 			return false;
 		}
 
+		/// <summary>Login screens asked for.</summary>
+		public static int LoginRequests;
+
 		/// <summary>
-		/// Opens no login screen and raises no event.
+		/// Counts the request; opens no login screen and raises no event.
 		/// </summary>
 		public static void showLoginDialog(bool useExternalBrowserForAuthentication)
 		{
+			LoginRequests++;
 		}
 
 		public static void logout()

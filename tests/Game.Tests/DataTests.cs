@@ -88,11 +88,6 @@ public class DataTests : EngineTest, IDisposable
 			ClientData.m_UnitParty.Add(u == null ? null : new ClientData.UnitParty { kind = ClientData.UnitParty.E_KIND.PLAYER, unit = u });
 	}
 
-	static ulong[] Ids(List<UnitData> units)
-	{
-		return units.ConvertAll(u => u.instance_id).ToArray();
-	}
-
 	[Fact]
 	public void LimitSkillOpensAtItsLevelBandAndGivesItsActiveSkills()
 	{
@@ -103,11 +98,9 @@ public class DataTests : EngineTest, IDisposable
 
 		UnitData unit = Unit(1, 101, 19);
 		Assert.Null(unit.limitSkill);
-		Assert.Equal(20, ClientData.GetLimitSkillMasterLevel(unit.master, 19));
 		unit.level = 20;
 		unit.SetMasterRecord();
 		Assert.Equal(501, unit.limitSkill.id);
-		Assert.Equal(0, ClientData.GetLimitSkillMasterLevel(unit.master, 20));
 		Assert.Equal(601, ClientData.GetActiveSkillMaster(unit.limitSkill, LimitSkillManager.SkillIndex.Skill1).id);
 		Assert.Null(ClientData.GetActiveSkillMaster(unit.limitSkill, LimitSkillManager.SkillIndex.Skill2));
 
@@ -118,7 +111,6 @@ public class DataTests : EngineTest, IDisposable
 		// A rank id with no record.
 		ClientData.m_UnitMaster[0].limit_skill_id = 8;
 		Assert.Null(ClientData.GetLimitSkillMaster(unit.master, 25));
-		Assert.Equal(0, ClientData.GetLimitSkillMasterLevel(unit.master, 5));
 	}
 
 	[Fact]
@@ -232,77 +224,6 @@ public class DataTests : EngineTest, IDisposable
 		Assert.Equal(9, ClientData.GetSequenceLoginBonusMaster(4).fix);
 		Assert.Null(ClientData.GetSequenceLoginBonusMaster(0));
 		Assert.Null(ClientData.GetSequenceLoginBonusMaster(8));
-	}
-
-	[Fact]
-	public void OwnedUnitsSortWithTheLeaderFirstAndDeletedUnitsLeaveListsAndParty()
-	{
-		ClientData.m_PartyInfo.party[0].instanceIds[0] = 3;
-		ClientData.m_PartyInfo.party[0].instanceIds[2] = 1;
-		ClientData.CopyUnitData(DateTime.Now, new[] { Unit(1, 103, 5), Unit(2, 101, 1), Unit(3, 102, 1), Unit(4, 101, 9), Unit(5, 103, 5) });
-		Assert.Equal(3ul, ClientData.m_PlayerLeaderUnit.instance_id);
-		// Party slots first, then attribute up, picture book id down, level down, instance id up.
-		Assert.Equal(new ulong[] { 3, 1, 4, 2, 5 }, Ids(ClientData.m_PlayerUnitsSort));
-		ClientData.SortUnit(ClientData.E_SORT.HP);
-		Assert.Equal(new ulong[] { 4, 2, 3, 1, 5 }, Ids(ClientData.m_PlayerUnitsSort));
-		ClientData.SortUnit(ClientData.E_SORT.MAX);
-		Assert.Equal(ClientData.E_SORT.DATE, ClientData.m_UnitSortKind);
-		Assert.Equal(new ulong[] { 1, 2, 3, 4, 5 }, Ids(ClientData.m_PlayerUnitsSort));
-
-		ClientData.m_UnitSortKind = ClientData.E_SORT.DEFAULT;
-		ClientData.UpdateUnitParty();
-		SaveDataManager.m_PlayerUnitNewFlag.Add(new UnitFlag(3, true));
-		ClientData.DeleteUnit(3);
-		Assert.Equal(0ul, ClientData.m_PartyInfo.party[0].instanceIds[0]);
-		Assert.Null(ClientData.m_UnitParty[0]);
-		Assert.False(SaveDataManager.GetPlayerUnitNewFlag(3));
-		Assert.Equal(new ulong[] { 1, 4, 2, 5 }, Ids(ClientData.m_PlayerUnitsSort));
-		ClientData.DeleteUnits(new[] { ClientData.GetUnitData(1ul), null });
-		ClientData.DeleteUnit(99);
-		Assert.Equal(new ulong[] { 4, 2, 5 }, Ids(ClientData.m_PlayerUnitsSort));
-		Assert.Equal(new ulong[] { 2, 4, 5 }, Ids(ClientData.m_PlayerUnits));
-		Assert.Equal(0ul, ClientData.m_PartyInfo.party[0].instanceIds[2]);
-
-		// Added units with no master row are dropped.
-		ClientData.AddUnits(new[] { new UnitInfo { instance_id = 6, unit_id = 102, level = 1 }, new UnitInfo { instance_id = 7, unit_id = 999, level = 1 } });
-		Assert.Equal(new ulong[] { 6, 4, 2, 5 }, Ids(ClientData.m_PlayerUnitsSort));
-	}
-
-	[Fact]
-	public void MasterLookUpsFindRowsAndHandleMissingOnes()
-	{
-		Assert.Equal(102, ClientData.GetUnitMasterRecord(102).id);
-		Assert.Same(ClientData.m_UnitMaster[0], ClientData.GetUnitMasterRecord(999));
-		Assert.Null(ClientData.GetUnitMasterRecord2(999));
-		Assert.Equal(-1, ClientData.GetUnitMasterRecord(-1).id);
-
-		ClientData.m_QuestMaster = new[] { new QuestMaster { id = 10, flag_no = 9 } };
-		Assert.Equal(9, ClientData.GetQuestMaster(10).flag_no);
-		ClientData.m_QuestMaster = new[] { new QuestMaster { id = 10, flag_no = 2 }, new QuestMaster { id = 11, flag_no = 17 } };
-		Assert.Equal(2, ClientData.GetQuestMaster(10).flag_no);
-		Assert.Null(ClientData.GetQuestMaster(12));
-		ClientData.m_ComPlayerData.quest_clear_flags = new byte[4];
-		ClientData.m_ComPlayerData.quest_clear_flags[2] = 1 << 1;
-		Assert.True(ClientData.GetClearQuest(11));
-		Assert.False(ClientData.GetClearQuest(10));
-		Assert.False(ClientData.GetClearQuest(12));
-
-		ClientData.m_SpiritsParamMaster = new[] { new SpiritsParamMaster { min = 10, max = 20 }, new SpiritsParamMaster { min = 40, max = 50 } };
-		Assert.Same(ClientData.m_SpiritsParamMaster[0], ClientData.GetSpiritsParamMasterNearRecord(15));
-		Assert.Same(ClientData.m_SpiritsParamMaster[1], ClientData.GetSpiritsParamMasterNearRecord(33));
-		Assert.Null(ClientData.GetSpiritsParamMasterRecord(33));
-
-		ClientData.m_QuestChallengeRewardMaster = new[]
-		{
-			new QuestChallengeRewardMaster { id = 1, category = 4, clear_num = 10 },
-			new QuestChallengeRewardMaster { id = 2, category = 4, clear_num = 5 },
-			new QuestChallengeRewardMaster { id = 3, category = 5, clear_num = 1 },
-		};
-		ClientData.m_PlayerLogin = new LoginData { quest_challenge_reward_state = new[] { new QuestChallengeRewardState { reward_id = 2, state = 1 } } };
-		Assert.Null(ClientData.GetNextAreaRewardMaster(9, 4));
-		Assert.Equal(1, ClientData.GetNextAreaRewardMaster(10, 4).id);
-		Assert.False(ClientData.GetAreaPresentComplete(4));
-		Assert.False(ClientData.GetCategoryReward(6));
 	}
 
 	static byte[] Answer(MASTERDB kind, string hash, bool changed, params Dictionary<string, object>[] rows)

@@ -61,10 +61,7 @@ public class JobsTests : SceneTest
 		Assert.False(icon.enabled);
 	}
 
-	/// <summary>
-	/// Nobody is signed in to the SNS stand-ins, so a share tap asks for the sign-in and posts
-	/// nothing; the plugins' sign-in answers post nothing either until the player taps again.
-	/// </summary>
+	/// <summary>Nobody is signed in to the SNS stand-ins, so each share tap asks for the sign-in.</summary>
 	[Fact]
 	public void TheSnsSharesAskForTheSignInAndPostNothingWhileNobodyIsSignedIn()
 	{
@@ -74,14 +71,12 @@ public class JobsTests : SceneTest
 		Tap("ClickFriendSearch");
 		MMFriendSearch search = Screen<MMFriendSearch>();
 		Until(() => Menu.m_MenuMode == M.FRIEND_SEARCH && search.menuActive);
-		Func<bool> noDialog = () => !Array.Exists(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay);
+		int twitter = TwitterAndroid.LoginRequests, facebook = FacebookAndroid.LoginRequests;
 		Tap("m_TwitterButton");
 		Tap("m_FaceBookButton");
 		Frames(30);
-		Assert.True(noDialog());
-		TwitterManager.RaiseLoginSucceeded("player");
-		FacebookManager.RaiseSessionOpened();
-		Frames(30);
-		Assert.True(noDialog() && search.menuActive);
+		Assert.Equal(twitter + 1, TwitterAndroid.LoginRequests);
+		Assert.Equal(facebook + 1, FacebookAndroid.LoginRequests);
+		Assert.True(search.menuActive);
 	}
 }

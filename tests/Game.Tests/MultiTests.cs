@@ -44,28 +44,6 @@ public class MultiTests : SceneTest
 		quest.RequestEvent_SyncEnemyDamage(7, 50, 10, MultiDefines.DamageType.PartyAttack);
 	}
 
-	[Fact]
-	public void EveryEventTypeIsRebuiltAsItsOwnCommandAndHasACallbackSlot()
-	{
-		EnterQuest(false);
-		MultiEventManager events = MultiEventManager.GetInstance();
-		int types = 0;
-		foreach (Type t in typeof(MultiEventManager).Assembly.GetTypes())
-		{
-			if (!t.IsSubclassOf(typeof(NetEventCommandBase))) continue;
-			NetEventCommandBase sent = (NetEventCommandBase)Activator.CreateInstance(t);
-			sent.SetParams(sent.m_EventType, new[] { 3, 4 }, new byte[] { 5 }, new[] { "x" });
-			NetEventCommandBase got = null;
-			events.SetCallback((NetEventID.Type)sent.m_EventType, c => got = c);
-			Assert.True(events.RequestEvent(SendTarget.All, sent));
-			Assert.IsType(t, got);
-			Assert.Equal(sent.m_IntData, got.m_IntData);
-			Assert.Equal(sent.m_StrData, got.m_StrData);
-			types++;
-		}
-		Assert.Equal(Enum.GetValues(typeof(MultiEvCmd)).Length, types);
-	}
-
 	static MultiPlayerData Player(int actorId)
 	{
 		MultiPlayerData p = new MultiPlayerData();

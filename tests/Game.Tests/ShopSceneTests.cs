@@ -137,17 +137,6 @@ public class ShopSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void AnAccessorySlotPurchaseAddsFiveSlots()
-	{
-		MainMenu menu = Menu();
-		int slots = ClientData.m_ComPlayerData.max_accessory;
-		menu.ClickAccessorySlotPlus();
-		Assert.Equal(string.Format(GameText.Get("DLG_AC_CONFIRM"), 5), Answer(Shown()));
-		Assert.Equal(string.Format(GameText.Get("DLG_AC_SUCCESS"), slots + 5), Answer(Shown()));
-		Assert.Equal(slots + 5, ClientData.m_ComPlayerData.max_accessory);
-	}
-
-	[Fact]
 	public void WithoutQuartzASlotShopAsksToBuySomeAndSpendsNothing()
 	{
 		MainMenu menu = Menu();

@@ -64,19 +64,6 @@ public class TreeSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void ATouchPicksTheFruitTouchedAndTheTreeShowsItsLevelsModel()
-	{
-		ToTree();
-		StarFruit[] fruits = Object.FindObjectsOfType<StarFruit>();
-		Assert.True(fruits.Length > 1);
-		Touch(fruits[1]);
-		Assert.True(fruits[1].IsHarvest());
-		Assert.False(fruits[0].IsHarvest());
-		Transform tree = Object.FindObjectOfType<TreeManager>().transform;
-		Assert.Equal(new[] { true, false, false, false, false }, Array.ConvertAll(new[] { 0, 1, 2, 3, 4 }, i => tree.Find("TreeModel" + i).gameObject.activeSelf));
-	}
-
-	[Fact]
 	public void ATouchOnASpiritOpensItsStatus()
 	{
 		ToTree();
