@@ -19,25 +19,6 @@ public class BattleMenuManager : Singleton<BattleMenuManager>
 		base.OnDestroy();
 	}
 
-	/// <summary>Opens a window (0: the menu), closing the one open; selection waits meanwhile.</summary>
-	public void OpenWindow( int index )
-	{
-		if( m_Windows == null || index < 0 || index >= m_Windows.Length )
-		{
-			return;
-		}
-		if( m_OpenIndex < 0 )
-		{
-			Singleton<SelectPanelManager>.Instance.DisableSelect( SelectPanelManager.DisableBit.System );
-		}
-		else
-		{
-			m_Windows[m_OpenIndex].SetActive( false );
-		}
-		m_OpenIndex = index;
-		m_Windows[index].SetActive( true );
-	}
-
 	/// <summary>True while no menu window is open.</summary>
 	public bool IsCloseAll()
 	{
