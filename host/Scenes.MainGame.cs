@@ -19,6 +19,7 @@ static partial class Scenes
 
 	const int LastQuestMembers = 4;		// the last quest's farewell deletes four icons
 	const int MedalSlots = 10;			// UIContribution's MEDAL_MAX
+	const float IconRowY = -0.25f;		// the party's icons, above the panels (whose top row reaches -0.38)
 
 	/// <summary>An Animation on the object whose default clip is the named blank clip.</summary>
 	static void DefaultClip( GameObject go, string name )
@@ -42,9 +43,13 @@ static partial class Scenes
 	static void BuildMainGame()
 	{
 		GameObject root = SceneKit.Root( "MAIN_GAME" );
-		Camera cam = SceneKit.MainCamera( root );
-		// The touches: the cursor casts the camera's ray and sends the touched panel its messages.
-		SceneKit.Add<CursorManager>( root, "CursorManager" ).ViewCamera = cam;
+		SceneKit.MainCamera( root );
+		// The touches: the cursor casts the ray of the panels' camera, which stands off their plane
+		// where a height of 2 fills its view (CameraAlignScreen), and sends the touched panel its
+		// messages.
+		Camera panelCam = SceneKit.Add<Camera>( root, "PanelCamera" );
+		panelCam.gameObject.AddComponent<CameraAlignScreen>();
+		SceneKit.Add<CursorManager>( root, "CursorManager" ).ViewCamera = panelCam;
 		GameObject prefabs = SceneKit.Child( root, "Prefabs" );
 
 		GameManager game = SceneKit.Add<GameManager>( root, "GameManager" );
@@ -57,12 +62,15 @@ static partial class Scenes
 		SceneKit.Add<LevelPanelManager>( root, "LevelPanelManager" );
 
 		// The panels to choose from: a template panel (collider, panel sprite, class sprite), the
-		// manager's own collider and UI panel, the dotted lines' templates and the chain line.
+		// manager's own collider and UI panel, the dotted lines' templates and the chain line. The
+		// panels sit at the screen's bottom; a panel's collider is deeper than the manager's, so a
+		// touch on a panel hits the panel before the manager's collider behind it.
 		SelectPanelManager select = SceneKit.Add<SelectPanelManager>( root, "SelectPanelManager" );
+		select.transform.localPosition = new Vector3( 0f, -1f, 0f );
 		select.gameObject.AddComponent<BoxCollider>();
 		select.gameObject.AddComponent<UIPanel>();
 		SelectPanel panel = SceneKit.Add<SelectPanel>( prefabs, "SelectPanel" );
-		panel.gameObject.AddComponent<BoxCollider>();
+		panel.gameObject.AddComponent<BoxCollider>().size = new Vector3( 1f, 1f, 2f );
 		SceneKit.Fill( panel, "LeftPanel", "RightPanel", "UpPanel", "DownPanel" );
 		select.PanelObject = panel.gameObject;
 		BattlePanelManager lines = SceneKit.Add<BattlePanelManager>( select.gameObject, "BattlePanelManager" );
@@ -206,13 +214,18 @@ static partial class Scenes
 		SceneKit.Set( medalCutIn, "m_CutinMedals_10", SceneKit.Many<UISprite>( contribution.gameObject, "CutinMedal10_", MedalSlots ) );
 
 		// The party's icons, one per member: a tap on an icon's button opens its unit's skill dialog
-		// (the active skill's, or the limit skill's with its animations and a colour per level).
+		// (the active skill's, or the limit skill's with its animations and a colour per level). They
+		// stand in a row across the screen just above the panels, each collider an icon's size.
 		UIIconManager icons = SceneKit.Add<UIIconManager>( root, "UIIconManager" );
 		icons.charaIcon = new UICharacterIcon[GlobalDefines.PartyMemberMax];
+		float iconSize = 2f * Screen.width / Screen.height / icons.charaIcon.Length;
 		for( int i = 0; i < icons.charaIcon.Length; i++ )
 		{
 			icons.charaIcon[i] = SceneKit.Add<UICharacterIcon>( icons.gameObject, "CharaIcon" + i );
-			icons.charaIcon[i].m_ButtonCollider = icons.charaIcon[i].gameObject.AddComponent<BoxCollider>();
+			icons.charaIcon[i].transform.localPosition = new Vector3( ( i - ( icons.charaIcon.Length - 1 ) * 0.5f ) * iconSize, IconRowY, 0f );
+			BoxCollider button = icons.charaIcon[i].gameObject.AddComponent<BoxCollider>();
+			button.size = new Vector3( iconSize, iconSize, 0f );
+			icons.charaIcon[i].m_ButtonCollider = button;
 			SceneKit.Fill( icons.charaIcon[i] );
 		}
 		// The last quest's farewell (which turns itself off in any other quest): the first four

@@ -47,7 +47,7 @@ public class BattleSceneTests : SceneTest
 	static void Tap(SelectPanel panel)
 	{
 		Touch(panel, "OnButtonDown");
-		if (CursorManager.Instance.DraggingObject != null) Touch(panel, "OnButtonUpDragging");
+		Touch(panel, "OnButtonUpDragging");
 	}
 
 	/// <summary>Taps the first panel whenever the board takes one (and continues a fallen party), until done; fails past the frame cap.</summary>
@@ -152,10 +152,11 @@ public class BattleSceneTests : SceneTest
 		EnterQuest(9900);
 		UISprite mask = SceneKit.Get<UISprite>(Singleton<GameManager>.Instance, "m_ScreenMask");
 		Assert.False(mask.enabled);
-		// The first move is the farewell's first phase: the screen flashes white.
+		// The first move is the farewell's first phase: the screen flashes white and fades from it.
 		Tap(m_Board.m_RightEndPanels[0]);
 		Assert.True(mask.enabled);
-		Assert.Equal(Color.white, mask.color);
+		Assert.Equal(new Color(1f, 1f, 1f, mask.color.a), mask.color);
+		Assert.InRange(mask.color.a, 0.9f, 1f);
 		Frames(WalkFrames);
 	}
 

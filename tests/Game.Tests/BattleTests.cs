@@ -34,7 +34,7 @@ public class BattleTests : SceneTest
 	static void Tap(SelectPanel panel)
 	{
 		Touch(panel, "OnButtonDown");
-		if (CursorManager.Instance.DraggingObject != null) Touch(panel, "OnButtonUpDragging");
+		Touch(panel, "OnButtonUpDragging");
 	}
 
 	int m_EnemyBefore, m_PartyBefore;

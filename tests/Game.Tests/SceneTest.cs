@@ -37,6 +37,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 	{
 		Console.SetOut(m_Out);
 		Engine.Reset();
+		Input.ResetInput();
 		Resources.ClearRegistered();
 		Server.Stop();
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, null);
@@ -79,16 +80,21 @@ public abstract class SceneTest : EngineTest, IDisposable
 		return MainMenu.Instance;
 	}
 
-	/// <summary>A touch on a battle panel, as the cursor sends it once its ray hits the panel's collider.</summary>
+	/// <summary>
+	/// A finger on a battle panel for a frame, through Input at the panel's screen point: put down
+	/// (OnButtonDown), held and moved (OnButtonHoldDragging) or lifted (OnButtonUpDragging). A
+	/// finger reaches only the screen: a panel still sliding in is waited for.
+	/// </summary>
 	protected static void Touch(SelectPanel target, string message)
 	{
-		CursorManager cursor = CursorManager.Instance;
-		RaycastHit hit = new RaycastHit();
-		hit.collider = target.GetComponent<BoxCollider>();
-		hit.point = target.transform.position;
-		typeof(CursorManager).GetField("RayHit", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(cursor, hit);
-		cursor.IsRayHit = true;
-		(message == "OnButtonDown" ? target.gameObject : cursor.DraggingObject).SendMessage(message, cursor);
+		Vector3 at = Vector3.zero;
+		Until(() => (at = CursorManager.Instance.ViewCamera.WorldToScreenPoint(target.transform.position)).z > 0f && at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height);
+		Input.SetMousePosition(at);
+		if (message == "OnButtonDown") Input.SetMouseButtonDown(0);
+		else if (message == "OnButtonUpDragging") Input.SetMouseButtonUp(0);
+		else Input.SetMouseButton(0, true);
+		Scenes.Step();
+		Assert.True(CursorManager.Instance.IsRayHit && CursorManager.Instance.GetHitPanel() == target, "the touch missed the panel");
 	}
 
 	protected static void Frames(int n) { for (int i = 0; i < n; i++) Scenes.Step(); }
