@@ -270,8 +270,9 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		}
 		else if( !mb_Scrolling && mb_Walking )
 		{
-			// The last cell of the road is reached: the move is over.
+			// The last cell of the road is reached: the move is over and the panels take taps again.
 			mb_Walking = false;
+			Singleton<SelectPanelManager>.Instance.EnableSelect( SelectPanelManager.DisableBit.Default );
 			Encounter();
 			SaveDataManager.SaveFuncGameRestore();
 			if( IsTutorialActive() )
@@ -546,7 +547,9 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		{
 			m_MovePath.Enqueue( path[i] );
 		}
+		// No panel is taken while the party walks, so the battle on the road's last cell is met.
 		mb_Walking = true;
+		Singleton<SelectPanelManager>.Instance.DisableSelect( SelectPanelManager.DisableBit.Default );
 		if( IsTutorialActive() )
 		{
 			Singleton<TutorialManager>.Instance.FieldEvent_MoveStart();
