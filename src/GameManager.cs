@@ -60,6 +60,13 @@ public class GameManager : Singleton<GameManager>
 	private void Start()
 	{
 		StartCoroutine(StartQuest());
+		// The quest's continues: none in a new quest, as saved in a resumed one.
+		PlayerData.StartInit();
+		if (SaveDataManager.CheckGameRestoreActive())
+		{
+			PlayerData.ContinueCount = SaveDataManager.m_GameRestore.m_ContinueCt;
+			Singleton<BattleManager>.Instance.m_BattleChallengeData.m_Data.Continue = PlayerData.ContinueCount > 0;
+		}
 		// A party left from an earlier quest scene is replaced.
 		if (ClientData.m_BattleParty == null)
 		{

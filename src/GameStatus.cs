@@ -4,7 +4,9 @@ using UnityEngine;
 /// The continue screen of a quest whose party has fallen: a dialog offering to continue, to buy
 /// quartz in the battle shop or to give up. The shop, when left, comes back here with ContinueBack
 /// (nothing bought) or OpenContinueDialog (after a purchase). The answer is kept in continueResult
-/// for the quest flow to act on.
+/// for the quest flow to act on. A continue costs quartz (CONTINUE_QUARTZ, free quartz first): it is
+/// spent from the player's status and counted (PlayerData.ContinueCount, the quest's challenge
+/// data); with too little the player is told and the notice's Buy opens the shop.
 /// </summary>
 public class GameStatus : Singleton<GameStatus>
 {
@@ -15,6 +17,9 @@ public class GameStatus : Singleton<GameStatus>
 		GiveUp,		// あきらめる
 	}
 
+	/// <summary>The quartz a continue costs: one, as the menu's shops take any quartz as enough for theirs.</summary>
+	public const int CONTINUE_QUARTZ = 1;
+
 	/// <summary>The battle shop's object, kept inactive until the shop is chosen.</summary>
 	[SerializeField]
 	private GameObject m_ShopObject = null;
@@ -22,6 +27,8 @@ public class GameStatus : Singleton<GameStatus>
 	private Dialog m_ContinueDialog = null;
 	private bool mb_ShopOpen = false;
 	private ContinueResult m_ContinueResult = ContinueResult.None;
+	// The dialog open is the notice of too little quartz, whose one button leads to the shop.
+	private bool m_NoQuartz = false;
 
 	public ContinueResult continueResult
 	{
@@ -66,6 +73,24 @@ public class GameStatus : Singleton<GameStatus>
 			GameText.Get( "BTN_CONTINUE" ), GameText.Get( "BTN_GIVEUP" ), GameText.Get( "BTN_BUY" ), null, true );
 	}
 
+	/// <summary>Spends the continue's quartz and counts the continue; false when there is too little.</summary>
+	private bool Continue()
+	{
+		CommunicationRTD.ComPlayerData player = ClientData.m_ComPlayerData;
+		if( player == null || player.total_paid_point < CONTINUE_QUARTZ )
+		{
+			return false;
+		}
+		int free = Mathf.Min( player.free_paid_point, CONTINUE_QUARTZ );
+		player.free_paid_point -= free;
+		player.paid_point -= CONTINUE_QUARTZ - free;
+		player.total_paid_point -= CONTINUE_QUARTZ;
+		PlayerData.ContinueCount++;
+		Singleton<BattleManager>.Instance.m_BattleChallengeData.m_Data.Continue = true;
+		m_ContinueResult = ContinueResult.Continue;
+		return true;
+	}
+
 	void Update()
 	{
 		if( m_ContinueDialog == null || m_ContinueDialog.dmode != Dialog.Mode.Wait )
@@ -73,12 +98,18 @@ public class GameStatus : Singleton<GameStatus>
 			return;
 		}
 
-		DlgButton button = m_ContinueDialog.button;
+		// The notice of too little quartz has one button, Buy: the shop.
+		DlgButton button = m_NoQuartz ? DlgButton.Button3 : m_ContinueDialog.button;
 		m_ContinueDialog = null;
+		m_NoQuartz = false;
 		switch( button )
 		{
 		case DlgButton.Button1:
-			m_ContinueResult = ContinueResult.Continue;
+			if( !Continue() )
+			{
+				m_NoQuartz = true;
+				m_ContinueDialog = Dialog.Open1B( "DLG_CONTINUE_NO_QUARTZ", "BTN_BUY", true );
+			}
 			break;
 		case DlgButton.Button3:
 			// The shop runs on its own and calls back when it is left.

@@ -22,7 +22,7 @@ public static partial class SaveDataManager
 	}
 
 	/// <summary>
-	/// Writes the quest being played: the party's cell and road, soul and life, each unit's
+	/// Writes the quest being played: the party's cell and road, soul and life, its continues, each unit's
 	/// skill state, the panels, panel skills and skill buffs, the living enemies on the map and
 	/// the battle's enemy; the player is then in a quest (ClientData.m_Battling).
 	/// </summary>
@@ -37,6 +37,7 @@ public static partial class SaveDataManager
 		save.m_PartySoul = Party.Soul;
 		save.m_PartyLifeNow = Party.Life;
 		save.m_PartyLifeMax = Party.GetMaxLife();
+		save.m_ContinueCt = PlayerData.ContinueCount;
 		for( int i = 0; i < Party.GetUnitNum(); ++i )
 		{
 			save.m_MemberRestoreData[i] = new UnitRestoreData();

@@ -229,10 +229,18 @@ public class BattleSceneTests : SceneTest
 		return System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.Messages[0].text == GameText.Get("DLG_CONTINUE"));
 	}
 
+	static Dialog Waiting(string text)
+	{
+		Dialog found = null;
+		Until(() => (found = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None && d.Messages[0].text == GameText.Get(text))) != null);
+		return found;
+	}
+
 	[Fact]
-	public void AFallenPartyContinuesRevivedOrGivesUpToTheMenu()
+	public void AFallenPartyContinuesForAQuartzEachTillNoneLeadsToTheShopOrGivesUpToTheMenu()
 	{
 		EnterQuest(1002);
+		int quartz = ClientData.m_ComPlayerData.total_paid_point;
 		// The ogre's blow takes the party's life: the game over and its continue screen.
 		PlayUntil(() => ContinueDialog() != null);
 		Assert.Equal(0, Party.Life);
@@ -240,8 +248,22 @@ public class BattleSceneTests : SceneTest
 		Until(() => Party.Life == Party.GetMaxLife() && Singleton<BattleManager>.Instance.IsWaitPartyInput());
 		Assert.True(InBattle);
 		Assert.True(m_Board.CanSelect());
-		// Fallen again, giving up leaves the quest for the menu.
-		PlayUntil(() => ContinueDialog() != null);
+		// A continue costs a quartz and is counted, for the quest's challenges and in its save.
+		Assert.Equal(quartz - GameStatus.CONTINUE_QUARTZ, ClientData.m_ComPlayerData.total_paid_point);
+		Assert.True(Singleton<BattleManager>.Instance.m_BattleChallengeData.m_Data.Continue);
+		// Continued till the quartz is spent, a continue tells the player and its Buy opens the shop.
+		m_Continue = true;
+		PlayUntil(() => ClientData.m_ComPlayerData.total_paid_point < GameStatus.CONTINUE_QUARTZ && ContinueDialog() != null);
+		Assert.Equal(quartz, PlayerData.ContinueCount);
+		Assert.Equal(quartz, SaveDataManager.m_GameRestore.m_ContinueCt);
+		ContinueDialog().OnButton1();
+		Waiting("DLG_CONTINUE_NO_QUARTZ").OnButton1();
+		Assert.Equal(GameStatus.ContinueResult.None, Singleton<GameStatus>.Instance.continueResult);
+		// The shop asks the age first; a minor not allowed to pay is back on the continue screen.
+		Waiting("DLG_AGECOMF_MESSAGE").OnButton2();
+		Waiting("DLG_MINORITY_PAYMENT").OnButton2();
+		// Giving up leaves the quest for the menu.
+		Until(() => ContinueDialog() != null);
 		ContinueDialog().OnButton2();
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.False(ClientData.m_BattleWin);
