@@ -92,12 +92,12 @@ static partial class Scenes
 			menu.m_MenuCtrls[MenuScreens.Length + i] = PlainMenu( screens, ui, PlainMenus[i] );
 		}
 
-		// The Etc menu's tree item: a button whose name the menu reads.
-		MMEtcMenu etc = (MMEtcMenu)Array.Find( menu.m_MenuCtrls, c => c is MMEtcMenu );
-		UIButtonMessage tree = SceneKit.Add<UIButtonMessage>( etc.gameObject, "Button_tree" );
-		tree.gameObject.AddComponent<BoxCollider>();
-		tree.target = etc.gameObject;
-		tree.functionName = "PushButton";
+		// The Etc menu's tree and help items and the help screens' topics: buttons whose names the
+		// screens read.
+		PushButtons( menu, typeof( MMEtcMenu ), "Button_tree", "Button_help" );
+		PushButtons( menu, typeof( MMHelpMenu ), "01_rule", "02_unit", "03_quest", "04_union", "05_other" );
+		PushButtons( menu, typeof( MMHelpOther ), "01_user_rank", "02_stamina", "03_friend", "04_friend_point",
+			"05_friend_invite", "06_friend_post", "07_friend_serch", "08_delete", "09_dataTrans" );
 
 		// The world map's world change button: a tap on its collider goes to OnWorldChange.
 		MMWorldMap world = (MMWorldMap)Array.Find( menu.m_MenuCtrls, c => c is MMWorldMap );
@@ -187,6 +187,19 @@ static partial class Scenes
 			button.functionName = (string)entry[i];
 		}
 		return screen;
+	}
+
+	/// <summary>Buttons on a menu screen, each sending PushButton to it.</summary>
+	static void PushButtons( MainMenu menu, Type type, params string[] names )
+	{
+		UIMenuCtrl screen = Array.Find( menu.m_MenuCtrls, c => c.GetType() == type );
+		foreach( string name in names )
+		{
+			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( screen.gameObject, name );
+			button.gameObject.AddComponent<BoxCollider>();
+			button.target = screen.gameObject;
+			button.functionName = "PushButton";
+		}
 	}
 
 	/// <summary>

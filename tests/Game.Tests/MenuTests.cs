@@ -16,14 +16,6 @@ public class MenuTests : SceneTest
 	static void Set(object target, string field, object value) { target.GetType().GetField(field, All).SetValue(target, value); }
 	static int Mode(UIBase ui) { return (int)typeof(UIBase).GetField("m_Mode", All).GetValue(ui); }
 
-	static GameObject Child(Component parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.AddComponent<BoxCollider>();
-		return go;
-	}
-
 	/// <summary>Runs frames until the menu shows this screen and takes a change again.</summary>
 	static void Shows(MainMenu menu, M mode)
 	{
@@ -32,10 +24,10 @@ public class MenuTests : SceneTest
 
 	static T Screen<T>(MainMenu menu) where T : UIMenuCtrl { return (T)Array.Find(menu.m_MenuCtrls, c => c is T); }
 
-	/// <summary>A tap on a button of the screen, named as the scene names it.</summary>
-	static void Press(UIBase screen, string button)
+	/// <summary>A tap on the scene's button of this name under the parent.</summary>
+	static void Press(Component parent, string button)
 	{
-		screen.PushButton(Child(screen, button));
+		parent.transform.Find(button).gameObject.SendMessage("OnClick");
 		Engine.Step();
 	}
 
@@ -63,18 +55,25 @@ public class MenuTests : SceneTest
 	}
 
 	[Fact]
-	public void HelpShowsTheScreensTextAndOtherTopics()
+	public void TheEtcMenusHelpShowsEachTopicsText()
 	{
 		MainMenu menu = EnterMenu();
-		menu.ChangeScreen(M.ETC_HELP_MENU);
+		menu.ClickTabbar_Etc();
+		Shows(menu, M.ETC_MENU);
+		Press(Screen<MMEtcMenu>(menu), "Button_help");
 		Shows(menu, M.ETC_HELP_MENU);
 		menu.ClickMenuTitle_Help();
 		Assert.Equal(GameText.Get("MH_HELP_MENU"), Answer(OpenDialog()));
 
-		Press(Screen<MMHelpMenu>(menu), "btn_other");
+		Press(Screen<MMHelpMenu>(menu), "05_other");
 		Shows(menu, M.ETC_HELP_OTHER);
-		Press(Screen<MMHelpOther>(menu), "btn_stamina");
-		Assert.Equal(GameText.Get("HELP_MSG_STAMINA"), Answer(OpenDialog()));
+		string[] topics = { "01_user_rank", "02_stamina", "03_friend", "04_friend_point", "05_friend_invite", "06_friend_post", "07_friend_serch", "08_delete", "09_dataTrans" };
+		string[] keys = { "USER_RANK", "STAMINA", "FRIEND", "FRIEND_POINT", "FRIEND_INVITE", "FRIEND_POST", "FRIEND_SERCH", "DELETE", "DATA_TRANS" };
+		for (int i = 0; i < topics.Length; i++)
+		{
+			Press(Screen<MMHelpOther>(menu), topics[i]);
+			Assert.Equal(GameText.Get("HELP_MSG_" + keys[i]), Answer(OpenDialog()));
+		}
 	}
 
 	[Fact]
@@ -169,7 +168,7 @@ public class MenuTests : SceneTest
 		ClientData.m_ComPlayerData.payment_total = 4000;
 		shop.UpdatePurchaseFlag();
 		Assert.Equal(new[] { true, true, false }, shop.m_List.ConvertAll(q => q.m_Purchase));
-		Press(shop, "03");
+		Press(shop.m_List[2].m_Transform, "03");
 		Assert.Equal(GameText.Get("DLG_PURCHASE_CEILING_OVER"), Answer(OpenDialog()));
 		MMShopQuartz.m_BuyerAge = ShopQuartz.E_BUYER_AGE.E_BUYER_AGE_20ABOVE;
 		shop.UpdatePurchaseFlag();
@@ -179,7 +178,7 @@ public class MenuTests : SceneTest
 		ClientData.m_ShopProductMaster = new[] { new MasterDataRTD.ShopProductMaster { product_id = "quartz_10", point = 10, free_point = 1 } };
 		ClientData.m_ComPlayerData.total_paid_point = 99990;
 		Until(() => ShopWaits(shop));
-		Press(shop, "02");
+		Press(shop.m_List[1].m_Transform, "02");
 		Assert.Equal(GameText.Get("DLG_LIMIT_STONE"), Answer(OpenDialog()));
 		Until(() => ShopWaits(shop));
 	}
