@@ -159,7 +159,7 @@ public class MMMultiQuestSelect : UIMenuCtrl
 	private void SetupList()
 	{
 		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		MMQuestList.SetupQuestButtons(area, m_OriginalButton, m_Grid, m_Buttons);
+		MMQuestList.SetupQuestButtons(MMQuestList.Quests(), m_OriginalButton, m_Grid, m_Buttons);
 		if (null != area)
 		{
 			m_ForceTitle = area.master.name;

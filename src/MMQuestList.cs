@@ -2,12 +2,12 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// The quest list of the chosen area (SELECT_QUEST), where the field map, the login's tutorial and
-/// the stamina shop send the player: one button per open quest of the area (ClientData.m_QuestAreaID),
-/// from the quest masters, named "Quest_" and the quest's id and showing its name. A chosen quest
-/// is launched as the Installer launches the tutorial's: the party is made, the quest's level data
-/// fetched, the quest ordered with the party, then the battle scene loads. Back goes to the field
-/// map.
+/// The quest list of the chosen area or map event (SELECT_QUEST), where the field map, the login's
+/// tutorial and the stamina shop send the player: one button per open quest of the area
+/// (ClientData.m_QuestAreaID) or the event (ClientData.m_MapEventID), from the quest masters, named
+/// "Quest_" and the quest's id and showing its name. A chosen quest is launched as the
+/// Installer launches the tutorial's: the party is made, the quest's level data fetched, the quest
+/// ordered with the party, then the battle scene loads. Back goes to the field map.
 /// </summary>
 public class MMQuestList : UIMenuCtrl
 {
@@ -118,51 +118,61 @@ public class MMQuestList : UIMenuCtrl
 	}
 
 	/// <summary>
-	/// One button per open quest of the area, in the masters' order; the area's name as the title.
-	/// A map event's list (ClientData.m_QuestGroupType) stays empty: no quest master names its event.
+	/// One button per open quest of the area (or of the map event), in the masters' order; the
+	/// area's name as the title.
 	/// </summary>
 	private void SetupList()
 	{
+		SetupQuestButtons(Quests(), m_OriginalButton, m_Grid, m_Buttons);
 		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		if (ClientData.eQuestGroup.AREA_MASTER != ClientData.m_QuestGroupType) {
-			area = null;
-		}
-		SetupQuestButtons(area, m_OriginalButton, m_Grid, m_Buttons);
-		if (null != area) {
+		if (null != area && ClientData.eQuestGroup.AREA_MASTER == ClientData.m_QuestGroupType) {
 			m_ForceTitle = area.master.name;
 		}
 	}
 
 	/// <summary>
-	/// The list's buttons made afresh from the hidden original: one per quest of the area (none
-	/// without an area), named "Quest_" and the quest's id, labelled with its name.
+	/// The chosen area's quests, or for a map event (ClientData.m_QuestGroupType) the quests whose
+	/// master names it; null without an area.
 	/// </summary>
-	internal static void SetupQuestButtons(UtilQuest.AreaMasterParam area, GameObject original, UIGrid grid, List<GameObject> buttons)
+	internal static List<MasterDataRTD.QuestMaster> Quests()
+	{
+		if (ClientData.eQuestGroup.MAPEVENT_MASTER == ClientData.m_QuestGroupType) {
+			return new List<MasterDataRTD.QuestMaster>(System.Array.FindAll(ClientData.m_QuestMaster, q => null != q && q.map_event_id == ClientData.m_MapEventID));
+		}
+		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
+		return (null != area) ? area.childMaster : null;
+	}
+
+	/// <summary>
+	/// The list's buttons made afresh from the hidden original: one per quest (none without
+	/// quests), named "Quest_" and the quest's id, labelled with its name.
+	/// </summary>
+	internal static void SetupQuestButtons(List<MasterDataRTD.QuestMaster> quests, GameObject original, UIGrid grid, List<GameObject> buttons)
 	{
 		for (int i = 0; i < buttons.Count; i++) {
 			Destroy(buttons[i]);
 		}
 		buttons.Clear();
 		original.SetActive(false);
-		for (int i = 0; null != area && i < area.childMaster.Count; i++) {
+		for (int i = 0; null != quests && i < quests.Count; i++) {
 			GameObject button = Instantiate(original) as GameObject;
-			button.name = "Quest_" + area.childMaster[i].id;
+			button.name = "Quest_" + quests[i].id;
 			button.transform.parent = grid.transform;
 			button.transform.localScale = Vector3.one;
-			button.GetComponentInChildren<UILabel>(true).text = area.childMaster[i].name;
+			button.GetComponentInChildren<UILabel>(true).text = quests[i].name;
 			button.SetActive(true);
 			buttons.Add(button);
 		}
 		grid.Reposition();
 	}
 
-	/// <summary>The quest of the chosen area whose button has this name, or null.</summary>
+	/// <summary>The quest of the list (Quests) whose button has this name, or null.</summary>
 	internal static MasterDataRTD.QuestMaster FindQuest(string buttonName)
 	{
-		UtilQuest.AreaMasterParam area = UtilQuest.GetAreaMasterParam(ClientData.m_QuestAreaID);
-		for (int i = 0; null != area && i < area.childMaster.Count; i++) {
-			if (buttonName == "Quest_" + area.childMaster[i].id) {
-				return area.childMaster[i];
+		List<MasterDataRTD.QuestMaster> quests = Quests();
+		for (int i = 0; null != quests && i < quests.Count; i++) {
+			if (buttonName == "Quest_" + quests[i].id) {
+				return quests[i];
 			}
 		}
 		return null;

@@ -1,7 +1,7 @@
 namespace MasterDataRTD
 {
 	/// <summary>
-	/// One row of the quest master: a quest's name, the area it belongs to, its map, party size,
+	/// One row of the quest master: a quest's name, the area (or map event) it belongs to, its map, party size,
 	/// fixed helper, challenges and special settings.
 	/// </summary>
 	[System.Serializable]
@@ -20,6 +20,7 @@ namespace MasterDataRTD
 		public int		challenge_id_0;		// チャレンジID
 		public int		challenge_id_1;		// チャレンジID
 		public int		challenge_id_2;		// チャレンジID
+		public uint		map_event_id;		// 所属マップイベントID(0:なし)
 	}
 
 	/// <summary>

@@ -529,9 +529,17 @@ namespace GameServerStandIn
 			int helper = Json.Int(call.Req, "helper_user_id");
 			if (helper != 0 && m_State.FindUser((uint)helper) == null) return Fail(Code.NO_USER, "no such helper");
 			// The quest's stamina (its row's ap; none given, none spent), after what has recovered.
-			int ap = Json.Int(m_Data.Find("QUEST_MASTER", "id", questId), "ap");
+			JsonObject quest = m_Data.Find("QUEST_MASTER", "id", questId);
+			int ap = Json.Int(quest, "ap");
 			PlayerJson(call.User, call.Now);
 			if (call.User.ActionPoint < ap) return Fail(Code.ERROR, "not enough stamina");
+			// A map event's quest (its row's map_event_id) spends one of the event's tries.
+			uint ev = (uint)Json.Long(quest, "map_event_id");
+			int tries;
+			call.User.MapEventCount.TryGetValue(ev, out tries);
+			JsonObject evRow = m_Data.Find("MAP_EVENT_MASTER", "id", ev);
+			if (evRow != null && Json.Int(evRow, "event_type") == 1 && tries >= Json.Int(evRow, "max_count")) return Fail(Code.ERROR, "no tries left");
+			if (ev != 0) call.User.MapEventCount[ev] = tries + 1;
 			call.User.ActionPoint -= ap;
 			call.User.QuestOrders.Add(new QuestOrder { QuestId = questId, HelperUserId = helper, HelperUnitId = Json.Int(call.Req, "helper_unit_id"), Date = call.Now });
 			return Ok(new JsonObject

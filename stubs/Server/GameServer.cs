@@ -135,6 +135,17 @@ namespace GameServerStandIn
 			}
 		}
 
+		/// <summary>The tries of a map event a player has spent.</summary>
+		public int MapEventCount(uint userId, uint eventId)
+		{
+			lock (m_Lock)
+			{
+				int count;
+				m_State.FindUser(userId).MapEventCount.TryGetValue(eventId, out count);
+				return count;
+			}
+		}
+
 		/// <summary>Starts a server on 127.0.0.1:port (0 for a free port), with the shipped data.</summary>
 		public static GameServer Start(int port)
 		{

@@ -171,6 +171,30 @@ public class MainMenuSceneTests : SceneTest
 		Assert.Equal(2u, ClientData.m_Presents[0].present_param_0);
 	}
 
+	/// <summary>From the map to the quest list of the field's quest event (MapEvent_1).</summary>
+	static void ToEventQuests()
+	{
+		Tap("Field_1");
+		Shows(M.FIELD_MAP);
+		Until(() => GameObject.Find("MapEvent_1").GetComponent<Collider>().enabled);
+		Tap("MapEvent_1");
+		UIMapEventDialog dialog = UnityEngine.Object.FindObjectOfType<UIMapEventDialog>();
+		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		Tap("OnButton_OK");
+		Shows(M.SELECT_QUEST);
+	}
+
+	[Fact]
+	public void AMapEventsQuestListShowsItsQuestsAndAnOrderSpendsATry()
+	{
+		ToMap();
+		ToEventQuests();
+		Assert.Equal("The chest's keeper", GameObject.Find("Quest_3001").GetComponentInChildren<UILabel>().text);
+		Tap("Quest_3001");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(1, Server.MapEventCount(ClientData.m_ComPlayerData.user_id, 1));
+	}
+
 	[Fact]
 	public void UnitListPagesThroughTwoPages()
 	{
