@@ -5,7 +5,8 @@ using System.Collections.Generic;
 /// The quest list of the chosen area or map event (SELECT_QUEST), where the field map, the login's
 /// tutorial and the stamina shop send the player: one button per open quest of the area
 /// (ClientData.m_QuestAreaID) or the event (ClientData.m_MapEventID), from the quest masters, named
-/// "Quest_" and the quest's id and showing its name. A chosen quest is launched as the
+/// "Quest_" and the quest's id and showing its name. A chosen quest whose stamina (ap) is more than
+/// the player has leads to the stamina shop, which comes back here; else it is launched as the
 /// Installer launches the tutorial's: the party is made, the quest's level data fetched, the quest
 /// ordered with the party, then the battle scene loads. Back goes to the field map.
 /// </summary>
@@ -70,7 +71,11 @@ public class MMQuestList : UIMenuCtrl
 			} else if (isClick) {
 				m_Quest = FindQuest(lastHitObjName);
 				ResetButton();
-				if (null != m_Quest) {
+				if (null != m_Quest && ClientData.m_ComPlayerData.action_point < m_Quest.ap) {
+					// Too little stamina: the stamina shop, which comes back here (its back mode is this list).
+					m_Quest = null;
+					MainMenu.Instance.ChangeMenu(UIMainMenu.MENU_MODE.SHOP_AP, false);
+				} else if (null != m_Quest) {
 					// The tutorial's launch (Installer modes 7 and 8): the party, then the level data.
 					ClientData.m_SelectedQuest = m_Quest;
 					MainMenu.m_SelectedQuest = m_Quest;

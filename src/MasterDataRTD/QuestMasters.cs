@@ -2,7 +2,7 @@ namespace MasterDataRTD
 {
 	/// <summary>
 	/// One row of the quest master: a quest's name, the area (or map event) it belongs to, its map, party size,
-	/// fixed helper, challenges and special settings.
+	/// fixed helper, challenges, special settings and the stamina ordering it spends.
 	/// </summary>
 	[System.Serializable]
 	public class QuestMaster
@@ -20,6 +20,7 @@ namespace MasterDataRTD
 		public int		challenge_id_0;		// チャレンジID
 		public int		challenge_id_1;		// チャレンジID
 		public int		challenge_id_2;		// チャレンジID
+		public int		ap;					// 消費スタミナ
 		public uint		map_event_id;		// 所属マップイベントID(0:なし)
 	}
 

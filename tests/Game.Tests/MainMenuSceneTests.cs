@@ -196,6 +196,28 @@ public class MainMenuSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void AQuestOrderedWithTooLittleStaminaLeadsToTheStaminaShopAndBack()
+	{
+		ToMap();
+		for (int i = 0; i < 3; i++)
+		{
+			Singleton<ComManager>.Instance.OrderQuest(1001, 0, 0);
+			Until(ComManager.IsEnd);
+		}
+		ToEventQuests();
+		Tap("Quest_3001");
+		Until(() => Menu.m_MenuMode == M.SHOP_AP);
+		Assert.Equal(GameText.Get("DLG_AP_RECOVER"), Asked().Messages[0].text);
+		Asked().OnButton1();
+		Until(() => ClientData.m_ComPlayerData.action_point == 30);
+		Asked().OnButton1();
+		Shows(M.SELECT_QUEST);
+		Tap("Quest_3001");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(25, ClientData.m_ComPlayerData.action_point);
+	}
+
+	[Fact]
 	public void UnitListPagesThroughTwoPages()
 	{
 		Enter("MAIN_MENU");
