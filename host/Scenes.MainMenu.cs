@@ -117,6 +117,11 @@ static partial class Scenes
 			button.target = search.gameObject;
 			button.functionName = "OnClick" + sns;
 		}
+		// Its review button: a tap goes to OnClickReview.
+		UIButtonMessage review = SceneKit.Add<UIButtonMessage>( search.gameObject, "ReviewButton" );
+		review.gameObject.AddComponent<BoxCollider>();
+		review.target = search.gameObject;
+		review.functionName = "OnClickReview";
 
 		// The party panel (its touches turned off while the frame handles a press), the story
 		// talks, the map event dialog and the event and multiplayer icons over the maps.

@@ -2,7 +2,8 @@
 // PlayerPrefs. The game runs as on its phone: an Android player (not the editor) on a fixed 640x1136
 // screen. Its data folder is the env var GAME_DATA_PATH when set, else "unity-game-data" under the
 // system temp folder, created on first use; PlayerPrefs live in a JSON file in that folder, written
-// on every change. Scene loads go through Engine.LoadScene; Quit sets Engine.QuitRequested.
+// on every change. Scene loads go through Engine.LoadScene; Quit sets Engine.QuitRequested; OpenURL
+// leaves the app for the page and comes back (Engine sends OnApplicationPause).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -110,8 +111,12 @@ namespace UnityEngine
 
 		public static void Quit() { Engine.QuitRequested = true; }
 
-		/// <summary>Only logs the address: nothing is opened.</summary>
-		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+		/// <summary>Logs the address (nothing is opened) and leaves the app and comes back, as a phone does.</summary>
+		public static void OpenURL(string url)
+		{
+			Debug.Log("Application.OpenURL: " + url);
+			Engine.LeaveAndReturn();
+		}
 	}
 
 	/// <summary>A fixed phone-sized portrait screen.</summary>

@@ -30,9 +30,18 @@ namespace UnityEngine
 		public static bool WebRequestsRunning { get { return System.Threading.Volatile.Read(ref Http.Running) > 0; } }
 
 		static string s_PendingScene;
+		// OnApplicationPause states still to send, one at the end of each frame (an app left and come back to).
+		static readonly Queue<bool> s_Pauses = new Queue<bool>();
 
 		/// <summary>Runs at the start of each frame on the loop's thread (web requests hand their results over here).</summary>
 		internal static event Action FrameStarting;
+
+		/// <summary>The app is left for another and come back to: OnApplicationPause(true), then (false) a frame later.</summary>
+		internal static void LeaveAndReturn()
+		{
+			s_Pauses.Enqueue(true);
+			s_Pauses.Enqueue(false);
+		}
 
 		internal static void Register(GameObject go) { s_Objects.Add(go); }
 
@@ -115,6 +124,12 @@ namespace UnityEngine
 				foreach (Coroutine c in mb.m_Coroutines.ToArray()) c.Step();
 			}
 			Pass("LateUpdate");
+			if (s_Pauses.Count > 0)
+			{
+				object paused = s_Pauses.Dequeue();
+				foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+					if (mb.m_Started && mb.m_Active && !mb.m_Destroyed) Invoke(mb, "OnApplicationPause", paused, true);
+			}
 			for (int i = 0; i < s_DestroyQueue.Count; i++)
 			{
 				if (s_DestroyQueue[i].Value > Time.time) continue;
@@ -168,6 +183,7 @@ namespace UnityEngine
 			s_Behaviours.Clear();
 			s_DestroyQueue.Clear();
 			s_PendingScene = null;
+			s_Pauses.Clear();
 			Application.loadedLevelName = "";
 			QuitRequested = false;
 			Application.loadedLevelName = "";

@@ -184,15 +184,23 @@ public class MenuTests : SceneTest
 	}
 
 	[Fact]
-	public void TheReviewBonusComesAsAPresent()
+	public void TheReviewBonusComesAsAPresentAndTheSearchTakesTapsAgain()
 	{
 		MainMenu menu = EnterMenu();
 		MMFriendSearch search = Screen<MMFriendSearch>(menu);
 		menu.ClickFriendSearch();
 		Shows(menu, M.FRIEND_SEARCH);
-		search.SendMessage("OnClickReview");
-		Until(() => Mode(search) == 601);
+		Press(search, "ReviewButton");
+		Assert.Equal(GameText.Get("REVIEW_AFTER"), Answer(OpenDialog()));
+		Until(() => Mode(search) == 2);
+		Assert.True(ClientData.m_PlayerLogin.review_bonus);
+		// A second tap opens the page only.
+		Press(search, "ReviewButton");
+		Frames(3);
+		Assert.Equal(2, Mode(search));
 		search.StartCoroutine(ComManager.Instance.GetPresents());
-		Until(() => ComManager.IsEnd() && ClientData.m_Presents.Count == 1);
+		Until(() => ComManager.IsEnd() && ClientData.m_Presents != null);
+		Assert.Single(ClientData.m_Presents);
+		Assert.Equal(2, Log.Split("Application.OpenURL").Length - 1);
 	}
 }
