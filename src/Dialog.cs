@@ -9,8 +9,8 @@ using UnityEngine;
 /// (waiting for a press) -> Close_Wait (closing animation) -> Close -> ClosingFinished -> Wait ->
 /// Deactive. A press, Close or CloseRequest starts the closing, and each state lasts at least one
 /// frame, so a caller that polls once a frame sees every one of them. A notice with no button
-/// (connecting, loading), which its caller closes, is destroyed in the frame after it became
-/// Deactive, so a caller that kept it reads it as gone (== null) from then on, as on the engine.
+/// (connecting, loading), which its caller closes, is destroyed as it becomes Deactive, so a caller
+/// that kept it reads it as gone (== null) from then on, with no frame in between.
 /// Other dialogs stay, hidden and Deactive, so a caller that kept one still reads its state and
 /// button (the title waits on its closed name check through the sign-up); those made by an Open
 /// call go with their scene.
@@ -117,10 +117,6 @@ public class Dialog : MonoBehaviour
 		}
 		if( m_Mode == Mode.Deactive )
 		{
-			if( m_Notice )
-			{
-				Destroy( gameObject );
-			}
 			return;
 		}
 
@@ -158,6 +154,11 @@ public class Dialog : MonoBehaviour
 			break;
 		case Mode.Wait:
 			SetMode( Mode.Deactive );
+			// A closed notice is gone at once: no one reads it as Deactive.
+			if( m_Notice )
+			{
+				DestroyImmediate( gameObject );
+			}
 			break;
 		}
 	}

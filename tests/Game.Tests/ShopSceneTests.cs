@@ -89,17 +89,17 @@ public class ShopSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void StoppedPurchasesShowTheirMessage()
+	public void TheStopMessageShowsWhenTheShopIsReopenedRightAfterAPurchase()
 	{
 		MainMenu menu = Menu();
-		// A purchase left the shop's last dialog closed, then the player comes back.
+		// Right after a purchase, while its "Connecting..." notice closes, the player comes back.
 		MMShopQuartz shop = QuartzShop(menu);
 		Tap(shop.m_List[0]);
-		Frames(1);
-		Until(() => Waits(shop));
-		menu.ClickTabbar_Area();
-		Until(Idle);
+		Until(() => Mode(shop) == 6000);
+		Until(() => Mode(shop) == 5700);
 		Server.PurchaseStop = true;
+		menu.ClickTabbar_Shop();
+		Until(() => menu.m_MenuMode == M.SHOP_MENU && menu.IsMenuChangeEnable());
 		menu.ClickQuartz();
 		Assert.Equal("purchases are stopped", Answer(Shown()));
 		Until(() => menu.m_MenuMode == M.SHOP_MENU && !shop.gameObject.activeSelf);
