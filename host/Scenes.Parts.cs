@@ -53,7 +53,10 @@ static partial class Scenes
 		return icon;
 	}
 
-	/// <summary>A map event's icon: its collider, the sprite its colour goes to and its in, loop, touch and out clips.</summary>
+	/// <summary>
+	/// A map event's icon: its collider, the sprite its colour goes to and its in, loop, touch and out
+	/// clips; kept inactive, as the template the field map copies.
+	/// </summary>
 	static Component MapEventIconPart( GameObject parent, string name, Type type )
 	{
 		UIMapEventIcon icon = (UIMapEventIcon)SceneKit.Add( parent, name, type );
@@ -65,6 +68,7 @@ static partial class Scenes
 			SceneKit.Set( icon, "m_Anim" + clip, anim.GetClip( "icon_" + clip.ToLower() ) );
 		}
 		SceneKit.Fill( icon );
+		icon.gameObject.SetActive( false );
 		return icon;
 	}
 

@@ -176,7 +176,8 @@ public class UIMenuCtrl : UIBase
 
 	/// <summary>
 	/// A screen with no code of its own (a tab's menu of buttons that call MainMenu): it opens once
-	/// no other screen is closing, takes taps once open, and closes when asked. Screens with code
+	/// no other screen is closing, with its mode's under message ("MS_" and the mode), takes taps
+	/// once open, and closes when asked. Screens with code
 	/// run their own Update instead; a sub screen (no mode of its own) is shown and hidden by its
 	/// screen.
 	/// </summary>
@@ -188,6 +189,7 @@ public class UIMenuCtrl : UIBase
 		}
 		if( 0 == m_Mode && 0 == m_CloseMenuCount )
 		{
+			m_UnderMessageKey = "MS_" + m_MyMode;
 			Open();
 			m_Mode = 1;
 		}

@@ -105,6 +105,7 @@ public class MainMenuSceneTests : SceneTest
 			tab();
 			Shows(top);
 			Assert.False(Menu.m_BackButton.activeSelf);
+			Assert.Equal(GameText.Get("MS_" + top), Menu.m_UnderMessage.Message.text);
 			if (button == null) continue;
 			Tap(button);
 			Until(() => Menu.m_MenuMode == screen && (Menu.IsMenuChangeEnable() || Asked(false) != null));
