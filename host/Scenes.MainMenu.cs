@@ -92,12 +92,12 @@ static partial class Scenes
 			menu.m_MenuCtrls[MenuScreens.Length + i] = PlainMenu( screens, ui, PlainMenus[i] );
 		}
 
-		// The Etc menu's tree item: a button whose name the menu reads.
-		MMEtcMenu etc = (MMEtcMenu)Array.Find( menu.m_MenuCtrls, c => c is MMEtcMenu );
-		UIButtonMessage tree = SceneKit.Add<UIButtonMessage>( etc.gameObject, "Button_tree" );
-		tree.gameObject.AddComponent<BoxCollider>();
-		tree.target = etc.gameObject;
-		tree.functionName = "PushButton";
+		// The Etc menu's tree and help items and the help screens' topics: buttons whose names the
+		// screens read.
+		PushButtons( menu, typeof( MMEtcMenu ), "Button_tree", "Button_help" );
+		PushButtons( menu, typeof( MMHelpMenu ), "01_rule", "02_unit", "03_quest", "04_union", "05_other" );
+		PushButtons( menu, typeof( MMHelpOther ), "01_user_rank", "02_stamina", "03_friend", "04_friend_point",
+			"05_friend_invite", "06_friend_post", "07_friend_serch", "08_delete", "09_dataTrans" );
 
 		// The world map's world change button: a tap on its collider goes to OnWorldChange.
 		MMWorldMap world = (MMWorldMap)Array.Find( menu.m_MenuCtrls, c => c is MMWorldMap );
@@ -117,6 +117,11 @@ static partial class Scenes
 			button.target = search.gameObject;
 			button.functionName = "OnClick" + sns;
 		}
+		// Its review button: a tap goes to OnClickReview.
+		UIButtonMessage review = SceneKit.Add<UIButtonMessage>( search.gameObject, "ReviewButton" );
+		review.gameObject.AddComponent<BoxCollider>();
+		review.target = search.gameObject;
+		review.functionName = "OnClickReview";
 
 		// The party panel (its touches turned off while the frame handles a press), the story
 		// talks, the map event dialog and the event and multiplayer icons over the maps.
@@ -187,6 +192,19 @@ static partial class Scenes
 			button.functionName = (string)entry[i];
 		}
 		return screen;
+	}
+
+	/// <summary>Buttons on a menu screen, each sending PushButton to it.</summary>
+	static void PushButtons( MainMenu menu, Type type, params string[] names )
+	{
+		UIMenuCtrl screen = Array.Find( menu.m_MenuCtrls, c => c.GetType() == type );
+		foreach( string name in names )
+		{
+			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( screen.gameObject, name );
+			button.gameObject.AddComponent<BoxCollider>();
+			button.target = screen.gameObject;
+			button.functionName = "PushButton";
+		}
 	}
 
 	/// <summary>

@@ -105,6 +105,7 @@ public class MainMenuSceneTests : SceneTest
 			tab();
 			Shows(top);
 			Assert.False(Menu.m_BackButton.activeSelf);
+			Assert.Equal(GameText.Get("MS_" + top), Menu.m_UnderMessage.Message.text);
 			if (button == null) continue;
 			Tap(button);
 			Until(() => Menu.m_MenuMode == screen && (Menu.IsMenuChangeEnable() || Asked(false) != null));
@@ -169,6 +170,52 @@ public class MainMenuSceneTests : SceneTest
 		Until(() => ClientData.m_Presents != null && ClientData.m_Presents.Count == 1 && Menu.IsMenuChangeEnable());
 		Assert.Equal(1, ClientData.m_Presents[0].present_type);
 		Assert.Equal(2u, ClientData.m_Presents[0].present_param_0);
+	}
+
+	/// <summary>From the map to the quest list of the field's quest event (MapEvent_1).</summary>
+	static void ToEventQuests()
+	{
+		Tap("Field_1");
+		Shows(M.FIELD_MAP);
+		Until(() => GameObject.Find("MapEvent_1").GetComponent<Collider>().enabled);
+		Tap("MapEvent_1");
+		UIMapEventDialog dialog = UnityEngine.Object.FindObjectOfType<UIMapEventDialog>();
+		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		Tap("OnButton_OK");
+		Shows(M.SELECT_QUEST);
+	}
+
+	[Fact]
+	public void AMapEventsQuestListShowsItsQuestsAndAnOrderSpendsATry()
+	{
+		ToMap();
+		ToEventQuests();
+		Assert.Equal("The chest's keeper", GameObject.Find("Quest_3001").GetComponentInChildren<UILabel>().text);
+		Tap("Quest_3001");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(1, Server.MapEventCount(ClientData.m_ComPlayerData.user_id, 1));
+	}
+
+	[Fact]
+	public void AQuestOrderedWithTooLittleStaminaLeadsToTheStaminaShopAndBack()
+	{
+		ToMap();
+		for (int i = 0; i < 3; i++)
+		{
+			Singleton<ComManager>.Instance.OrderQuest(1001, 0, 0);
+			Until(ComManager.IsEnd);
+		}
+		ToEventQuests();
+		Tap("Quest_3001");
+		Until(() => Menu.m_MenuMode == M.SHOP_AP);
+		Assert.Equal(GameText.Get("DLG_AP_RECOVER"), Asked().Messages[0].text);
+		Asked().OnButton1();
+		Until(() => ClientData.m_ComPlayerData.action_point == 30);
+		Asked().OnButton1();
+		Shows(M.SELECT_QUEST);
+		Tap("Quest_3001");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(25, ClientData.m_ComPlayerData.action_point);
 	}
 
 	[Fact]
