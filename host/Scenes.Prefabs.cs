@@ -23,8 +23,13 @@ static partial class Scenes
 		// The main menu's tutorial arrow.
 		Prefab<TutoArrowMenu>( "Prefab/UI/Tutorial/Menu/Tutorial_Arrow" );
 
-		// The battle's tutorial: its message window, the arrow and the tapping finger.
-		Prefab<TutorialDialog>( "Prefab/UI/Dialog_tutorial" );
+		// The battle's tutorial: its message window (its OK button answers it), the arrow and the
+		// tapping finger.
+		TutorialDialog tuto = Prefab<TutorialDialog>( "Prefab/UI/Dialog_tutorial" );
+		UIButtonMessage ok = SceneKit.Add<UIButtonMessage>( SceneKit.Get<GameObject>( tuto, "m_Window" ), "Button_OK" );
+		ok.gameObject.AddComponent<BoxCollider>();
+		ok.target = tuto.gameObject;
+		ok.functionName = "ClickOK";
 		Prefab<TutoArrowBattle>( "Prefab/UI/Tutorial/Battle/Tutorial_Here_Arrow" );
 		Prefab<TutoArrowBattle>( "Prefab/UI/Tutorial/Battle/Tutorial_Tap_Arrow" );
 

@@ -28,7 +28,8 @@ static partial class Scenes
 		SceneKit.Set( inst, "m_NameInputMsg", PlacedDialog( ui, "NameInputMsg" ) );
 
 		// Character select: the root, its dialog and confirm button, and per character a button
-		// (collider and entry/exit animations), its highlight, press scaling and transform.
+		// (collider, the message its tap sends the Installer, entry/exit animations), its
+		// highlight, press scaling and transform.
 		GameObject select = SceneKit.Child( ui, "SelectRoot" );
 		SceneKit.Set( inst, "m_SelectRoot", select );
 		SceneKit.Set( inst, "m_SelectDialog", PlacedDialog( select, "SelectDialog" ) );
@@ -43,6 +44,9 @@ static partial class Scenes
 		{
 			GameObject chara = SceneKit.Child( select, "Chara" + i );
 			chara.AddComponent<BoxCollider>();
+			UIButtonMessage touch = chara.AddComponent<UIButtonMessage>();
+			touch.target = ui;
+			touch.functionName = "TouchChara_" + i;
 			SceneKit.Anim( chara, AnimLength, GlobalDefines.FIRST_UNIT_ANIM[i] + "in", GlobalDefines.FIRST_UNIT_ANIM[i] + "out" );
 			charas[i] = chara;
 			highlights[i] = SceneKit.Add<TweenColor>( chara, "Highlight" );

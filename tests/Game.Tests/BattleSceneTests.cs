@@ -189,7 +189,7 @@ public class BattleSceneTests : SceneTest
 			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
 			// Each message is answered; the panel a finger points at is tapped (else any), in the
 			// battle a chain of every panel.
-			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.ClickOK();
+			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
 			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
 			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !partChained)
 			{

@@ -43,7 +43,7 @@ public class TitleSceneTests : SceneTest
 		Enter("TITLE");
 		Ok();
 		Until(() => Mode == 2 && Field<Dialog>("m_SelectDialog").dmode == Dialog.Mode.Stay);
-		Inst.SendMessage("TouchChara_" + starter);
+		GameObject.Find("Chara" + starter).SendMessage("OnClick");
 		Ok();
 		Until(() => Field<Dialog>("m_PartyDialog").dmode == Dialog.Mode.Stay);
 	}
