@@ -163,7 +163,7 @@ static partial class Scenes
 	/// <summary>
 	/// The menus whose modes no screen of src owns: their mode, where back goes (their own mode
 	/// for a tab's top menu, which has no back button) and their buttons, each calling MainMenu's
-	/// handler of its name.
+	/// handler of its name (the quest result's OK goes on to the login, as after a quest).
 	/// </summary>
 	static readonly object[][] PlainMenus =
 	{
@@ -171,7 +171,7 @@ static partial class Scenes
 		new object[] { UIMainMenu.MENU_MODE.SHOP_MENU, UIMainMenu.MENU_MODE.SHOP_MENU, "ClickQuartz", "ClickStamina", "ClickFriendPlus", "ClickAccessorySlotPlus" },
 		new object[] { UIMainMenu.MENU_MODE.GACHA_MENU, UIMainMenu.MENU_MODE.GACHA_MENU, "ClickNormalGacha", "ClickRareGacha" },
 		new object[] { UIMainMenu.MENU_MODE.FRIEND_MENU, UIMainMenu.MENU_MODE.FRIEND_MENU, "ClickFriendSearch" },
-		new object[] { UIMainMenu.MENU_MODE.QUEST_RESULT, UIMainMenu.MENU_MODE.SELECT_QUEST },
+		new object[] { UIMainMenu.MENU_MODE.QUEST_RESULT, UIMainMenu.MENU_MODE.SELECT_QUEST, "LoginMenu" },
 	};
 
 	static UIMenuCtrl PlainMenu( GameObject parent, GameObject mainMenu, object[] entry )

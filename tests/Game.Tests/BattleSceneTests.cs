@@ -220,6 +220,19 @@ public class BattleSceneTests : SceneTest
 		result.OnButton1();
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 12));
+		// The result's OK leads to the login (its bonus and dialogs answered), whose tutorial talks and leads to the next quest's list.
+		Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT && Singleton<ResidentManager>.Instance.isEffectEnd);
+		GameObject.Find("LoginMenu").SendMessage("OnClick");
+		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
+		Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.ClickOK();
+		Until(() =>
+		{
+			Dialog talk = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
+			if (talk != null) talk.OnButton1();
+			return MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST;
+		});
+		Assert.True(Singleton<UITalkManager>.Instance.IsRead(ClientData.GetTalkDialogHeaderMaster(20000).flag_no));
+		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
 	}
 
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>
