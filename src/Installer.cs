@@ -4,7 +4,8 @@ using UnityEngine;
 /// Tutorial flow driven by m_Mode in Update: 0 loads icons (10000/10001), 1 welcome, 2 character
 /// select, 3 party review, 50-53 name input, 4 sign-up, 7-10 quest setup and launch; 70-71/80 and
 /// 90-92 are the old-user branch; 100-101 and 200-201 run when the scene is re-entered after the
-/// quest and after the draw.
+/// quest and after the draw, 201 goes to the main menu, 300-301 sign a saved player in first
+/// (TitleMenu.GetStartMode decides).
 /// </summary>
 public class Installer : UIBase {
 	[SerializeField] Dialog m_FirstMsgDialog;
@@ -123,19 +124,14 @@ public class Installer : UIBase {
 
 //============================================================
 	/// <summary>
-	/// Where the tutorial goes on when the title is loaded again, from the player's progress: the
-	/// first tutorial quest cleared and its message not yet seen (progress 12), mode 100; the
-	/// tutorial gacha drawn and the closing message not yet seen (progress 13), mode 200.
+	/// Where the title goes, as TitleMenu decides it: the tutorial (mode 0), its first quest's
+	/// result (100), the closing words after the tutorial gacha (200), the main menu (201), or the
+	/// saved player's sign-in first (300).
 	/// </summary>
 	public override void Reset()
 	{
 		base.Reset();
-		int progress = ( ClientData.m_ComPlayerData != null ) ? ClientData.m_ComPlayerData.tutorial_flags : 0;
-		if ( ClientData.IsNewTutoGachaEnd() && ( progress & ( 1 << 13 ) ) == 0 ) {
-			m_Mode = 200;
-		} else if ( ClientData.GetClearQuest( 80000 ) && ( progress & ( 1 << 12 ) ) == 0 ) {
-			m_Mode = 100;
-		}
+		m_Mode = TitleMenu.GetStartMode( true );
 	}
 
 //============================================================
@@ -563,6 +559,16 @@ public class Installer : UIBase {
 					ApplicationRTD.SceneManager.ChangeScene(GlobalDefines.SCENE_INDEX.MAIN_MENU, false);
 				}
 			}
+			break;
+
+		case 300:
+			//	保存済みユーザー: サインインしてプレイヤー情報を取得
+			StartCoroutine(Singleton<ComManager>.Instance.AuthorizeUser(true));
+			++m_Mode;
+			break;
+		case 301:
+			//	取得した進行状況で行き先を決める
+			m_Mode = TitleMenu.GetStartMode(false);
 			break;
 
 		case 500://	不正な名前 エラー
