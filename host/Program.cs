@@ -7,7 +7,7 @@
 // `--scene NAME` starts at another scene (MAIN_MENU, MAIN_GAME, YorishiroTree, UnitLibrary) instead
 // of the first, entered as the game reaches it: the scene manager is made and loads the resident
 // objects, as the title would, then WayIn brings a signed-up player and, for the battle, an ordered
-// quest.
+// quest. The stand-in keeps its players in the data folder, so a second run finds the saved one.
 // A GAME_SERVER setting that names a port on 127.0.0.1 (or localhost) gets the stand-in on that
 // port; one that names another host is used as it is, with no stand-in.
 using System;
@@ -40,7 +40,7 @@ static class Program
 				Console.Error.WriteLine("host: no scene " + scene + "; scenes: " + string.Join(", ", Engine.SceneOrder));
 				return 2;
 			}
-			Scenes.Enter(scene, server != null);
+			Scenes.Enter(scene);
 			int run = 0;
 			while (run < frames && !Engine.QuitRequested)
 			{
@@ -70,6 +70,8 @@ static class Program
 				return null;
 			}
 		}
+		// The stand-in keeps its players in the game's data folder.
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", Application.persistentDataPath);
 		GameServer server = GameServer.Start(port);
 		Environment.SetEnvironmentVariable(ServerSetting, server.Address);
 		Debug.Log("host: stand-in game server at " + server.Address);

@@ -28,16 +28,20 @@ static partial class Scenes
 
 	/// <summary>
 	/// Enters a scene as the game reaches it: another scene than the first finds the resident
-	/// objects the title's scene manager made, and WayIn brings its player (and quest); then it loads.
+	/// objects the title's scene manager made, and WayIn brings its player (and quest); then it loads
+	/// (not when the player's save moved away: the sign-in's dialog leads to the title).
 	/// </summary>
-	public static void Enter( string scene, bool ownServer )
+	public static void Enter( string scene )
 	{
 		if( scene != First )
 		{
 			SceneManagerObject().LoadResident();
 			FillResident();
 		}
-		WayIn.Enter( scene, ownServer );
+		if( !WayIn.Enter( scene ) )
+		{
+			return;
+		}
 		Debug.Log( "host: loading " + scene );
 		Engine.LoadNow( scene );
 	}

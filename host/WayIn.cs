@@ -1,9 +1,9 @@
 // How the start enters a scene other than the first (`--scene NAME`): as the game reaches it, with
 // the game's own calls. MAIN_MENU and YorishiroTree need a signed-up player (without one they go
-// back to the title): one is signed up as the tutorial does, with the first starter unit; MAIN_MENU's
-// player is past the tutorial, as the field map's last tutorial step leaves one. Against
-// the start's own stand-in server (new each run) a saved player is unknown, so a new one is always
-// signed up then. MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
+// back to the title): the saved one, signed in, when the server knows it (the stand-in keeps its
+// players in the data folder), else one is signed up as the tutorial does, with the first starter
+// unit; MAIN_MENU's player is past the tutorial, as the field map's last tutorial step leaves one.
+// MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
 // the first tutorial quest is set up, its level data fetched and ordered, as the tutorial does
 // before it loads the battle. The unit library's player has played: the masters and units are
 // downloaded and kept. Frames run meanwhile (the server answers in real time).
@@ -17,16 +17,21 @@ static class WayIn
 	/// <summary>The quest MAIN_GAME is entered with: the first tutorial quest, as a new user's first.</summary>
 	public static int Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
 
-	public static void Enter( string scene, bool ownServer )
+	/// <summary>Brings the scene's player (and quest); false when the sign-in found the save moved away (its dialog leads to the title).</summary>
+	public static bool Enter( string scene )
 	{
 		if( scene == Scenes.First )
 		{
-			return;
+			return true;
 		}
 		SaveDataManager.Load();
-		if( ownServer || SaveDataManager.m_UUID == SaveDataManager.UUID_NA )
+		if( SaveDataManager.m_UUID == SaveDataManager.UUID_NA || !SignIn() )
 		{
 			SignUp();
+		}
+		else if( ComManager.m_LastError == CommunicationRTD.PROC_CODE.MOVE_DATA_FAILD )
+		{
+			return false;
 		}
 		if( scene == GlobalDefines.SCENE_INDEX.MAIN_MENU.ToString() )
 		{
@@ -41,6 +46,20 @@ static class WayIn
 		{
 			Download();
 		}
+		return true;
+	}
+
+	/// <summary>The saved player's sign-in (as the menu's first download authorizes); false when the server doesn't know it.</summary>
+	static bool SignIn()
+	{
+		ComManager com = Singleton<ComManager>.Instance;
+		com.StartCoroutine( com.AuthorizeUser( true ) );
+		// A save moved away to another device is told so by a dialog the scene's player answers.
+		for( int frames = 0; !ComManager.IsEnd() && ComManager.m_LastError != CommunicationRTD.PROC_CODE.MOVE_DATA_FAILD && frames < StepFrames; frames++ )
+		{
+			Engine.Step();
+		}
+		return ComManager.m_LastError != CommunicationRTD.PROC_CODE.INVAILD_USR;
 	}
 
 	/// <summary>The tutorial's sign-up (Installer modes 53 and 4).</summary>

@@ -5,8 +5,9 @@
 // {"code": n, "session_id": s, "result": ..., "error_msg": m}; authorization sets the session as
 // the RTDSESSID cookie and every other call needs it. Answers come from the request and a small
 // state held in memory (ServerState.cs): users made by create-user, sessions made by authorize,
-// units, friends, presents, quest orders, bills, trees; masters, level data and products come from
-// the files in Data/ (ServerData.cs). A request sent again with the same token after a success
+// units, friends, presents, quest orders, bills, trees; the users are kept in GameServerState.json
+// in the game's data folder (GAME_DATA_PATH, when set as it starts): written when they change,
+// read when it starts. Masters, level data and products come from the files in Data/ (ServerData.cs). A request sent again with the same token after a success
 // gets the same answer without being applied twice. Tests and host/ start it with
 // GameServer.Start(port) and end it with Stop().
 using System;
@@ -109,7 +110,9 @@ namespace GameServerStandIn
 		readonly object m_Lock = new object();
 		readonly ServerData m_Data;
 		readonly ServerState m_State = new ServerState();
+		readonly string m_StateFile;
 		Task m_Loop;
+		const string StateFileName = "GameServerState.json";
 
 		/// <summary>The port it listens on, on 127.0.0.1.</summary>
 		public int Port { get; private set; }
@@ -132,6 +135,7 @@ namespace GameServerStandIn
 			lock (m_Lock)
 			{
 				for (int i = 0; i < count; i++) m_State.FindUser(userId).AddUnit(unitId, 1);
+				Keep();
 			}
 		}
 
@@ -153,6 +157,19 @@ namespace GameServerStandIn
 		{
 			m_Data = new ServerData(dataDir);
 			RegisterRoutes();
+			string folder = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
+			if (!string.IsNullOrEmpty(folder))
+			{
+				Directory.CreateDirectory(folder);
+				m_StateFile = Path.Combine(folder, StateFileName);
+				m_State.Load(m_StateFile);
+			}
+		}
+
+		/// <summary>Writes the state to its file (when it has one and the state changed).</summary>
+		void Keep()
+		{
+			if (m_StateFile != null) m_State.Save(m_StateFile);
 		}
 
 		/// <summary>Data/ as copied beside this assembly.</summary>
@@ -319,6 +336,7 @@ namespace GameServerStandIn
 				call.User.LastPath = call.Path;
 				call.User.LastReply = reply;
 			}
+			if (reply.Ok) Keep();
 			return reply;
 		}
 

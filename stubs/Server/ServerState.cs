@@ -1,8 +1,14 @@
 // Stands in for the game's server: what it keeps in memory while it runs. Users (made by
 // create-user, found by their device's UUID), sessions (made by authorize), and per user the units
 // and parties, presents, friends, quest orders, the bill waiting to be paid and the Yorishiro tree.
+// The users and the moved devices are kept in a JSON file (as the real server keeps its players
+// through a restart), written when they change and read when the server starts; sessions are not
+// kept, so a client signs in again.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 
 namespace GameServerStandIn
 {
@@ -96,6 +102,7 @@ namespace GameServerStandIn
 		public byte[] ClearFlags = new byte[1024];
 		public byte[] NewFlags = new byte[1024];
 		public Dictionary<int, int> RewardState = new Dictionary<int, int>();	// 報酬ID -> 1
+		[JsonConverter(typeof(ChallengeConverter))]
 		public Dictionary<(int Quest, int Challenge), int> Challenges = new Dictionary<(int, int), int>();	// -> 1: cleared
 		public bool ReviewBonus;
 		public string MovePassword;
@@ -116,9 +123,9 @@ namespace GameServerStandIn
 		public Tree Tree = new Tree();
 
 		// The last request that went through, for one sent again.
-		public string LastToken;
-		public string LastPath;
-		public Reply LastReply;
+		[JsonIgnore] public string LastToken;
+		[JsonIgnore] public string LastPath;
+		[JsonIgnore] public Reply LastReply;
 
 		public int Quartz { get { return PaidPoint + FreePoint; } }
 
@@ -162,6 +169,24 @@ namespace GameServerStandIn
 		}
 	}
 
+	/// <summary>The challenges as [quest, challenge, state] rows.</summary>
+	sealed class ChallengeConverter : JsonConverter<Dictionary<(int Quest, int Challenge), int>>
+	{
+		public override Dictionary<(int Quest, int Challenge), int> Read(ref Utf8JsonReader reader, Type type, JsonSerializerOptions options)
+		{
+			Dictionary<(int, int), int> d = new Dictionary<(int, int), int>();
+			foreach (int[] row in JsonSerializer.Deserialize<int[][]>(ref reader, options)) d[(row[0], row[1])] = row[2];
+			return d;
+		}
+
+		public override void Write(Utf8JsonWriter writer, Dictionary<(int Quest, int Challenge), int> value, JsonSerializerOptions options)
+		{
+			List<int[]> rows = new List<int[]>();
+			foreach (KeyValuePair<(int Quest, int Challenge), int> c in value) rows.Add(new[] { c.Key.Quest, c.Key.Challenge, c.Value });
+			JsonSerializer.Serialize(writer, rows, options);
+		}
+	}
+
 	sealed class Session
 	{
 		public uint UserId;
@@ -176,6 +201,41 @@ namespace GameServerStandIn
 		public readonly Dictionary<string, uint> MovedUuids = new Dictionary<string, uint>();
 		readonly Dictionary<string, Session> m_Sessions = new Dictionary<string, Session>();
 		uint m_NextUserId = 10000001;
+		string m_Saved;
+
+		/// <summary>What the file holds.</summary>
+		sealed class Kept
+		{
+			public List<User> Users;
+			public Dictionary<string, uint> MovedUuids;
+			public uint NextUserId;
+		}
+
+		static readonly JsonSerializerOptions s_Json = new JsonSerializerOptions { IncludeFields = true, IgnoreReadOnlyProperties = true };
+
+		/// <summary>Reads the users and moved devices a file holds (none when there is no file).</summary>
+		public void Load(string path)
+		{
+			if (!File.Exists(path)) return;
+			m_Saved = File.ReadAllText(path);
+			Kept kept = JsonSerializer.Deserialize<Kept>(m_Saved, s_Json);
+			foreach (User u in kept.Users)
+			{
+				Users[u.Id] = u;
+				ByUuid[u.Uuid] = u.Id;
+			}
+			foreach (KeyValuePair<string, uint> kv in kept.MovedUuids) MovedUuids[kv.Key] = kv.Value;
+			m_NextUserId = kept.NextUserId;
+		}
+
+		/// <summary>Writes the users and moved devices to the file when they changed since the last write.</summary>
+		public void Save(string path)
+		{
+			string text = JsonSerializer.Serialize(new Kept { Users = new List<User>(Users.Values), MovedUuids = MovedUuids, NextUserId = m_NextUserId }, s_Json);
+			if (text == m_Saved) return;
+			File.WriteAllText(path, text);
+			m_Saved = text;
+		}
 
 		public User CreateUser(string uuid, string name, DateTime now)
 		{

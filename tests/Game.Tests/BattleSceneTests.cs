@@ -139,7 +139,7 @@ public class BattleSceneTests : SceneTest
 		string left = Snapshot();
 		Assert.True(ClientData.m_Battling);
 		// The program started again on the same data folder: the quest scene comes back as saved.
-		Scenes.Enter("MAIN_GAME", false);
+		Scenes.Enter("MAIN_GAME");
 		Scenes.Step();
 		m_Board = Object.FindObjectOfType<SelectPanelManager>();
 		Until(() => m_Board.RestoreFinish && m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput());

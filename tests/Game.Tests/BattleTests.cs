@@ -23,7 +23,7 @@ public class BattleTests : SceneTest
 	void EnterBattle(int quest, bool again = false)
 	{
 		WayIn.Quest = quest;
-		Scenes.Enter("MAIN_GAME", !again);
+		Scenes.Enter("MAIN_GAME");
 		Scenes.Step();
 		m_Board = Object.FindObjectOfType<SelectPanelManager>();
 		Until(() => m_Board.RestoreFinish && m_Board.CanSelect());

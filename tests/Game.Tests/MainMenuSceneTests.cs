@@ -129,7 +129,22 @@ public class MainMenuSceneTests : SceneTest
 
 		Escape();
 		Asked().OnButton1();
-		Until(() => Application.loadedLevelName == "TITLE");
+		// The title sends a player past the tutorial on to the menu, with no welcome.
+		Until(() => Application.loadedLevelName == "TITLE" && UnityEngine.Object.FindObjectOfType<Installer>() != null);
+		Frames(1);
+		Assert.Equal(TitleMenu.MODE_MAIN_MENU, typeof(UIBase).GetField("m_Mode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<Installer>()));
+		Until(() => Application.loadedLevelName == "MAIN_MENU" && Menu != null && Menu.m_MenuMode == M.LOGIN);
+	}
+
+	[Fact]
+	public void ASecondStartOnTheSameDataFolderGoesFromTheTitleToTheMenuWithTheSavedPlayer()
+	{
+		ToMap();
+		uint player = ClientData.m_ComPlayerData.user_id;
+		Restart();
+		Enter("TITLE");
+		Until(() => Application.loadedLevelName == "MAIN_MENU" && Menu.m_MenuMode == M.LOGIN && ClientData.m_ComPlayerData.user_id != 0);
+		Assert.Equal(player, ClientData.m_ComPlayerData.user_id);
 	}
 
 	[Fact]

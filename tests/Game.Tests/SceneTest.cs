@@ -11,7 +11,7 @@ using Xunit;
 /// </summary>
 public abstract class SceneTest : EngineTest, IDisposable
 {
-	protected readonly GameServer Server;
+	protected GameServer Server;
 	readonly StringWriter m_Log = new StringWriter();
 	readonly TextWriter m_Out = Console.Out;
 	// Set before EngineTest makes the resident objects, which read what the data folder keeps.
@@ -47,12 +47,26 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Assert.True(at < 0, at < 0 ? "" : log.Substring(at, Math.Min(2000, log.Length - at)));
 	}
 
+	/// <summary>
+	/// The program stopped and started again on the same data folder: a new stand-in server, which
+	/// reads what the last one kept there, and a client that holds no player yet.
+	/// </summary>
+	protected void Restart()
+	{
+		Server.Stop();
+		Server = GameServer.Start(0);
+		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);
+		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
+		ClientData.m_BattleWin = false;
+		MainMenu.m_FirstDownload = false;
+	}
+
 	/// <summary>What the game logged so far.</summary>
 	protected string Log { get { return m_Log.ToString(); } }
 
 	protected static void Enter(string scene)
 	{
-		Scenes.Enter(scene, true);
+		Scenes.Enter(scene);
 		Scenes.Step();
 	}
 

@@ -49,7 +49,7 @@ public class ServicesTests : SceneTest
 		MainMenu.m_FirstDownload = false;
 		SaveDataManager.Load();
 		Assert.NotEqual(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);
-		Scenes.Enter("MAIN_MENU", false);
+		Scenes.Enter("MAIN_MENU");
 		Dialog moved = null;
 		Until(() => (moved = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay)) != null);
 		Assert.Equal(GameText.Get("ETC_MOVE_DATA_ALREADY"), moved.Messages[0].text);
