@@ -172,6 +172,25 @@ public class BattleSceneTests : SceneTest
 		Touch(path[path.Count - 1], "OnButtonUpDragging");
 	}
 
+	/// <summary>
+	/// Plays the first tutorial quest until the scene changes: each message answered by its OK, the
+	/// panel a finger points at tapped (else any), in the battle a chain of every panel unless turn
+	/// takes the party's turn.
+	/// </summary>
+	void FollowArrows(System.Func<bool> turn)
+	{
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		TutoArrowBattle finger = SceneKit.Get<TutoArrowBattle>(tutorial, "m_Finger");
+		for (int frames = 0; Application.loadedLevelName == "MAIN_GAME"; )
+		{
+			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
+			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
+			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !turn()) ChainAll();
+			Frames(1);
+		}
+	}
+
 	[Fact]
 	public void TheFirstTutorialQuestIsClearedByFollowingItsArrows()
 	{
@@ -184,26 +203,18 @@ public class BattleSceneTests : SceneTest
 		Assert.Same(m_Board.m_RightEndPanels[1], pointed);
 		bool partChained = false;
 		int chains = 0;
-		for (int frames = 0; Application.loadedLevelName == "MAIN_GAME"; )
+		FollowArrows(() =>
 		{
-			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
-			// Each message is answered; the panel a finger points at is tapped (else any), in the
-			// battle a chain of every panel.
-			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
-			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
-			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !partChained)
-			{
-				// A chain short of every panel is refused and the party goes on.
-				Until(() => { Touch(m_Board.m_RightEndPanels[0], "OnButtonDown"); return CursorManager.Instance.DraggingObject != null; });
-				Touch(m_Board.m_RightEndPanels[0], "OnButtonUpDragging");
-				partChained = true;
-				Frames(1);
-				Assert.True(Singleton<BattleManager>.Instance.IsWaitPartyInput());
-				Assert.Equal(Singleton<EnemyManager>.Instance.GetEncountEnemy().MaxLife, Singleton<EnemyManager>.Instance.GetEncountEnemy().Life);
-			}
-			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput()) { ChainAll(); chains++; }
+			if (partChained) { chains++; return false; }
+			// A chain short of every panel is refused and the party goes on.
+			Until(() => { Touch(m_Board.m_RightEndPanels[0], "OnButtonDown"); return CursorManager.Instance.DraggingObject != null; });
+			Touch(m_Board.m_RightEndPanels[0], "OnButtonUpDragging");
+			partChained = true;
 			Frames(1);
-		}
+			Assert.True(Singleton<BattleManager>.Instance.IsWaitPartyInput());
+			Assert.Equal(Singleton<EnemyManager>.Instance.GetEncountEnemy().MaxLife, Singleton<EnemyManager>.Instance.GetEncountEnemy().Life);
+			return true;
+		});
 		// The boss outlasted a chain, so the tutorial, with no step left, gave the party its next turn;
 		// beaten, the clear is on the server and the title takes the tutorial on.
 		Assert.True(chains > 1);
@@ -225,14 +236,36 @@ public class BattleSceneTests : SceneTest
 		GameObject.Find("LoginMenu").SendMessage("OnClick");
 		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
 		Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.ClickOK();
-		Until(() =>
-		{
-			Dialog talk = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
-			if (talk != null) talk.OnButton1();
-			return MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST;
-		});
+		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST || Answer());
 		Assert.True(Singleton<UITalkManager>.Instance.IsRead(ClientData.GetTalkDialogHeaderMaster(20000).flag_no));
 		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
+	}
+
+	[Fact]
+	public void StoppedAfterTheFirstTutorialQuestASecondStartGoesOnWithTheTutorialInTheMenu()
+	{
+		EnterQuest();
+		FollowArrows(() => false);
+		// Stopped at the title (its result's progress sent); started again, the title signs the saved
+		// player in and goes on to the menu, whose login carries the tutorial on with its next talk.
+		Restart();
+		Enter("TITLE");
+		Until(() => Application.loadedLevelName == "MAIN_MENU" && Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen());
+		Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.ClickOK();
+		Until(() => !Singleton<UITalkManager>.Instance.IsEnd() || Answer());
+		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
+		// No second starter on the server.
+		ComManager.Instance.StartCoroutine(ComManager.Instance.GetUnits());
+		Until(ComManager.IsEnd);
+		Assert.Single(ClientData.m_PlayerUnits);
+	}
+
+	/// <summary>Answers the dialog waiting for the player, if any, with its first button; false (waits on).</summary>
+	static bool Answer()
+	{
+		Dialog open = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
+		if (open != null) open.OnButton1();
+		return false;
 	}
 
 	/// <summary>The continue screen's dialog, once it is open and waits for an answer.</summary>

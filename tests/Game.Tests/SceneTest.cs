@@ -48,11 +48,13 @@ public abstract class SceneTest : EngineTest, IDisposable
 	}
 
 	/// <summary>
-	/// The program stopped and started again on the same data folder: a new stand-in server, which
-	/// reads what the last one kept there, and a client that holds no player yet.
+	/// The program stopped (once the request on its way is answered) and started again on the same
+	/// data folder: a new stand-in server, which reads what the last one kept there, and a client
+	/// that holds no player yet.
 	/// </summary>
 	protected void Restart()
 	{
+		Until(ComManager.IsEnd);
 		Server.Stop();
 		Server = GameServer.Start(0);
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);

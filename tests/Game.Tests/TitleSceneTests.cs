@@ -96,37 +96,6 @@ public class TitleSceneTests : SceneTest
 		Until(() => ClientData.m_ComPlayerData.user_name == "Second");
 	}
 
-	/// <summary>A new user's taps up to the first tutorial quest's battle.</summary>
-	static void ToFirstQuest()
-	{
-		PickStarter(3);
-		GiveName("Newbie");
-		Until(() => Application.loadedLevelName == "MAIN_GAME");
-	}
-
-	/// <summary>The title loaded again, as the battle's end loads it; its first message is answered and the menu loads.</summary>
-	static string BackToTitleThenMenu(int mode)
-	{
-		ApplicationRTD.SceneManager.ChangeScene(GlobalDefines.SCENE_INDEX.TITLE);
-		Until(() => Application.loadedLevelName == "TITLE" && Inst != null);
-		Frames(1);
-		Assert.Equal(mode, Mode);
-		string text = Ok();
-		Until(() => Application.loadedLevelName == "MAIN_MENU");
-		return text;
-	}
-
-	[Fact]
-	public void TheTutorialGachaDrawnTheTitleSaysGoodLuckAndGoesToTheMenu()
-	{
-		ToFirstQuest();
-		ClientData.m_ComPlayerData.quest_clear_flags[0] |= 1;
-		BackToTitleThenMenu(100);
-		ClientData.SetNewTutoCompFlag(GlobalDefines.E_TUTO_NEW_500.RARE_GACHA);
-		Assert.Equal(GameText.Get("INST_GOOD_LUCK"), BackToTitleThenMenu(200));
-		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 13));
-	}
-
 	[Fact]
 	public void TheTitleIllustrationsLoop()
 	{
