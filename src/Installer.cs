@@ -4,8 +4,8 @@ using UnityEngine;
 /// Tutorial flow driven by m_Mode in Update: 0 loads icons (10000/10001), 1 welcome, 2 character
 /// select, 3 party review, 50-53 name input, 4 sign-up, 7-10 quest setup and launch; 70-71/80 and
 /// 90-92 are the old-user branch; 100-101 and 200-201 run when the scene is re-entered after the
-/// quest and after the draw, 201 goes to the main menu, 300-301 sign a saved player in first
-/// (TitleMenu.GetStartMode decides).
+/// quest and after the draw, 201 goes to the main menu; 300 reads the save and lets TitleMenu decide
+/// which of them runs, 301-302 sign a saved player in first.
 /// </summary>
 public class Installer : UIBase {
 	[SerializeField] Dialog m_FirstMsgDialog;
@@ -124,14 +124,12 @@ public class Installer : UIBase {
 
 //============================================================
 	/// <summary>
-	/// Where the title goes, as TitleMenu decides it: the tutorial (mode 0), its first quest's
-	/// result (100), the closing words after the tutorial gacha (200), the main menu (201), or the
-	/// saved player's sign-in first (300).
+	/// The title first decides where it goes (mode 300), once the resident objects are there.
 	/// </summary>
 	public override void Reset()
 	{
 		base.Reset();
-		m_Mode = TitleMenu.GetStartMode( true );
+		m_Mode = 300;
 	}
 
 //============================================================
@@ -562,11 +560,16 @@ public class Installer : UIBase {
 			break;
 
 		case 300:
+			//	保存データを読んで行き先を決める (TitleMenu)
+			SaveDataManager.Load();
+			m_Mode = TitleMenu.GetStartMode(true);
+			break;
+		case 301:
 			//	保存済みユーザー: サインインしてプレイヤー情報を取得
 			StartCoroutine(Singleton<ComManager>.Instance.AuthorizeUser(true));
 			++m_Mode;
 			break;
-		case 301:
+		case 302:
 			//	取得した進行状況で行き先を決める
 			m_Mode = TitleMenu.GetStartMode(false);
 			break;

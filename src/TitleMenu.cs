@@ -19,7 +19,7 @@ public static class TitleMenu
 	public const int	MODE_BATTLE_RESULT	= 100;	// Installer: 最初のクエスト終了メッセージ
 	public const int	MODE_GOOD_LUCK		= 200;	// Installer: ガチャ後の終了メッセージ
 	public const int	MODE_MAIN_MENU		= 201;	// Installer: メインメニューへ
-	public const int	MODE_SIGN_IN		= 300;	// Installer: 保存済みユーザーのサインイン
+	public const int	MODE_SIGN_IN		= 301;	// Installer: 保存済みユーザーのサインイン
 
 	private const int	PROGRESS_RESULT		= 12;	// 最初のクエスト終了メッセージ済み
 	private const int	PROGRESS_GOOD_LUCK	= 13;	// 終了メッセージ済み

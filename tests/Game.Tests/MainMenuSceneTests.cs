@@ -130,9 +130,7 @@ public class MainMenuSceneTests : SceneTest
 		Escape();
 		Asked().OnButton1();
 		// The title sends a player past the tutorial on to the menu, with no welcome.
-		Until(() => Application.loadedLevelName == "TITLE" && UnityEngine.Object.FindObjectOfType<Installer>() != null);
-		Frames(1);
-		Assert.Equal(TitleMenu.MODE_MAIN_MENU, typeof(UIBase).GetField("m_Mode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(UnityEngine.Object.FindObjectOfType<Installer>()));
+		Until(() => UnityEngine.Object.FindObjectOfType<Installer>() is Installer title && (int)typeof(UIBase).GetField("m_Mode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(title) == TitleMenu.MODE_MAIN_MENU);
 		Until(() => Application.loadedLevelName == "MAIN_MENU" && Menu != null && Menu.m_MenuMode == M.LOGIN);
 	}
 
