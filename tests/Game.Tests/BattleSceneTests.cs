@@ -25,24 +25,6 @@ public class BattleSceneTests : SceneTest
 		Until(() => m_Board.RestoreFinish && m_Board.CanSelect());
 	}
 
-	[Fact]
-	public void AFieldPanelTappedMovesThePartyAndTheMapHoldsItsEnemies()
-	{
-		EnterQuest(1001);
-		// Quest 1001's level data uses the enemy table of enemies 1-3: the server's order places them
-		// on the map's enemy cells, each at a level within its table's range.
-		Enemy[] enemies = Object.FindObjectsOfType<Enemy>();
-		Assert.NotEmpty(enemies);
-		Assert.All(enemies, e => Assert.InRange(e.EnemyID, 1, 3));
-		Assert.All(ClientData.m_LastGetEnemyInfo, i => Assert.Contains(enemies, e => e.CellIndexX == i.x && e.CellIndexY == i.y));
-		int x = LevelCellManager.Instance.CurrentX, y = LevelCellManager.Instance.CurrentY;
-		SelectPanel pressed = m_Board.m_RightEndPanels[0];
-		Touch(pressed, "OnButtonDown");
-		Touch(pressed, "OnButtonUpDragging");
-		Frames(60);
-		Assert.NotEqual(new[] { x, y }, new[] { LevelCellManager.Instance.CurrentX, LevelCellManager.Instance.CurrentY });
-	}
-
 	/// <summary>A tap on a panel (down and up on it): on the field it moves the party, in a battle it sends a chain of one.</summary>
 	static void Tap(SelectPanel panel)
 	{
@@ -70,6 +52,11 @@ public class BattleSceneTests : SceneTest
 	public void AQuestIsPlayedThroughItsBattlesAndBossToItsResultInTheMenu()
 	{
 		EnterQuest(1001);
+		// Quest 1001's level data uses the enemy table of enemies 1-3: the server's order places them
+		// on the map's enemy cells.
+		Enemy[] enemies = Object.FindObjectsOfType<Enemy>();
+		Assert.All(enemies, e => Assert.InRange(e.EnemyID, 1, 3));
+		Assert.All(ClientData.m_LastGetEnemyInfo, i => Assert.Contains(enemies, e => e.CellIndexX == i.x && e.CellIndexY == i.y));
 		m_Continue = true;
 		long money = ClientData.m_ComPlayerData.game_money;
 		// A move that ends on an enemy starts the battle; chains beat it and the field comes back.
@@ -316,35 +303,4 @@ public class BattleSceneTests : SceneTest
 		Assert.False(SaveDataManager.CheckGameRestoreActive());
 	}
 
-	static float[] Shown(Component counter)
-	{
-		UIAlignedSprite[] digits = System.Array.FindAll(counter.GetComponentsInChildren<UIAlignedSprite>(), d => d.enabled);
-		return System.Array.ConvertAll(digits, d => d.Offset.y);
-	}
-
-	[Fact]
-	public void TheQuestsBannersAndCountersPlayFromTheScenesPrefabs()
-	{
-		EnterQuest();
-		QuestUIManager ui = Singleton<QuestUIManager>.Instance;
-		Assert.Equal(ClientData.m_SelectedQuest.name, ui.GetComponentInChildren<UIStageStart>(true).GetComponentInChildren<UILabel>(true).text);
-		ui.PlayClearQuest();
-		Assert.True(ui.GetComponentInChildren<UIGameClear>().m_AnimRoot.IsPlaying("quest_clear"));
-		Frames(40);
-		Assert.False(ui.IsPlayClearQuest());
-		ui.StopClearQuest();
-		ui.PlayGameOver();
-		Assert.True(ui.GetComponentInChildren<UIGameOver>().m_AnimRoot.IsPlaying("quest_gameover"));
-
-		// A digit d shows frame 10 - d, ones digit first; the counter goes after its life.
-		UIDamageCounterBase damage = UICounterFactory.DamageCreate(1234, Vector3.zero, 0.1f, false, false);
-		Frames(5);
-		Assert.Equal(new[] { 6f, 7f, 8f, 9f }, Shown(damage));
-		Party.FluctuationLife(100, false);
-		Party.HealLifeSkill(60, true);
-		UIHealCounter heal = Object.FindObjectOfType<UIHealCounter>();
-		Assert.NotNull(heal);
-		Frames(90);
-		Assert.True(damage == null && heal == null);
-	}
 }

@@ -38,6 +38,9 @@ public class MainMenuSceneTests : SceneTest
 
 	static void Tap(string button) { GameObject.Find(button).SendMessage("OnClick"); }
 
+	/// <summary>Taps the button again each frame, as a user does while the screen takes no tap yet, until done.</summary>
+	static void TapUntil(string button, Func<bool> done) { Until(() => { Tap(button); return done(); }); }
+
 	/// <summary>Enters the menu and takes the login's bonus and news, up to the world map.</summary>
 	static void ToMap()
 	{
@@ -152,7 +155,11 @@ public class MainMenuSceneTests : SceneTest
 		ToMap();
 		Tap("Field_1");
 		Shows(M.FIELD_MAP);
-		Tap("Area_1");
+		// A locked area only tells why.
+		TapUntil("Area_2", () => Asked(false) != null);
+		Assert.Equal(ClientData.GetQuestAreaMaster(2).lock_dialog_msg, Asked().Messages[0].text);
+		Asked().OnButton1();
+		TapUntil("Area_1", () => Menu.m_MenuMode == M.SELECT_QUEST);
 		Shows(M.SELECT_QUEST);
 		Assert.Equal("Asagi's trial", GameObject.Find("Quest_80003").GetComponentInChildren<UILabel>().text);
 		Tap("Quest_80003");

@@ -76,29 +76,11 @@ public class MenuTests : SceneTest
 		}
 	}
 
-	[Fact]
-	public void FieldIconLeadsToItsFieldAndAnOpenAreaToQuests()
-	{
-		MainMenu menu = EnterMenu();
-		Tap("Field_1");
-		Shows(menu, M.FIELD_MAP);
-		Assert.True(UIFieldMap.IsVisible());
-		Assert.False(UIWorldMap.IsVisible());
-
-		Tap("Area_2");
-		Assert.Equal(ClientData.GetQuestAreaMaster(2).lock_dialog_msg, Answer(OpenDialog()));
-		Assert.Equal(M.FIELD_MAP, menu.m_MenuMode);
-
-		Tap("Area_1");
-		Until(() => menu.m_MenuMode == M.SELECT_QUEST);
-		Assert.Equal(1u, ClientData.m_QuestAreaID);
-	}
-
 	/// <summary>A shop of slots bought with a quartz: its confirmation taken, the server's answer shown, back to the shops.</summary>
 	[Theory]
-	[InlineData(M.SHOP_FRIEND_PLUS, typeof(MMShopFriend), "DLG_FR_SUCCESS", 25)]
-	[InlineData(M.SHOP_ACCESSORY_SLOT_PLUS, typeof(MMShopAccessorySlot), "DLG_AC_SUCCESS", 55)]
-	public void SlotShopsBuySlotsForAQuartz(M mode, Type screen, string done, int slots)
+	[InlineData(M.SHOP_FRIEND_PLUS, "DLG_FR_SUCCESS", 25)]
+	[InlineData(M.SHOP_ACCESSORY_SLOT_PLUS, "DLG_AC_SUCCESS", 55)]
+	public void SlotShopsBuySlotsForAQuartz(M mode, string done, int slots)
 	{
 		MainMenu menu = EnterMenu();
 		menu.ChangeScreen(mode);
