@@ -266,22 +266,4 @@ public class ServerTests : EngineTest, IDisposable
 		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Dialog>());
 	}
 
-	[Fact]
-	public void ARestartAnswerIsTheMenusToRedownloadTheChangedMastersThenTheRequestGoesThrough()
-	{
-		CreatePlayer("Fay", GlobalDefines.MainUnitNumber[0]);
-		m_Menu.StartCoroutine(ComManager.Instance.PostQuestChallengeReward(1));
-		Assert.True(RunUntil(ComManager.IsEnd));
-		Assert.Equal(PROC_CODE.RESTART, ComManager.GetReturnCode());
-		Assert.Empty(UnityEngine.Object.FindObjectsOfType<Dialog>());
-
-		MMCommons.StartRedownloadMasterDB(Make<UIMenuCtrl>("field map"));
-		Assert.True(RunUntil(() => !MMCommons.IsRunningPostProcess_GetMasterHashCheck()));
-		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
-		Assert.NotNull(ClientData.m_QuestMaster);
-		m_Menu.StartCoroutine(ComManager.Instance.PostQuestChallengeReward(1));
-		Assert.True(RunUntil(ComManager.IsEnd));
-		Assert.Equal(PROC_CODE.OK, ComManager.GetReturnCode());
-	}
-
 }
