@@ -16,11 +16,5 @@ public static class DropManager
 		public BookData()
 		{
 		}
-
-		public BookData(int unitId, int level)
-		{
-			m_UnitID = unitId;
-			m_Level = level;
-		}
 	}
 }

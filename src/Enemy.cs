@@ -131,7 +131,6 @@ public class Enemy : MonoBehaviour
 	public	int		CellIndexX		{ get { return m_CellX; } }
 	public	int		CellIndexY		{ get { return m_CellY; } }
 	public	int		cellPosIdx		{ get { return m_CellPosIdx; } }
-	public	int		BossRushId		{ get { return m_BossRushId; } }
 	// Number of its life gauges; picks the life bar template.
 	public	int		LifeBarLength	{ get { return ( m_EnemyData != null ) ? Mathf.Max( 1, m_EnemyData.LengthUI ) : 1; } }
 

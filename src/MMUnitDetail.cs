@@ -5,11 +5,6 @@ public static class MMUnitDetail
 {
 	private static MasterDataRTD.UnitData s_UnitData = null;
 
-	public static MasterDataRTD.UnitData unitData
-	{
-		get { return s_UnitData; }
-	}
-
 	public static void SetUnitData( MasterDataRTD.UnitData unit )
 	{
 		s_UnitData = unit;

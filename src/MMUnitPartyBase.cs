@@ -8,11 +8,6 @@ public class MMUnitPartyBase : Singleton<MMUnitPartyBase>
 {
 	private bool m_TouchActive = true;
 
-	public bool touchActive
-	{
-		get { return m_TouchActive; }
-	}
-
 	/// <summary>Lets the party panel's buttons be pressed or not.</summary>
 	public void SetTouchActivity( bool active )
 	{

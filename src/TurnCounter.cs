@@ -8,11 +8,6 @@ public class TurnCounter : MonoBehaviour
 {
 	private int m_BattleTurn = 0;
 
-	public int battleTurn
-	{
-		get { return m_BattleTurn; }
-	}
-
 	public void CountUp()
 	{
 		m_BattleTurn++;

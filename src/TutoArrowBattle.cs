@@ -52,11 +52,6 @@ public class TutoArrowBattle : MonoBehaviour
 	// 指している対象(パネルは整列で動くので追いかける)
 	private Transform m_Target = null;
 
-	public E_EVENT_STEP step
-	{
-		get { return m_Step; }
-	}
-
 	void Awake()
 	{
 		if( m_Animation == null )

@@ -21,11 +21,6 @@ public class UIAreaIcon : MonoBehaviour
 	protected bool m_Visible = true;
 	private WorldMap.TouchIconEvent m_EventFunction = null;
 
-	public MasterDataRTD.QuestAreaMaster areaMaster
-	{
-		get { return m_AreaMaster; }
-	}
-
 	protected virtual void Start()
 	{
 	}

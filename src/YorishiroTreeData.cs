@@ -74,12 +74,6 @@ public class YorishiroTreeData
 		return null;
 	}
 
-	// チビ城主を取り除きます.
-	public void RemoveSpirits(ulong instance_id)
-	{
-		m_Spirits.RemoveAll(s => null != s && instance_id == s.instance_id);
-	}
-
 	// 実の所持数を取得します: サーバーの値に、収穫済みで送信待ちの分を足したもの.
 	public int GetHaveFruit(uint nuts_id)
 	{

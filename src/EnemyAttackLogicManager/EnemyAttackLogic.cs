@@ -27,7 +27,6 @@ namespace EnemyAttackLogicManager {
 
 			public	Enemy.AttackPattern	AttackPattern	{ get { return m_AttackPattern; } }
 			public	int					AttackParam0	{ get { return m_AttackParam0; } }
-			public	int					AttackParam1	{ get { return m_AttackParam1; } }
 			public	int					AttackEnhance	{ get { return m_AttackEnhance; } }
 			public	int					RestoreParam
 			{

@@ -12,11 +12,5 @@ namespace MasterDataRTD
 		public IntVector2()
 		{
 		}
-
-		public IntVector2( int x, int y )
-		{
-			this.x = x;
-			this.y = y;
-		}
 	}
 }

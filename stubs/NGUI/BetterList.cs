@@ -11,12 +11,6 @@ public class BetterList<T>
 	/// <summary>How many entries of buffer are in use.</summary>
 	public int size = 0;
 
-	public IEnumerator<T> GetEnumerator()
-	{
-		if (buffer == null) yield break;
-		for (int i = 0; i < size; ++i) yield return buffer[i];
-	}
-
 	public T this[int i]
 	{
 		get { return buffer[i]; }
@@ -30,25 +24,8 @@ public class BetterList<T>
 		buffer = grown;
 	}
 
-	void Trim()
-	{
-		if (size > 0)
-		{
-			if (size < buffer.Length)
-			{
-				T[] trimmed = new T[size];
-				Array.Copy(buffer, trimmed, size);
-				buffer = trimmed;
-			}
-		}
-		else buffer = null;
-	}
-
 	/// <summary>Forgets the items but keeps the buffer for reuse.</summary>
 	public void Clear() { size = 0; }
-
-	/// <summary>Forgets the items and the buffer.</summary>
-	public void Release() { size = 0; buffer = null; }
 
 	public void Add(T item)
 	{
@@ -65,15 +42,6 @@ public class BetterList<T>
 		T[] grown = new T[Math.Max(needed, buffer == null ? 32 : buffer.Length << 1)];
 		if (buffer != null && size > 0) Array.Copy(buffer, grown, size);
 		buffer = grown;
-	}
-
-	public void Insert(int index, T item)
-	{
-		if (buffer == null || size == buffer.Length) AllocateMore();
-		if (index < 0 || index >= size) { Add(item); return; }
-		for (int i = size; i > index; --i) buffer[i] = buffer[i - 1];
-		buffer[index] = item;
-		++size;
 	}
 
 	public bool Contains(T item)
@@ -103,37 +71,5 @@ public class BetterList<T>
 		--size;
 		for (int i = index; i < size; ++i) buffer[i] = buffer[i + 1];
 		buffer[size] = default(T);
-	}
-
-	/// <summary>Removes and returns the last item.</summary>
-	public T Pop()
-	{
-		if (buffer == null || size == 0) return default(T);
-		T item = buffer[--size];
-		buffer[size] = default(T);
-		return item;
-	}
-
-	public T[] ToArray()
-	{
-		Trim();
-		return buffer ?? new T[0];
-	}
-
-	public void Sort(Comparison<T> comparer)
-	{
-		if (buffer == null || size < 2) return;
-		// A stable insertion sort, so equal items keep their order.
-		for (int i = 1; i < size; ++i)
-		{
-			T item = buffer[i];
-			int j = i - 1;
-			while (j >= 0 && comparer(buffer[j], item) > 0)
-			{
-				buffer[j + 1] = buffer[j];
-				--j;
-			}
-			buffer[j + 1] = item;
-		}
 	}
 }

@@ -12,12 +12,6 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
-		public Vector2 totalDelta;
-		public Camera pressedCam;
-		public GameObject current;
-		public GameObject pressed;
-		public float clickTime = 0f;
 	}
 
 	static readonly List<UICamera> s_List = new List<UICamera>();
@@ -27,8 +21,6 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>The touch of the event being handled; never null.</summary>
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
-
-	public static int currentTouchID = -1;
 
 	/// <summary>Whether more than one finger may act at a time.</summary>
 	public bool allowMultiTouch = true;
@@ -54,12 +46,6 @@ public class UICamera : MonoBehaviour
 				break;
 			}
 		}
-	}
-
-	/// <summary>Sends an NGUI message to the object, if any; no receiver is fine.</summary>
-	public static void Notify(GameObject go, string funcName, object obj)
-	{
-		if (go != null) go.SendMessage(funcName, obj, SendMessageOptions.DontRequireReceiver);
 	}
 }
 
@@ -126,7 +112,6 @@ public class UIButtonScale : MonoBehaviour
 	public Transform tweenTarget;
 	public Vector3 hover = new Vector3(1.1f, 1.1f, 1.1f);
 	public Vector3 pressed = new Vector3(1.05f, 1.05f, 1.05f);
-	public float duration = 0.2f;
 
 	Vector3 mScale;
 	bool mStarted = false;

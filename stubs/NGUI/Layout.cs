@@ -92,9 +92,6 @@ public class UIDraggablePanel : IgnoreTimeScale
 		MomentumAndSpring,
 	}
 
-	public DragEffect dragEffect = DragEffect.MomentumAndSpring;
-	public bool restrictWithinPanel = true;
-
 	/// <summary>How a drag maps to movement on each axis (0 locks the axis).</summary>
 	public Vector3 scale = Vector3.one;
 
@@ -178,24 +175,6 @@ public class UIScrollBar : MonoBehaviour
 
 	public UISprite background;
 	public UISprite foreground;
-	public Direction direction = Direction.Horizontal;
-
-	float mScroll = 0f;
-	float mSize = 1f;
-
-	/// <summary>Where the bar is, 0..1.</summary>
-	public float scrollValue
-	{
-		get { return mScroll; }
-		set { mScroll = Mathf.Clamp01(value); }
-	}
-
-	/// <summary>How much of the length the bar takes, 0..1.</summary>
-	public float barSize
-	{
-		get { return mSize; }
-		set { mSize = Mathf.Clamp01(value); }
-	}
 }
 
 /// <summary>A slider: the foreground is sized to the value (a filled sprite by its fill, else by its scale).</summary>

@@ -11,9 +11,6 @@ public class IgnoreTimeScale : MonoBehaviour
 	float mTimeDelta = 0f;
 	int mFrame = -1;
 
-	/// <summary>The unscaled time of this frame, as last taken by UpdateRealTimeDelta.</summary>
-	public float realTimeDelta { get { return mTimeDelta; } }
-
 	/// <summary>Forgets the time taken before it was disabled.</summary>
 	protected virtual void OnEnable()
 	{
@@ -60,7 +57,6 @@ public abstract class UITweener : IgnoreTimeScale
 	public float delay = 0f;
 	public float duration = 1f;
 	public bool steeperCurves = false;
-	public int tweenGroup = 0;
 
 	/// <summary>The object that gets callWhenFinished when a Once tween ends.</summary>
 	public GameObject eventReceiver;
@@ -86,13 +82,6 @@ public abstract class UITweener : IgnoreTimeScale
 			}
 			return mAmountPerDelta;
 		}
-	}
-
-	/// <summary>Where the tween is, 0 at its start and 1 at its end.</summary>
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
 	}
 
 	protected virtual void Update()
@@ -206,28 +195,12 @@ public abstract class UITweener : IgnoreTimeScale
 		return 7.5625f * val * val + 0.984375f;
 	}
 
-	/// <summary>Plays forward (from where it is towards 1) or in reverse (towards 0).</summary>
-	public void Play(bool forward)
-	{
-		float amount = Mathf.Abs(amountPerDelta);
-		mAmountPerDelta = forward ? amount : -amount;
-		enabled = true;
-	}
-
 	/// <summary>Back to the start of the current direction, with its start value applied and the delay to wait again.</summary>
 	public void Reset()
 	{
 		mStarted = false;
 		mFactor = amountPerDelta < 0f ? 1f : 0f;
 		Sample(mFactor, false);
-	}
-
-	/// <summary>Plays towards whichever end it is further from.</summary>
-	public void Toggle()
-	{
-		float amount = Mathf.Abs(amountPerDelta);
-		mAmountPerDelta = mFactor > 0f ? -amount : amount;
-		enabled = true;
 	}
 
 	/// <summary>Sets the value for the (shaped) factor.</summary>
@@ -329,19 +302,5 @@ public class TweenColor : UITweener
 	protected override void OnUpdate(float factor, bool isFinished)
 	{
 		color = Color.Lerp(from, to, factor);
-	}
-
-	/// <summary>Tweens the object's colour from what it is now to color; at once when duration is not positive.</summary>
-	public static TweenColor Begin(GameObject go, float duration, Color color)
-	{
-		TweenColor comp = UITweener.Begin<TweenColor>(go, duration);
-		comp.from = comp.color;
-		comp.to = color;
-		if (duration <= 0f)
-		{
-			comp.Sample(1f, true);
-			comp.enabled = false;
-		}
-		return comp;
 	}
 }

@@ -13,8 +13,6 @@ public class UIGeometry
 	public BetterList<Vector2> uvs = new BetterList<Vector2>();
 	public BetterList<Color32> cols = new BetterList<Color32>();
 
-	public bool hasVertices { get { return verts.size > 0; } }
-
 	public void Clear()
 	{
 		verts.Clear();
@@ -149,9 +147,6 @@ public class UIWidget : MonoBehaviour
 	/// <summary>The panel held now, without looking one up.</summary>
 	internal UIPanel heldPanel { get { return mPanel; } }
 
-	/// <summary>The geometry the last OnFill produced.</summary>
-	public UIGeometry geometry { get { return mGeom; } }
-
 	public virtual void MarkAsChanged() { mChanged = true; }
 
 	/// <summary>Nothing to snap when nothing is drawn: the size is kept.</summary>
@@ -218,9 +213,7 @@ public class UISprite : UIWidget
 	UIAtlas mAtlas;
 	string mSpriteName;
 	Type mType = Type.Simple;
-	FillDirection mFillDirection = FillDirection.Radial360;
 	float mFillAmount = 1f;
-	bool mInvert = false;
 
 	protected UIAtlas.Sprite mSprite;
 
@@ -300,19 +293,6 @@ public class UISprite : UIWidget
 		}
 	}
 
-	public FillDirection fillDirection
-	{
-		get { return mFillDirection; }
-		set
-		{
-			if (mFillDirection != value)
-			{
-				mFillDirection = value;
-				mChanged = true;
-			}
-		}
-	}
-
 	public float fillAmount
 	{
 		get { return mFillAmount; }
@@ -322,19 +302,6 @@ public class UISprite : UIWidget
 			if (mFillAmount != v)
 			{
 				mFillAmount = v;
-				mChanged = true;
-			}
-		}
-	}
-
-	public bool invert
-	{
-		get { return mInvert; }
-		set
-		{
-			if (mInvert != value)
-			{
-				mInvert = value;
 				mChanged = true;
 			}
 		}
@@ -595,12 +562,6 @@ public class UIFont : MonoBehaviour
 		}
 		set { mMat = value; }
 	}
-
-	public UIAtlas atlas
-	{
-		get { return mAtlas; }
-		set { mAtlas = value; }
-	}
 }
 
 public class UIAtlas : MonoBehaviour
@@ -618,8 +579,6 @@ public class UIAtlas : MonoBehaviour
 		public float paddingRight = 0f;
 		public float paddingTop = 0f;
 		public float paddingBottom = 0f;
-
-		public bool hasPadding { get { return paddingLeft != 0f || paddingRight != 0f || paddingTop != 0f || paddingBottom != 0f; } }
 	}
 
 	Material material;
@@ -652,14 +611,6 @@ public class UIAtlas : MonoBehaviour
 		}
 		return null;
 	}
-
-	/// <summary>The names of all sprites.</summary>
-	public List<string> GetListOfSprites()
-	{
-		List<string> names = new List<string>();
-		foreach (Sprite s in sprites) if (s != null) names.Add(s.name);
-		return names;
-	}
 }
 
 public class UIPanel : MonoBehaviour
@@ -674,29 +625,14 @@ public class UIPanel : MonoBehaviour
 
 	/// <summary>The widgets the panel holds.</summary>
 	public BetterList<UIWidget> widgets = new BetterList<UIWidget>();
-
-	Clipping mClipping = Clipping.None;
 	Vector4 mClipRange = Vector4.zero;
-	Vector2 mClipSoftness = new Vector2(40f, 40f);
 	float mAlpha = 1f;
-
-	public Clipping clipping
-	{
-		get { return mClipping; }
-		set { mClipping = value; }
-	}
 
 	/// <summary>The clipped area: x, y its centre, z, w its width and height.</summary>
 	public Vector4 clipRange
 	{
 		get { return mClipRange; }
 		set { mClipRange = value; }
-	}
-
-	public Vector2 clipSoftness
-	{
-		get { return mClipSoftness; }
-		set { mClipSoftness = value; }
 	}
 
 	/// <summary>The panel's own alpha, applied over its widgets' when drawn (nothing is).</summary>

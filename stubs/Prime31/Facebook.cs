@@ -1,7 +1,6 @@
 // Stand-in for Prime31's Facebook plugin (FacebookAndroid, FacebookManager). No session ever
 // opens: isSessionValid() is always false and every call changes nothing (a login screen asked for
-// is counted) and raises no event.
-// The FacebookManager events fire only when a test calls one of its Raise* methods.
+// is counted) and raises no event, so the FacebookManager events the game subscribes to never fire.
 using System;
 using System.Collections.Generic;
 
@@ -59,10 +58,7 @@ namespace Prime31
 		}
 	}
 
-	/// <summary>
-	/// Each event has a Raise* method so a test can play the plugin's part. Raising an event with
-	/// no subscribers does nothing.
-	/// </summary>
+	/// <summary>The plugin's events; nothing raises them.</summary>
 	public static class FacebookManager
 	{
 		public static event Action sessionOpenedEvent;
@@ -75,47 +71,5 @@ namespace Prime31
 		/// </summary>
 		public static event Action<string> shareDialogSucceededEvent;
 		public static event Action<P31Error> shareDialogFailedEvent;
-
-		public static void RaiseSessionOpened()
-		{
-			Action handler = sessionOpenedEvent;
-			if (handler != null) handler();
-		}
-
-		public static void RaiseLoginFailed(P31Error error)
-		{
-			Action<P31Error> handler = loginFailedEvent;
-			if (handler != null) handler(error);
-		}
-
-		public static void RaiseGraphRequestCompleted(object result)
-		{
-			Action<object> handler = graphRequestCompletedEvent;
-			if (handler != null) handler(result);
-		}
-
-		public static void RaiseGameDialogSucceeded(Dictionary<string, object> result)
-		{
-			Action<Dictionary<string, object>> handler = gameDialogSucceededEvent;
-			if (handler != null) handler(result);
-		}
-
-		public static void RaiseGameDialogFailed(P31Error error)
-		{
-			Action<P31Error> handler = gameDialogFailedEvent;
-			if (handler != null) handler(error);
-		}
-
-		public static void RaiseShareDialogSucceeded(string postId)
-		{
-			Action<string> handler = shareDialogSucceededEvent;
-			if (handler != null) handler(postId);
-		}
-
-		public static void RaiseShareDialogFailed(P31Error error)
-		{
-			Action<P31Error> handler = shareDialogFailedEvent;
-			if (handler != null) handler(error);
-		}
 	}
 }

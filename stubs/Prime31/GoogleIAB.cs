@@ -19,18 +19,10 @@ namespace Prime31
 		// Bought and not yet consumed: only what a test raised as succeeded.
 		internal static readonly List<GooglePurchase> s_Owned = new List<GooglePurchase>();
 
-		public static void enableLogging(bool shouldEnable)
-		{
-		}
-
 		/// <summary>Binds nothing and raises billingSupportedEvent.</summary>
 		public static void init(string publicKey)
 		{
 			GoogleIABManager.RaiseBillingSupported();
-		}
-
-		public static void unbindService()
-		{
 		}
 
 		/// <summary>
@@ -40,11 +32,6 @@ namespace Prime31
 		public static void queryInventory(string[] skus)
 		{
 			GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(s_Owned), new List<GoogleSkuInfo>());
-		}
-
-		public static void purchaseProduct(string sku)
-		{
-			purchaseProduct(sku, string.Empty);
 		}
 
 		/// <summary>Nobody pays: raises purchaseFailedEvent at once.</summary>
@@ -70,12 +57,6 @@ namespace Prime31
 				}
 			}
 			GoogleIABManager.RaiseConsumePurchaseFailed("Item not owned: " + sku);
-		}
-
-		public static void consumeProducts(string[] skus)
-		{
-			if (skus == null) return;
-			for (int i = 0; i < skus.Length; i++) consumeProduct(skus[i]);
 		}
 	}
 
@@ -105,22 +86,10 @@ namespace Prime31
 			if (handler != null) handler();
 		}
 
-		public static void RaiseBillingNotSupported(string error)
-		{
-			Action<string> handler = billingNotSupportedEvent;
-			if (handler != null) handler(error);
-		}
-
 		public static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
 		{
 			Action<List<GooglePurchase>, List<GoogleSkuInfo>> handler = queryInventorySucceededEvent;
 			if (handler != null) handler(purchases, skus);
-		}
-
-		public static void RaiseQueryInventoryFailed(string error)
-		{
-			Action<string> handler = queryInventoryFailedEvent;
-			if (handler != null) handler(error);
 		}
 
 		/// <summary>
@@ -153,12 +122,6 @@ namespace Prime31
 		{
 			Action<string> handler = consumePurchaseFailedEvent;
 			if (handler != null) handler(error);
-		}
-
-		/// <summary>Forgets every held purchase (for a test's clean start).</summary>
-		public static void ClearOwned()
-		{
-			GoogleIAB.s_Owned.Clear();
 		}
 	}
 }

@@ -29,8 +29,6 @@ namespace Prime31
 	{
 		public string productId { get; set; }
 		public string orderId { get; set; }
-		public string purchaseToken { get; set; }
-		public string developerPayload { get; set; }
 		public string originalJson { get; set; }
 		public string signature { get; set; }
 	}
@@ -40,16 +38,6 @@ namespace Prime31
 	/// </summary>
 	public class P31Error
 	{
-		public string message { get; set; }
-
-		public P31Error()
-		{
-		}
-
-		public P31Error(string message)
-		{
-			this.message = message;
-		}
 	}
 
 	/// <summary>

@@ -1,7 +1,6 @@
 // Stand-in for Prime31's Twitter plugin (TwitterAndroid, TwitterManager). Nobody is ever logged
 // in: isLoggedIn() is always false and every call changes nothing (a login screen asked for
-// is counted) and raises no event. The
-// TwitterManager events fire only when a test calls one of its Raise* methods.
+// is counted) and raises no event, so the TwitterManager events the game subscribes to never fire.
 using System;
 
 namespace Prime31
@@ -43,10 +42,7 @@ namespace Prime31
 		}
 	}
 
-	/// <summary>
-	/// Each event has a Raise* method so a test can play the plugin's part. Raising an event with
-	/// no subscribers does nothing.
-	/// </summary>
+	/// <summary>The plugin's events; nothing raises them.</summary>
 	public static class TwitterManager
 	{
 		public static event Action twitterInitializedEvent;
@@ -60,35 +56,5 @@ namespace Prime31
 		public static event Action<string> loginFailedEvent;
 		public static event Action<object> requestDidFinishEvent;
 		public static event Action<string> requestDidFailEvent;
-
-		public static void RaiseTwitterInitialized()
-		{
-			Action handler = twitterInitializedEvent;
-			if (handler != null) handler();
-		}
-
-		public static void RaiseLoginSucceeded(string username)
-		{
-			Action<string> handler = loginSucceededEvent;
-			if (handler != null) handler(username);
-		}
-
-		public static void RaiseLoginFailed(string error)
-		{
-			Action<string> handler = loginFailedEvent;
-			if (handler != null) handler(error);
-		}
-
-		public static void RaiseRequestDidFinish(object result)
-		{
-			Action<object> handler = requestDidFinishEvent;
-			if (handler != null) handler(result);
-		}
-
-		public static void RaiseRequestDidFail(string error)
-		{
-			Action<string> handler = requestDidFailEvent;
-			if (handler != null) handler(error);
-		}
 	}
 }

@@ -22,17 +22,11 @@ namespace UnityEngine
 
 		public T Call<T>(string methodName, params object[] args) { return Blank<T>(methodName); }
 
-		public void CallStatic(string methodName, params object[] args) { }
-
 		public T CallStatic<T>(string methodName, params object[] args) { return Blank<T>(methodName); }
-
-		public T Get<T>(string fieldName) { return Blank<T>(fieldName); }
 
 		public T GetStatic<T>(string fieldName) { return Blank<T>(fieldName); }
 
 		public void Set<T>(string fieldName, T val) { }
-
-		public void SetStatic<T>(string fieldName, T val) { }
 
 		public void Dispose() { }
 	}

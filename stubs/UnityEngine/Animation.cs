@@ -169,11 +169,7 @@ namespace UnityEngine
 
 		public AnimationClip clip { get; set; }
 
-		public bool playAutomatically { get; set; } = true;
-
 		public AnimationCullingType cullingType { get; set; } = AnimationCullingType.BasedOnRenderers;
-
-		public WrapMode wrapMode { get; set; }
 
 		/// <summary>Ends states that have run off their clips (at the moment they did) and starts queued ones then.</summary>
 		internal void Evaluate()
@@ -266,12 +262,6 @@ namespace UnityEngine
 			foreach (AnimationState s in m_States.ToArray()) if (s.clip == clip) RemoveState(s);
 		}
 
-		public void RemoveClip(string clipName)
-		{
-			AnimationState s = this[clipName];
-			if (s != null) RemoveState(s);
-		}
-
 		void RemoveState(AnimationState s)
 		{
 			m_States.Remove(s);
@@ -318,15 +308,9 @@ namespace UnityEngine
 
 		public void CrossFade(string animation) { CrossFade(animation, 0.3f, PlayMode.StopSameLayer); }
 
-		public void CrossFade(string animation, float fadeLength) { CrossFade(animation, fadeLength, PlayMode.StopSameLayer); }
-
 		public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
 		public AnimationState CrossFadeQueued(string animation) { return CrossFadeQueued(animation, 0.3f, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength) { return CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers, PlayMode.StopSameLayer); }
-
-		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue) { return CrossFadeQueued(animation, fadeLength, queue, PlayMode.StopSameLayer); }
 
 		/// <summary>PlayNow starts it at once; CompleteOthers when every playing state has ended.</summary>
 		public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue, PlayMode mode)
@@ -350,14 +334,6 @@ namespace UnityEngine
 		{
 			m_Queue.Clear();
 			foreach (AnimationState s in m_States) s.Halt(true);
-		}
-
-		public void Stop(string name)
-		{
-			AnimationState s = this[name];
-			if (s == null) return;
-			m_Queue.Remove(s);
-			s.Halt(true);
 		}
 
 		public void Rewind()

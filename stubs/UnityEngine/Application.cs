@@ -61,19 +61,9 @@ namespace UnityEngine
 		/// <summary>The same folder as dataPath.</summary>
 		public static string persistentDataPath { get { return dataPath; } }
 
-		public static string temporaryCachePath { get { return dataPath; } }
-
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-		public static bool isEditor { get { return false; } }
-
-		public static bool isMobilePlatform { get { return true; } }
-
 		public static string version { get { return "10.0.0"; } }
-
-		public static int targetFrameRate { get; set; } = -1;
-
-		public static bool runInBackground { get; set; }
 
 		/// <summary>Read from the machine's UI culture; English when the culture names no language.</summary>
 		public static SystemLanguage systemLanguage
@@ -99,18 +89,6 @@ namespace UnityEngine
 
 		public static void LoadLevel(string name) { Engine.LoadScene(name); }
 
-		public static void LoadLevel(int index)
-		{
-			if (index < 0 || index >= Engine.SceneOrder.Count)
-			{
-				Debug.LogError("Scene with build index " + index + " couldn't be loaded.");
-				return;
-			}
-			Engine.LoadScene(Engine.SceneOrder[index]);
-		}
-
-		public static void Quit() { Engine.QuitRequested = true; }
-
 		/// <summary>Logs the address (nothing is opened) and leaves the app and comes back, as a phone does.</summary>
 		public static void OpenURL(string url)
 		{
@@ -124,14 +102,12 @@ namespace UnityEngine
 	{
 		public static int width { get { return 640; } }
 		public static int height { get { return 1136; } }
-		public static float dpi { get { return 320f; } }
 	}
 
 	/// <summary>Stable strings read from this machine.</summary>
 	public static class SystemInfo
 	{
 		static string s_Model;
-		static string s_Id;
 
 		public static string deviceModel
 		{
@@ -145,26 +121,6 @@ namespace UnityEngine
 				return s_Model;
 			}
 		}
-
-		public static string deviceName { get { return Environment.MachineName; } }
-
-		/// <summary>A hex SHA-1 of the machine id (or machine and user name when there is none).</summary>
-		public static string deviceUniqueIdentifier
-		{
-			get
-			{
-				if (s_Id == null)
-				{
-					string seed = ReadFirstLine("/etc/machine-id");
-					if (string.IsNullOrEmpty(seed)) seed = Environment.MachineName + "/" + Environment.UserName;
-					byte[] hash = SHA1.HashData(Encoding.UTF8.GetBytes(seed));
-					s_Id = Convert.ToHexString(hash).ToLowerInvariant();
-				}
-				return s_Id;
-			}
-		}
-
-		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 
 		static string ReadFirstLine(string path)
 		{
@@ -233,8 +189,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Set(key, JsonSerializer.SerializeToElement(value)); }
 
-		public static void SetFloat(string key, float value) { Set(key, JsonSerializer.SerializeToElement(new float[] { value })); }
-
 		public static void SetString(string key, string value) { Set(key, JsonSerializer.SerializeToElement(value ?? "")); }
 
 		public static int GetInt(string key) { return GetInt(key, 0); }
@@ -246,27 +200,10 @@ namespace UnityEngine
 			return TryGet(key, JsonValueKind.Number, out e) && e.TryGetInt32(out v) ? v : defaultValue;
 		}
 
-		/// <summary>Floats are kept as one-element arrays so they are told apart from ints.</summary>
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-		public static float GetFloat(string key, float defaultValue)
-		{
-			JsonElement e;
-			if (!TryGet(key, JsonValueKind.Array, out e) || e.GetArrayLength() != 1) return defaultValue;
-			return e[0].GetSingle();
-		}
-
-		public static string GetString(string key) { return GetString(key, ""); }
-
 		public static string GetString(string key, string defaultValue)
 		{
 			JsonElement e;
 			return TryGet(key, JsonValueKind.String, out e) ? e.GetString() : defaultValue;
-		}
-
-		public static bool HasKey(string key)
-		{
-			lock (s_Lock) return Values().ContainsKey(key);
 		}
 
 		public static void DeleteKey(string key)
@@ -274,15 +211,6 @@ namespace UnityEngine
 			lock (s_Lock)
 			{
 				if (Values().Remove(key)) Write();
-			}
-		}
-
-		public static void DeleteAll()
-		{
-			lock (s_Lock)
-			{
-				Values().Clear();
-				Write();
 			}
 		}
 

@@ -193,8 +193,6 @@ namespace UnityEngine
 			return b;
 		}
 
-		public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
-
 		public T LoadAsset<T>(string name) where T : Object { return LoadAsset(name, typeof(T)) as T; }
 
 		public Object LoadAsset(string name, Type type)
@@ -277,8 +275,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void Apply() { }
-
 		static bool ReadPngSize(byte[] d, out int w, out int h)
 		{
 			w = h = 0;
@@ -354,8 +350,6 @@ namespace UnityEngine
 			name = source.name;
 		}
 
-		internal Material() : this((Shader)null) { }
-
 		public Shader shader { get; set; }
 
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
@@ -377,12 +371,6 @@ namespace UnityEngine
 
 		public void SetFloat(string propertyName, float value) { m_Values[propertyName] = value; }
 
-		public float GetFloat(string propertyName)
-		{
-			object v;
-			return m_Values.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f;
-		}
-
 		public void SetColor(string propertyName, Color value) { m_Values[propertyName] = value; }
 
 		public Color GetColor(string propertyName)
@@ -396,7 +384,6 @@ namespace UnityEngine
 	/// <summary>A clip with no sound data.</summary>
 	public sealed class AudioClip : Object
 	{
-		internal AudioClip() { }
 
 		public float length { get; internal set; }
 	}
@@ -427,10 +414,6 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] m_Bytes;
-
-		public TextAsset() : this("") { }
-
-		public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 
 		internal TextAsset(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 

@@ -18,11 +18,7 @@ namespace UnityEngine
 	{
 		public AddComponentMenu(string menuName) { componentMenu = menuName; }
 
-		public AddComponentMenu(string menuName, int order) { componentMenu = menuName; componentOrder = order; }
-
 		public string componentMenu { get; private set; }
-
-		public int componentOrder { get; private set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]

@@ -24,8 +24,6 @@ namespace UnityEngine
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-		public bool isVisible { get { return m_Enabled && gameObject != null && gameObject.activeInHierarchy; } }
-
 		public bool receiveShadows { get; set; } = true;
 
 		public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
@@ -108,10 +106,6 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Transform rootBone { get; set; }
-
-		public Transform[] bones { get; set; } = new Transform[0];
-
-		public Mesh sharedMesh { get; set; }
 	}
 
 	/// <summary>mesh gives this filter's own copy of sharedMesh, made on first use, as the engine does.</summary>
@@ -155,8 +149,6 @@ namespace UnityEngine
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 
-		public bool isTrigger { get; set; }
-
 		/// <summary>The world-space box round the collider: a point at its transform here.</summary>
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
@@ -195,12 +187,6 @@ namespace UnityEngine
 		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
-
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		/// <summary>The enabled camera tagged MainCamera, else the first enabled camera; null when none.</summary>
@@ -217,17 +203,6 @@ namespace UnityEngine
 					if (first == null) first = c;
 				}
 				return first;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> list = new List<Camera>();
-				foreach (Object o in FindObjectsOfType(typeof(Camera)))
-					if (((Camera)o).enabled) list.Add((Camera)o);
-				return list.ToArray();
 			}
 		}
 
@@ -282,11 +257,6 @@ namespace UnityEngine
 			return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z);
 		}
 
-		public Vector3 ViewportToScreenPoint(Vector3 position)
-		{
-			return new Vector3(position.x * Screen.width, position.y * Screen.height, position.z);
-		}
-
 		/// <summary>From the near plane point under the screen point, away from the camera.</summary>
 		public Ray ViewportPointToRay(Vector3 position)
 		{
@@ -313,7 +283,6 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 
 		public bool isPlaying
@@ -356,24 +325,6 @@ namespace UnityEngine
 			m_Playing = false;
 			m_Paused = false;
 		}
-
-		public void Pause()
-		{
-			if (!m_Playing || m_Paused) return;
-			m_Paused = true;
-			m_PausedAt = Time.time;
-		}
-
-		public void UnPause()
-		{
-			if (!m_Paused) return;
-			m_Paused = false;
-			m_StartTime += Time.time - m_PausedAt;
-		}
-
-		public void PlayOneShot(AudioClip clip) { }
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 
 	/// <summary>
@@ -388,17 +339,12 @@ namespace UnityEngine
 		public bool loop { get; set; } = true;
 		public Color startColor { get; set; } = Color.white;
 		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
 		public float startDelay { get; set; }
-		public bool playOnAwake { get; set; } = true;
 
 		/// <summary>Seconds one cycle lasts; settable here (read-only in the engine).</summary>
 		public float duration { get; set; } = 5f;
 
 		public float time { get { return m_Playing ? Time.time - m_StartTime : 0f; } }
-
-		public int particleCount { get { return 0; } }
 
 		public bool isPlaying
 		{
@@ -409,8 +355,6 @@ namespace UnityEngine
 				return m_Playing;
 			}
 		}
-
-		public bool isStopped { get { return !isPlaying; } }
 
 		ParticleSystem[] Targets(bool withChildren)
 		{
@@ -439,11 +383,5 @@ namespace UnityEngine
 		public void Clear() { Clear(true); }
 
 		public void Clear(bool withChildren) { }
-
-		public void Simulate(float t) { }
-
-		public void Emit(int count) { }
-
-		public bool IsAlive() { return isPlaying; }
 	}
 }

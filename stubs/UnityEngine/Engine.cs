@@ -152,14 +152,6 @@ namespace UnityEngine
 				if (mb.m_Started && mb.m_Active && !mb.m_Destroyed && mb.enabled) Invoke(mb, message, null, false);
 		}
 
-		/// <summary>Runs frames until the game quits or the count runs out; returns the frames run.</summary>
-		public static int Run(int frames)
-		{
-			int n = 0;
-			while (n < frames && !QuitRequested) { Step(); n++; }
-			return n;
-		}
-
 		/// <summary>Loads a scene at the end of this frame, as the engine does.</summary>
 		public static void LoadScene(string name) { s_PendingScene = name; }
 
@@ -221,15 +213,9 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Write("", message); }
-		public static void Log(object message, Object context) { Write("", message); }
 		public static void LogWarning(object message) { Write("Warning: ", message); }
-		public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
 		public static void LogError(object message) { Write("Error: ", message); }
-		public static void LogError(object message, Object context) { Write("Error: ", message); }
 		public static void LogException(Exception exception) { Write("Exception: ", exception); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
 
 		static void Write(string level, object message)
 		{

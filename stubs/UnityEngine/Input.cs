@@ -13,12 +13,7 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -52,12 +47,6 @@ namespace UnityEngine
 
 	public struct LocationInfo
 	{
-		public float latitude { get; set; }
-		public float longitude { get; set; }
-		public float altitude { get; set; }
-		public float horizontalAccuracy { get; set; }
-		public float verticalAccuracy { get; set; }
-		public double timestamp { get; set; }
 	}
 
 	/// <summary>Never enabled by the user: Start changes nothing and the status stays Stopped.</summary>
@@ -87,21 +76,12 @@ namespace UnityEngine
 		static readonly int[] s_MouseDown = { -1, -1, -1 };
 		static readonly int[] s_MouseUp = { -1, -1, -1 };
 		static Touch[] s_Touches = new Touch[0];
-		static readonly LocationService s_Location = new LocationService();
 
 		public static Vector3 mousePosition { get; private set; }
 
 		public static bool multiTouchEnabled { get; set; } = true;
 
-		public static bool mousePresent { get { return false; } }
-
-		public static bool anyKey { get { return s_Held.Count > 0 || s_Mouse[0] || s_Mouse[1] || s_Mouse[2]; } }
-
-		public static LocationService location { get { return s_Location; } }
-
 		public static int touchCount { get { return s_Touches.Length; } }
-
-		public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
 
 		public static Touch GetTouch(int index)
 		{
@@ -115,12 +95,6 @@ namespace UnityEngine
 		{
 			int frame;
 			return s_Down.TryGetValue(key, out frame) && frame == Time.frameCount;
-		}
-
-		public static bool GetKeyUp(KeyCode key)
-		{
-			int frame;
-			return s_Up.TryGetValue(key, out frame) && frame == Time.frameCount;
 		}
 
 		public static bool GetMouseButton(int button) { return Valid(button) && (s_Mouse[button] || GetMouseButtonDown(button)); }
@@ -145,13 +119,6 @@ namespace UnityEngine
 		{
 			s_Up[key] = Time.frameCount;
 			s_Held.Remove(key);
-		}
-
-		/// <summary>Test hook: the key held or not, with no down or up event.</summary>
-		public static void SetKey(KeyCode key, bool held)
-		{
-			if (held) s_Held.Add(key);
-			else s_Held.Remove(key);
 		}
 
 		/// <summary>Test hook: the button pressed this frame (down now, held until SetMouseButtonUp).</summary>

@@ -93,71 +93,13 @@ namespace UnityEngine
 			return c;
 		}
 
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			IEnumerator e = Engine.Call(this, methodName, value) as IEnumerator;
-			if (e == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			Coroutine c = StartCoroutine(e);
-			c.m_MethodName = methodName;
-			return c;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_Routine == routine) c.Stop();
-		}
-
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) c.Stop();
-		}
 
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop();
 			m_Coroutines.Clear();
 		}
-
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, -1f); }
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			StartCoroutine(Repeat(methodName, time, repeatRate)).m_InvokeName = methodName;
-		}
-
-		IEnumerator Repeat(string methodName, float time, float repeatRate)
-		{
-			if (time > 0f) yield return new WaitForSeconds(time);
-			else yield return null;
-			do
-			{
-				Engine.Invoke(this, methodName, null, false);
-				if (repeatRate < 0f) yield break;
-				yield return new WaitForSeconds(repeatRate);
-			} while (true);
-		}
-
-		public void CancelInvoke()
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_InvokeName != null) c.Stop();
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_InvokeName == methodName) c.Stop();
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			foreach (Coroutine c in m_Coroutines) if (c.m_InvokeName == methodName && !c.m_Done) return true;
-			return false;
-		}
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
@@ -184,7 +126,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; internal set; }
 		public float progress { get { return isDone ? 1f : 0f; } }
-		public bool allowSceneActivation { get; set; } = true;
 	}
 
 	/// <summary>A running coroutine: stepped once a frame after Update, as the engine does.</summary>
@@ -192,8 +133,6 @@ namespace UnityEngine
 	{
 		internal readonly MonoBehaviour m_Owner;
 		internal readonly IEnumerator m_Routine;
-		internal string m_MethodName;
-		internal string m_InvokeName;
 		internal bool m_Done;
 		int m_LastFrame = -1;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();

@@ -22,8 +22,6 @@ namespace UnityEngine
 			set { m_Name = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID() { return m_InstanceId; }
 
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
@@ -54,8 +52,6 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -74,13 +70,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Cloner.Clone(original, position, rotation, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, null, null, parent); }
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Clone(original, position, rotation, parent);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, null, null); }
@@ -242,34 +231,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && c.GetType().Name == type) return c;
-			return null;
-		}
-
-		public T[] GetComponents<T>()
-		{
-			List<T> list = new List<T>();
-			foreach (Component c in m_Components)
-				if (!c.m_Destroyed && c is T) list.Add((T)(object)c);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			foreach (Component c in GetComponentsInChildren<Component>(false))
-				if (type.IsInstanceOfType(c)) return c;
-			return null;
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -318,24 +285,10 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 		}
 
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour mb in GetComponentsInChildren<MonoBehaviour>(false)) Engine.Invoke(mb, methodName, value, true);
-		}
-
 		public static GameObject Find(string name)
 		{
 			foreach (GameObject go in Engine.AllGameObjects())
 				if (go.activeInHierarchy && go.name == name) return go;
-			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (GameObject go in Engine.AllGameObjects())
-				if (go.activeInHierarchy && go.tag == tag) return go;
 			return null;
 		}
 
@@ -359,21 +312,11 @@ namespace UnityEngine
 
 		public override string name { get { return m_GameObject == null ? base.name : m_GameObject.name; } set { if (m_GameObject != null) m_GameObject.name = value; } }
 
-		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-
 		public bool CompareTag(string t) { return m_GameObject.CompareTag(t); }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-
-		public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
-
-		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
-
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
-
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 
@@ -388,11 +331,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
 
 		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
-
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			m_GameObject.BroadcastMessage(methodName, value, options);
-		}
 
 		internal override void OnDestroyInternal()
 		{

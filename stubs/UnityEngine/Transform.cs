@@ -20,8 +20,6 @@ namespace UnityEngine
 			set { SetParent(value, true); }
 		}
 
-		public void SetParent(Transform p) { SetParent(p, true); }
-
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, m_Parent)) return;
@@ -55,26 +53,6 @@ namespace UnityEngine
 		public int childCount { get { return m_Children.Count; } }
 
 		public Transform GetChild(int index) { return m_Children[index]; }
-
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-
-		public void SetAsLastSibling()
-		{
-			if (m_Parent == null) return;
-			m_Parent.m_Children.Remove(this);
-			m_Parent.m_Children.Add(this);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.m_Parent) if (t == p) return true;
-			return false;
-		}
 
 		/// <summary>A direct child by name, or a path of names separated by '/'.</summary>
 		public Transform Find(string n)
@@ -112,23 +90,15 @@ namespace UnityEngine
 			get { return m_Parent == null ? localScale : Vector3.Scale(m_Parent.lossyScale, localScale); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		public Vector3 up { get { return rotation * Vector3.up; } }
-
-		public Vector3 right { get { return rotation * Vector3.right; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			Vector3 local = localRotation * Vector3.Scale(localScale, p) + localPosition;
 			return m_Parent == null ? local : m_Parent.TransformPoint(local);
 		}
-
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
 
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
@@ -139,15 +109,9 @@ namespace UnityEngine
 
 		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
-		public void Translate(Vector3 v) { position += rotation * v; }
-
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
 		public void Rotate(Vector3 euler) { localRotation = localRotation * Quaternion.Euler(euler); }
 
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
 
 		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
 

@@ -31,12 +31,6 @@ public class MenuTests : SceneTest
 		Engine.Step();
 	}
 
-	static void Tap(string icon)
-	{
-		Frames(2);
-		GameObject.Find(icon).SendMessage("OnClick");
-	}
-
 	/// <summary>The dialog waiting for a press.</summary>
 	static Dialog OpenDialog()
 	{
@@ -89,13 +83,6 @@ public class MenuTests : SceneTest
 		Assert.Equal(4, ClientData.m_ComPlayerData.total_paid_point);
 		Assert.Equal(slots, mode == M.SHOP_FRIEND_PLUS ? ClientData.m_ComPlayerData.max_friend : ClientData.m_ComPlayerData.max_accessory);
 		Shows(menu, M.SHOP_MENU);
-	}
-
-	static string OpenAndAnswer(MainMenu menu)
-	{
-		Shows(menu, M.WORLD_MAP);
-		menu.ClickStamina();
-		return Answer(OpenDialog());
 	}
 
 	[Fact]

@@ -55,8 +55,6 @@ public class ServerTests : EngineTest, IDisposable
 		try { Directory.Delete(m_Data, true); } catch (IOException) { }
 	}
 
-	static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Step(); }
-
 	/// <summary>ComManager's state is static and lives on in the game; a test starts (and leaves) it as the app starts.</summary>
 	static void ResetCom()
 	{

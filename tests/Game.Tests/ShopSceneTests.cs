@@ -18,12 +18,6 @@ public class ShopSceneTests : SceneTest
 		return MainMenu.Instance == null ? null : (T)Array.Find(MainMenu.Instance.m_MenuCtrls, c => c is T);
 	}
 
-	static bool Idle()
-	{
-		MainMenu menu = MainMenu.Instance;
-		return menu != null && menu.m_MenuMode == M.WORLD_MAP && menu.IsMenuChangeEnable();
-	}
-
 	static int Mode(UIBase ui) { return SceneKit.Get<int>(ui, "m_Mode"); }
 
 	/// <summary>The quartz shop opened from the menu, waiting for a tap on its product rows.</summary>

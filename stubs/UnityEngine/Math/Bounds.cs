@@ -12,7 +12,6 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
         public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return center - extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return center + extents; } set { SetMinMax(min, value); } }
@@ -24,36 +23,6 @@ namespace UnityEngine
         }
 
         public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        public void Encapsulate(Bounds bounds)
-        {
-            Encapsulate(bounds.center - bounds.extents);
-            Encapsulate(bounds.center + bounds.extents);
-        }
-        public void Expand(float amount)
-        {
-            amount *= 0.5f;
-            extents += new Vector3(amount, amount, amount);
-        }
-        public void Expand(Vector3 amount) { extents += amount * 0.5f; }
-
-        public bool Intersects(Bounds bounds)
-        {
-            Vector3 aMin = min, aMax = max, bMin = bounds.min, bMax = bounds.max;
-            return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
-        }
-        public bool Contains(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-        }
-        public Vector3 ClosestPoint(Vector3 point)
-        {
-            Vector3 lo = min, hi = max;
-            return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
-        }
-        public float SqrDistance(Vector3 point) { return (ClosestPoint(point) - point).sqrMagnitude; }
-
-        public bool IntersectRay(Ray ray) { float d; return IntersectRay(ray, out d); }
         public bool IntersectRay(Ray ray, out float distance)
         {
             Vector3 lo = min, hi = max, o = ray.origin, dir = ray.direction;

@@ -28,8 +28,6 @@ namespace UnityEngine
             return d;
         }
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
@@ -51,24 +49,6 @@ namespace UnityEngine
                 }
                 return -1;
             }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= 32) return string.Empty;
-            lock (s_Lock) { return s_Names[layer] ?? string.Empty; }
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            if (layerNames == null) throw new ArgumentNullException("layerNames");
-            int mask = 0;
-            foreach (string name in layerNames)
-            {
-                int layer = NameToLayer(name);
-                if (layer != -1) mask |= 1 << layer;
-            }
-            return mask;
         }
 
         public override string ToString() { return m_Mask.ToString(); }

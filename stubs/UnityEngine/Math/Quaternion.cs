@@ -15,32 +15,6 @@ namespace UnityEngine
 
         public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
-        public float this[int index]
-        {
-            get
-            {
-                switch (index)
-                {
-                    case 0: return x;
-                    case 1: return y;
-                    case 2: return z;
-                    case 3: return w;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-            set
-            {
-                switch (index)
-                {
-                    case 0: x = value; break;
-                    case 1: y = value; break;
-                    case 2: z = value; break;
-                    case 3: w = value; break;
-                    default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-                }
-            }
-        }
-
         public void Set(float newX, float newY, float newZ, float newW) { x = newX; y = newY; z = newZ; w = newW; }
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
@@ -74,12 +48,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float dot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
-            return IsEqualUsingDot(dot) ? 0f : (float)Math.Acos(dot) * 2f * Mathf.Rad2Deg;
-        }
-
         public static Quaternion Inverse(Quaternion rotation)
         {
             float n = Dot(rotation, rotation);
@@ -94,8 +62,6 @@ namespace UnityEngine
             if (mag < Mathf.Epsilon) return identity;
             return new Quaternion(q.x / mag, q.y / mag, q.z / mag, q.w / mag);
         }
-        public void Normalize() { this = Normalize(this); }
-        public Quaternion normalized { get { return Normalize(this); } }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
         {
@@ -104,16 +70,6 @@ namespace UnityEngine
             float half = angle * Mathf.Deg2Rad * 0.5f;
             float s = (float)Math.Sin(half) / mag;
             return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(half));
-        }
-
-        public void ToAngleAxis(out float angle, out Vector3 axis)
-        {
-            Quaternion q = Normalize(this);
-            float w = Mathf.Clamp(q.w, -1f, 1f);
-            angle = 2f * (float)Math.Acos(w) * Mathf.Rad2Deg;
-            float s = (float)Math.Sqrt(1f - w * w);
-            if (s < 1E-06f) axis = new Vector3(1f, 0f, 0f);
-            else axis = new Vector3(q.x / s, q.y / s, q.z / s);
         }
 
         // Unity applies Euler angles in Z, then X, then Y order.
@@ -126,52 +82,6 @@ namespace UnityEngine
             return qy * qx * qz;
         }
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
-
-        public Vector3 eulerAngles
-        {
-            get { return ToEuler(this); }
-            set { this = Euler(value); }
-        }
-
-        private static Vector3 ToEuler(Quaternion q)
-        {
-            float n = Dot(q, q);
-            if (n > 0f && Math.Abs(n - 1f) > 1E-06f) q = Normalize(q);
-            float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-            float m02 = 2f * (q.x * q.z + q.w * q.y);
-            float m10 = 2f * (q.x * q.y + q.w * q.z);
-            float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-            float m12 = 2f * (q.y * q.z - q.w * q.x);
-            float m20 = 2f * (q.x * q.z - q.w * q.y);
-            float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-            float ex, ey, ez;
-            float sx = Mathf.Clamp(-m12, -1f, 1f);
-            if (Math.Abs(sx) < 0.99999f)
-            {
-                ex = (float)Math.Asin(sx);
-                ey = (float)Math.Atan2(m02, m22);
-                ez = (float)Math.Atan2(m10, m11);
-            }
-            else
-            {
-                ex = (float)(sx > 0f ? Math.PI * 0.5 : -Math.PI * 0.5);
-                ey = (float)Math.Atan2(-m20, m00);
-                ez = 0f;
-            }
-            return MakePositive(new Vector3(ex * Mathf.Rad2Deg, ey * Mathf.Rad2Deg, ez * Mathf.Rad2Deg));
-        }
-
-        private static Vector3 MakePositive(Vector3 euler)
-        {
-            float negativeFlip = -0.0001f * Mathf.Rad2Deg;
-            float positiveFlip = 360f + negativeFlip;
-            for (int i = 0; i < 3; i++)
-            {
-                if (euler[i] < negativeFlip) euler[i] += 360f;
-                else if (euler[i] > positiveFlip) euler[i] -= 360f;
-            }
-            return euler;
-        }
 
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
@@ -191,8 +101,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(c.x, c.y, c.z, 1f + d));
         }
         public void SetFromToRotation(Vector3 fromDirection, Vector3 toDirection) { this = FromToRotation(fromDirection, toDirection); }
-
-        public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
             Vector3 zAxis = forward.normalized;
@@ -203,8 +111,6 @@ namespace UnityEngine
             Vector3 yAxis = Vector3.Cross(zAxis, xAxis);
             return FromAxes(xAxis, yAxis, zAxis);
         }
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view); }
-        public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         private static Quaternion FromAxes(Vector3 xa, Vector3 ya, Vector3 za)
         {
@@ -234,39 +140,6 @@ namespace UnityEngine
                 q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s);
             }
             return Normalize(q);
-        }
-
-        public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            float dot = Dot(a, b);
-            if (dot < 0f) { dot = -dot; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-            float wa, wb;
-            if (dot > 0.9995f)
-            {
-                wa = 1f - t; wb = t;
-            }
-            else
-            {
-                double theta = Math.Acos(dot);
-                double sinTheta = Math.Sin(theta);
-                wa = (float)(Math.Sin((1.0 - t) * theta) / sinTheta);
-                wb = (float)(Math.Sin(t * theta) / sinTheta);
-            }
-            return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
-        }
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return LerpUnclamped(a, b, Mathf.Clamp01(t)); }
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            if (Dot(a, b) < 0f) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            float s = 1f - t;
-            return Normalize(new Quaternion(a.x * s + b.x * t, a.y * s + b.y * t, a.z * s + b.z * t, a.w * s + b.w * t));
-        }
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f) return to;
-            return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
         }
 
         public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }

@@ -7,18 +7,6 @@ namespace UnityEngine
     {
         private static readonly object s_Lock = new object();
         private static System.Random s_Rng = new System.Random();
-        private static int s_Seed = Environment.TickCount;
-
-        public static void InitState(int seed)
-        {
-            lock (s_Lock) { s_Seed = seed; s_Rng = new System.Random(seed); }
-        }
-
-        public static int seed
-        {
-            get { return s_Seed; }
-            set { InitState(value); }
-        }
 
         // A float in [0, 1], both ends included.
         public static float value
@@ -47,43 +35,5 @@ namespace UnityEngine
             lock (s_Lock) { r = s_Rng.NextInt64(span); }
             return minInclusive < maxExclusive ? (int)(minInclusive + r) : (int)(minInclusive - r);
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = Range(0f, Mathf.PI * 2f);
-                float radius = Mathf.Sqrt(value);
-                return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
-            }
-        }
-
-        public static Vector3 onUnitSphere
-        {
-            get
-            {
-                float z = Range(-1f, 1f);
-                float angle = Range(0f, Mathf.PI * 2f);
-                float r = Mathf.Sqrt(Mathf.Max(0f, 1f - z * z));
-                return new Vector3(Mathf.Cos(angle) * r, Mathf.Sin(angle) * r, z);
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get { return onUnitSphere * (float)Math.Pow(value, 1.0 / 3.0); }
-        }
-
-        public static Quaternion rotation
-        {
-            get
-            {
-                float u1 = value, u2 = Range(0f, Mathf.PI * 2f), u3 = Range(0f, Mathf.PI * 2f);
-                float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-                return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-            }
-        }
-
-        public static Quaternion rotationUniform { get { return rotation; } }
     }
 }
