@@ -472,6 +472,7 @@ public partial class ComManager
 		case PHP.ADRS_NOTIFY_TUTORIAL_PROGRESS:
 		case PHP.ADRS_ENTRY_TUTORIAL_UNIT:
 		case PHP.ADRS_BUY_ACTION_POINT:
+		case PHP.ADRS_CONTINUE_QUEST:
 		case PHP.ADRS_BUY_MAX_FRIEND:
 		case PHP.ADRS_BUY_MAX_ACCESSORY:
 		case PHP.ADRS_POST_REVIEW_PRESENT:
@@ -1073,6 +1074,13 @@ public partial class ComManager
 		return Sequence( PHP.ADRS_BUY_ACTION_POINT, () => {
 			m_DelayDialogText = GameText.Get( "LD_UPDATE" );
 			m_ReqJson = JsonMapper.ToJson( new RequestBuyActionPoint( RetryCount, m_Token ) );
+		} );
+	}
+
+	public IEnumerator ContinueQuest()
+	{
+		return Sequence( PHP.ADRS_CONTINUE_QUEST, () => {
+			m_ReqJson = JsonMapper.ToJson( new RequestContinueQuest( RetryCount, m_Token ) );
 		} );
 	}
 

@@ -4,9 +4,10 @@ using UnityEngine;
 /// The continue screen of a quest whose party has fallen: a dialog offering to continue, to buy
 /// quartz in the battle shop or to give up. The shop, when left, comes back here with ContinueBack
 /// (nothing bought) or OpenContinueDialog (after a purchase). The answer is kept in continueResult
-/// for the quest flow to act on. A continue costs quartz (CONTINUE_QUARTZ, free quartz first): it is
-/// spent from the player's status and counted (PlayerData.ContinueCount, the quest's challenge
-/// data); with too little the player is told and the notice's Buy opens the shop.
+/// for the quest flow to act on. A continue costs quartz (CONTINUE_QUARTZ): the server spends it
+/// (ComManager.ContinueQuest, whose answer is the player's status) and the continue is counted
+/// (PlayerData.ContinueCount, the quest's challenge data); with too little the player is told and
+/// the notice's Buy opens the shop.
 /// </summary>
 public class GameStatus : Singleton<GameStatus>
 {
@@ -29,6 +30,8 @@ public class GameStatus : Singleton<GameStatus>
 	private ContinueResult m_ContinueResult = ContinueResult.None;
 	// The dialog open is the notice of too little quartz, whose one button leads to the shop.
 	private bool m_NoQuartz = false;
+	// The continue's quartz is being spent on the server.
+	private bool m_Spending = false;
 
 	public ContinueResult continueResult
 	{
@@ -60,7 +63,7 @@ public class GameStatus : Singleton<GameStatus>
 	/// <summary>True from opening until an answer is given, including while the shop is open.</summary>
 	public bool IsOpenContinueDialog()
 	{
-		return mb_ShopOpen || m_ContinueDialog != null;
+		return mb_ShopOpen || m_ContinueDialog != null || m_Spending;
 	}
 
 	private void OpenDialog()
@@ -73,7 +76,7 @@ public class GameStatus : Singleton<GameStatus>
 			GameText.Get( "BTN_CONTINUE" ), GameText.Get( "BTN_GIVEUP" ), GameText.Get( "BTN_BUY" ), null, true );
 	}
 
-	/// <summary>Spends the continue's quartz and counts the continue; false when there is too little.</summary>
+	/// <summary>Has the server spend the continue's quartz; false when there is too little.</summary>
 	private bool Continue()
 	{
 		CommunicationRTD.ComPlayerData player = ClientData.m_ComPlayerData;
@@ -81,18 +84,24 @@ public class GameStatus : Singleton<GameStatus>
 		{
 			return false;
 		}
-		int free = Mathf.Min( player.free_paid_point, CONTINUE_QUARTZ );
-		player.free_paid_point -= free;
-		player.paid_point -= CONTINUE_QUARTZ - free;
-		player.total_paid_point -= CONTINUE_QUARTZ;
-		PlayerData.ContinueCount++;
-		Singleton<BattleManager>.Instance.m_BattleChallengeData.m_Data.Continue = true;
-		m_ContinueResult = ContinueResult.Continue;
+		m_Spending = true;
+		StartCoroutine( Singleton<ComManager>.Instance.ContinueQuest() );
 		return true;
 	}
 
 	void Update()
 	{
+		// Spent, the continue is counted; a refused request is the communication's own error.
+		if( m_Spending && ComManager.IsEnd() )
+		{
+			m_Spending = false;
+			if( ComManager.m_LastError == CommunicationRTD.PROC_CODE.OK )
+			{
+				PlayerData.ContinueCount++;
+				Singleton<BattleManager>.Instance.m_BattleChallengeData.m_Data.Continue = true;
+				m_ContinueResult = ContinueResult.Continue;
+			}
+		}
 		if( m_ContinueDialog == null || m_ContinueDialog.dmode != Dialog.Mode.Wait )
 		{
 			return;

@@ -44,6 +44,7 @@ public static class PHP
 
 	// ショップ
 	public const string ADRS_BUY_ACTION_POINT				= "/rtd/buy_action_point.php";
+	public const string ADRS_CONTINUE_QUEST					= "/rtd/continue_quest.php";
 	public const string ADRS_BUY_MAX_FRIEND					= "/rtd/buy_max_friend.php";
 	public const string ADRS_BUY_MAX_ACCESSORY				= "/rtd/buy_max_accessory.php";
 	public const string ADRS_GET_PRODUCT_LIST				= "/rtd/get_product_list.php";

@@ -12,6 +12,17 @@ namespace CommunicationRTD
 	}
 
 	/// <summary>
+	/// Spends quartz on a fallen party's continue.
+	/// </summary>
+	public class RequestContinueQuest : RequestCommon
+	{
+		public RequestContinueQuest(int retryCount, string requestToken)
+			: base(retryCount, requestToken)
+		{
+		}
+	}
+
+	/// <summary>
 	/// Spends quartz on more friend slots.
 	/// </summary>
 	public class RequestBuyMaxFriend : RequestCommon

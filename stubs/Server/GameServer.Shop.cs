@@ -1,5 +1,5 @@
-// Stands in for the game's server: the shop. Stamina and slots are paid with quartz (free quartz
-// first); quartz products are listed from Data/Products.json, a purchase is allowed (bill begin)
+// Stands in for the game's server: the shop. Stamina, slots and a quest's continue are paid with
+// quartz (free quartz first); quartz products are listed from Data/Products.json, a purchase is allowed (bill begin)
 // and then waits for the store's receipt, which this stand-in cannot check with any store: a
 // receipt naming the allowed bill's product grants its quartz and adds its price to the player's
 // payment total; any other is refused as unpaid (INVALID_PURCHASE). Billing itself (the Prime31
@@ -21,6 +21,7 @@ namespace GameServerStandIn
 		void RegisterShopRoutes()
 		{
 			Add("/rtd/buy_action_point.php", BuyActionPoint);
+			Add("/rtd/continue_quest.php", ContinueQuest);
 			Add("/rtd/buy_max_friend.php", BuyMaxFriend);
 			Add("/rtd/buy_max_accessory.php", BuyMaxAccessory);
 			Add("/rtd/get_product_list.php", GetProductList);
@@ -37,6 +38,13 @@ namespace GameServerStandIn
 			if (!u.SpendQuartz(ShopCost)) return Fail(Code.INVALID_PURCHASE, "not enough quartz");
 			u.ActionPoint = u.MaxActionPoint;
 			return Ok(PlayerJson(u, call.Now));
+		}
+
+		/// <summary>A fallen party's continue in a quest.</summary>
+		Answer ContinueQuest(Call call)
+		{
+			if (!call.User.SpendQuartz(ShopCost)) return Fail(Code.INVALID_PURCHASE, "not enough quartz");
+			return Ok(PlayerJson(call.User, call.Now));
 		}
 
 		Answer BuyMaxFriend(Call call)
