@@ -147,6 +147,15 @@ static partial class Scenes
 			{
 				SceneKit.Set( screen, "m_ScreenCloud", SceneKit.Get<UIScreenCloud>( menu, "m_ScreenCloud" ) );
 			}
+			// The multiplayer screens' invite panels: their button goes to OnButtonInvite.
+			if( screen is MMMultiIntro || screen is MMMultiFieldMap )
+			{
+				UIMultiInvite invite = SceneKit.Get<UIMultiInvite>( screen, "m_Invite" );
+				UIButtonMessage button = SceneKit.Add<UIButtonMessage>( invite.gameObject, "InviteButton" );
+				button.gameObject.AddComponent<BoxCollider>();
+				button.target = invite.gameObject;
+				button.functionName = "OnButtonInvite";
+			}
 		}
 
 		// Shown by MainMenu.Start; the screens by MainMenu's start-up (Init).

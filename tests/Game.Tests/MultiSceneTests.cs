@@ -48,6 +48,17 @@ public class MultiSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void TheInviteButtonHandsTheInvitationToTheSnsAppAndTheIntroWaitsTillTheGameComesBack()
+	{
+		UIMultiInvite invite = SceneKit.Get<UIMultiInvite>(ToIntro(), "m_Invite");
+		Until(() => invite.IsDisplay() && !invite.IsPlaying());
+		Tap("InviteButton");
+		Assert.True(invite.IsWaitingSNS());
+		Assert.Contains("line://msg/text/" + Uri.EscapeDataString(GameText.Get("MULTI_INVITE_MESSAGE")), Log);
+		Until(() => !invite.IsWaitingSNS());
+	}
+
+	[Fact]
 	public void DuringMultiplayerMaintenanceTheIconSaysSoAndTheMapStays()
 	{
 		EnterMenu();
