@@ -17,6 +17,9 @@ static class WayIn
 	/// <summary>The quest MAIN_GAME is entered with: the first tutorial quest, as a new user's first.</summary>
 	public static int Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
 
+	/// <summary>Called with the signed-up player's id before the downloads: a test's stand-in server gives a long-time player's units there.</summary>
+	public static System.Action<uint> SignedUp;
+
 	public static void Enter( string scene, bool ownServer )
 	{
 		if( scene == Scenes.First )
@@ -57,6 +60,10 @@ static class WayIn
 			LocalStorage.SetKeyChainItem( GlobalDefines.USERID_KEY, ClientData.m_ComPlayerData.user_id.ToString(), GlobalDefines.APP_NAME );
 			SaveDataManager.m_UserID = ClientData.m_ComPlayerData.user_id.ToString();
 			Debug.Log( "host: way in: signed up player " + SaveDataManager.m_UserID );
+			if( SignedUp != null )
+			{
+				SignedUp( ClientData.m_ComPlayerData.user_id );
+			}
 		}
 		SaveDataManager.Save();
 		ClientData.ReadyIcons();

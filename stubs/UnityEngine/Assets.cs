@@ -167,7 +167,7 @@ namespace UnityEngine
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true }; }
 	}
 
-	/// <summary>A bundle read from bytes or a file; its contents are placeholders named as asked.</summary>
+	/// <summary>A bundle read from bytes or a file; its contents are placeholders named as asked (a GameObject a model with a skinned mesh renderer).</summary>
 	public class AssetBundle : Object
 	{
 		readonly Dictionary<string, Object> m_Cache = new Dictionary<string, Object>();
@@ -203,7 +203,8 @@ namespace UnityEngine
 			string key = name + "|" + (type == null ? "" : type.FullName);
 			Object asset;
 			if (m_Cache.TryGetValue(key, out asset) && asset) return asset;
-			asset = Placeholders.Make(name, type);
+			// A bundle's GameObject is a model: its mesh is drawn by a skinned mesh renderer.
+			asset = type == typeof(GameObject) ? Placeholders.Prefab(name, typeof(SkinnedMeshRenderer)) : Placeholders.Make(name, type);
 			if (!ReferenceEquals(asset, null)) m_Cache[key] = asset;
 			return asset;
 		}

@@ -12,6 +12,7 @@ public class BattleSceneTests : SceneTest
 	public override void Dispose()
 	{
 		WayIn.Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
+		WayIn.SignedUp = null;
 		base.Dispose();
 	}
 
@@ -146,17 +147,25 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(left, Snapshot());
 	}
 
+	/// <summary>A long-time player: the stand-in server gives the signed-up player units of the kind (they fill the party's next slots).</summary>
+	void LongTimePlayer(int unit, int count) { WayIn.SignedUp = id => Server.GiveUnits(id, unit, count); }
+
 	[Fact]
-	public void TheLastQuestsFirstMoveStartsItsFarewell()
+	public void TheLastQuestsFarewellPlaysEveryPhaseToItsEnd()
 	{
+		LongTimePlayer(GlobalDefines.MainUnitNumber[0], 3);
 		EnterQuest(9900);
+		Assert.Equal(4, Party.GetUnitNum());
 		UISprite mask = SceneKit.Get<UISprite>(Singleton<GameManager>.Instance, "m_ScreenMask");
 		Assert.False(mask.enabled);
 		// The first move is the farewell's first phase: the screen flashes white.
 		Tap(m_Board.m_RightEndPanels[0]);
 		Assert.True(mask.enabled);
 		Assert.Equal(Color.white, mask.color);
-		Frames(WalkFrames);
+		// Each move a phase; every second one a member's cut-in and its icon deleted, from the fourth down to the leader.
+		PlayUntil(() => LastQuestManager_V990.Instance.m_FinishLastQuest);
+		Assert.All(UIIconManager.Instance.charaIcon, i => Assert.Equal(i.PartyNumber < 4, i.m_IconDeleteEffect.gameObject.activeSelf));
+		Assert.True(Party.GetLeaderUnit().m_DeleteEffect_03.isPlaying);
 	}
 
 	/// <summary>A drag through every panel: the top row from its right end, then the bottom row back.</summary>
