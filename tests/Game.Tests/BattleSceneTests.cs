@@ -113,6 +113,26 @@ public class BattleSceneTests : SceneTest
 		Until(() => dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
 	}
 
+	[Fact]
+	public void AUnitWithOnlyALimitSkillOpensItFromItsIconOnceItsGaugeFills()
+	{
+		// A long-time player's Valkyrie (no active skill; a limit skill of 500 damage at a gauge of 10, one attack) in the party's second place.
+		LongTimePlayer(6, 1);
+		EnterQuest(1001);
+		m_Continue = true;
+		LimitSkillManager limit = Singleton<LimitSkillManager>.Instance;
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && limit.CheckUseAnySkill(1));
+		UIIconManager.Instance.charaIcon[1].m_ButtonCollider.gameObject.SendMessage("OnClick");
+		Assert.False(limit.Dialog.IsClose());
+		Until(() => !limit.Dialog.GetComponent<Animation>().isPlaying);	// its opening played, it takes a tap
+		Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+		int life = enemy.Life, gauge = Party.GetCharacterData(1).limitPoint;
+		limit.Dialog.ExecSkill();
+		Until(() => limit.Dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
+		Assert.Equal(System.Math.Max(0, life - 500), enemy.Life);
+		Assert.True(Party.GetCharacterData(1).limitPoint < gauge);
+	}
+
 	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
 	string Snapshot()
 	{
