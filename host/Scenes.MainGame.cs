@@ -158,7 +158,24 @@ static partial class Scenes
 		bar.foreground = SceneKit.Add<UISprite>( bar.gameObject, "Foreground" );
 		SceneKit.Set( status, "m_ShopObject", shop );
 
-		SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
+		// The battle menu's windows, hidden until opened: the menu and the quest information (its
+		// distance, name, and each challenge's text, icon and clear mark).
+		BattleMenuManager menu = SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
+		UIQuestInformation info = SceneKit.Add<UIQuestInformation>( menu.gameObject, "QuestInformation" );
+		info.DistanceNum = SceneKit.Add<UILabel>( info.gameObject, "DistanceNum" );
+		info.QuestName = SceneKit.Add<UILabel>( info.gameObject, "QuestName" );
+		info.ChallengeText = SceneKit.Many<UILabel>( info.gameObject, "ChallengeText", BattleManager.BattleChallengeData.CHALLENGE_MAX );
+		info.ChallengeSprite = SceneKit.Many<UISprite>( info.gameObject, "ChallengeSprite", BattleManager.BattleChallengeData.CHALLENGE_MAX );
+		info.ChallengeClear = new GameObject[BattleManager.BattleChallengeData.CHALLENGE_MAX];
+		for( int i = 0; i < info.ChallengeClear.Length; i++ )
+		{
+			info.ChallengeClear[i] = SceneKit.Child( info.gameObject, "ChallengeClear" + i );
+		}
+		SceneKit.Set( menu, "m_Windows", new[] { SceneKit.Child( menu.gameObject, "Menu" ), info.gameObject } );
+		foreach( GameObject window in SceneKit.Get<GameObject[]>( menu, "m_Windows" ) )
+		{
+			window.SetActive( false );
+		}
 
 		// The rest of the quest's managers the scene holds: the map's cells, road models, treasures,
 		// field objects and gimmicks; the skills; the player's status display; the enemies'

@@ -5,7 +5,7 @@
 // the start's own stand-in server (new each run) a saved player is unknown, so a new one is always
 // signed up then. MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
 // the first tutorial quest is set up, its level data fetched and ordered, as the tutorial does
-// before it loads the battle. The unit library's player has played: the masters and units are
+// before it loads the battle (a quest past the tutorial after the menu's login). The unit library's player has played: the masters and units are
 // downloaded and kept. Frames run meanwhile (the server answers in real time).
 using UnityEngine;
 
@@ -90,6 +90,12 @@ static class WayIn
 		ComManager com = Singleton<ComManager>.Instance;
 		Download();
 
+		// A quest past the tutorial is ordered from the menu, which logs in first (the login's records).
+		if( System.Array.IndexOf( GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID, Quest ) < 0 )
+		{
+			com.StartCoroutine( com.Login() );
+			Wait( "login" );
+		}
 		ClientData.LD_SetupTutorialQuest( Quest );
 		if( ClientData.m_SelectedQuest == null )
 		{

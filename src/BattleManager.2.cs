@@ -29,8 +29,63 @@ public sealed partial class BattleManager
 			for (int i = 0; i < CHALLENGE_MAX; i++)
 			{
 				m_ChallengeMaster[i] = FindChallenge(ids[i]);
-				m_State[i] = false;
+				// Cleared in an earlier play (the login's challenge records).
+				m_State[i] = m_ChallengeMaster[i] != null && ClientData.m_PlayerLogin != null && ClientData.m_PlayerLogin.GetQuesutChallengeFlag(quest.id, ids[i]);
 			}
+		}
+
+		/// <summary>
+		/// At the quest's clear: marks each challenge the play met from the counts and its master's
+		/// values; the ids of those met, to send with the clear.
+		/// </summary>
+		public System.Collections.Generic.List<int> Judge()
+		{
+			System.Collections.Generic.List<int> met = new System.Collections.Generic.List<int>();
+			for (int i = 0; i < CHALLENGE_MAX; i++)
+			{
+				if (m_ChallengeMaster[i] != null && IsMet(i))
+				{
+					m_State[i] = true;
+					met.Add(m_ChallengeMaster[i].id);
+				}
+			}
+			return met;
+		}
+
+		private bool IsMet(int i)
+		{
+			MasterDataRTD.QuestChallengeMaster master = m_ChallengeMaster[i];
+			switch ((Challenge.ECHALLENGE_TYPE)master.type)
+			{
+			case Challenge.ECHALLENGE_TYPE.SOUL:			return Party.Soul >= master.param_0;
+			case Challenge.ECHALLENGE_TYPE.UNIT_ID:			return PartyCount(u => u.id == master.param_0) > 0;
+			case Challenge.ECHALLENGE_TYPE.UNIT_RARITY:		return PartyCount(u => u.category > master.param_0) == 0;
+			case Challenge.ECHALLENGE_TYPE.UNIT_CLASS:		return PartyCount(u => u.style != master.param_0) == 0;
+			case Challenge.ECHALLENGE_TYPE.UNIT_ELEMENT:	return PartyCount(u => u.attribute != master.param_0) == 0;
+			case Challenge.ECHALLENGE_TYPE.WANTED:			return m_Data.KnockDownCount[i] > 0;
+			case Challenge.ECHALLENGE_TYPE.DEFEAT:			return m_Data.KnockDownCount[i] >= Mathf.Max(1, master.param_1);
+			case Challenge.ECHALLENGE_TYPE.NO_CONTINUE:		return !m_Data.Continue;
+			case Challenge.ECHALLENGE_TYPE.NO_DAMAGE:		return !m_Data.Damage;
+			case Challenge.ECHALLENGE_TYPE.NO_SKILL:		return !m_Data.Skill;
+			case Challenge.ECHALLENGE_TYPE.NO_ATTACK:		return !m_Data.Attack;
+			case Challenge.ECHALLENGE_TYPE.LIMIT_A_SKILL:
+				int uses = 0;
+				foreach (int n in m_Data.ActiveSkillUseCount) uses += n;
+				return uses <= master.param_0;
+			}
+			return false;
+		}
+
+		/// <summary>The party's members whose unit master matches.</summary>
+		private static int PartyCount(System.Predicate<MasterDataRTD.UnitMaster> match)
+		{
+			int n = 0;
+			for (int i = 0; i < Party.GetUnitNum(); i++)
+			{
+				CharacterData c = Party.GetCharacterData(i);
+				if (c != null && c.m_UnitMaster != null && match(c.m_UnitMaster)) n++;
+			}
+			return n;
 		}
 
 		private static MasterDataRTD.QuestChallengeMaster FindChallenge(int id)
@@ -694,6 +749,7 @@ public sealed partial class BattleManager
 				EndBattle();
 				FadeIn(GAME_OVER_FADE_TIME);
 				Singleton<QuestUIManager>.Instance.PlayClearQuest();
+				ClientData.m_ChallengeID = m_BattleChallengeData.Judge();
 				Singleton<ComManager>.Instance.ClearQuest(ClientData.m_SelectedQuest.id);
 				m_Sequence = BattleSequence.ChangeToClearQuestPhase_Sub2;
 			}

@@ -19,7 +19,7 @@ public class BattleMenuManager : Singleton<BattleMenuManager>
 		base.OnDestroy();
 	}
 
-	/// <summary>Opens a window (0: the menu), closing the one open; selection waits meanwhile.</summary>
+	/// <summary>Opens a window (0: the menu, 1: the quest information), closing the one open; selection waits meanwhile.</summary>
 	public void OpenWindow( int index )
 	{
 		if( m_Windows == null || index < 0 || index >= m_Windows.Length )
@@ -36,6 +36,12 @@ public class BattleMenuManager : Singleton<BattleMenuManager>
 		}
 		m_OpenIndex = index;
 		m_Windows[index].SetActive( true );
+		// The quest information shows the quest's distance, name and challenges as they stand.
+		UIQuestInformation info = m_Windows[index].GetComponent<UIQuestInformation>();
+		if( info != null )
+		{
+			info.Init();
+		}
 	}
 
 	/// <summary>True while no menu window is open.</summary>

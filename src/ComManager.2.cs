@@ -463,6 +463,7 @@ public partial class ComManager
 				result.m_QuestID = ClientData.m_SelectedQuest.id;
 				result.m_GetExp = res.result.get_exp;
 				result.m_GetMoney = res.result.get_money;
+				result.m_ChallengeID = ClientData.m_ChallengeID;
 				ClientData.m_QuestResult = new List<ClientData.QuestResultData> { result };
 				CopyPlayer( res.result.player, now );
 			}
@@ -1164,6 +1165,7 @@ public partial class ComManager
 		StartCoroutine( Sequence( PHP.ADRS_CLEAR_QUEST, () => {
 			RequestClearQuest3 req = new RequestClearQuest3( RetryCount, m_Token );
 			req.quest_id = questID;
+			req.challenge_id = ( ClientData.m_ChallengeID != null ) ? ClientData.m_ChallengeID.ToArray() : new int[0];
 			m_ReqJson = JsonMapper.ToJson( req );
 		} ) );
 	}

@@ -3,13 +3,14 @@ using System;
 namespace CommunicationRTD
 {
 	/// <summary>
-	/// The quest-clear report: the quest cleared. MultiChatInfo is its record of one chat sent in a
+	/// The quest-clear report: the quest cleared and the ids of its challenges the play met. MultiChatInfo is its record of one chat sent in a
 	/// multiplay quest (ClientData.m_MultiKpi_Chat collects them).
 	/// </summary>
 	[Serializable]
 	public class RequestClearQuest3 : RequestCommon
 	{
 		public int	quest_id;
+		public int[]	challenge_id;
 
 		[Serializable]
 		public class MultiChatInfo

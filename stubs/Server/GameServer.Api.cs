@@ -562,6 +562,12 @@ namespace GameServerStandIn
 				exp += Json.Int(master, "soul_pt");
 				money += Json.Int(master, "gold_pt");
 			}
+			// The challenges the play met, those of this quest.
+			foreach (JsonNode c in Json.Arr(call.Req, "challenge_id") ?? new JsonArray())
+			{
+				int id = (int)c;
+				if (id != 0 && (id == Json.Int(quest, "challenge_id_0") || id == Json.Int(quest, "challenge_id_1") || id == Json.Int(quest, "challenge_id_2"))) call.User.Challenges[(questId, id)] = 1;
+			}
 			call.User.Exp += exp;
 			call.User.Money += money;
 			for (JsonObject next; (next = m_Data.Find("USER_RANK_MASTER", "rank", call.User.Rank + 1)) != null && call.User.Exp >= Json.Int(next, "exp");) call.User.Rank++;

@@ -92,6 +92,24 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void AQuestsChallengesMetAreSentWithItsClearAndShownClearedInItsInformation()
+	{
+		// Quest 1001's challenges: no continue, no skill; played with panels only.
+		EnterQuest(1001);
+		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
+		Assert.Equal(new[] { 1, 2 }, ClientData.m_QuestResult[0].m_ChallengeID);
+		// The program started again: the quest ordered again shows them cleared, from the server's records.
+		ClientData.m_PlayerLogin = null;
+		Scenes.Enter("MAIN_GAME", false);
+		Scenes.Step();
+		Until(() => Singleton<BattleMenuManager>.Instance != null && Object.FindObjectOfType<SelectPanelManager>().CanSelect());
+		Singleton<BattleMenuManager>.Instance.OpenWindow(1);
+		UIQuestInformation info = Object.FindObjectOfType<UIQuestInformation>();
+		Assert.Equal("Clear without a skill", info.ChallengeText[1].text);
+		Assert.Equal(new[] { true, true, false }, System.Array.ConvertAll(info.ChallengeClear, c => c.activeSelf));
+	}
+
+	[Fact]
 	public void ALitUnitIconTappedOpensItsSkillWhoseUsePaysTheSoulAndHitsTheEnemy()
 	{
 		EnterQuest(1001);
