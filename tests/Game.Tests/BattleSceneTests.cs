@@ -94,7 +94,8 @@ public class BattleSceneTests : SceneTest
 	[Fact]
 	public void AQuestsChallengesMetAreSentWithItsClearAndShownClearedInItsInformation()
 	{
-		// Quest 1001's challenges: no continue, no skill; played with panels only.
+		// Quest 1001's challenges: no continue, no skill; a long-time player's party of four plays it with panels only.
+		LongTimePlayer(GlobalDefines.MainUnitNumber[0], 3);
 		EnterQuest(1001);
 		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.Equal(new[] { 1, 2 }, ClientData.m_QuestResult[0].m_ChallengeID);
