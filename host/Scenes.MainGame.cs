@@ -166,7 +166,30 @@ static partial class Scenes
 		bar.foreground = SceneKit.Add<UISprite>( bar.gameObject, "Foreground" );
 		SceneKit.Set( status, "m_ShopObject", shop );
 
-		SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
+		// The battle menu's windows, hidden until opened: the menu and the quest information (its
+		// distance, name, and each challenge's text, icon and clear mark).
+		BattleMenuManager menu = SceneKit.Add<BattleMenuManager>( root, "BattleMenuManager" );
+		UIQuestInformation info = SceneKit.Add<UIQuestInformation>( menu.gameObject, "QuestInformation" );
+		info.DistanceNum = SceneKit.Add<UILabel>( info.gameObject, "DistanceNum" );
+		info.QuestName = SceneKit.Add<UILabel>( info.gameObject, "QuestName" );
+		info.ChallengeText = SceneKit.Many<UILabel>( info.gameObject, "ChallengeText", BattleManager.BattleChallengeData.CHALLENGE_MAX );
+		info.ChallengeSprite = SceneKit.Many<UISprite>( info.gameObject, "ChallengeSprite", BattleManager.BattleChallengeData.CHALLENGE_MAX );
+		info.ChallengeClear = new GameObject[BattleManager.BattleChallengeData.CHALLENGE_MAX];
+		for( int i = 0; i < info.ChallengeClear.Length; i++ )
+		{
+			info.ChallengeClear[i] = SceneKit.Child( info.gameObject, "ChallengeClear" + i );
+		}
+		GameObject menuWindow = SceneKit.Child( menu.gameObject, "Menu" );
+		SceneKit.Set( menu, "m_Windows", new[] { menuWindow, info.gameObject } );
+		// The quest screen's menu button at its top right, the menu's quest information button, each
+		// window's close button.
+		Button( root, "MenuButton", menu.gameObject, "OnButtonMenu", new Vector3( 0.45f, 0.9f, 0f ) );
+		Button( menuWindow, "InformationButton", menu.gameObject, "OnButtonInformation", new Vector3( 0f, 0.2f, 0f ) );
+		foreach( GameObject window in SceneKit.Get<GameObject[]>( menu, "m_Windows" ) )
+		{
+			Button( window, "CloseButton", menu.gameObject, "CloseDialog_ForMulti", new Vector3( 0f, -0.2f, 0f ) );
+			window.SetActive( false );
+		}
 
 		// The rest of the quest's managers the scene holds: the map's cells, road models, treasures,
 		// field objects and gimmicks; the skills; the player's status display; the enemies'
@@ -265,5 +288,15 @@ static partial class Scenes
 		prefabs.SetActive( false );
 		shop.SetActive( false );
 		root.SetActive( true );
+	}
+
+	/// <summary>A button a tenth of the view high at the point, sending the function to the target.</summary>
+	static void Button( GameObject parent, string name, GameObject target, string function, Vector3 at )
+	{
+		UIButtonMessage button = SceneKit.Add<UIButtonMessage>( parent, name );
+		button.transform.localPosition = at;
+		button.gameObject.AddComponent<BoxCollider>().size = new Vector3( 0.2f, 0.1f, 0f );
+		button.target = target;
+		button.functionName = function;
 	}
 }

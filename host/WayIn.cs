@@ -5,7 +5,7 @@
 // unit; MAIN_MENU's player is past the tutorial, as the field map's last tutorial step leaves one.
 // MAIN_GAME also needs an ordered quest: the masters and units are downloaded and
 // the first tutorial quest is set up, its level data fetched and ordered, as the tutorial does
-// before it loads the battle. The unit library's player has played: the masters and units are
+// before it loads the battle (a quest past the tutorial after the menu's login). The unit library's player has played: the masters and units are
 // downloaded and kept. Frames run meanwhile (the server answers in real time).
 using UnityEngine;
 
@@ -16,6 +16,9 @@ static class WayIn
 
 	/// <summary>The quest MAIN_GAME is entered with: the first tutorial quest, as a new user's first.</summary>
 	public static int Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
+
+	/// <summary>Called with the signed-up player's id before the downloads: a test's stand-in server gives a long-time player's units there.</summary>
+	public static System.Action<uint> SignedUp;
 
 	/// <summary>Brings the scene's player (and quest); false when the sign-in found the save moved away (its dialog leads to the title).</summary>
 	public static bool Enter( string scene )
@@ -76,6 +79,10 @@ static class WayIn
 			LocalStorage.SetKeyChainItem( GlobalDefines.USERID_KEY, ClientData.m_ComPlayerData.user_id.ToString(), GlobalDefines.APP_NAME );
 			SaveDataManager.m_UserID = ClientData.m_ComPlayerData.user_id.ToString();
 			Debug.Log( "host: way in: signed up player " + SaveDataManager.m_UserID );
+			if( SignedUp != null )
+			{
+				SignedUp( ClientData.m_ComPlayerData.user_id );
+			}
 		}
 		SaveDataManager.Save();
 		ClientData.ReadyIcons();
@@ -102,6 +109,12 @@ static class WayIn
 		ComManager com = Singleton<ComManager>.Instance;
 		Download();
 
+		// A quest past the tutorial is ordered from the menu, which logs in first (the login's records).
+		if( System.Array.IndexOf( GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID, Quest ) < 0 )
+		{
+			com.StartCoroutine( com.Login() );
+			Wait( "login" );
+		}
 		ClientData.LD_SetupTutorialQuest( Quest );
 		if( ClientData.m_SelectedQuest == null )
 		{

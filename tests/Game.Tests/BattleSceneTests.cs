@@ -12,6 +12,7 @@ public class BattleSceneTests : SceneTest
 	public override void Dispose()
 	{
 		WayIn.Quest = GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID[0];
+		WayIn.SignedUp = null;
 		base.Dispose();
 	}
 
@@ -78,6 +79,27 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void AQuestsChallengesMetAreSentWithItsClearAndShownClearedInItsInformation()
+	{
+		// Quest 1001's challenges: no continue, no skill; a long-time player's party of four plays it with panels only.
+		LongTimePlayer(GlobalDefines.MainUnitNumber[0], 3);
+		EnterQuest(1001);
+		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
+		Assert.Equal(new[] { 1, 2 }, ClientData.m_QuestResult[0].m_ChallengeID);
+		// The program started again: the quest ordered again shows them cleared, from the server's records.
+		ClientData.m_PlayerLogin = null;
+		Enter("MAIN_GAME");
+		Until(() => Singleton<BattleMenuManager>.Instance != null && Object.FindObjectOfType<SelectPanelManager>().CanSelect());
+		GameObject.Find("MenuButton").SendMessage("OnClick");
+		GameObject.Find("InformationButton").SendMessage("OnClick");
+		UIQuestInformation info = Object.FindObjectOfType<UIQuestInformation>();
+		Assert.Equal("Clear without a skill", info.ChallengeText[1].text);
+		Assert.Equal(new[] { true, true, false }, System.Array.ConvertAll(info.ChallengeClear, c => c.activeSelf));
+		GameObject.Find("CloseButton").SendMessage("OnClick");
+		Assert.True(Singleton<BattleMenuManager>.Instance.IsCloseAll() && Object.FindObjectOfType<SelectPanelManager>().CanSelect());
+	}
+
+	[Fact]
 	public void ALitUnitIconTappedOpensItsSkillWhoseUsePaysTheSoulAndHitsTheEnemy()
 	{
 		EnterQuest(1001);
@@ -97,6 +119,26 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(System.Math.Max(0, life - 200), enemy.Life);
 		Assert.Equal(1, Party.GetCharacterData(0).GetActiveSkillCount());
 		Until(() => dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
+	}
+
+	[Fact]
+	public void AUnitWithOnlyALimitSkillOpensItFromItsIconOnceItsGaugeFills()
+	{
+		// A long-time player's Valkyrie (no active skill; a limit skill of 500 damage at a gauge of 10, one attack) in the party's second place.
+		LongTimePlayer(6, 1);
+		EnterQuest(1001);
+		m_Continue = true;
+		LimitSkillManager limit = Singleton<LimitSkillManager>.Instance;
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && limit.CheckUseAnySkill(1));
+		UIIconManager.Instance.charaIcon[1].m_ButtonCollider.gameObject.SendMessage("OnClick");
+		Assert.False(limit.Dialog.IsClose());
+		Until(() => !limit.Dialog.GetComponent<Animation>().isPlaying);	// its opening played, it takes a tap
+		Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+		int life = enemy.Life, gauge = Party.GetCharacterData(1).limitPoint;
+		limit.Dialog.ExecSkill();
+		Until(() => limit.Dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
+		Assert.Equal(System.Math.Max(0, life - 500), enemy.Life);
+		Assert.True(Party.GetCharacterData(1).limitPoint < gauge);
 	}
 
 	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
@@ -133,10 +175,15 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(left, Snapshot());
 	}
 
+	/// <summary>A long-time player: the stand-in server gives the signed-up player units of the kind (they fill the party's next slots).</summary>
+	void LongTimePlayer(int unit, int count) { WayIn.SignedUp = id => Server.GiveUnits(id, unit, count); }
+
 	[Fact]
-	public void TheLastQuestsFirstMoveStartsItsFarewell()
+	public void TheLastQuestsFarewellPlaysEveryPhaseToItsEnd()
 	{
+		LongTimePlayer(GlobalDefines.MainUnitNumber[0], 3);
 		EnterQuest(9900);
+		Assert.Equal(4, Party.GetUnitNum());
 		UISprite mask = SceneKit.Get<UISprite>(Singleton<GameManager>.Instance, "m_ScreenMask");
 		Assert.False(mask.enabled);
 		// The first move is the farewell's first phase: the screen flashes white and fades from it.
@@ -144,7 +191,10 @@ public class BattleSceneTests : SceneTest
 		Assert.True(mask.enabled);
 		Assert.Equal(new Color(1f, 1f, 1f, mask.color.a), mask.color);
 		Assert.InRange(mask.color.a, 0.9f, 1f);
-		Frames(WalkFrames);
+		// Each move a phase; every second one a member's cut-in and its icon deleted, from the fourth down to the leader.
+		PlayUntil(() => LastQuestManager_V990.Instance.m_FinishLastQuest);
+		Assert.All(UIIconManager.Instance.charaIcon, i => Assert.Equal(i.PartyNumber < 4, i.m_IconDeleteEffect.gameObject.activeSelf));
+		Assert.True(Party.GetLeaderUnit().m_DeleteEffect_03.isPlaying);
 	}
 
 	/// <summary>A drag through every panel: the top row from its right end, then the bottom row back.</summary>

@@ -60,6 +60,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Server = GameServer.Start(0);
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);
 		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
+		ClientData.m_PlayerLogin = null;
 		ClientData.m_BattleWin = false;
 		MainMenu.m_FirstDownload = false;
 	}
