@@ -40,11 +40,9 @@ public class BattleSceneTests : SceneTest
 		{
 			Assert.True(Within(ref frames), "waited in vain: soul " + Party.Soul + ", life " + Party.Life + " seq " + typeof(BattleManager).GetField("m_Sequence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<BattleManager>.Instance) + " clear " + typeof(SelectPanelManager).GetField("selectedPanelClearIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Board) + " can " + m_Board.CanSelect() + " enemy " + Singleton<EnemyManager>.Instance.GetEncountEnemy()?.Life);
 			if (m_Continue && ContinueDialog() != null) ContinueDialog().OnButton1();
+			// A tap whenever the board takes one: the field takes none while the party walks.
 			if (m_Board.CanSelect() && !Dialog.IsOpenDialog() && (!InBattle || Singleton<BattleManager>.Instance.IsWaitPartyInput()))
-			{
 				Tap(m_Board.m_RightEndPanels[0]);
-				Frames(InBattle ? 1 : WalkFrames);	// a user taps the field again once the party has walked
-			}
 			Frames(1);
 		}
 	}
