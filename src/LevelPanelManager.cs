@@ -268,9 +268,10 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 			LevelCellManager cellManager = Singleton<LevelCellManager>.Instance;
 			MoveCenter( cellManager.CurrentX, cellManager.bossStartCellY, true );
 		}
-		else if( !mb_Scrolling && mb_Walking )
+		else if( !mb_Scrolling && mb_Walking && !( ClientData.IsLastQuest() && Singleton<LastQuestManager_V990>.Instance.m_IsPlayDeleteIconEffect ) )
 		{
-			// The last cell of the road is reached: the move is over and the panels take taps again.
+			// The last cell of the road is reached (in the last quest, the farewell's cut-in and icon
+			// effect are over too): the move is over and the panels take taps again.
 			mb_Walking = false;
 			Singleton<SelectPanelManager>.Instance.EnableSelect( SelectPanelManager.DisableBit.Default );
 			Encounter();
