@@ -61,6 +61,16 @@ static class SceneKit
 		return c;
 	}
 
+	/// <summary>A child button (its collider) whose tap sends the function to the target.</summary>
+	public static UIButtonMessage Button( GameObject parent, string name, GameObject target, string function )
+	{
+		UIButtonMessage button = Add<UIButtonMessage>( parent, name );
+		button.gameObject.AddComponent<BoxCollider>();
+		button.target = target;
+		button.functionName = function;
+		return button;
+	}
+
 	/// <summary>A component of T on the object itself.</summary>
 	public static T On<T>( GameObject go ) where T : Component
 	{

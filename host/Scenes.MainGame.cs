@@ -293,10 +293,8 @@ static partial class Scenes
 	/// <summary>A button a tenth of the view high at the point, sending the function to the target.</summary>
 	static void Button( GameObject parent, string name, GameObject target, string function, Vector3 at )
 	{
-		UIButtonMessage button = SceneKit.Add<UIButtonMessage>( parent, name );
+		UIButtonMessage button = SceneKit.Button( parent, name, target, function );
 		button.transform.localPosition = at;
-		button.gameObject.AddComponent<BoxCollider>().size = new Vector3( 0.2f, 0.1f, 0f );
-		button.target = target;
-		button.functionName = function;
+		button.GetComponent<BoxCollider>().size = new Vector3( 0.2f, 0.1f, 0f );
 	}
 }

@@ -118,10 +118,7 @@ static partial class Scenes
 			button.functionName = "OnClick" + sns;
 		}
 		// Its review button: a tap goes to OnClickReview.
-		UIButtonMessage review = SceneKit.Add<UIButtonMessage>( search.gameObject, "ReviewButton" );
-		review.gameObject.AddComponent<BoxCollider>();
-		review.target = search.gameObject;
-		review.functionName = "OnClickReview";
+		SceneKit.Button( search.gameObject, "ReviewButton", search.gameObject, "OnClickReview" );
 
 		// The party panel (its touches turned off while the frame handles a press), the story
 		// talks, the map event dialog and the event and multiplayer icons over the maps.
@@ -150,11 +147,8 @@ static partial class Scenes
 			// The multiplayer screens' invite panels: their button goes to OnButtonInvite.
 			if( screen is MMMultiIntro || screen is MMMultiFieldMap )
 			{
-				UIMultiInvite invite = SceneKit.Get<UIMultiInvite>( screen, "m_Invite" );
-				UIButtonMessage button = SceneKit.Add<UIButtonMessage>( invite.gameObject, "InviteButton" );
-				button.gameObject.AddComponent<BoxCollider>();
-				button.target = invite.gameObject;
-				button.functionName = "OnButtonInvite";
+				GameObject invite = SceneKit.Get<UIMultiInvite>( screen, "m_Invite" ).gameObject;
+				SceneKit.Button( invite, "InviteButton", invite, "OnButtonInvite" );
 			}
 		}
 
@@ -195,10 +189,7 @@ static partial class Scenes
 		screen.m_BackMode = (UIMainMenu.MENU_MODE)entry[1];
 		for( int i = 2; i < entry.Length; i++ )
 		{
-			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( screen.gameObject, (string)entry[i] );
-			button.gameObject.AddComponent<BoxCollider>();
-			button.target = mainMenu;
-			button.functionName = (string)entry[i];
+			SceneKit.Button( screen.gameObject, (string)entry[i], mainMenu, (string)entry[i] );
 		}
 		return screen;
 	}
@@ -209,10 +200,7 @@ static partial class Scenes
 		UIMenuCtrl screen = Array.Find( menu.m_MenuCtrls, c => c.GetType() == type );
 		foreach( string name in names )
 		{
-			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( screen.gameObject, name );
-			button.gameObject.AddComponent<BoxCollider>();
-			button.target = screen.gameObject;
-			button.functionName = "PushButton";
+			SceneKit.Button( screen.gameObject, name, screen.gameObject, "PushButton" );
 		}
 	}
 
@@ -246,11 +234,8 @@ static partial class Scenes
 		SceneKit.Set( dialog, "m_RootObject", window );
 		foreach( string name in new[] { "OnButton_OK", "OnButton_Cancel" } )
 		{
-			UIButtonMessage button = SceneKit.Add<UIButtonMessage>( window, name );
-			button.gameObject.AddComponent<BoxCollider>();
+			UIButtonMessage button = SceneKit.Button( window, name, dialog.gameObject, name );
 			SceneKit.Add<UILabel>( button.gameObject, "Label" );
-			button.target = dialog.gameObject;
-			button.functionName = name;
 			SceneKit.Set( dialog, name == "OnButton_OK" ? "m_ButtonOK" : "m_ButtonCancel", button.gameObject );
 		}
 		SceneKit.Fill( dialog );

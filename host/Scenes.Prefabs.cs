@@ -26,10 +26,7 @@ static partial class Scenes
 		// The battle's tutorial: its message window (its OK button answers it), the arrow and the
 		// tapping finger.
 		TutorialDialog tuto = Prefab<TutorialDialog>( "Prefab/UI/Dialog_tutorial" );
-		UIButtonMessage ok = SceneKit.Add<UIButtonMessage>( SceneKit.Get<GameObject>( tuto, "m_Window" ), "Button_OK" );
-		ok.gameObject.AddComponent<BoxCollider>();
-		ok.target = tuto.gameObject;
-		ok.functionName = "ClickOK";
+		SceneKit.Button( SceneKit.Get<GameObject>( tuto, "m_Window" ), "Button_OK", tuto.gameObject, "ClickOK" );
 		Prefab<TutoArrowBattle>( "Prefab/UI/Tutorial/Battle/Tutorial_Here_Arrow" );
 		Prefab<TutoArrowBattle>( "Prefab/UI/Tutorial/Battle/Tutorial_Tap_Arrow" );
 

@@ -31,6 +31,13 @@ public abstract class EngineTest
 		return true;
 	}
 
+	/// <summary>Runs engine frames until done; false past the frame cap.</summary>
+	protected static bool RunUntil(System.Func<bool> done)
+	{
+		for (int frames = 0; !done(); Engine.Step()) if (!Within(ref frames)) return false;
+		return true;
+	}
+
 	protected static T Make<T>(string name) where T : Component
 	{
 		return new GameObject(name).AddComponent<T>();

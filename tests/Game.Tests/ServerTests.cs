@@ -70,13 +70,6 @@ public class ServerTests : EngineTest, IDisposable
 		typeof(ComManager).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 	}
 
-	/// <summary>Runs frames until done (false past the frame cap).</summary>
-	static bool RunUntil(Func<bool> done)
-	{
-		for (int frames = 0; !done(); Engine.Step()) if (!Within(ref frames)) return false;
-		return true;
-	}
-
 	static Dialog OpenDialogSaying(string key)
 	{
 		foreach (Dialog d in UnityEngine.Object.FindObjectsOfType<Dialog>())

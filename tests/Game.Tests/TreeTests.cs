@@ -117,13 +117,6 @@ public class TreeTests : EngineTest, IDisposable
 		return o.GetType().GetField("m_State", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o).ToString();
 	}
 
-	/// <summary>Runs frames until the condition holds (false past the frame cap).</summary>
-	static bool RunUntil(Func<bool> done)
-	{
-		for (int frames = 0; !done(); Engine.Step()) if (!Within(ref frames)) return false;
-		return true;
-	}
-
 	/// <summary>Waits for the open dialog, presses its button (1 to 4) and returns its message.</summary>
 	static string Press(int button)
 	{
