@@ -1,7 +1,7 @@
 // Scene parts whose code takes more than blank fields, as the scenes' prefabs hold them: a placed
 // dialog's window, labels and buttons; a counter's first digit sprite and its animation; the
 // battle's chain and combo displays with their animations; the login bonus dialog and its icon
-// template; a map event's icon; the field map's multiplayer area icon. SceneKit.Fill and
+// template; a map event's icon; the maps' field, area and move icons and the field map's multiplayer area icon. SceneKit.Fill and
 // SceneKit.Part use them for fields of these types. Also the scene manager object that makes the
 // resident objects, and the resident login bonus dialog's parts.
 using System;
@@ -21,6 +21,8 @@ static partial class Scenes
 		SceneKit.Parts[typeof( LoginBonusIcon )] = LoginBonusIconPart;
 		SceneKit.Parts[typeof( UIMapEventIcon )] = MapEventIconPart;
 		SceneKit.Parts[typeof( UIFieldMap )] = FieldMapPart;
+		SceneKit.Parts[typeof( UIMapIcon )] = MapIconPart;
+		SceneKit.Parts[typeof( UIAreaIcon )] = MapIconPart;
 	}
 
 	/// <summary>The field map, whose multiplayer area icon template is a multiplayer area's icon.</summary>
@@ -30,6 +32,15 @@ static partial class Scenes
 		map.m_MultiAreaIconTemplate = MultiAreaIcon( map.gameObject, "m_MultiAreaIconTemplate" );
 		SceneKit.Fill( map );
 		return map;
+	}
+
+	/// <summary>A field's, area's or move icon: its collider; kept inactive, as the template the map copies.</summary>
+	static Component MapIconPart( GameObject parent, string name, Type type )
+	{
+		Component icon = SceneKit.Add( parent, name, type );
+		icon.gameObject.AddComponent<BoxCollider>();
+		icon.gameObject.SetActive( false );
+		return icon;
 	}
 
 	/// <summary>

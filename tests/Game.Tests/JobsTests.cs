@@ -12,7 +12,6 @@ public class JobsTests : SceneTest
 {
 	static MainMenu Menu { get { return MainMenu.Instance; } }
 
-	static void Tap(string name) { GameObject.Find(name).SendMessage("OnClick"); }
 
 	static T Screen<T>() where T : UIMenuCtrl { return (T)Array.Find(Menu.m_MenuCtrls, c => c is T); }
 

@@ -36,10 +36,8 @@ public class MainMenuSceneTests : SceneTest
 		return find();
 	}
 
-	static void Tap(string button) { GameObject.Find(button).SendMessage("OnClick"); }
-
 	/// <summary>Taps the button again each frame, as a user does while the screen takes no tap yet, until done.</summary>
-	static void TapUntil(string button, Func<bool> done) { Until(() => { Tap(button); return done(); }); }
+	static void TapUntil(string button, Func<bool> done) { Until(() => { if (Touchable(GameObject.Find(button))) Tap(button); return done(); }); }
 
 	/// <summary>Enters the menu and takes the login's bonus and news, up to the world map.</summary>
 	static void ToMap()

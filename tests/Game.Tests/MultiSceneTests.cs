@@ -14,7 +14,6 @@ public class MultiSceneTests : SceneTest
 
 	static void Shows(M mode) { Until(() => Menu.m_MenuMode == mode && Menu.IsMenuChangeEnable()); }
 
-	static void Tap(string name) { GameObject.Find(name).SendMessage("OnClick"); }
 
 	/// <summary>The dialog waiting for an answer.</summary>
 	static Dialog Asked()
