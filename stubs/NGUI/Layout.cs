@@ -85,13 +85,6 @@ public class UIGrid : MonoBehaviour
 /// <summary>A clipped panel whose contents are scrolled by moving the panel against its clip range.</summary>
 public class UIDraggablePanel : IgnoreTimeScale
 {
-	public enum DragEffect
-	{
-		None,
-		Momentum,
-		MomentumAndSpring,
-	}
-
 	/// <summary>How a drag maps to movement on each axis (0 locks the axis).</summary>
 	public Vector3 scale = Vector3.one;
 

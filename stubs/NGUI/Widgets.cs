@@ -573,12 +573,6 @@ public class UIAtlas : MonoBehaviour
 		public string name = "Unity Bug";
 		public Rect outer = new Rect(0f, 0f, 1f, 1f);
 		public Rect inner = new Rect(0f, 0f, 1f, 1f);
-		public bool rotated = false;
-
-		public float paddingLeft = 0f;
-		public float paddingRight = 0f;
-		public float paddingTop = 0f;
-		public float paddingBottom = 0f;
 	}
 
 	Material material;
@@ -615,14 +609,6 @@ public class UIAtlas : MonoBehaviour
 
 public class UIPanel : MonoBehaviour
 {
-	public enum Clipping
-	{
-		None,
-		HardClip,
-		AlphaClip,
-		SoftClip,
-	}
-
 	/// <summary>The widgets the panel holds.</summary>
 	public BetterList<UIWidget> widgets = new BetterList<UIWidget>();
 	Vector4 mClipRange = Vector4.zero;

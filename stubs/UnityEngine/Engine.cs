@@ -100,12 +100,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static object Call(MonoBehaviour target, string name, object arg)
-		{
-			MethodInfo m = Find(target.GetType(), name, arg != null);
-			return m == null ? null : m.Invoke(target, m.GetParameters().Length == 1 ? new[] { arg } : null);
-		}
-
 		/// <summary>Runs one frame.</summary>
 		public static void Step()
 		{

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's Behaviour and MonoBehaviour: the lifecycle messages (Awake,
 // OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy) found by name as the engine does, and
-// coroutines, Invoke and InvokeRepeating, all run by the frame loop in Engine.cs.
+// coroutines, run by the frame loop in Engine.cs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -118,8 +118,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { m_Seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
@@ -132,7 +130,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour m_Owner;
-		internal readonly IEnumerator m_Routine;
 		internal bool m_Done;
 		int m_LastFrame = -1;
 		readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
@@ -142,7 +139,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_Owner = owner;
-			m_Routine = routine;
 			m_Stack.Push(routine);
 		}
 
