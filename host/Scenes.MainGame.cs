@@ -19,6 +19,7 @@ static partial class Scenes
 
 	const int LastQuestMembers = 4;		// the last quest's farewell deletes four icons
 	const int MedalSlots = 10;			// UIContribution's MEDAL_MAX
+	const int LimitSkillLevels = 3;		// LimitSkillManager.SkillIndex
 	const float IconRowY = -0.25f;		// the party's icons, above the panels (whose top row reaches -0.38)
 
 	/// <summary>An Animation on the object whose default clip is the named blank clip.</summary>
@@ -283,6 +284,21 @@ static partial class Scenes
 		SceneKit.Anim( limitDialog.gameObject, AnimLength, "skill_open", "skill" );
 		limitDialog.m_HeaderBgColor = new Color[] { Color.white, Color.white, Color.white };
 		limitDialog.m_HeaderDotColor = limitDialog.m_HeaderBgColor;
+		// The skill dialogs' buttons: the active skill's use and close; the limit skill's use on each
+		// level's frame (its lit and its grey look; only the chosen level's frame shows) and close.
+		UISkillDialog skillDialog = root.GetComponentInChildren<ActiveSkillManager>( true ).Dialog;
+		Button( skillDialog.gameObject, "SkillUseButton", skillDialog.gameObject, "ExecSkill", Vector3.zero );
+		Button( skillDialog.gameObject, "SkillCloseButton", skillDialog.gameObject, "Close", new Vector3( 0f, -0.1f, 0f ) );
+		skillDialog.gameObject.SetActive( false );
+		limitDialog.m_DataSet = new UILimitSkillDialog.DataSet[LimitSkillLevels];
+		for( int i = 0; i < LimitSkillLevels; i++ )
+		{
+			UILimitSkillDialog.DataSet level = limitDialog.m_DataSet[i] = new UILimitSkillDialog.DataSet();
+			level.m_Frame = SceneKit.Child( limitDialog.gameObject, "Frame" + i );
+			level.m_ButtonColored = Button( level.m_Frame, "ButtonColored" + i, limitDialog.gameObject, "ExecSkill", Vector3.zero ).gameObject;
+			level.m_ButtonGray = Button( level.m_Frame, "ButtonGray" + i, limitDialog.gameObject, "ExecSkill", Vector3.zero ).gameObject;
+		}
+		Button( limitDialog.gameObject, "LimitSkillCloseButton", limitDialog.gameObject, "ExitDialog", new Vector3( 0f, -0.1f, 0f ) );
 		limitDialog.gameObject.SetActive( false );
 
 		prefabs.SetActive( false );
@@ -291,10 +307,11 @@ static partial class Scenes
 	}
 
 	/// <summary>A button a tenth of the view high at the point, sending the function to the target.</summary>
-	static void Button( GameObject parent, string name, GameObject target, string function, Vector3 at )
+	static UIButtonMessage Button( GameObject parent, string name, GameObject target, string function, Vector3 at )
 	{
 		UIButtonMessage button = SceneKit.Button( parent, name, target, function );
 		button.transform.localPosition = at;
 		button.GetComponent<BoxCollider>().size = new Vector3( 0.2f, 0.1f, 0f );
+		return button;
 	}
 }

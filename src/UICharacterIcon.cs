@@ -347,6 +347,7 @@ public class UICharacterIcon : MonoBehaviour
 			LimitSkillManager limitManager = Singleton<LimitSkillManager>.Instance;
 			if( limitManager.CanOpenSkillDialog() && limitManager.CheckUseAnySkill( PartyNumber ) )
 			{
+				Singleton<SelectPanelManager>.Instance.DisableSelect( SelectPanelManager.DisableBit.Default );
 				limitManager.Dialog.gameObject.SetActive( true );
 				limitManager.Dialog.Open( PartyNumber );
 			}

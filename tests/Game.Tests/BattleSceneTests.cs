@@ -106,13 +106,18 @@ public class BattleSceneTests : SceneTest
 		UICharacterIcon icon = UIIconManager.Instance.charaIcon[0];
 		Frames(1);
 		Assert.True(icon.EffectSprite.alpha > 0f);
-		icon.m_ButtonCollider.gameObject.SendMessage("OnClick");
+		Tap(icon.m_ButtonCollider.gameObject);
 		UISkillDialog dialog = Singleton<ActiveSkillManager>.Instance.Dialog;
 		Assert.False(dialog.IsClose());
-		Assert.False(m_Board.CanSelect());
 		Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
 		int soul = Party.Soul, life = enemy.Life;
-		dialog.ExecSkill();
+		// While it is open a panel's touch plays no turn; its close button gives the board back.
+		Tap(m_Board.m_RightEndPanels[0]);
+		Assert.True(Singleton<BattleManager>.Instance.IsWaitPartyInput() && enemy.Life == life);
+		Tap("SkillCloseButton");
+		Assert.True(dialog.IsClose() && m_Board.CanSelect());
+		Tap(icon.m_ButtonCollider.gameObject);
+		Tap("SkillUseButton");
 		Assert.Equal(soul - 3, Party.Soul);
 		Assert.Equal(System.Math.Max(0, life - 200), enemy.Life);
 		Assert.Equal(1, Party.GetCharacterData(0).GetActiveSkillCount());
@@ -128,12 +133,21 @@ public class BattleSceneTests : SceneTest
 		m_Continue = true;
 		LimitSkillManager limit = Singleton<LimitSkillManager>.Instance;
 		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && limit.CheckUseAnySkill(1));
-		UIIconManager.Instance.charaIcon[1].m_ButtonCollider.gameObject.SendMessage("OnClick");
+		GameObject icon = UIIconManager.Instance.charaIcon[1].m_ButtonCollider.gameObject;
+		Tap(icon);
 		Assert.False(limit.Dialog.IsClose());
-		Until(() => !limit.Dialog.GetComponent<Animation>().isPlaying);	// its opening played, it takes a tap
 		Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
 		int life = enemy.Life, gauge = Party.GetCharacterData(1).limitPoint;
-		limit.Dialog.ExecSkill();
+		// While it is open a panel's touch plays no turn; its close button shuts it and gives the board back.
+		Tap(m_Board.m_RightEndPanels[0]);
+		Assert.True(Singleton<BattleManager>.Instance.IsWaitPartyInput() && enemy.Life == life);
+		Tap("LimitSkillCloseButton");
+		Until(() => limit.Dialog.IsClose());
+		Assert.True(m_Board.CanSelect());
+		Tap(icon);
+		Until(() => !limit.Dialog.GetComponent<Animation>().isPlaying);	// its opening played, it takes a tap
+		// The first level's button: grey, as the dialog lights a level per 100 points, though the Valkyrie's 10 meet its cost.
+		Tap("ButtonGray0");
 		Until(() => limit.Dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
 		Assert.Equal(System.Math.Max(0, life - 500), enemy.Life);
 		Assert.True(Party.GetCharacterData(1).limitPoint < gauge);
