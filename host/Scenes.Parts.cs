@@ -178,6 +178,15 @@ static partial class Scenes
 		return (Dialog)PlacedDialog( parent, name, typeof( Dialog ) );
 	}
 
+	/// <summary>A placed dialog holding only its first buttons, as many as given (the first Ok, the second Cancel).</summary>
+	static Dialog PlacedDialog( GameObject parent, string name, int buttons )
+	{
+		Dialog dialog = SceneKit.Add<Dialog>( parent, name );
+		SceneKit.Set( dialog, "m_ButtonCount", buttons );
+		SceneKit.Call( dialog, "Setup" );
+		return dialog;
+	}
+
 	/// <summary>
 	/// A shop's product row template on the object: its labels, backgrounds, normal and sale parts
 	/// and its "Button" child, whose tap sends PushButton to the shop.

@@ -23,19 +23,21 @@ static partial class Scenes
 		Installer inst = SceneKit.Add<Installer>( root, "Installer" );
 		GameObject ui = inst.gameObject;
 
-		SceneKit.Set( inst, "m_FirstMsgDialog", PlacedDialog( ui, "FirstMsgDialog" ) );
-		SceneKit.Set( inst, "m_PartyDialog", PlacedDialog( ui, "PartyDialog" ) );
-		SceneKit.Set( inst, "m_NameInputMsg", PlacedDialog( ui, "NameInputMsg" ) );
+		// The dialogs' buttons: OK, and Cancel on the party review.
+		SceneKit.Set( inst, "m_FirstMsgDialog", PlacedDialog( ui, "FirstMsgDialog", 1 ) );
+		SceneKit.Set( inst, "m_PartyDialog", PlacedDialog( ui, "PartyDialog", 2 ) );
+		SceneKit.Set( inst, "m_NameInputMsg", PlacedDialog( ui, "NameInputMsg", 1 ) );
 
-		// Character select: the root, its dialog and confirm button, and per character a button
-		// (collider, the message its tap sends the Installer, entry/exit animations), its
-		// highlight, press scaling and transform.
+		// Character select: the root, its dialog, whose OK is the confirm button (on only once a
+		// character is picked), and per character a button (collider, the message its tap sends the
+		// Installer, entry/exit animations), its highlight, press scaling and transform.
 		GameObject select = SceneKit.Child( ui, "SelectRoot" );
 		SceneKit.Set( inst, "m_SelectRoot", select );
-		SceneKit.Set( inst, "m_SelectDialog", PlacedDialog( select, "SelectDialog" ) );
-		UIPanel button = SceneKit.Add<UIPanel>( select, "SelectButton" );
-		button.gameObject.AddComponent<BoxCollider>();
-		SceneKit.Set( inst, "m_SelectButton", button );
+		Dialog selectDialog = PlacedDialog( select, "SelectDialog", 1 );
+		SceneKit.Set( inst, "m_SelectDialog", selectDialog );
+		GameObject button = SceneKit.Get<GameObject[]>( selectDialog, "m_Buttons" )[0];
+		button.name = "SelectButton";
+		SceneKit.Set( inst, "m_SelectButton", button.AddComponent<UIPanel>() );
 		GameObject[] charas = new GameObject[StarterCount];
 		TweenColor[] highlights = new TweenColor[StarterCount];
 		UIButtonScale[] scales = new UIButtonScale[StarterCount];
@@ -69,7 +71,7 @@ static partial class Scenes
 		// Name input.
 		GameObject nameRoot = SceneKit.Child( ui, "NameInputRoot" );
 		SceneKit.Set( inst, "m_NameInputRoot", nameRoot );
-		SceneKit.Set( inst, "m_NameInputDialog", PlacedDialog( nameRoot, "NameInputDialog" ) );
+		SceneKit.Set( inst, "m_NameInputDialog", PlacedDialog( nameRoot, "NameInputDialog", 1 ) );
 
 		// Backgrounds, logo, labels, the navigator characters shown with the dialogs.
 		SceneKit.Fill( inst );

@@ -78,8 +78,9 @@ public class Dialog : MonoBehaviour
 	private bool		m_Notice;		// a notice with no button made by an Open call: goes once closed
 	private Animation	m_Animation;
 
-	// What each button slot returns. A placed dialog answers Ok and Cancel on its first two.
-	private int			m_ButtonCount = BUTTON_MAX;
+	// What each button slot returns. A placed dialog has the buttons its scene gives it (the
+	// others hidden), answering Ok and Cancel on its first two.
+	[SerializeField] private int	m_ButtonCount = BUTTON_MAX;
 	private DlgButton[]	m_Results = { DlgButton.Ok, DlgButton.Cancel, DlgButton.Button3, DlgButton.Button4 };
 
 	public Mode dmode
@@ -434,6 +435,7 @@ public class Dialog : MonoBehaviour
 			NewChild( btn.transform, "Background" ).AddComponent<UISprite>().transform.localScale = BUTTON_SIZE;
 			m_ButtonLabels[i] = NewChild( btn.transform, "Label" ).AddComponent<UILabel>();
 			m_Buttons[i] = btn;
+			btn.SetActive( i < m_ButtonCount );
 		}
 	}
 

@@ -27,25 +27,45 @@ public class TitleSceneTests : SceneTest
 	static int Mode { get { return (int)typeof(UIBase).GetField("m_Mode", All).GetValue(Inst); } }
 	static T Field<T>(string name) { return (T)typeof(Installer).GetField(name, All).GetValue(Inst); }
 
-	/// <summary>Waits for a dialog that takes a press and presses its first button; gives its message.</summary>
-	static string Ok()
+	/// <summary>The dialog that waits for a press.</summary>
+	static Dialog Asked()
 	{
 		Dialog open = null;
 		Until(() => (open = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
-		string text = open.Messages[0].text;
-		open.OnButton1();
+		return open;
+	}
+
+	/// <summary>Waits for a dialog that takes a press and taps its first button (OK); gives its message.</summary>
+	static string Ok()
+	{
+		string text = Asked().Messages[0].text;
+		Tap("Button1");
 		return text;
 	}
+
+	/// <summary>Ok on a dialog that shows no second button.</summary>
+	static void OkAlone()
+	{
+		Asked();
+		Assert.Null(GameObject.Find("Button2"));
+		Ok();
+	}
+
+	static void Select() { Until(() => Mode == 2 && Field<Dialog>("m_SelectDialog").dmode == Dialog.Mode.Stay); }
+	static void Review() { Until(() => Field<Dialog>("m_PartyDialog").dmode == Dialog.Mode.Stay); }
 
 	/// <summary>The title's first taps: past the welcome, a starter picked, up to its party's review.</summary>
 	static void PickStarter(int starter)
 	{
 		Enter("TITLE");
-		Ok();
-		Until(() => Mode == 2 && Field<Dialog>("m_SelectDialog").dmode == Dialog.Mode.Stay);
-		GameObject.Find("Chara" + starter).SendMessage("OnClick");
-		Ok();
-		Until(() => Field<Dialog>("m_PartyDialog").dmode == Dialog.Mode.Stay);
+		OkAlone();
+		Select();
+		// The select's OK, alone, takes no tap before a pick.
+		Assert.Null(GameObject.Find("Button2"));
+		Assert.False(Touchable(GameObject.Find("SelectButton")));
+		Tap("Chara" + starter);
+		Tap("SelectButton");
+		Review();
 	}
 
 	[Fact]
@@ -94,6 +114,23 @@ public class TitleSceneTests : SceneTest
 		Ok();
 		Ok();
 		Until(() => ClientData.m_ComPlayerData.user_name == "Second");
+	}
+
+	/// <summary>
+	/// The title's dialogs show only the buttons it reads: OK on the welcome, the select and the
+	/// name's, OK and Cancel (back to the select) on the party review.
+	/// </summary>
+	[Fact]
+	public void TheDialogsShowOnlyTheButtonsTheTitleReads()
+	{
+		PickStarter(3);
+		Tap("Button2");
+		Select();
+		Tap("SelectButton");
+		Review();
+		Ok();
+		OkAlone();	// the name's message
+		OkAlone();	// the name input
 	}
 
 	[Fact]
