@@ -149,13 +149,14 @@ static partial class Scenes
 
 		GameStatus status = SceneKit.Add<GameStatus>( root, "GameStatus" );
 		// The continue screen's shop (hidden until Buy): the battle shop with its product row
-		// template (normal and sale looks; its button sends PushButton to the shop), its title's
-		// animation and its scroll bar's parts.
+		// template (normal and sale looks; its button sends PushButton to the shop), its back button
+		// (PushBackButton), its title's animation and its scroll bar's parts.
 		GameObject shop = SceneKit.Child( status.gameObject, "BattleShop" );
 		shop.SetActive( false );
 		shop.AddComponent<BoxCollider>();
 		BattleShopMenu shopMenu = SceneKit.On<BattleShopMenu>( shop );
 		shopMenu.m_OriginalButton = ProductRow( SceneKit.Child( shop, "ShopItem" ), shop ).transform;
+		SceneKit.Button( shop, "BackButton", shop, "PushBackButton" );
 		SceneKit.Fill( shopMenu );
 		if( shopMenu.menuTitle.GetComponent<Animation>() == null )
 		{

@@ -26,11 +26,13 @@ static partial class Scenes
 		GameObject ui = menu.gameObject;
 		menu.m_Cameras = new UICamera[] { cam.GetComponent<UICamera>() };
 
-		// The help button: its collider and in/out animations.
-		GameObject help = SceneKit.Child( ui, "HelpButton" );
+		// The help button (its tap goes to ClickMenuTitle_Help): its collider and in/out animations;
+		// the title bar's back button (its tap goes to ClickMenuTitle_Back).
+		GameObject help = SceneKit.Button( ui, "HelpButton", ui, "ClickMenuTitle_Help" ).gameObject;
 		SceneKit.Anim( help, AnimLength, "HelpButton_in", "HelpButton_out" );
 		menu.m_HelpButton = help;
-		menu.m_HelpButtonCollider = help.AddComponent<BoxCollider>();
+		menu.m_HelpButtonCollider = help.GetComponent<BoxCollider>();
+		menu.m_BackButton = SceneKit.Button( ui, "BackButton", ui, "ClickMenuTitle_Back" ).gameObject;
 
 		// The header, whose labels and bars DisplayHeader finds by name, with its controller on it.
 		GameObject header = SceneKit.Child( ui, "PanelHeader" );
@@ -45,14 +47,14 @@ static partial class Scenes
 		headerCtrl.m_ExpBar = SceneKit.Add<UISlider>( header, "bar_EXP" );
 		SceneKit.Fill( headerCtrl );
 
-		// The tab bar's buttons and the helper dialog's two parts.
+		// The tab bar's buttons (each tab's tap goes to its ClickTabbar_) and the helper dialog's two parts.
 		GameObject tabbar = SceneKit.Child( ui, "IconTabbar" );
 		menu.m_IconTabbar = tabbar.transform;
 		string[] tabs = { "Area", "Unit", "Shop", "Gacha", "Friend", "Etc" };
 		menu.m_TabColliders = new Collider[tabs.Length];
 		for( int i = 0; i < tabs.Length; i++ )
 		{
-			menu.m_TabColliders[i] = SceneKit.Add<BoxCollider>( tabbar, "Tab_" + tabs[i] );
+			menu.m_TabColliders[i] = SceneKit.Button( tabbar, "Tab_" + tabs[i], ui, "ClickTabbar_" + tabs[i] ).GetComponent<Collider>();
 		}
 		menu.m_HelperDialog = SceneKit.Objects( ui, "HelperDialog", 2 );
 

@@ -1,9 +1,10 @@
 // Scene parts whose code takes more than blank fields, as the scenes' prefabs hold them: a placed
 // dialog's window, labels and buttons; a counter's first digit sprite and its animation; the
-// battle's chain and combo displays with their animations; the login bonus dialog and its icon
-// template; a map event's icon; the maps' field, area and move icons and the field map's multiplayer area icon. SceneKit.Fill and
-// SceneKit.Part use them for fields of these types. Also the scene manager object that makes the
-// resident objects, and the resident login bonus dialog's parts.
+// battle's chain and combo displays with their animations; the login bonus dialog (its OK) and its
+// icon template; the login's news window (its close); a map event's icon; the maps' field, area and
+// move icons and the field map's multiplayer area icon. SceneKit.Fill and SceneKit.Part use them
+// for fields of these types. Also the scene manager object that makes the resident objects, and the
+// resident login bonus dialog's parts.
 using System;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -23,6 +24,16 @@ static partial class Scenes
 		SceneKit.Parts[typeof( UIFieldMap )] = FieldMapPart;
 		SceneKit.Parts[typeof( UIMapIcon )] = MapIconPart;
 		SceneKit.Parts[typeof( UIAreaIcon )] = MapIconPart;
+		SceneKit.Parts[typeof( TitleInfo )] = TitleInfoPart;
+	}
+
+	/// <summary>The login's news window: its close button, whose tap goes to OnClose; hidden until opened.</summary>
+	static Component TitleInfoPart( GameObject parent, string name, Type type )
+	{
+		Component info = SceneKit.Add( parent, name, type );
+		SceneKit.Button( info.gameObject, "CloseButton", info.gameObject, "OnClose" );
+		info.gameObject.SetActive( false );
+		return info;
 	}
 
 	/// <summary>The field map, whose multiplayer area icon template is a multiplayer area's icon.</summary>
@@ -133,14 +144,16 @@ static partial class Scenes
 	}
 
 	/// <summary>
-	/// The login bonus dialog: its open and close animations, the day icon template in a grid, one
-	/// detail icon per present type, the scroll panel, the monthly and continuity titles.
+	/// The login bonus dialog: its open and close animations, its OK button (its tap goes to
+	/// ClickOK), the day icon template in a grid, one detail icon per present type, the scroll panel,
+	/// the monthly and continuity titles; hidden until opened.
 	/// </summary>
 	static Component LoginBonusDialog( GameObject parent, string name, Type type )
 	{
 		UILoginBonusDialog dialog = (UILoginBonusDialog)SceneKit.Add( parent, name, type );
 		GameObject go = dialog.gameObject;
 		SceneKit.Anim( go, AnimLength, "dialog_open", "dialog_close" );
+		SceneKit.Button( go, "Button_OK", go, "ClickOK" );
 		go.AddComponent<UIPanel>();
 		UIDraggablePanel scroll = SceneKit.Add<UIDraggablePanel>( go, "DraggablePanel" );
 		scroll.gameObject.AddComponent<UIPanel>();
@@ -149,6 +162,7 @@ static partial class Scenes
 		SceneKit.Set( dialog, "m_OriginalButton", SceneKit.Part<LoginBonusIcon>( grid.gameObject, "DayIcon" ) );
 		SceneKit.Set( dialog, "m_DetailIconArray", SceneKit.Many<UISprite>( go, "DetailIcon", PresentTypes ) );
 		SceneKit.Fill( dialog );
+		go.SetActive( false );
 		return dialog;
 	}
 

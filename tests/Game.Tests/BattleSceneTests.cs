@@ -271,7 +271,7 @@ public class BattleSceneTests : SceneTest
 		Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT && Singleton<ResidentManager>.Instance.isEffectEnd);
 		GameObject.Find("LoginMenu").SendMessage("OnClick");
 		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
-		Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.ClickOK();
+		Tap("Button_OK");
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST || Answer());
 		Assert.True(Singleton<UITalkManager>.Instance.IsRead(ClientData.GetTalkDialogHeaderMaster(20000).flag_no));
 		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
@@ -287,7 +287,7 @@ public class BattleSceneTests : SceneTest
 		Restart();
 		Enter("TITLE");
 		Until(() => Application.loadedLevelName == "MAIN_MENU" && Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen());
-		Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.ClickOK();
+		Tap("Button_OK");
 		Until(() => !Singleton<UITalkManager>.Instance.IsEnd() || Answer());
 		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
 		// No second starter on the server.
@@ -300,7 +300,7 @@ public class BattleSceneTests : SceneTest
 	static bool Answer()
 	{
 		Dialog open = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
-		if (open != null) open.OnButton1();
+		if (open != null) TapButton1(open);
 		return false;
 	}
 

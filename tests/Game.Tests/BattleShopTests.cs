@@ -70,7 +70,7 @@ public class BattleShopTests : SceneTest
 		Assert.Equal(paid, ClientData.m_ComPlayerData.total_paid_point);
 
 		// Back leaves the shop for the continue dialog, still unanswered.
-		shop.PushBackButton();
+		Tap("BackButton");
 		Until(() => !shop.gameObject.activeSelf);
 		Assert.Equal(GameText.Get("DLG_CONTINUE"), Waiting().Messages[0].text);
 		Assert.Equal(GameStatus.ContinueResult.None, status.continueResult);

@@ -32,7 +32,7 @@ public class JobsTests : SceneTest
 		Until(() => Menu.m_MenuMode == M.FIELD_MAP && Menu.IsMenuChangeEnable());
 		Assert.NotNull(GameObject.Find("Area_3"));
 
-		Assert.True(Menu.ClickMenuTitle_Back());
+		Tap("BackButton");
 		Until(() => Screen<MMWorldMap>().menuActive && button.enabled);
 		Tap("m_WorldButtonCollision");
 		Until(() => !button.enabled);
@@ -51,7 +51,7 @@ public class JobsTests : SceneTest
 		Until(() => Menu.m_MenuMode == M.SELECT_AREA_EVENT && Menu.IsMenuChangeEnable());
 		Assert.False(icon.enabled);
 
-		Menu.ClickTabbar_Area();
+		Tap("Tab_Area");
 		Until(() => Screen<MMWorldMap>().menuActive && icon.enabled);
 		Tap("Field_1");
 		Until(() => Screen<MMFieldMap>().menuActive && icon.enabled);
@@ -65,7 +65,7 @@ public class JobsTests : SceneTest
 	public void TheSnsSharesAskForTheSignInAndPostNothingWhileNobodyIsSignedIn()
 	{
 		EnterMenu();
-		Menu.ClickTabbar_Friend();
+		Tap("Tab_Friend");
 		Until(() => Menu.m_MenuMode == M.FRIEND_MENU && Menu.IsMenuChangeEnable());
 		Tap("ClickFriendSearch");
 		MMFriendSearch search = Screen<MMFriendSearch>();

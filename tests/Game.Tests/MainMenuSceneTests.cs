@@ -48,13 +48,10 @@ public class MainMenuSceneTests : SceneTest
 
 	static void LogIn()
 	{
-		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
-		Until(bonus.IsOpen);
-		bonus.ClickOK();
-		Asked().OnButton1();	// the login streak's bonus
-		TitleInfo news = null;
-		Until(() => (news = UnityEngine.Object.FindObjectOfType<TitleInfo>()) != null && news.GetState() == TitleInfo.E_STATE.Open);
-		news.OnClose();
+		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
+		Tap("Button_OK");
+		TapButton1(Asked());	// the login streak's bonus
+		Tap("CloseButton");	// the news
 		Shows(M.WORLD_MAP);
 	}
 
@@ -70,7 +67,7 @@ public class MainMenuSceneTests : SceneTest
 		Assert.Equal("1", SceneKit.Get<UILabel>(bonus, "m_LabelLoginDays").text);
 		Assert.Equal("1", bonus.m_ContinuityDays.text);
 		Assert.Equal(string.Format(GameText.Get("LOGINBONUS_1_1"), 100), SceneKit.Get<UILabel>(bonus, "m_LabelPresent").text);
-		bonus.ClickOK();
+		Tap("Button_OK");
 		Assert.Equal("Day 1 in a row: your units' life +10%.", Asked().Messages[0].text);
 		Assert.Equal(1, ClientData.m_ComPlayerData.sequence_login_days);
 	}
@@ -92,18 +89,18 @@ public class MainMenuSceneTests : SceneTest
 	public void EachTabOpensItsScreenAndBackReturns()
 	{
 		ToMap();
-		Action back = () => { Assert.True(Menu.m_BackButton.activeSelf); Assert.True(Menu.ClickMenuTitle_Back()); };
-		foreach ((Action tab, M top, string button, M screen, Action leave) in new (Action, M, string, M, Action)[]
+		Action back = () => Tap("BackButton");
+		foreach ((string tab, M top, string button, M screen, Action leave) in new (string, M, string, M, Action)[]
 		{
-			(Menu.ClickTabbar_Unit, M.UNIT_MENU, "UnitView", M.UNIT_VIEW, back),
+			("Tab_Unit", M.UNIT_MENU, "UnitView", M.UNIT_VIEW, back),
 			// The stamina shop finds the stamina full and says so; its OK goes back.
-			(Menu.ClickTabbar_Shop, M.SHOP_MENU, "ClickStamina", M.SHOP_AP, () => Asked().OnButton1()),
-			(Menu.ClickTabbar_Friend, M.FRIEND_MENU, "ClickFriendSearch", M.FRIEND_SEARCH, back),
-			(Menu.ClickTabbar_Gacha, M.GACHA_MENU, null, M.GACHA_MENU, null),
-			(Menu.ClickTabbar_Etc, M.ETC_MENU, null, M.ETC_MENU, null),
+			("Tab_Shop", M.SHOP_MENU, "ClickStamina", M.SHOP_AP, () => TapButton1(Asked())),
+			("Tab_Friend", M.FRIEND_MENU, "ClickFriendSearch", M.FRIEND_SEARCH, back),
+			("Tab_Gacha", M.GACHA_MENU, null, M.GACHA_MENU, null),
+			("Tab_Etc", M.ETC_MENU, null, M.ETC_MENU, null),
 		})
 		{
-			tab();
+			Tap(tab);
 			Shows(top);
 			Assert.False(Menu.m_BackButton.activeSelf);
 			Assert.Equal(GameText.Get("MS_" + top), Menu.m_UnderMessage.Message.text);
@@ -113,7 +110,7 @@ public class MainMenuSceneTests : SceneTest
 			leave();
 			Shows(top);
 		}
-		Menu.ClickTabbar_Area();
+		Tap("Tab_Area");
 		Shows(M.WORLD_MAP);
 	}
 
@@ -242,7 +239,7 @@ public class MainMenuSceneTests : SceneTest
 		Enter("MAIN_MENU");
 		Server.GiveUnits(ClientData.m_ComPlayerData.user_id, GlobalDefines.MainUnitNumber[0], GlobalDefines.UnitList_UsePagingCount);
 		LogIn();
-		Menu.ClickTabbar_Unit();
+		Tap("Tab_Unit");
 		Shows(M.UNIT_MENU);
 		Tap("UnitView");
 		Shows(M.UNIT_VIEW);

@@ -52,11 +52,11 @@ public class MenuTests : SceneTest
 	public void TheEtcMenusHelpShowsEachTopicsText()
 	{
 		MainMenu menu = EnterMenu();
-		menu.ClickTabbar_Etc();
+		Tap("Tab_Etc");
 		Shows(menu, M.ETC_MENU);
 		Press(Screen<MMEtcMenu>(menu), "Button_help");
 		Shows(menu, M.ETC_HELP_MENU);
-		menu.ClickMenuTitle_Help();
+		Tap("HelpButton");
 		Assert.Equal(GameText.Get("MH_HELP_MENU"), Answer(OpenDialog()));
 
 		Press(Screen<MMHelpMenu>(menu), "05_other");

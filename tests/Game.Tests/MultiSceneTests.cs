@@ -92,7 +92,7 @@ public class MultiSceneTests : SceneTest
 		Asked().OnButton1();
 		Until(() => list.menuActive);
 
-		Assert.True(Menu.ClickMenuTitle_Back());
+		Tap("BackButton");
 		Shows(M.MULTI_FIELD_MAP);
 		Assert.Equal(M.MULTI_QUEST_SELECT, Menu.m_BeforeMode);
 		Until(() => Screen<MMMultiFieldMap>().menuActive);
@@ -109,7 +109,7 @@ public class MultiSceneTests : SceneTest
 		Asked().OnButton1();
 		Until(() => rooms.menuActive);
 
-		Assert.True(Menu.ClickMenuTitle_Back());
+		Tap("BackButton");
 		Shows(M.MULTI_INTRO);
 		Until(() => Screen<MMMultiIntro>().menuActive);
 	}

@@ -84,15 +84,12 @@ public abstract class SceneTest : EngineTest, IDisposable
 		ClientData.m_useLastMapWorld = true;
 		MainMenu.m_FirstDownload = false;
 		Enter("MAIN_MENU");
-		UILoginBonusDialog bonus = Singleton<ResidentManager>.Instance.m_UILoginBonusDialog;
-		Until(bonus.IsOpen);
-		bonus.ClickOK();
+		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
+		Tap("Button_OK");
 		Dialog streak = null;
 		Until(() => (streak = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
-		streak.OnButton1();
-		TitleInfo news = null;
-		Until(() => (news = UnityEngine.Object.FindObjectOfType<TitleInfo>()) != null && news.GetState() == TitleInfo.E_STATE.Open);
-		news.OnClose();
+		TapButton1(streak);
+		Tap("CloseButton");	// the news
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.WORLD_MAP && MainMenu.Instance.IsMenuChangeEnable());
 		return MainMenu.Instance;
 	}
@@ -132,6 +129,9 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Assert.True(Array.Exists(button.GetComponentsInChildren<MonoBehaviour>(), c => c.gameObject == button && Receives(c)), "nothing receives a tap on " + button.name);
 		button.SendMessage("OnClick");
 	}
+
+	/// <summary>A tap on an open dialog's first button.</summary>
+	protected static void TapButton1(Dialog dialog) { Tap(dialog.transform.Find("Window/Button1").gameObject); }
 
 	protected static bool Touchable(GameObject button)
 	{

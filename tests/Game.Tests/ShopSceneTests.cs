@@ -92,7 +92,7 @@ public class ShopSceneTests : SceneTest
 		Until(() => Mode(shop) == 6000);
 		Until(() => Mode(shop) == 5700);
 		Server.PurchaseStop = true;
-		menu.ClickTabbar_Shop();
+		Tap("Tab_Shop");
 		Until(() => menu.m_MenuMode == M.SHOP_MENU && menu.IsMenuChangeEnable());
 		menu.ClickQuartz();
 		Assert.Equal("purchases are stopped", Answer(Shown()));
