@@ -107,10 +107,10 @@ static partial class Scenes
 		change.target = world.gameObject;
 		change.functionName = "OnWorldChange";
 
-		// The friend search's placed dialogs: the ID input and the search result.
+		// The friend search's placed dialogs: the ID input (OK) and the search result (OK and Cancel).
 		MMFriendSearch search = (MMFriendSearch)Array.Find( menu.m_MenuCtrls, c => c is MMFriendSearch );
-		SceneKit.Set( search, "m_InputDialog", PlacedDialog( search.gameObject, "InputDialog" ) );
-		SceneKit.Set( search, "m_ResultDialog", PlacedDialog( search.gameObject, "ResultDialog" ) );
+		SceneKit.Set( search, "m_InputDialog", PlacedDialog( search.gameObject, "InputDialog", 1 ) );
+		SceneKit.Set( search, "m_ResultDialog", PlacedDialog( search.gameObject, "ResultDialog", 2 ) );
 		// Its SNS buttons: a tap goes to OnClickFaceBook or OnClickTwitter.
 		foreach( string sns in new[] { "FaceBook", "Twitter" } )
 		{

@@ -187,11 +187,6 @@ static partial class Scenes
 		return dialog;
 	}
 
-	static Dialog PlacedDialog( GameObject parent, string name )
-	{
-		return (Dialog)PlacedDialog( parent, name, typeof( Dialog ) );
-	}
-
 	/// <summary>A placed dialog holding only its first buttons, as many as given (the first Ok, the second Cancel).</summary>
 	static Dialog PlacedDialog( GameObject parent, string name, int buttons )
 	{
