@@ -634,7 +634,8 @@ public partial class ComManager
 
 	/// <summary>
 	/// Authorizes on its own: with isForce always, else only when there is no session or it is
-	/// older than 30 minutes. Failures that may pass ask the player to try again.
+	/// older than 30 minutes. Failures that may pass, and a user the server does not know, ask the
+	/// player to try again.
 	/// </summary>
 	public IEnumerator AuthorizeUser( bool isForce )
 	{
@@ -665,6 +666,9 @@ public partial class ComManager
 				}
 				else if( m_LastError == PROC_CODE.SERVER_MENTENANCE ){
 					message = "ER_SERVER";
+				}
+				else if( m_LastError == PROC_CODE.INVAILD_USR ){
+					message = "ER_NG_USER";
 				}
 				else if( m_LastError == PROC_CODE.INVALID_VERSION ){
 					// An outdated client cannot go on.

@@ -148,6 +148,19 @@ public class MainMenuSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void ASavedPlayerTheServerDoesNotKnowIsToldSo()
+	{
+		ToMap();
+		Until(ComManager.IsEnd);
+		System.IO.File.Delete(System.IO.Path.Combine(Environment.GetEnvironmentVariable("GAME_DATA_PATH"), "GameServerState.json"));
+		Restart();
+		Enter("TITLE");
+		Until(() => Application.loadedLevelName == "MAIN_MENU" && Asked(false) != null);
+		Assert.Equal(GameText.Get("ER_NG_USER"), Asked().Messages[0].text);
+		Frames(100);
+	}
+
+	[Fact]
 	public void AnAreasQuestListOrdersAQuestAndTheBattleLoads()
 	{
 		ToMap();

@@ -61,6 +61,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);
 		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
 		ClientData.m_PlayerLogin = null;
+		ClientData.m_PartyInfo = null;
 		ClientData.m_BattleWin = false;
 		MainMenu.m_FirstDownload = false;
 	}
