@@ -154,6 +154,11 @@ public class Dialog : MonoBehaviour
 			break;
 		case Mode.Wait:
 			SetMode( Mode.Deactive );
+			// The last walled dialog to close frees the touches the screen's dialog collider blocks.
+			if( m_UseWall && !IsOpenDialog() )
+			{
+				ResidentManager.SetDialogCollider( false );
+			}
 			// A closed notice is gone at once: no one reads it as Deactive.
 			if( m_Notice )
 			{

@@ -111,6 +111,14 @@ public class MenuTests : SceneTest
 		Assert.Equal(other, search.m_FriendData.user_id);
 		result.OnButton1();
 		Assert.Equal(GameText.Get("DLG_FF_DONE"), Answer(OpenDialog()));
+
+		// Escape goes back, then asks to return to the title.
+		Action escape = () => { Input.SetKeyDown(KeyCode.Escape); Frames(1); Input.SetKeyUp(KeyCode.Escape); };
+		Shows(menu, M.FRIEND_SEARCH);
+		escape();
+		Shows(menu, M.FRIEND_MENU);
+		escape();
+		Assert.Equal(GameText.Get("DLG_RETURN_TITLE"), OpenDialog().Messages[0].text);
 	}
 
 	static bool ShopWaits(MMShopQuartz shop)
