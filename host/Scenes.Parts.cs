@@ -66,7 +66,8 @@ static partial class Scenes
 
 	/// <summary>
 	/// A map event's icon: its collider, the sprite its colour goes to and its in, loop, touch and out
-	/// clips; kept inactive, as the template the field map copies.
+	/// clips; its in, touch and out effects play once; kept inactive, as the template the field map
+	/// copies.
 	/// </summary>
 	static Component MapEventIconPart( GameObject parent, string name, Type type )
 	{
@@ -79,6 +80,10 @@ static partial class Scenes
 			SceneKit.Set( icon, "m_Anim" + clip, anim.GetClip( "icon_" + clip.ToLower() ) );
 		}
 		SceneKit.Fill( icon );
+		foreach( string effect in new[] { "In", "Touch", "Out" } )
+		{
+			SceneKit.Get<ParticleSystem>( icon, "m_Effect" + effect ).loop = false;
+		}
 		icon.gameObject.SetActive( false );
 		return icon;
 	}

@@ -72,7 +72,8 @@ public class UIFieldMap : UIMapBase
 
 		if( !forceUpdate && fieldId == m_FieldId && isMulti == m_IsMulti && m_Icons.Count > 0 )
 		{
-			// Same field: the icons stay and take the new functions and status.
+			// Same field: the icons stay and take the new functions and status; the map events show
+			// again and take taps.
 			for( int i = 0; i < m_Icons.Count; i++ )
 			{
 				if( null == m_Icons[i] )
@@ -94,6 +95,7 @@ public class UIFieldMap : UIMapBase
 				if( null != eventIcon )
 				{
 					eventIcon.SetFunction( mapEventFunc );
+					eventIcon.Redisplay();
 				}
 			}
 			return;
