@@ -326,6 +326,26 @@ public partial class ClientData
 		return 0;
 	}
 
+	/// <summary>
+	/// One more try of a map event (none for 0), as the server counts the order of its quest.
+	/// </summary>
+	public static void AddMapEventCount(uint id)
+	{
+		if (id == 0)
+		{
+			return;
+		}
+		List<MapEventCount> counts = new List<MapEventCount>(m_MapEventCount ?? new MapEventCount[0]);
+		MapEventCount count = counts.Find(c => c != null && c.id == id);
+		if (count == null)
+		{
+			count = new MapEventCount { id = id };
+			counts.Add(count);
+			m_MapEventCount = counts.ToArray();
+		}
+		count.count++;
+	}
+
 	public static MasterDataRTD.TalkDialogHeaderMaster GetTalkDialogHeaderMaster(uint id)
 	{
 		if (m_TalkDialogHeaderMaster == null)

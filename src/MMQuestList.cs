@@ -105,6 +105,7 @@ public class MMQuestList : UIMenuCtrl
 			if (ComManager.IsEnd()) {
 				if (ComManager.m_LastError == CommunicationRTD.PROC_CODE.OK) {
 					SaveDataManager.SaveLastEnemyInfo();
+					ClientData.AddMapEventCount(m_Quest.map_event_id);
 					Singleton<ResidentManager>.Instance.FadeOut(GlobalDefines.FadeTime_ToQuest, Dialog.eLoadingType.NORMAL);
 					m_Mode = WAIT_FADE;
 				} else {

@@ -208,12 +208,19 @@ public class MainMenuSceneTests : SceneTest
 	{
 		Tap("Field_1");
 		Shows(M.FIELD_MAP);
-		Until(() => GameObject.Find("MapEvent_1").GetComponent<Collider>().enabled);
+		EventQuests();
+	}
+
+	/// <summary>From the field to its quest event's list; gives the tries left its dialog tells.</summary>
+	static string EventQuests()
+	{
 		Tap("MapEvent_1");
 		UIMapEventDialog dialog = UnityEngine.Object.FindObjectOfType<UIMapEventDialog>();
 		Until(() => dialog.GetState() == UIMapEventDialog.eState.Stay);
+		string tries = SceneKit.Get<UILabel>(dialog, "m_Text3").text;
 		Tap("OnButton_OK");
 		Shows(M.SELECT_QUEST);
+		return tries;
 	}
 
 	[Fact]
@@ -222,9 +229,17 @@ public class MainMenuSceneTests : SceneTest
 		ToMap();
 		ToEventQuests();
 		Assert.Equal("The chest's keeper", GameObject.Find("Quest_3001").GetComponentInChildren<UILabel>().text);
+		// Back on the field, the event's icon takes a tap again.
+		Assert.True(Menu.ClickMenuTitle_Back());
+		Shows(M.FIELD_MAP);
+		Assert.Equal(string.Format(GameText.Get("ME_QUEST_COUNT"), 3), EventQuests());
 		Tap("Quest_3001");
 		Until(() => Application.loadedLevelName == "MAIN_GAME");
 		Assert.Equal(1, Server.MapEventCount(ClientData.m_ComPlayerData.user_id, 1));
+		// Back in the menu, on the field last shown, its event counts the try spent.
+		Enter("MAIN_MENU");
+		Shows(M.FIELD_MAP);
+		Assert.Equal(string.Format(GameText.Get("ME_QUEST_COUNT"), 2), EventQuests());
 	}
 
 	[Fact]
