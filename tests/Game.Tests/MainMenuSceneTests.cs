@@ -227,7 +227,7 @@ public class MainMenuSceneTests : SceneTest
 		ToEventQuests();
 		Assert.Equal("The chest's keeper", GameObject.Find("Quest_3001").GetComponentInChildren<UILabel>().text);
 		// Back on the field, the event's icon takes a tap again.
-		Assert.True(Menu.ClickMenuTitle_Back());
+		Tap("BackButton");
 		Shows(M.FIELD_MAP);
 		Assert.Equal(string.Format(GameText.Get("ME_QUEST_COUNT"), 3), EventQuests());
 		Tap("Quest_3001");
