@@ -1267,6 +1267,12 @@ public sealed partial class BattleManager
 		if (m_targetEnemy != null)
 		{
 			m_BattleChallengeData.m_Data.Add_KnockDown_EnemyCount();
+			// Its soul goes to the party's and to the battle's winnings.
+			if (m_targetEnemy.m_EnemyData != null)
+			{
+				Party.FluctuationSoul(-m_targetEnemy.m_EnemyData.Soul);
+				ClientData.m_GotSoul += (uint)m_targetEnemy.m_EnemyData.Soul;
+			}
 			m_targetEnemy.Killed();
 		}
 		PassiveSkillManager.OnKillEnemy();

@@ -60,10 +60,14 @@ public class BattleSceneTests : SceneTest
 		long money = ClientData.m_ComPlayerData.game_money;
 		// A move that ends on an enemy starts the battle; chains beat it and the field comes back.
 		PlayUntil(() => InBattle);
-		Assert.NotNull(Singleton<EnemyManager>.Instance.GetEncountEnemy());
+		Enemy met = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+		int soul = Party.Soul;
 		Assert.False(m_Board.IsFieldMode());
 		PlayUntil(() => !InBattle);
 		Assert.True(m_Board.IsFieldMode());
+		// The beaten enemy's soul goes to the party's (chains of one panel cost none) and to the battle's winnings.
+		Assert.Equal(soul + met.m_EnemyData.Soul, Party.Soul);
+		Assert.Equal((uint)met.m_EnemyData.Soul, ClientData.m_GotSoul);
 		Until(() => m_Board.CanSelect());
 		// Past the boss line the boss appears; beaten, the clear goes to the server and the menu shows the result.
 		PlayUntil(() => Singleton<EnemyManager>.Instance.GetEncountEnemy() != null && Singleton<EnemyManager>.Instance.GetEncountEnemy().IsBoss);
