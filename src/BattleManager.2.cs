@@ -1277,10 +1277,18 @@ public sealed partial class BattleManager
 		}
 		PassiveSkillManager.OnKillEnemy();
 		m_Sequence = boss ? BattleSequence.ChangeToClearQuestPhase : BattleSequence.ChangeToMovePhase;
-		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest.
-		if (boss && Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest; where
+		// it has no step for the boss (its step stays), the quest clears.
+		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+		if (boss && tutorial != null && ClientData.IsTutorialQuest())
 		{
-			ChangeSeqToTutorialEvent_ForTuto(Singleton<TutorialManager>.Instance.TutorialEvent_BeatBoss);
+			ChangeSeqToTutorialEvent_ForTuto(tutorial.TutorialEvent_BeatBoss);
+			TutorialManager.TutorialEvent phase = tutorial.getPhase;
+			tutorial.TutorialEvent_BeatBoss();
+			if (m_WaitTutorial && tutorial.getPhase == phase)
+			{
+				ChangeSeqToQuestClear_ForTuto();
+			}
 		}
 	}
 

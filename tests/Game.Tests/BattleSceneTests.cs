@@ -81,6 +81,16 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void TheSecondTutorialQuestReachesItsBossAndClears()
+	{
+		EnterQuest(80001);
+		FollowArrows(() => false);
+		Assert.True(ClientData.m_BattleWin);
+		Assert.Equal("MAIN_MENU", Application.loadedLevelName);
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.quest_clear_flags[0] & 2);
+	}
+
+	[Fact]
 	public void AQuestsChallengesMetAreSentWithItsClearAndShownClearedInItsInformation()
 	{
 		// Quest 1001's challenges: no continue, no skill; a long-time player's party of four plays it with panels only.

@@ -212,6 +212,10 @@ public class MainMenuSceneTests : SceneTest
 		Tap("Quest_3001");
 		Until(() => Application.loadedLevelName == "MAIN_GAME");
 		Assert.Equal(1, Server.MapEventCount(ClientData.m_ComPlayerData.user_id, 1));
+		// The enemies its map places are of its table: each placed one is on the field.
+		Until(() => UnityEngine.Object.FindObjectOfType<SelectPanelManager>() is SelectPanelManager board && board.RestoreFinish);
+		Assert.NotEmpty(ClientData.m_LastGetEnemyInfo);
+		Assert.All(ClientData.m_LastGetEnemyInfo, i => Assert.NotNull(Singleton<EnemyManager>.Instance.GetEnemy(i.x, i.y)));
 	}
 
 	[Fact]
