@@ -83,6 +83,7 @@ public class BattleSceneTests : SceneTest
 	[Fact]
 	public void TheSecondTutorialQuestReachesItsBossAndClears()
 	{
+		// Its messages answered and its battles chained, the boss past its enemies is beaten: the clear is on the server.
 		EnterQuest(80001);
 		FollowArrows(() => false);
 		Assert.True(ClientData.m_BattleWin);
