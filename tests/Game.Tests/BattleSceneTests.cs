@@ -60,10 +60,14 @@ public class BattleSceneTests : SceneTest
 		long money = ClientData.m_ComPlayerData.game_money;
 		// A move that ends on an enemy starts the battle; chains beat it and the field comes back.
 		PlayUntil(() => InBattle);
-		Assert.NotNull(Singleton<EnemyManager>.Instance.GetEncountEnemy());
+		Enemy met = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+		int soul = Party.Soul;
 		Assert.False(m_Board.IsFieldMode());
 		PlayUntil(() => !InBattle);
 		Assert.True(m_Board.IsFieldMode());
+		// The beaten enemy's soul goes to the party's (chains of one panel cost none) and to the battle's winnings.
+		Assert.Equal(soul + met.m_EnemyData.Soul, Party.Soul);
+		Assert.Equal((uint)met.m_EnemyData.Soul, ClientData.m_GotSoul);
 		Until(() => m_Board.CanSelect());
 		// Past the boss line the boss appears; beaten, the clear goes to the server and the menu shows the result.
 		PlayUntil(() => Singleton<EnemyManager>.Instance.GetEncountEnemy() != null && Singleton<EnemyManager>.Instance.GetEncountEnemy().IsBoss);
@@ -74,6 +78,17 @@ public class BattleSceneTests : SceneTest
 		Assert.Equal(1001, ClientData.m_QuestResult[0].m_QuestID);
 		Assert.True(ClientData.m_QuestResult[0].m_GetMoney > 0);
 		Assert.Equal(money + ClientData.m_QuestResult[0].m_GetMoney, ClientData.m_ComPlayerData.game_money);
+	}
+
+	[Fact]
+	public void TheSecondTutorialQuestReachesItsBossAndClears()
+	{
+		// Its messages answered and its battles chained, the boss past its enemies is beaten: the clear is on the server.
+		EnterQuest(80001);
+		FollowArrows(() => false);
+		Assert.True(ClientData.m_BattleWin);
+		Assert.Equal("MAIN_MENU", Application.loadedLevelName);
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.quest_clear_flags[0] & 2);
 	}
 
 	[Fact]
