@@ -194,13 +194,13 @@ static partial class Scenes
 		}
 
 		// The rest of the quest's managers the scene holds: the map's cells, road models, treasures,
-		// field objects and gimmicks; the skills; the player's status display; the enemies'
-		// comments; the multiplayer quest; the tutorial.
+		// field objects and gimmicks; the skills; the player's status display with the party's life bar
+		// and soul total; the enemies' comments; the multiplayer quest; the tutorial.
 		foreach( System.Type manager in new[]
 		{
 			typeof( LevelCellManager ), typeof( WayModelManager ), typeof( TreasureManager ), typeof( FieldObjectManager ),
 			typeof( MapGimmickManager ), typeof( PanelSkillManager ), typeof( ActiveSkillManager ), typeof( LimitSkillManager ),
-			typeof( UIStatusManager ), typeof( CommentManager ), typeof( MultiplayQuestManager ), typeof( TutorialManager ),
+			typeof( UIStatusManager ), typeof( UILifePlayer ), typeof( UISoul ), typeof( CommentManager ), typeof( MultiplayQuestManager ), typeof( TutorialManager ),
 		} )
 		{
 			SceneKit.Fill( SceneKit.Add( root, manager.Name, manager ) );
@@ -218,7 +218,9 @@ static partial class Scenes
 		SceneKit.Get<GameObject>( rest, "m_SkipBtnObj" ).SetActive( false );
 		QuestChatManager chat = SceneKit.Add<QuestChatManager>( root, "QuestChatManager" );
 		SceneKit.Fill( chat );
-		SceneKit.Get<UIChatStamp>( chat.chatUI, "m_StampBase" ).gameObject.AddComponent<UIButtonMessage>().functionName = "SendStamp";
+		GameObject stamp = SceneKit.Get<UIChatStamp>( chat.chatUI, "m_StampBase" ).gameObject;
+		stamp.AddComponent<UIButtonMessage>().functionName = "SendStamp";
+		stamp.AddComponent<BoxCollider>();
 		SceneKit.Fill( SceneKit.Add<UIMultiplayRoomMemberStatus>( root, "UIMultiplayRoomMemberStatus" ) );
 		UIContribution contribution = SceneKit.Add<UIContribution>( root, "UIContribution" );
 		contribution.enabled = false;

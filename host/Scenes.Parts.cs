@@ -215,9 +215,7 @@ static partial class Scenes
 			SceneKit.Set( setting, "m_Atlas", SceneKit.Placeholder( row, part + "_Atlas", typeof( UIAtlas ) ) );
 			SceneKit.Set( setting, "m_SpriteStar", SceneKit.Placeholder( row, part + "_Star", typeof( UISprite ) ) );
 		}
-		UIButtonMessage button = SceneKit.Child( row, "Button" ).AddComponent<UIButtonMessage>();
-		button.target = shop;
-		button.functionName = "PushButton";
+		SceneKit.Button( row, "Button", shop, "PushButton" );
 		return product;
 	}
 

@@ -878,6 +878,11 @@ public sealed partial class BattleManager
 		{
 			TurnCounter.ResetCount();
 		}
+		// A tutorial's lesson may mark the enemy met (tutorial 2's acts first).
+		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		{
+			Singleton<TutorialManager>.Instance.SetEnemyState(enemy);
+		}
 		m_Sequence = BattleSequence.StartBattle;
 	}
 

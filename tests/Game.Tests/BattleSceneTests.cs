@@ -92,6 +92,18 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void TheOgresDenIsClearedByALongTimePlayersPartyWithItsContinues()
+	{
+		// A new party falls to each ogre's blow (see the continue test); a party of four outlasts it, the boss too.
+		LongTimePlayer(GlobalDefines.MainUnitNumber[0], 3);
+		EnterQuest(1002);
+		m_Continue = true;
+		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
+		Assert.True(ClientData.m_BattleWin);
+		Assert.Equal(1002, ClientData.m_QuestResult[0].m_QuestID);
+	}
+
+	[Fact]
 	public void AQuestsChallengesMetAreSentWithItsClearAndShownClearedInItsInformation()
 	{
 		// Quest 1001's challenges: no continue, no skill; a long-time player's party of four plays it with panels only.
@@ -103,12 +115,12 @@ public class BattleSceneTests : SceneTest
 		ClientData.m_PlayerLogin = null;
 		Enter("MAIN_GAME");
 		Until(() => Singleton<BattleMenuManager>.Instance != null && Object.FindObjectOfType<SelectPanelManager>().CanSelect());
-		GameObject.Find("MenuButton").SendMessage("OnClick");
-		GameObject.Find("InformationButton").SendMessage("OnClick");
+		Tap("MenuButton");
+		Tap("InformationButton");
 		UIQuestInformation info = Object.FindObjectOfType<UIQuestInformation>();
 		Assert.Equal("Clear without a skill", info.ChallengeText[1].text);
 		Assert.Equal(new[] { true, true, false }, System.Array.ConvertAll(info.ChallengeClear, c => c.activeSelf));
-		GameObject.Find("CloseButton").SendMessage("OnClick");
+		Tap("CloseButton");
 		Assert.True(Singleton<BattleMenuManager>.Instance.IsCloseAll() && Object.FindObjectOfType<SelectPanelManager>().CanSelect());
 	}
 
@@ -249,7 +261,7 @@ public class BattleSceneTests : SceneTest
 		for (int frames = 0; Application.loadedLevelName == "MAIN_GAME"; )
 		{
 			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
-			if (!TutorialManager.m_TutoDialog.IsClosed()) TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+			if (!TutorialManager.m_TutoDialog.IsClosed()) Tap(TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().gameObject);
 			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
 			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !turn()) ChainAll();
 			Frames(1);
@@ -298,7 +310,7 @@ public class BattleSceneTests : SceneTest
 		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 12));
 		// The result's OK leads to the login (its bonus and dialogs answered), whose tutorial talks and leads to the next quest's list.
 		Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT && Singleton<ResidentManager>.Instance.isEffectEnd);
-		GameObject.Find("LoginMenu").SendMessage("OnClick");
+		Tap("LoginMenu");
 		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
 		Tap("Button_OK");
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST || Answer());

@@ -25,7 +25,7 @@ public class BattleShopTests : SceneTest
 	/// <summary>A tap on a product row's button.</summary>
 	static void Tap(Transform row)
 	{
-		row.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+		Tap(row.GetComponentInChildren<UIButtonMessage>().gameObject);
 	}
 
 	static Dialog Waiting()

@@ -277,10 +277,10 @@ public class MainMenuSceneTests : SceneTest
 		Shows(M.UNIT_VIEW);
 		MMUnitList list = UnityEngine.Object.FindObjectOfType<MMUnitList>();
 		Assert.Equal("1/2", list.m_PageLabel.text);
-		list.m_NextPageButton.SendMessage("OnClick");
+		Tap(list.m_NextPageButton);
 		Assert.Equal("2/2", list.m_PageLabel.text);
 		Assert.Single(list.m_PagingGrid.GetComponentsInChildren<UnitPanel>());
-		list.m_NextPageButton.SendMessage("OnClick");
+		Tap(list.m_NextPageButton);
 		Assert.Equal("1/2", list.m_PageLabel.text);
 	}
 }

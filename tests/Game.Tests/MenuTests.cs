@@ -27,7 +27,7 @@ public class MenuTests : SceneTest
 	/// <summary>A tap on the scene's button of this name under the parent.</summary>
 	static void Press(Component parent, string button)
 	{
-		parent.transform.Find(button).gameObject.SendMessage("OnClick");
+		Tap(parent.transform.Find(button).gameObject);
 		Engine.Step();
 	}
 

@@ -179,7 +179,7 @@ public class MultiTests : SceneTest
 		Assert.False(chat.IsClose());
 		UIChatStamp[] stamps = chat.GetComponentsInChildren<UIChatStamp>();
 		Assert.Equal(manager.GetChatItemMax(), stamps.Length);
-		stamps[2].SendMessage("OnClick");
+		Tap(stamps[2].gameObject);
 		Assert.Equal(1, manager.chatStats[stamps[2].stampId]);
 		Frames(30);
 		Assert.True(chat.IsClose());

@@ -53,7 +53,7 @@ public class ServicesTests : SceneTest
 		Dialog moved = null;
 		Until(() => (moved = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay)) != null);
 		Assert.Equal(GameText.Get("ETC_MOVE_DATA_ALREADY"), moved.Messages[0].text);
-		moved.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+		Tap(moved.GetComponentInChildren<UIButtonMessage>().gameObject);
 		Until(() => Application.loadedLevelName == "TITLE");
 		SaveDataManager.Load();
 		Assert.Equal(SaveDataManager.UUID_NA, SaveDataManager.m_UUID);

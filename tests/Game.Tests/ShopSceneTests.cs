@@ -35,7 +35,7 @@ public class ShopSceneTests : SceneTest
 	static void Shows(M mode) { Until(() => MainMenu.Instance.m_MenuMode == mode && MainMenu.Instance.IsMenuChangeEnable()); }
 
 	/// <summary>A tap on a product row's button.</summary>
-	static void Tap(ShopQuartz.Quartz row) { row.m_Transform.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick"); }
+	static void Tap(ShopQuartz.Quartz row) { Tap(row.m_Transform.GetComponentInChildren<UIButtonMessage>().gameObject); }
 
 	/// <summary>The dialog waiting for a press, or null.</summary>
 	static Dialog Waiting()
@@ -53,7 +53,7 @@ public class ShopSceneTests : SceneTest
 	/// <summary>Presses the dialog's first button; gives its message.</summary>
 	static string Answer(Dialog dlg)
 	{
-		dlg.GetComponentInChildren<UIButtonMessage>().SendMessage("OnClick");
+		Tap(dlg.GetComponentInChildren<UIButtonMessage>().gameObject);
 		return dlg.Messages[0].text;
 	}
 

@@ -25,7 +25,7 @@ public class TreeSceneTests : SceneTest
 		// The Etc menu as its buttons open it (the tab bar waits for the world map, which takes no input yet).
 		Menu.EtcMenu();
 		Until(() => Menu.m_MenuMode == UIMainMenu.MENU_MODE.ETC_MENU && UIMenuCtrl.m_OpenMenuCount == 0);
-		GameObject.Find("Button_tree").SendMessage("OnClick");
+		Tap("Button_tree");
 		Until(() => Tree != null && State(Tree) == "UPDATE");
 	}
 
