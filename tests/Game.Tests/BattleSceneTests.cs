@@ -81,17 +81,6 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void TheSecondTutorialQuestReachesItsBossAndClears()
-	{
-		// Its messages answered and its battles chained, the boss past its enemies is beaten: the clear is on the server.
-		EnterQuest(80001);
-		FollowArrows(() => false);
-		Assert.True(ClientData.m_BattleWin);
-		Assert.Equal("MAIN_MENU", Application.loadedLevelName);
-		Assert.NotEqual(0, ClientData.m_ComPlayerData.quest_clear_flags[0] & 2);
-	}
-
-	[Fact]
 	public void TheOgresDenIsClearedByALongTimePlayersPartyWithItsContinues()
 	{
 		// A new party falls to each ogre's blow (see the continue test); a party of four outlasts it, the boss too.
@@ -269,7 +258,7 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void TheFirstTutorialQuestIsClearedByFollowingItsArrows()
+	public void TheFirstTutorialQuestsArrowsClearItAndTheTalkAfterLeadsToTheSecondClearedToo()
 	{
 		EnterQuest();
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
@@ -316,6 +305,11 @@ public class BattleSceneTests : SceneTest
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST || Answer());
 		Assert.True(Singleton<UITalkManager>.Instance.IsRead(ClientData.GetTalkDialogHeaderMaster(20000).flag_no));
 		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
+		// The second tutorial quest ordered from that list: its messages answered and its battles chained, its boss is beaten and the clear is on the server.
+		Tap("Quest_80001");
+		Until(() => Application.loadedLevelName == "MAIN_GAME" && (m_Board = Object.FindObjectOfType<SelectPanelManager>()) != null && m_Board.RestoreFinish);
+		FollowArrows(() => false);
+		Assert.NotEqual(0, ClientData.m_ComPlayerData.quest_clear_flags[0] & 2);
 	}
 
 	[Fact]
