@@ -291,8 +291,7 @@ public class BattleSceneTests : SceneTest
 		// The title goes on at the quest's result (Installer mode 100), then to the menu.
 		Installer installer = null;
 		Until(() => (installer = Object.FindObjectOfType<Installer>()) != null && (int)typeof(UIBase).GetField("m_Mode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(installer) == 100);
-		Dialog result = null;
-		Until(() => (result = System.Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
+		Dialog result = Asked();
 		Assert.Equal(GameText.Get("INST_BATTLE_RESULT"), result.Messages[0].text);
 		result.OnButton1();
 		Until(() => Application.loadedLevelName == "MAIN_MENU");

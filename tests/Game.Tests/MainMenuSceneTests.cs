@@ -21,21 +21,6 @@ public class MainMenuSceneTests : SceneTest
 
 	static void Shows(M mode) { Until(() => Menu.m_MenuMode == mode && Menu.IsMenuChangeEnable()); }
 
-	static void Escape()
-	{
-		Input.SetKeyDown(KeyCode.Escape);
-		Frames(1);
-		Input.SetKeyUp(KeyCode.Escape);
-	}
-
-	/// <summary>The dialog waiting for an answer (waits for one unless told not to).</summary>
-	static Dialog Asked(bool wait = true)
-	{
-		Func<Dialog> find = () => Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
-		if (wait) Until(() => find() != null);
-		return find();
-	}
-
 	/// <summary>Taps the button again each frame, as a user does while the screen takes no tap yet, until done.</summary>
 	static void TapUntil(string button, Func<bool> done) { Until(() => { if (Touchable(GameObject.Find(button))) Tap(button); return done(); }); }
 

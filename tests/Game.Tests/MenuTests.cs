@@ -113,11 +113,10 @@ public class MenuTests : SceneTest
 		Assert.Equal(GameText.Get("DLG_FF_DONE"), Answer(OpenDialog()));
 
 		// Escape goes back, then asks to return to the title.
-		Action escape = () => { Input.SetKeyDown(KeyCode.Escape); Frames(1); Input.SetKeyUp(KeyCode.Escape); };
 		Shows(menu, M.FRIEND_SEARCH);
-		escape();
+		Escape();
 		Shows(menu, M.FRIEND_MENU);
-		escape();
+		Escape();
 		Assert.Equal(GameText.Get("DLG_RETURN_TITLE"), OpenDialog().Messages[0].text);
 	}
 

@@ -16,13 +16,6 @@ public class MultiSceneTests : SceneTest
 
 
 	/// <summary>The dialog waiting for an answer.</summary>
-	static Dialog Asked()
-	{
-		Dialog asked = null;
-		Until(() => (asked = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
-		return asked;
-	}
-
 	static T Screen<T>() where T : UIMenuCtrl { return (T)Array.Find(Menu.m_MenuCtrls, c => c is T); }
 
 	/// <summary>From the world map through the multiplayer icon to the intro's buttons, its first-time words answered.</summary>

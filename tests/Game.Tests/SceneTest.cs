@@ -87,9 +87,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Enter("MAIN_MENU");
 		Until(Singleton<ResidentManager>.Instance.m_UILoginBonusDialog.IsOpen);
 		Tap("Button_OK");
-		Dialog streak = null;
-		Until(() => (streak = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
-		TapButton1(streak);
+		TapButton1(Asked());	// the login streak's bonus
 		Tap("CloseButton");	// the news
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.WORLD_MAP && MainMenu.Instance.IsMenuChangeEnable());
 		return MainMenu.Instance;
@@ -129,6 +127,22 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Until(() => Touchable(button));
 		Assert.True(Array.Exists(button.GetComponentsInChildren<MonoBehaviour>(), c => c.gameObject == button && Receives(c)), "nothing receives a tap on " + button.name);
 		button.SendMessage("OnClick");
+	}
+
+	/// <summary>The dialog waiting for an answer (waits for one unless told not to).</summary>
+	protected static Dialog Asked(bool wait = true)
+	{
+		Func<Dialog> find = () => Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None);
+		if (wait) Until(() => find() != null);
+		return find();
+	}
+
+	/// <summary>The device's back key, pressed for a frame.</summary>
+	protected static void Escape()
+	{
+		Input.SetKeyDown(KeyCode.Escape);
+		Frames(1);
+		Input.SetKeyUp(KeyCode.Escape);
 	}
 
 	/// <summary>A tap on an open dialog's first button.</summary>

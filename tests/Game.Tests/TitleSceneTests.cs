@@ -27,14 +27,6 @@ public class TitleSceneTests : SceneTest
 	static int Mode { get { return (int)typeof(UIBase).GetField("m_Mode", All).GetValue(Inst); } }
 	static T Field<T>(string name) { return (T)typeof(Installer).GetField(name, All).GetValue(Inst); }
 
-	/// <summary>The dialog that waits for a press.</summary>
-	static Dialog Asked()
-	{
-		Dialog open = null;
-		Until(() => (open = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
-		return open;
-	}
-
 	/// <summary>Waits for a dialog that takes a press and taps its first button (OK); gives its message.</summary>
 	static string Ok()
 	{

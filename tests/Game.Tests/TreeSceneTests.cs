@@ -43,8 +43,7 @@ public class TreeSceneTests : SceneTest
 	/// <summary>Presses a button (1 to 4) of the open dialog once it waits for one.</summary>
 	static void Press(int button)
 	{
-		Dialog open = null;
-		Until(() => (open = Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.button == DlgButton.None)) != null);
+		Dialog open = Asked();
 		open.SendMessage("OnButton" + button);
 		Until(() => open == null || open.dmode == Dialog.Mode.Deactive);
 	}
