@@ -207,17 +207,24 @@ static partial class Scenes
 		}
 
 		// The multiplayer quest's parts (in single play they turn themselves off): the event manager;
-		// the rest time after a clear, its cut-in and skip button hidden until shown; the stamp chat,
-		// whose stamps are copies of one base stamp that sends itself when tapped; the members'
+		// the rest time after a clear, its cut-in and skip button (SkipRestTime) hidden until shown;
+		// the stamp chat, its chat button (OnButtonChat) and its stamps, copies of one base stamp
+		// that sends itself when tapped; the members'
 		// plates; the medal strip (its medals, and the cut-in's rows of 5 and 10 medals), which waits
 		// turned off until the quest start's Init turns it on in multiplay.
 		SceneKit.Add<MultiEventManager>( root, "MultiEventManager" );
 		MultiRestTimeManager rest = SceneKit.Add<MultiRestTimeManager>( root, "MultiRestTimeManager" );
 		SceneKit.Fill( rest );
 		SceneKit.Get<UIMultiSystemCutIn>( rest, "m_SystemCutInObj" ).gameObject.SetActive( false );
-		SceneKit.Get<GameObject>( rest, "m_SkipBtnObj" ).SetActive( false );
+		GameObject skip = SceneKit.Get<GameObject>( rest, "m_SkipBtnObj" );
+		UIButtonMessage skipButton = skip.AddComponent<UIButtonMessage>();
+		skip.AddComponent<BoxCollider>();
+		skipButton.target = rest.gameObject;
+		skipButton.functionName = "SkipRestTime";
+		skip.SetActive( false );
 		QuestChatManager chat = SceneKit.Add<QuestChatManager>( root, "QuestChatManager" );
 		SceneKit.Fill( chat );
+		SceneKit.Button( chat.chatUI.gameObject, "ChatButton", chat.chatUI.gameObject, "OnButtonChat" );
 		GameObject stamp = SceneKit.Get<UIChatStamp>( chat.chatUI, "m_StampBase" ).gameObject;
 		stamp.AddComponent<UIButtonMessage>().functionName = "SendStamp";
 		stamp.AddComponent<BoxCollider>();

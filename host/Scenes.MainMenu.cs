@@ -107,9 +107,12 @@ static partial class Scenes
 		change.target = world.gameObject;
 		change.functionName = "OnWorldChange";
 
-		// The friend search's placed dialogs: the ID input (OK) and the search result (OK and Cancel).
+		// The friend search's placed dialogs: the ID input (OK), shown as part of the screen, which
+		// reads its OK without opening it, and the search result (OK and Cancel).
 		MMFriendSearch search = (MMFriendSearch)Array.Find( menu.m_MenuCtrls, c => c is MMFriendSearch );
-		SceneKit.Set( search, "m_InputDialog", PlacedDialog( search.gameObject, "InputDialog", 1 ) );
+		Dialog input = PlacedDialog( search.gameObject, "InputDialog", 1 );
+		SceneKit.Get<GameObject>( input, "m_Window" ).SetActive( true );
+		SceneKit.Set( search, "m_InputDialog", input );
 		SceneKit.Set( search, "m_ResultDialog", PlacedDialog( search.gameObject, "ResultDialog", 2 ) );
 		// Its SNS buttons: a tap goes to OnClickFaceBook or OnClickTwitter.
 		foreach( string sns in new[] { "FaceBook", "Twitter" } )
@@ -151,6 +154,12 @@ static partial class Scenes
 			{
 				GameObject invite = SceneKit.Get<UIMultiInvite>( screen, "m_Invite" ).gameObject;
 				SceneKit.Button( invite, "InviteButton", invite, "OnButtonInvite" );
+			}
+			// The intro's host and guest buttons.
+			if( screen is MMMultiIntro )
+			{
+				SceneKit.Button( screen.gameObject, "HostButton", screen.gameObject, "OnButtonHost" );
+				SceneKit.Button( screen.gameObject, "GuestButton", screen.gameObject, "OnButtonGest" );
 			}
 		}
 

@@ -36,11 +36,12 @@ static partial class Scenes
 		return info;
 	}
 
-	/// <summary>The field map, whose multiplayer area icon template is a multiplayer area's icon.</summary>
+	/// <summary>The field map, whose multiplayer area icon template is a multiplayer area's icon, kept inactive as the template the map copies.</summary>
 	static Component FieldMapPart( GameObject parent, string name, Type type )
 	{
 		UIFieldMap map = (UIFieldMap)SceneKit.Add( parent, name, type );
 		map.m_MultiAreaIconTemplate = MultiAreaIcon( map.gameObject, "m_MultiAreaIconTemplate" );
+		map.m_MultiAreaIconTemplate.gameObject.SetActive( false );
 		SceneKit.Fill( map );
 		return map;
 	}
@@ -192,12 +193,18 @@ static partial class Scenes
 		return dialog;
 	}
 
-	/// <summary>A placed dialog holding only its first buttons, as many as given (the first Ok, the second Cancel).</summary>
+	/// <summary>
+	/// A placed dialog holding only its first buttons, as many as given (the first Ok, the second
+	/// Cancel), labelled with the game's texts for them.
+	/// </summary>
 	static Dialog PlacedDialog( GameObject parent, string name, int buttons )
 	{
 		Dialog dialog = SceneKit.Add<Dialog>( parent, name );
 		SceneKit.Set( dialog, "m_ButtonCount", buttons );
 		SceneKit.Call( dialog, "Setup" );
+		UILabel[] labels = SceneKit.Get<UILabel[]>( dialog, "m_ButtonLabels" );
+		labels[0].text = GameText.Get( "BTN_OK" );
+		labels[1].text = GameText.Get( "BTN_CANCEL" );
 		return dialog;
 	}
 

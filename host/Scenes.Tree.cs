@@ -1,5 +1,5 @@
 // The "YorishiroTree" scene: SceneYorishiroTree with its UI, tree and chibi managers, the star box,
-// the places the chibi lords stand on (children of the chibi position root), and the field that
+// the places the chibi lords stand on (children of the chibi position root), the UI's buttons, and the field that
 // turns the sky, the tree's models, and the camera back from the tree. The chibi and fruit prefabs
 // are left to the managers, which make plain ones.
 using UnityEngine;
@@ -30,6 +30,18 @@ static partial class Scenes
 
 		// Star box, skies, camera animation, touch effect, and the UI, tree and chibi managers.
 		SceneKit.Fill( scene );
+
+		// The UI's buttons: the level-up and add buttons (shown by the UI when they can be used) and
+		// the return to the menu, each sending its OnTouch_ handler to the UI.
+		YorishiroTreeUIManager ui = SceneKit.Get<YorishiroTreeUIManager>( scene, "m_UIManager" );
+		foreach( string name in new[] { "Levelup", "Add" } )
+		{
+			UIButtonMessage button = SceneKit.Get<GameObject>( ui, "m_" + name + "Button" ).AddComponent<UIButtonMessage>();
+			button.gameObject.AddComponent<BoxCollider>();
+			button.target = ui.gameObject;
+			button.functionName = name == "Add" ? "OnTouch_UIButtonAddChibishiro" : "OnTouch_UIButtonLevelup";
+		}
+		SceneKit.Button( ui.gameObject, "ToRTDButton", ui.gameObject, "OnTouch_UIButtonToRTD" );
 
 		// The tree's blank models, one per level, which TreeManager swaps on a level-up.
 		TreeManager tree = SceneKit.Get<TreeManager>( scene, "m_TreeManager" );

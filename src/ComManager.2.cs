@@ -1056,6 +1056,8 @@ public partial class ComManager
 
 	public IEnumerator SearchFriend( uint userID )
 	{
+		// A search that finds no one (its answer an error) leaves no player found.
+		ClientData.m_SearchedFriend = null;
 		return Sequence( PHP.ADRS_SEARCH_FRIEND, () => {
 			m_DelayDialogText = GameText.Get( "LD_CHECK" );
 			RequestSearchFriend req = new RequestSearchFriend( RetryCount, m_Token );

@@ -1,13 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// One unit's row of the result screen's exp panel: the unit, the exp it got, its level and the
-/// bar towards the next level; the result screen fills them.
+/// One unit's row of the result screen's exp panel (ResultUnitExpPanel holds them); it holds nothing
+/// the game reads.
 /// </summary>
 public class UnitExpGrowPanel : MonoBehaviour
 {
-	public UnitPanel m_UnitPanel = null;
-	public UILabel m_ExpLabel = null;
-	public UILabel m_LevelLabel = null;
-	public UISlider m_ExpBar = null;
 }

@@ -201,15 +201,6 @@ public class UISprite : UIWidget
 		Filled,
 	}
 
-	public enum FillDirection
-	{
-		Horizontal,
-		Vertical,
-		Radial90,
-		Radial180,
-		Radial360,
-	}
-
 	UIAtlas mAtlas;
 	string mSpriteName;
 	Type mType = Type.Simple;

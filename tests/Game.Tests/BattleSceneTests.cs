@@ -39,7 +39,7 @@ public class BattleSceneTests : SceneTest
 		for (int frames = 0; !done(); )
 		{
 			Assert.True(Within(ref frames), "waited in vain: soul " + Party.Soul + ", life " + Party.Life + " seq " + typeof(BattleManager).GetField("m_Sequence", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Singleton<BattleManager>.Instance) + " clear " + typeof(SelectPanelManager).GetField("selectedPanelClearIndex", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(m_Board) + " can " + m_Board.CanSelect() + " enemy " + Singleton<EnemyManager>.Instance.GetEncountEnemy()?.Life);
-			if (m_Continue && ContinueDialog() != null) ContinueDialog().OnButton1();
+			if (m_Continue && ContinueDialog() != null) TapButton1(ContinueDialog());
 			// A tap whenever the board takes one: the field takes none while the party walks.
 			if (m_Board.CanSelect() && !Dialog.IsOpenDialog() && (!InBattle || Singleton<BattleManager>.Instance.IsWaitPartyInput()))
 				Tap(m_Board.m_RightEndPanels[0]);
@@ -293,7 +293,7 @@ public class BattleSceneTests : SceneTest
 		Until(() => (installer = Object.FindObjectOfType<Installer>()) != null && (int)typeof(UIBase).GetField("m_Mode", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(installer) == 100);
 		Dialog result = Asked();
 		Assert.Equal(GameText.Get("INST_BATTLE_RESULT"), result.Messages[0].text);
-		result.OnButton1();
+		TapButton1(result);
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.NotEqual(0, ClientData.m_ComPlayerData.tutorial_flags & (1 << 12));
 		// The result's OK leads to the login (its bonus and dialogs answered), whose tutorial talks and leads to the next quest's list.
@@ -359,7 +359,7 @@ public class BattleSceneTests : SceneTest
 		// The ogre's blow takes the party's life: the game over and its continue screen.
 		PlayUntil(() => ContinueDialog() != null);
 		Assert.Equal(0, Party.Life);
-		ContinueDialog().OnButton1();
+		TapButton1(ContinueDialog());
 		Until(() => Party.Life == Party.GetMaxLife() && Singleton<BattleManager>.Instance.IsWaitPartyInput());
 		Assert.True(InBattle);
 		Assert.True(m_Board.CanSelect());
@@ -371,15 +371,15 @@ public class BattleSceneTests : SceneTest
 		PlayUntil(() => ClientData.m_ComPlayerData.total_paid_point < GameStatus.CONTINUE_QUARTZ && ContinueDialog() != null);
 		Assert.Equal(quartz, PlayerData.ContinueCount);
 		Assert.Equal(quartz, SaveDataManager.m_GameRestore.m_ContinueCt);
-		ContinueDialog().OnButton1();
-		Waiting("DLG_CONTINUE_NO_QUARTZ").OnButton1();
+		TapButton1(ContinueDialog());
+		TapButton1(Waiting("DLG_CONTINUE_NO_QUARTZ"));
 		Assert.Equal(GameStatus.ContinueResult.None, Singleton<GameStatus>.Instance.continueResult);
 		// The shop asks the age first; a minor not allowed to pay is back on the continue screen.
-		Waiting("DLG_AGECOMF_MESSAGE").OnButton2();
-		Waiting("DLG_MINORITY_PAYMENT").OnButton2();
+		TapButton(Waiting("DLG_AGECOMF_MESSAGE"), 2);
+		TapButton(Waiting("DLG_MINORITY_PAYMENT"), 2);
 		// Giving up leaves the quest for the menu.
 		Until(() => ContinueDialog() != null);
-		ContinueDialog().OnButton2();
+		TapButton(ContinueDialog(), 2);
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 		Assert.False(ClientData.m_BattleWin);
 		Assert.False(SaveDataManager.CheckGameRestoreActive());

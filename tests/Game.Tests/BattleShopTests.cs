@@ -41,10 +41,10 @@ public class BattleShopTests : SceneTest
 	static void Buy(int age)
 	{
 		Assert.Equal(GameText.Get("DLG_CONTINUE"), Waiting().Messages[0].text);
-		Waiting().OnButton3();
+		TapButton(Waiting(), 3);
 		Dialog ages = Waiting();
 		Assert.Equal(GameText.Get("DLG_AGECOMF_MESSAGE"), ages.Messages[0].text);
-		if (age == 1) ages.OnButton1(); else if (age == 2) ages.OnButton2(); else ages.OnButton3();
+		TapButton(ages, age);
 	}
 
 	[Fact]
@@ -86,13 +86,13 @@ public class BattleShopTests : SceneTest
 		Buy(2);
 		Dialog minor = Waiting();
 		Assert.Equal(GameText.Get("DLG_MINORITY_PAYMENT"), minor.Messages[0].text);
-		minor.OnButton2();
+		TapButton(minor, 2);
 		Until(() => !shop.gameObject.activeSelf);
 
 		// Allowed. 9000 spent (set after the list, as every server answer brings the server's sum;
 		// rechecked as 6200 does): 120 and 1000 more stay within the ceiling of 10000, 2400 passes it.
 		Buy(2);
-		Waiting().OnButton1();
+		TapButton1(Waiting());
 		Until(() => ShopWaits(shop));
 		Assert.Equal(new[] { 120, 1000, 2400 }, shop.m_List.ConvertAll(q => q.m_PriceTemp));
 		ClientData.m_ComPlayerData.payment_total = 9000;
@@ -101,7 +101,7 @@ public class BattleShopTests : SceneTest
 		Tap(shop.m_List[2].m_Transform);
 		Dialog over = Waiting();
 		Assert.Equal(GameText.Get("DLG_PURCHASE_CEILING_OVER"), over.Messages[0].text);
-		over.OnButton1();
+		TapButton1(over);
 		Until(() => ShopWaits(shop));
 		Assert.DoesNotContain("purchase failed", Log);
 	}

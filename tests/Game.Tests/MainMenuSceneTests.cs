@@ -106,13 +106,13 @@ public class MainMenuSceneTests : SceneTest
 		Escape();
 		Dialog ask = Asked();
 		Assert.Equal(GameText.Get("DLG_RETURN_TITLE"), ask.Messages[0].text);
-		ask.OnButton2();
+		TapButton(ask, 2);
 		Frames(100);
 		Assert.Equal("MAIN_MENU", Application.loadedLevelName);
 		Assert.True(Menu.IsMenuChangeEnable());
 
 		Escape();
-		Asked().OnButton1();
+		TapButton1(Asked());
 		// The title sends a player past the tutorial on to the menu, with no welcome.
 		Until(() => UnityEngine.Object.FindObjectOfType<Installer>() is Installer title && (int)typeof(UIBase).GetField("m_Mode", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(title) == TitleMenu.MODE_MAIN_MENU);
 		Until(() => Application.loadedLevelName == "MAIN_MENU" && Menu != null && Menu.m_MenuMode == M.LOGIN);
@@ -151,7 +151,7 @@ public class MainMenuSceneTests : SceneTest
 		// A locked area only tells why.
 		TapUntil("Area_2", () => Asked(false) != null);
 		Assert.Equal(ClientData.GetQuestAreaMaster(2).lock_dialog_msg, Asked().Messages[0].text);
-		Asked().OnButton1();
+		TapButton1(Asked());
 		TapUntil("Area_1", () => Menu.m_MenuMode == M.SELECT_QUEST);
 		Shows(M.SELECT_QUEST);
 		Assert.Equal("Asagi's trial", GameObject.Find("Quest_80003").GetComponentInChildren<UILabel>().text);
@@ -241,9 +241,9 @@ public class MainMenuSceneTests : SceneTest
 		Tap("Quest_3001");
 		Until(() => Menu.m_MenuMode == M.SHOP_AP);
 		Assert.Equal(GameText.Get("DLG_AP_RECOVER"), Asked().Messages[0].text);
-		Asked().OnButton1();
+		TapButton1(Asked());
 		Until(() => ClientData.m_ComPlayerData.action_point == 30);
-		Asked().OnButton1();
+		TapButton1(Asked());
 		Shows(M.SELECT_QUEST);
 		Tap("Quest_3001");
 		Until(() => Application.loadedLevelName == "MAIN_GAME");

@@ -43,7 +43,7 @@ public class MenuTests : SceneTest
 	static string Answer(Dialog dlg, int button = 1)
 	{
 		string text = dlg.Messages[0].text;
-		if (button == 1) dlg.OnButton1(); else if (button == 2) dlg.OnButton2(); else dlg.OnButton3();
+		TapButton(dlg, button);
 		Until(() => dlg == null || dlg.dmode == Dialog.Mode.Deactive);
 		return text;
 	}
@@ -98,19 +98,21 @@ public class MenuTests : SceneTest
 		menu.ClickFriendSearch();
 		Shows(menu, M.FRIEND_SEARCH);
 
+		// The ID typed into the search screen's input, its OK tapped.
 		Dialog input = (Dialog)Get(search, "m_InputDialog");
 		UILabel id = (UILabel)Get(search, "m_LabelFindID");
-		id.text = "99999999";
-		input.button = DlgButton.Ok;
-		Assert.Equal(GameText.Get("DLG_FF_NOF"), Answer(OpenDialog()));
-
 		id.text = other.ToString();
-		input.button = DlgButton.Ok;
+		TapButton1(input);
 		Dialog result = (Dialog)Get(search, "m_ResultDialog");
 		Until(() => result.dmode == Dialog.Mode.Stay);
 		Assert.Equal(other, search.m_FriendData.user_id);
-		result.OnButton1();
+		TapButton1(result);
 		Assert.Equal(GameText.Get("DLG_FF_DONE"), Answer(OpenDialog()));
+
+		// An unknown ID after that finds no one.
+		id.text = "99999999";
+		TapButton1(input);
+		Assert.Equal(GameText.Get("DLG_FF_NOF"), Answer(OpenDialog()));
 
 		// Escape goes back, then asks to return to the title.
 		Shows(menu, M.FRIEND_SEARCH);

@@ -14,8 +14,6 @@ public class MultiSceneTests : SceneTest
 
 	static void Shows(M mode) { Until(() => Menu.m_MenuMode == mode && Menu.IsMenuChangeEnable()); }
 
-
-	/// <summary>The dialog waiting for an answer.</summary>
 	static T Screen<T>() where T : UIMenuCtrl { return (T)Array.Find(Menu.m_MenuCtrls, c => c is T); }
 
 	/// <summary>From the world map through the multiplayer icon to the intro's buttons, its first-time words answered.</summary>
@@ -25,7 +23,7 @@ public class MultiSceneTests : SceneTest
 		Tap("MultiIcon");
 		Until(() => Menu.m_MenuMode == M.MULTI_INTRO);
 		Assert.Equal(GameText.Get("MULTI_TUTO_INTRO"), Asked().Messages[0].text);
-		Asked().OnButton1();
+		TapButton1(Asked());
 		MMMultiIntro intro = Screen<MMMultiIntro>();
 		Until(() => intro.menuActive);
 		return intro;
@@ -57,7 +55,7 @@ public class MultiSceneTests : SceneTest
 		Server.MultiMaintenance = true;
 		Tap("MultiIcon");
 		Assert.Equal(GameText.Get("MMM_ERROR_MAINTENANCE"), Asked().Messages[0].text);
-		Asked().OnButton1();
+		TapButton1(Asked());
 		Until(() => Screen<MMWorldMap>().menuActive);
 		Assert.Equal(M.WORLD_MAP, Menu.m_MenuMode);
 	}
@@ -65,9 +63,10 @@ public class MultiSceneTests : SceneTest
 	[Fact]
 	public void HostChoosesAnAreaAndAQuestWhichCannotConnectAndBackZoomsOutToTheField()
 	{
-		ToIntro().OnButtonHost();
+		ToIntro();
+		Tap("HostButton");
 		Until(() => Menu.m_MenuMode == M.MULTI_FIELD_MAP);
-		Asked().OnButton1();	// the field map's first-time words
+		TapButton1(Asked());	// the field map's first-time words
 		GameObject area = null;
 		Until(() => (area = GameObject.Find("Area_100")) != null && Screen<MMMultiFieldMap>().menuActive);
 		GameObject[] difficulty = SceneKit.Get<GameObject[]>(area.GetComponent<UIMultiAreaIcon>(), "m_DifficultyIcons");
@@ -82,7 +81,7 @@ public class MultiSceneTests : SceneTest
 		Tap("Quest_5001");
 		Assert.Equal(GameText.Get("MMM_ERROR_CONNECT"), Asked().Messages[0].text);
 		Assert.Equal(MatchingManager.State.OUTSIDE_MULTIPLAY, MatchingManager.GetInstance().currentState);
-		Asked().OnButton1();
+		TapButton1(Asked());
 		Until(() => list.menuActive);
 
 		Tap("BackButton");
@@ -94,12 +93,13 @@ public class MultiSceneTests : SceneTest
 	[Fact]
 	public void GuestFindsNoRoomsCannotConnectAndBackReturnsToTheIntro()
 	{
-		ToIntro().OnButtonGest();
+		ToIntro();
+		Tap("GuestButton");
 		Until(() => Menu.m_MenuMode == M.MULTI_ROOM_SELECT);
 		Assert.Equal(GameText.Get("MMM_ERROR_CONNECT"), Asked().Messages[0].text);
 		MMMultiRoomSelect rooms = Screen<MMMultiRoomSelect>();
 		Assert.Equal(1, rooms.m_Grid.transform.childCount);	// the hidden row template only
-		Asked().OnButton1();
+		TapButton1(Asked());
 		Until(() => rooms.menuActive);
 
 		Tap("BackButton");

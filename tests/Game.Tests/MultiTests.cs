@@ -76,7 +76,7 @@ public class MultiTests : SceneTest
 
 		// Skipped, or left alone by the other player, it ends at the next update.
 		rest.Play();
-		rest.SkipRestTime();
+		Tap(skip);
 		rest.LocalUpdate(Time.deltaTime);
 		Assert.False(rest.isPlaying);
 		rest.Play();
@@ -175,7 +175,7 @@ public class MultiTests : SceneTest
 
 		QuestChatManager manager = Singleton<QuestChatManager>.Instance;
 		UIQuestChat chat = manager.chatUI;
-		chat.OnButtonChat();
+		Tap("ChatButton");
 		Assert.False(chat.IsClose());
 		UIChatStamp[] stamps = chat.GetComponentsInChildren<UIChatStamp>();
 		Assert.Equal(manager.GetChatItemMax(), stamps.Length);

@@ -110,25 +110,6 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Assert.True(CursorManager.Instance.IsRayHit && CursorManager.Instance.GetHitPanel() == target, "the touch missed the panel");
 	}
 
-	/// <summary>
-	/// A user's tap on the scene's button object of that name, as NGUI sends it: OnClick to the
-	/// active object, once a finger can reach it (its collider enabled). Fails when no such button
-	/// comes or nothing on it receives the tap.
-	/// </summary>
-	protected static void Tap(string name)
-	{
-		GameObject button = null;
-		Until(() => Touchable(button = GameObject.Find(name)));
-		Tap(button);
-	}
-
-	protected static void Tap(GameObject button)
-	{
-		Until(() => Touchable(button));
-		Assert.True(Array.Exists(button.GetComponentsInChildren<MonoBehaviour>(), c => c.gameObject == button && Receives(c)), "nothing receives a tap on " + button.name);
-		button.SendMessage("OnClick");
-	}
-
 	/// <summary>The dialog waiting for an answer (waits for one unless told not to).</summary>
 	protected static Dialog Asked(bool wait = true)
 	{
@@ -143,29 +124,5 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Input.SetKeyDown(KeyCode.Escape);
 		Frames(1);
 		Input.SetKeyUp(KeyCode.Escape);
-	}
-
-	/// <summary>A tap on an open dialog's first button.</summary>
-	protected static void TapButton1(Dialog dialog) { Tap(dialog.transform.Find("Window/Button1").gameObject); }
-
-	protected static bool Touchable(GameObject button)
-	{
-		Collider touched = button != null && button.activeInHierarchy ? button.GetComponent<Collider>() : null;
-		return touched != null && touched.enabled;
-	}
-
-	static bool Receives(MonoBehaviour c)
-	{
-		for (Type t = c.GetType(); c.enabled && t != typeof(MonoBehaviour); t = t.BaseType)
-			if (t.GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null) return true;
-		return false;
-	}
-
-	protected static void Frames(int n) { for (int i = 0; i < n; i++) Scenes.Step(); }
-
-	/// <summary>Runs frames until the condition holds; fails past the frame cap (Within).</summary>
-	protected static void Until(Func<bool> done)
-	{
-		for (int frames = 0; !done(); Scenes.Step()) Assert.True(Within(ref frames), "waited in vain");
 	}
 }

@@ -214,7 +214,7 @@ public class ServerTests : EngineTest, IDisposable
 		Assert.True(RunUntil(() => (dlg = OpenDialogSaying("ER_RETRY")) != null));
 		Assert.Equal(PROC_CODE.RETRY, ComManager.GetReturnCode());
 		Assert.False(ComManager.IsEnd());
-		dlg.OnButton1();
+		TapButton1(dlg);
 		Assert.True(RunUntil(() => dlg.dmode == Dialog.Mode.Deactive));
 		Assert.True(RunUntil(() => OpenDialogSaying("ER_RETRY") != null));
 		Assert.False(ComManager.IsEnd());
@@ -231,7 +231,7 @@ public class ServerTests : EngineTest, IDisposable
 		string text = string.Format(GameText.Get("DLG_ERR_CANCEL"), (int)PROC_CODE.ERROR);
 		Assert.True(RunUntil(() => (dlg = Array.Find(UnityEngine.Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay && d.Messages[0].text == text)) != null));
 		Assert.Equal(0, titles);
-		dlg.OnButton1();
+		TapButton1(dlg);
 		Assert.True(RunUntil(ComManager.IsEnd));
 		Assert.Equal(PROC_CODE.ERROR, ComManager.GetReturnCode());
 		Assert.True(RunUntil(() => titles == 1));

@@ -44,7 +44,7 @@ public class TreeSceneTests : SceneTest
 	static void Press(int button)
 	{
 		Dialog open = Asked();
-		open.SendMessage("OnButton" + button);
+		TapButton(open, button);
 		Until(() => open == null || open.dmode == Dialog.Mode.Deactive);
 	}
 
@@ -58,7 +58,7 @@ public class TreeSceneTests : SceneTest
 	public void TheEtcMenusTreeItemLoadsTheTreeWhoseWayBackIsTheMenu()
 	{
 		ToTree();
-		UI.OnTouch_UIButtonToRTD();
+		Tap("ToRTDButton");
 		Until(() => Application.loadedLevelName == "MAIN_MENU");
 	}
 
@@ -66,7 +66,7 @@ public class TreeSceneTests : SceneTest
 	public void ATouchOnASpiritOpensItsStatus()
 	{
 		ToTree();
-		UI.OnTouch_UIButtonAddChibishiro();
+		Tap("m_AddButton");
 		Press(3);
 		Press(1);
 		Until(() => State(Tree) == "UPDATE" && ComManager.IsEnd() && !Dialog.IsOpenDialog() && !UI.IsUIAction());

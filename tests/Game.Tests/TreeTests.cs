@@ -123,7 +123,7 @@ public class TreeTests : EngineTest, IDisposable
 		Dialog dlg = null;
 		Assert.True(RunUntil(() => (dlg = Array.Find(Object.FindObjectsOfType<Dialog>(), d => d.dmode == Dialog.Mode.Stay)) != null));
 		string text = dlg.Messages[0].text;
-		dlg.SendMessage("OnButton" + button);
+		TapButton(dlg, button);
 		Assert.True(RunUntil(() => dlg == null || dlg.dmode == Dialog.Mode.Deactive));
 		return text;
 	}
@@ -203,7 +203,7 @@ public class TreeTests : EngineTest, IDisposable
 		Touch(Object.FindObjectOfType<StarFruit>());
 		Assert.True(RunUntil(() => Data.m_TreeExp == 1));
 		WaitUpdate();
-		m_UI.OnTouch_UIButtonLevelup();
+		Tap("m_LevelupButton");
 		Press(1);
 		Assert.True(RunUntil(() => ComManager.IsEnd() && Data.m_TreeLevel == 2));
 		Assert.Equal(string.Format(GameText.Get("YT_DLG_LEVELUP_END"), 2), Press(1));
@@ -227,7 +227,7 @@ public class TreeTests : EngineTest, IDisposable
 	public void ASpiritChosenFromTheSecondPageIsAddedAndStandsOnASpotUntilTheTreeIsFull()
 	{
 		OpenScene();
-		m_UI.OnTouch_UIButtonAddChibishiro();
+		Tap("m_AddButton");
 		Press(3);
 		Press(1);
 		WaitUpdate();
@@ -236,10 +236,8 @@ public class TreeTests : EngineTest, IDisposable
 		Assert.Equal(Data.m_AddSpiritsInstanceID, chibi.GetChibiInstanceID());
 		Assert.Contains(m_Spots, spot => spot.position == chibi.transform.position);
 
-		// Level 1 holds one spirit: the button only says so.
-		m_UI.OnTouch_UIButtonAddChibishiro();
-		Assert.Equal(GameText.Get("YT_DLG_SPIRITS_FULL"), Press(1));
-		WaitUpdate();
+		// Level 1 holds one spirit: the add button is gone.
+		Assert.False(Touchable(GameObject.Find("m_AddButton")));
 		Assert.Single(Chibis());
 	}
 
