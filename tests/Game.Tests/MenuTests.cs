@@ -95,7 +95,9 @@ public class MenuTests : SceneTest
 		uint other = ClientData.m_ComPlayerData.user_id;
 		MainMenu menu = EnterMenu();
 		MMFriendSearch search = Screen<MMFriendSearch>(menu);
-		menu.ClickFriendSearch();
+		Tap("Tab_Friend");
+		Shows(menu, M.FRIEND_MENU);
+		Tap("ClickFriendSearch");
 		Shows(menu, M.FRIEND_SEARCH);
 
 		// The ID typed into the search screen's input, its OK tapped.
@@ -135,7 +137,9 @@ public class MenuTests : SceneTest
 		// No quartz: the stamina shop offers to buy some, after the buyer's age.
 		ClientData.m_ComPlayerData.total_paid_point = 0;
 		ClientData.m_ComPlayerData.action_point = 0;
-		menu.ClickStamina();
+		Tap("Tab_Shop");
+		Shows(menu, M.SHOP_MENU);
+		Tap("ClickStamina");
 		Answer(OpenDialog());
 		Answer(OpenDialog(), 1);
 		Assert.Equal(GameText.Get("DLG_MINORITY_PAYMENT"), Answer(OpenDialog()));
@@ -166,7 +170,9 @@ public class MenuTests : SceneTest
 	{
 		MainMenu menu = EnterMenu();
 		MMFriendSearch search = Screen<MMFriendSearch>(menu);
-		menu.ClickFriendSearch();
+		Tap("Tab_Friend");
+		Shows(menu, M.FRIEND_MENU);
+		Tap("ClickFriendSearch");
 		Shows(menu, M.FRIEND_SEARCH);
 		Press(search, "ReviewButton");
 		Assert.Equal(GameText.Get("REVIEW_AFTER"), Answer(OpenDialog()));

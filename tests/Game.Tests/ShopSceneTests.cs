@@ -11,7 +11,14 @@ using M = UIMainMenu.MENU_MODE;
 /// </summary>
 public class ShopSceneTests : SceneTest
 {
-	internal static MainMenu Menu() { return EnterMenu(); }
+	/// <summary>The main menu past its login on the shop tab's menu.</summary>
+	internal static MainMenu Menu()
+	{
+		MainMenu menu = EnterMenu();
+		Tap("Tab_Shop");
+		Shows(M.SHOP_MENU);
+		return menu;
+	}
 
 	static T Screen<T>() where T : UIMenuCtrl
 	{
@@ -23,7 +30,7 @@ public class ShopSceneTests : SceneTest
 	/// <summary>The quartz shop opened from the menu, waiting for a tap on its product rows.</summary>
 	static MMShopQuartz QuartzShop(MainMenu menu)
 	{
-		menu.ClickQuartz();
+		Tap("ClickQuartz");
 		MMShopQuartz shop = Screen<MMShopQuartz>();
 		Until(() => Waits(shop));
 		return shop;
@@ -94,7 +101,7 @@ public class ShopSceneTests : SceneTest
 		Server.PurchaseStop = true;
 		Tap("Tab_Shop");
 		Until(() => menu.m_MenuMode == M.SHOP_MENU && menu.IsMenuChangeEnable());
-		menu.ClickQuartz();
+		Tap("ClickQuartz");
 		Assert.Equal("purchases are stopped", Answer(Shown()));
 		Until(() => menu.m_MenuMode == M.SHOP_MENU && !shop.gameObject.activeSelf);
 	}
@@ -123,7 +130,7 @@ public class ShopSceneTests : SceneTest
 		Singleton<ComManager>.Instance.OrderQuest(1001, 0, 0);
 		Until(ComManager.IsEnd);
 		Assert.Equal(20, ClientData.m_ComPlayerData.action_point);
-		menu.ClickStamina();
+		Tap("ClickStamina");
 		Assert.Equal(GameText.Get("DLG_AP_RECOVER"), Answer(Shown()));
 		Assert.Equal(GameText.Get("DLG_AP_RECOVERD"), Answer(Shown()));
 		Assert.Equal(30, ClientData.m_ComPlayerData.action_point);
@@ -137,14 +144,14 @@ public class ShopSceneTests : SceneTest
 		// The new player's 5 quartz go on friend slots.
 		for (int i = 0; i < 5; i++)
 		{
-			menu.ClickFriendPlus();
+			Tap("ClickFriendPlus");
 			Answer(Shown());
 			Answer(Shown());
 			Shows(M.SHOP_MENU);
 		}
 		int friends = ClientData.m_ComPlayerData.max_friend;
 		Assert.Equal(0, ClientData.m_ComPlayerData.total_paid_point);
-		menu.ClickFriendPlus();
+		Tap("ClickFriendPlus");
 		Assert.Equal(GameText.Get("DLG_FR_NO_QUARTZ"), Answer(Shown()));
 		Assert.Equal(GameText.Get("DLG_AGECOMF_MESSAGE"), Answer(Shown()));
 		Assert.Equal(friends, ClientData.m_ComPlayerData.max_friend);

@@ -22,8 +22,7 @@ public class TreeSceneTests : SceneTest
 	static void ToTree()
 	{
 		EnterMenu();
-		// The Etc menu as its buttons open it (the tab bar waits for the world map, which takes no input yet).
-		Menu.EtcMenu();
+		Tap("Tab_Etc");
 		Until(() => Menu.m_MenuMode == UIMainMenu.MENU_MODE.ETC_MENU && UIMenuCtrl.m_OpenMenuCount == 0);
 		Tap("Button_tree");
 		Until(() => Tree != null && State(Tree) == "UPDATE");
