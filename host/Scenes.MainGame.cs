@@ -209,9 +209,9 @@ static partial class Scenes
 		// The multiplayer quest's parts (in single play they turn themselves off): the event manager;
 		// the rest time after a clear, its cut-in and skip button (SkipRestTime) hidden until shown;
 		// the stamp chat, its chat button (OnButtonChat) and its stamps, copies of one base stamp
-		// that sends itself when tapped; the members'
-		// plates; the medal strip (its medals, and the cut-in's rows of 5 and 10 medals), which waits
-		// turned off until the quest start's Init turns it on in multiplay.
+		// that sends itself when tapped; the members' plates; the medal strip (its medals, and the
+		// cut-in's rows of 5 and 10 medals), which waits turned off until the quest start's Init turns
+		// it on in multiplay.
 		SceneKit.Add<MultiEventManager>( root, "MultiEventManager" );
 		MultiRestTimeManager rest = SceneKit.Add<MultiRestTimeManager>( root, "MultiRestTimeManager" );
 		SceneKit.Fill( rest );

@@ -36,7 +36,10 @@ static partial class Scenes
 		return info;
 	}
 
-	/// <summary>The field map, whose multiplayer area icon template is a multiplayer area's icon, kept inactive as the template the map copies.</summary>
+	/// <summary>
+	/// The field map, whose multiplayer area icon template is a multiplayer area's icon, kept
+	/// inactive as the template the map copies.
+	/// </summary>
 	static Component FieldMapPart( GameObject parent, string name, Type type )
 	{
 		UIFieldMap map = (UIFieldMap)SceneKit.Add( parent, name, type );

@@ -1,7 +1,7 @@
 // The "YorishiroTree" scene: SceneYorishiroTree with its UI, tree and chibi managers, the star box,
-// the places the chibi lords stand on (children of the chibi position root), the UI's buttons, and the field that
-// turns the sky, the tree's models, and the camera back from the tree. The chibi and fruit prefabs
-// are left to the managers, which make plain ones.
+// the places the chibi lords stand on (children of the chibi position root), the UI's buttons, and
+// the field that turns the sky, the tree's models, and the camera back from the tree. The chibi and
+// fruit prefabs are left to the managers, which make plain ones.
 using UnityEngine;
 
 static partial class Scenes

@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>
 /// Each test starts on an empty engine (no objects, clock at zero) with the resident objects that
 /// the title scene makes for the whole run (ApplicationRTD.SceneManager.LoadResident), and no quest
-/// left halfway.
+/// left halfway; it taps a scene's buttons as a user does (Tap).
 /// </summary>
 public abstract class EngineTest
 {
