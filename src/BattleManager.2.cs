@@ -857,6 +857,11 @@ public sealed partial class BattleManager
 			SetupBattleUISet();
 			SetActiveBattleUI(true);
 		}
+		// A tutorial's lesson may mark the enemy met (tutorial 2's acts first).
+		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		{
+			Singleton<TutorialManager>.Instance.SetEnemyState(enemy);
+		}
 		RefreshTurnCounter();
 		if (m_Chain != null)
 		{
@@ -877,11 +882,6 @@ public sealed partial class BattleManager
 		if (TurnCounter != null)
 		{
 			TurnCounter.ResetCount();
-		}
-		// A tutorial's lesson may mark the enemy met (tutorial 2's acts first).
-		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
-		{
-			Singleton<TutorialManager>.Instance.SetEnemyState(enemy);
 		}
 		m_Sequence = BattleSequence.StartBattle;
 	}
@@ -1282,18 +1282,11 @@ public sealed partial class BattleManager
 		}
 		PassiveSkillManager.OnKillEnemy();
 		m_Sequence = boss ? BattleSequence.ChangeToClearQuestPhase : BattleSequence.ChangeToMovePhase;
-		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest; where
-		// it has no step for the boss (its step stays), the quest clears.
+		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest.
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
 		if (boss && tutorial != null && ClientData.IsTutorialQuest())
 		{
 			ChangeSeqToTutorialEvent_ForTuto(tutorial.TutorialEvent_BeatBoss);
-			TutorialManager.TutorialEvent phase = tutorial.getPhase;
-			tutorial.TutorialEvent_BeatBoss();
-			if (m_WaitTutorial && tutorial.getPhase == phase)
-			{
-				ChangeSeqToQuestClear_ForTuto();
-			}
 		}
 	}
 

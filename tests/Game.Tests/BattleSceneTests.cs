@@ -304,10 +304,13 @@ public class BattleSceneTests : SceneTest
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.SELECT_QUEST || Answer());
 		Assert.True(Singleton<UITalkManager>.Instance.IsRead(ClientData.GetTalkDialogHeaderMaster(20000).flag_no));
 		Assert.Equal(GlobalDefines.E_TUTO_NEW_500.QUEST_02_ORDER, MainMenu.curTutoFlow_New);
-		// The second tutorial quest ordered from that list: its messages answered and its battles chained, its boss is beaten and the clear is on the server.
+		// The second tutorial quest ordered from that list: its messages answered and its battles chained, its boss,
+		// met after the lessons of its later battles, is beaten at the tutorial's last step and the clear is on the server.
 		Tap("Quest_80001");
 		Until(() => Application.loadedLevelName == "MAIN_GAME" && (m_Board = Object.FindObjectOfType<SelectPanelManager>()) != null && m_Board.RestoreFinish);
+		tutorial = Singleton<TutorialManager>.Instance;
 		FollowArrows(() => false);
+		Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_2_STEP_20, tutorial.getPhase);
 		Assert.NotEqual(0, ClientData.m_ComPlayerData.quest_clear_flags[0] & 2);
 	}
 
