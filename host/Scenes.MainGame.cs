@@ -287,8 +287,9 @@ static partial class Scenes
 		SceneKit.Anim( limitDialog.gameObject, AnimLength, "skill_open", "skill" );
 		limitDialog.m_HeaderBgColor = new Color[] { Color.white, Color.white, Color.white };
 		limitDialog.m_HeaderDotColor = limitDialog.m_HeaderBgColor;
-		// The skill dialogs' buttons: the active skill's use and close; the limit skill's use on each
-		// level's frame (its lit and its grey look; only the chosen level's frame shows) and close.
+		// The skill dialogs' buttons: the active skill's use and close; the limit skill's level page
+		// buttons, its use on each level's frame (its lit and its grey look; only the chosen level's
+		// frame shows) and close.
 		UISkillDialog skillDialog = root.GetComponentInChildren<ActiveSkillManager>( true ).Dialog;
 		Button( skillDialog.gameObject, "SkillUseButton", skillDialog.gameObject, "ExecSkill", Vector3.zero );
 		Button( skillDialog.gameObject, "SkillCloseButton", skillDialog.gameObject, "Close", new Vector3( 0f, -0.1f, 0f ) );
@@ -300,6 +301,7 @@ static partial class Scenes
 			level.m_Frame = SceneKit.Child( limitDialog.gameObject, "Frame" + i );
 			level.m_ButtonColored = Button( level.m_Frame, "ButtonColored" + i, limitDialog.gameObject, "ExecSkill", Vector3.zero ).gameObject;
 			level.m_ButtonGray = Button( level.m_Frame, "ButtonGray" + i, limitDialog.gameObject, "ExecSkill", Vector3.zero ).gameObject;
+			Button( limitDialog.gameObject, "LimitSkillPage" + ( i + 1 ), limitDialog.gameObject, "ChangePage" + ( i + 1 ), new Vector3( ( i - 1 ) * 0.25f, 0.1f, 0f ) );
 		}
 		Button( limitDialog.gameObject, "LimitSkillCloseButton", limitDialog.gameObject, "ExitDialog", new Vector3( 0f, -0.1f, 0f ) );
 		limitDialog.gameObject.SetActive( false );

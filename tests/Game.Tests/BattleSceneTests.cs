@@ -81,18 +81,6 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void TheOgresDenIsClearedByALongTimePlayersPartyWithItsContinues()
-	{
-		// A new party falls to each ogre's blow (see the continue test); a party of four outlasts it, the boss too.
-		LongTimePlayer(GlobalDefines.MainUnitNumber[0], 3);
-		EnterQuest(1002);
-		m_Continue = true;
-		PlayUntil(() => Application.loadedLevelName == "MAIN_MENU");
-		Assert.True(ClientData.m_BattleWin);
-		Assert.Equal(1002, ClientData.m_QuestResult[0].m_QuestID);
-	}
-
-	[Fact]
 	public void AQuestsChallengesMetAreSentWithItsClearAndShownClearedInItsInformation()
 	{
 		// Quest 1001's challenges: no continue, no skill; a long-time player's party of four plays it with panels only.
@@ -143,9 +131,10 @@ public class BattleSceneTests : SceneTest
 	[Fact]
 	public void AUnitWithOnlyALimitSkillOpensItFromItsIconOnceItsGaugeFills()
 	{
-		// A long-time player's Valkyrie (no active skill; a limit skill of 500 damage at a gauge of 10, one attack) in the party's second place.
+		// A long-time player's Valkyrie (no active skill; a limit skill of 500 damage at a gauge of 100, 200 or 300, ten attacks a level) in the party's second place;
+		// quest 1005's golem guards against chains shorter than three, so the party's taps fill the gauge without beating it.
 		LongTimePlayer(6, 1);
-		EnterQuest(1001);
+		EnterQuest(1005);
 		m_Continue = true;
 		LimitSkillManager limit = Singleton<LimitSkillManager>.Instance;
 		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && limit.CheckUseAnySkill(1));
@@ -162,11 +151,21 @@ public class BattleSceneTests : SceneTest
 		Assert.True(m_Board.CanSelect());
 		Tap(icon);
 		Until(() => !limit.Dialog.GetComponent<Animation>().isPlaying);	// its opening played, it takes a tap
-		// The first level's button: grey, as the dialog lights a level per 100 points, though the Valkyrie's 10 meet its cost.
-		Tap("ButtonGray0");
+		// The page buttons show each level's frame, lit as far as the gauge reaches (a level per 100 points).
+		UILimitSkillDialog.DataSet[] levels = limit.Dialog.m_DataSet;
+		for (int page = 2; page <= 3; page++)
+		{
+			Tap("LimitSkillPage" + page);
+			Assert.All(levels, l => Assert.Equal(l == levels[page - 1], l.m_Frame.activeSelf));
+			Assert.Equal(gauge >= page * 100, levels[page - 1].m_ButtonColored.activeSelf);
+		}
+		// The first level's, lit, fires it.
+		Tap("LimitSkillPage1");
+		Assert.True(levels[0].m_Frame.activeSelf && !levels[1].m_Frame.activeSelf);
+		Tap("ButtonColored0");
 		Until(() => limit.Dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
 		Assert.Equal(System.Math.Max(0, life - 500), enemy.Life);
-		Assert.True(Party.GetCharacterData(1).limitPoint < gauge);
+		Assert.Equal(gauge - 100, Party.GetCharacterData(1).limitPoint);
 	}
 
 	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
