@@ -24,8 +24,8 @@ public class Installer : UIBase {
 	[SerializeField] Dialog m_PartyDialog;
 	[SerializeField] Renderer m_PartySelectNavi; // パーティ決定navi
 	[SerializeField] UnitPanel[] m_UnitPanels;
-	MasterDataRTD.UnitData	m_FriendUnitData = null;
-	CommunicationRTD.HelperData m_HelperUnitData = null;
+	static MasterDataRTD.UnitData	m_FriendUnitData = null;
+	static CommunicationRTD.HelperData m_HelperUnitData = null;
 
 	/// <summary>
 	/// Filled in Start from the scene positions, so any inspector values are overwritten.
@@ -344,7 +344,7 @@ public class Installer : UIBase {
 		case 7: //	名前入力 & パーティ画面
 			Debug.Log(">Setup TutorialQuest : " + m_quest_id.ToString() );
 			ClientData.LD_SetupTutorialQuest(m_quest_id);	//	チュートリアルクエスト設定
-			SetUpTutorialData();				//	チュートリアル・フレンドユニット設定
+			SetUpTutorialData(m_SelectIndex);				//	チュートリアル・フレンドユニット設定
 			// パーティ作成:
 			ClientData.CreateUnitPartyFromUnitList( m_HelperUnitData );
 			ClientData.CreateBattleParty(); 
@@ -704,7 +704,7 @@ public class Installer : UIBase {
 	}
 	
 	//============================================================
-	private void SetUpTutorialData()//	フレンドユニット用
+	internal static CommunicationRTD.HelperData SetUpTutorialData(int select_index)//	フレンドユニット用
 	{
 		MasterDataRTD.QuestMaster quest_master = ClientData.m_SelectedQuest;
 		
@@ -730,12 +730,13 @@ public class Installer : UIBase {
 			m_HelperUnitData.user_id = 0;
 			m_HelperUnitData.user_name = "FIRST_FRIEND";
 			m_HelperUnitData.rank = 1;
-			m_HelperUnitData.unit_id = GlobalDefines.FIRST_FRIEND_ID[m_SelectIndex];
+			m_HelperUnitData.unit_id = GlobalDefines.FIRST_FRIEND_ID[select_index];
 			m_HelperUnitData.unit_level = 20;
 		}
 		
 		m_FriendUnitData = new MasterDataRTD.UnitData();
 		m_FriendUnitData.SetLevelData(m_HelperUnitData.unit_id, m_HelperUnitData.unit_level);
+		return m_HelperUnitData;
 	}
 	
 	

@@ -76,10 +76,10 @@ public class MMQuestList : UIMenuCtrl
 					m_Quest = null;
 					MainMenu.Instance.ChangeMenu(UIMainMenu.MENU_MODE.SHOP_AP, false);
 				} else if (null != m_Quest) {
-					// The tutorial's launch (Installer modes 7 and 8): the party, then the level data.
+					// The tutorial's launch (Installer modes 7 and 8): the party, with the quest's helper where it names one, then the level data.
 					ClientData.m_SelectedQuest = m_Quest;
 					MainMenu.m_SelectedQuest = m_Quest;
-					ClientData.CreateUnitPartyFromUnitList(null);
+					ClientData.CreateUnitPartyFromUnitList(0 < m_Quest.h_id ? Installer.SetUpTutorialData(0) : null);
 					ClientData.CreateBattleParty();
 					Singleton<ComManager>.Instance.GetLevelDataMaster(m_Quest.id, false);
 					menuActive = false;

@@ -69,9 +69,10 @@ public static class Party
 	}
 
 	/// <summary>
-	/// Builds the party for a quest from the battle party (nulls are skipped, the rest packed in
-	/// order): makes each unit's model, reads the party's life, heal and class attack from the
-	/// unit party, fills the life and sets the starting soul.
+	/// Builds the party for a quest from the battle party (each unit at its party place, an empty
+	/// place left empty, as a quest's helper sits at the fourth): makes each unit's model (placed
+	/// in a row), reads the party's life, heal and class attack from the unit party, fills the life
+	/// and sets the starting soul.
 	/// </summary>
 	public static void Setup(CharacterData[] members)
 	{
@@ -81,22 +82,24 @@ public static class Party
 		{
 			s_UnitMaxNum = Mathf.Min(s_UnitMaxNum, ClientData.m_SelectedQuest.pt_num);
 		}
-		for (int i = 0; i < s_UnitMaxNum && s_UnitNum < s_Units.Length; i++)
+		int placed = 0;
+		for (int i = 0; i < s_UnitMaxNum && i < s_Units.Length; i++)
 		{
 			CharacterData cData = members[i];
 			if (cData == null)
 			{
 				continue;
 			}
-			Vector3 pos = GlobalDefines.UNIT_BASE_POSITION + UNIT_OFFSET * s_UnitNum;
+			Vector3 pos = GlobalDefines.UNIT_BASE_POSITION + UNIT_OFFSET * placed;
 			Character unit = UnitFactory.CreateUnitObject(ref cData, pos);
 			if (unit == null)
 			{
 				continue;
 			}
 			unit.InitMotion();
-			s_Units[s_UnitNum] = unit;
-			s_UnitNum++;
+			s_Units[i] = unit;
+			s_UnitNum = i + 1;
+			placed++;
 		}
 		UpdateStatus();
 		MaxLifePanelSkillUp = 0;

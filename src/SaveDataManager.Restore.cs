@@ -41,7 +41,10 @@ public static partial class SaveDataManager
 		for( int i = 0; i < Party.GetUnitNum(); ++i )
 		{
 			save.m_MemberRestoreData[i] = new UnitRestoreData();
-			save.m_MemberRestoreData[i].Save( Party.GetCharacterData( i ) );
+			if( Party.GetCharacterData( i ) != null )
+			{
+				save.m_MemberRestoreData[i].Save( Party.GetCharacterData( i ) );
+			}
 		}
 		SelectPanel[] panels = Singleton<SelectPanelManager>.Instance.GetPanels;
 		for( int i = 0; i < panels.Length && i < save.m_PanelAtk.Length; ++i )

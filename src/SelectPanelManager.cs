@@ -578,6 +578,10 @@ public class SelectPanelManager : Singleton<SelectPanelManager>
         for (int i = 0; i < unitCount; ++i)
         {
             Character unit = Party.GetUnit(i);
+            if (unit == null)
+            {
+                continue;	// an empty party place
+            }
 
             flg2 = false;
             if (!unit.CharaData.IsJumpping())

@@ -1104,6 +1104,8 @@ public class TutorialManager : Singleton<TutorialManager>
         {
             if (m_TutoDialog.IsClosed() == true)
             {
+                // 閉じたので選択可能に戻す (OpenEventDialog held the panels until it closed)
+                SelectPanelManager.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
                 mb_MustClose = false;
                 result = true;
             }
