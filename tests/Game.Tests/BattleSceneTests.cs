@@ -312,6 +312,21 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
+	public void ALessonWithAHelperOrderedFromTheListHasItAtThePlaceItsSkillLessonPointsAt()
+	{
+		EnterMenu();
+		Tap("Field_1");
+		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.FIELD_MAP && MainMenu.Instance.IsMenuChangeEnable());
+		Tap("Area_1");
+		Tap("Quest_80002");
+		Until(() => Application.loadedLevelName == "MAIN_GAME" && (m_Board = Object.FindObjectOfType<SelectPanelManager>()) != null && m_Board.RestoreFinish);
+		// The quest's helper (its master's h_id), as the Installer makes it, at the fourth place, whose icon the skill lesson's finger points at.
+		Assert.Equal(ClientData.m_SelectedQuest.h_id, Party.GetCharacterData(3).m_UnitMaster.id);
+		Assert.True(Party.GetCharacterData(3).m_UnitData.isHelper);
+		Assert.True(UIIconManager.Instance.charaIcon[3].enabled);
+	}
+
+	[Fact]
 	public void StoppedAfterTheFirstTutorialQuestASecondStartGoesOnWithTheTutorialInTheMenu()
 	{
 		EnterQuest();
