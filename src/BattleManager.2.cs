@@ -711,12 +711,13 @@ public sealed partial class BattleManager
 			SeqKillEnemy();
 			break;
 		case BattleSequence.ChangeToMovePhase:
-			EndBattle();
-			m_Sequence = BattleSequence.Idle;
+			// The tutorial's battle end comes first: the field's move phase then gives the panels back.
 			if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
 			{
 				Singleton<TutorialManager>.Instance.FieldEvent_BattleEnd();
 			}
+			EndBattle();
+			m_Sequence = BattleSequence.Idle;
 			break;
 		case BattleSequence.UseActiveSkill:
 			m_FinishCount = Mathf.Max(m_FinishCount, GlobalDefines.BattleFinishFirstCount);

@@ -224,13 +224,21 @@ public class BattleSceneTests : SceneTest
 		Assert.True(Party.GetLeaderUnit().m_DeleteEffect_03.isPlaying);
 	}
 
+	/// <summary>The first panel from the right a finger can reach (a tutorial locks some for its first turns).</summary>
+	SelectPanel Unlocked()
+	{
+		foreach (SelectPanel end in m_Board.m_RightEndPanels)
+			for (SelectPanel p = end; p != null; p = p.LeftPanel) if (p.PanelData.LockCancelTurn <= m_Board.turnCount) return p;
+		return null;
+	}
+
 	/// <summary>A drag through every panel: the top row from its right end, then the bottom row back.</summary>
 	void ChainAll()
 	{
 		System.Collections.Generic.List<SelectPanel> path = new System.Collections.Generic.List<SelectPanel>();
-		for (SelectPanel p = m_Board.m_RightEndPanels[0]; p != null; p = p.LeftPanel) path.Add(p);
+		for (SelectPanel p = m_Board.m_RightEndPanels[0]; p != null; p = p.LeftPanel) if (!p.PanelData.Lock) path.Add(p);
 		System.Collections.Generic.List<SelectPanel> bottom = new System.Collections.Generic.List<SelectPanel>();
-		for (SelectPanel p = m_Board.m_RightEndPanels[1]; p != null; p = p.LeftPanel) bottom.Insert(0, p);
+		for (SelectPanel p = m_Board.m_RightEndPanels[1]; p != null; p = p.LeftPanel) if (!p.PanelData.Lock) bottom.Insert(0, p);
 		path.AddRange(bottom);
 		Touch(path[0], "OnButtonDown");
 		foreach (SelectPanel p in path) Touch(p, "OnButtonHoldDragging");
@@ -250,7 +258,7 @@ public class BattleSceneTests : SceneTest
 		{
 			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
 			if (!TutorialManager.m_TutoDialog.IsClosed()) Tap(TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().gameObject);
-			else if (m_Board.CanSelect() && !InBattle) { Tap(finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : m_Board.m_RightEndPanels[0]); Frames(WalkFrames); }
+			else if (m_Board.CanSelect() && !InBattle) { Frames(1); if (!m_Board.CanSelect() || !TutorialManager.m_TutoDialog.IsClosed()) continue; Tap((finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : null) ?? Unlocked()); Frames(WalkFrames); }
 			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !turn()) ChainAll();
 			Frames(1);
 		}
@@ -314,18 +322,32 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void ALessonWithAHelperOrderedFromTheListHasItAtThePlaceItsSkillLessonPointsAt()
+	public void TheTrainingGroundsLessonsWithAHelperOrderedFromTheListArePlayedToTheirClear()
 	{
 		EnterMenu();
 		Tap("Field_1");
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.FIELD_MAP && MainMenu.Instance.IsMenuChangeEnable());
-		Tap("Area_1");
-		Tap("Quest_80002");
-		Until(() => Application.loadedLevelName == "MAIN_GAME" && (m_Board = Object.FindObjectOfType<SelectPanelManager>()) != null && m_Board.RestoreFinish);
-		// The quest's helper (its master's h_id), as the Installer makes it, at the fourth place, whose icon the skill lesson's finger points at.
-		Assert.Equal(ClientData.m_SelectedQuest.h_id, Party.GetCharacterData(3).m_UnitMaster.id);
-		Assert.True(Party.GetCharacterData(3).m_UnitData.isHelper);
-		Assert.True(UIIconManager.Instance.charaIcon[3].enabled);
+		foreach (int quest in new[] { 80002, 80005 })
+		{
+			Tap("Area_1");
+			Tap("Quest_" + quest);
+			Until(() => Application.loadedLevelName == "MAIN_GAME" && (m_Board = Object.FindObjectOfType<SelectPanelManager>()) != null && m_Board.RestoreFinish);
+			if (quest == 80002)
+			{
+				// The quest's helper (its master's h_id), as the Installer makes it, at the fourth place, whose icon the skill lesson's finger points at.
+				Assert.Equal(ClientData.m_SelectedQuest.h_id, Party.GetCharacterData(3).m_UnitMaster.id);
+				Assert.True(Party.GetCharacterData(3).m_UnitData.isHelper);
+			}
+			// Each lesson's message answered (a must-close one giving the board back) and its battles chained, to the boss at the tutorial's last step.
+			TutorialManager tutorial = Singleton<TutorialManager>.Instance;
+			FollowArrows(() => false);
+			Assert.Equal(quest == 80002 ? TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20 : TutorialManager.TutorialEvent.NEW_TUTO_4_STEP_13, tutorial.getPhase);
+			Assert.True(ClientData.GetQuestClearFlag(ClientData.m_SelectedQuest.flag_no));
+			// The result's OK leads back to the field.
+			Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT && Singleton<ResidentManager>.Instance.isEffectEnd);
+			Tap("LoginMenu");
+			Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.FIELD_MAP && MainMenu.Instance.IsMenuChangeEnable() || Answer());
+		}
 	}
 
 	[Fact]

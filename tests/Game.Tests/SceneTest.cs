@@ -31,6 +31,17 @@ public abstract class SceneTest : EngineTest, IDisposable
 		SaveDataManager.Load();
 		Scenes.Register();
 		Console.SetOut(m_Log);
+		ForgetPlayer();
+	}
+
+	/// <summary>A new run's client: no player, no quest just won (what an earlier test left).</summary>
+	static void ForgetPlayer()
+	{
+		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
+		ClientData.m_PlayerLogin = null;
+		ClientData.m_PartyInfo = null;
+		ClientData.m_BattleWin = false;
+		MainMenu.m_FirstDownload = false;
 	}
 
 	public virtual void Dispose()
@@ -59,11 +70,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 		Server.Stop();
 		Server = GameServer.Start(0);
 		Environment.SetEnvironmentVariable(ComManager.SETTING_GAME_SERVER, Server.Address);
-		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
-		ClientData.m_PlayerLogin = null;
-		ClientData.m_PartyInfo = null;
-		ClientData.m_BattleWin = false;
-		MainMenu.m_FirstDownload = false;
+		ForgetPlayer();
 	}
 
 	/// <summary>What the game logged so far.</summary>
