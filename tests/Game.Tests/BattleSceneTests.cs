@@ -322,12 +322,19 @@ public class BattleSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void TheTrainingGroundsLessonsWithAHelperOrderedFromTheListArePlayedToTheirClear()
+	public void EveryTrainingGroundQuestOrderedFromItsListIsClearedAndTheFirstForestOpens()
 	{
 		EnterMenu();
 		Tap("Field_1");
 		Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.FIELD_MAP && MainMenu.Instance.IsMenuChangeEnable());
-		foreach (int quest in new[] { 80002, 80005 })
+		// The first forest stays locked till the training ground is cleared.
+		Tap("Area_2");
+		Dialog locked = Asked();
+		Assert.Equal(System.Array.Find(ClientData.m_QuestAreaMaster, a => a.id == 2).lock_dialog_msg, locked.Messages[0].text);
+		TapButton1(locked);
+		Until(() => locked.dmode == Dialog.Mode.Deactive);
+		Frames(1);	// the field map sees it closed
+		for (int quest = 80000; quest <= 80008; quest++)
 		{
 			Tap("Area_1");
 			Tap("Quest_" + quest);
@@ -341,13 +348,19 @@ public class BattleSceneTests : SceneTest
 			// Each lesson's message answered (a must-close one giving the board back) and its battles chained, to the boss at the tutorial's last step.
 			TutorialManager tutorial = Singleton<TutorialManager>.Instance;
 			FollowArrows(() => false);
-			Assert.Equal(quest == 80002 ? TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20 : TutorialManager.TutorialEvent.NEW_TUTO_4_STEP_13, tutorial.getPhase);
+			if (quest == 80002) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20, tutorial.getPhase);
+			if (quest == 80005) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_4_STEP_13, tutorial.getPhase);
 			Assert.True(ClientData.GetQuestClearFlag(ClientData.m_SelectedQuest.flag_no));
 			// The result's OK leads back to the field.
 			Until(() => MainMenu.Instance != null && MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.QUEST_RESULT && Singleton<ResidentManager>.Instance.isEffectEnd);
 			Tap("LoginMenu");
 			Until(() => MainMenu.Instance.m_MenuMode == UIMainMenu.MENU_MODE.FIELD_MAP && MainMenu.Instance.IsMenuChangeEnable() || Answer());
 		}
+		// Every quest of the training ground cleared, the first forest's are ordered.
+		Tap("Area_2");
+		Tap("Quest_1001");
+		Until(() => Application.loadedLevelName == "MAIN_GAME");
+		Assert.Equal(1001, ClientData.m_SelectedQuest.id);
 	}
 
 	[Fact]
