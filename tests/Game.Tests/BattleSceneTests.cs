@@ -246,9 +246,9 @@ public class BattleSceneTests : SceneTest
 	}
 
 	/// <summary>
-	/// Plays the first tutorial quest until the scene changes: each message answered by its OK, the
-	/// panel a finger points at tapped (else any), in the battle a chain of every panel unless turn
-	/// takes the party's turn.
+	/// Plays a tutorial quest until the scene changes: each message answered by its OK, on the field
+	/// (once it has stayed ready for a frame, as a message may open then) the panel a finger points at
+	/// tapped, else one not locked, in the battle a chain of every panel unless turn takes the party's turn.
 	/// </summary>
 	void FollowArrows(System.Func<bool> turn)
 	{
@@ -258,7 +258,13 @@ public class BattleSceneTests : SceneTest
 		{
 			Assert.True(Within(ref frames), "waited in vain at " + tutorial.getPhase + ", soul " + Party.Soul);
 			if (!TutorialManager.m_TutoDialog.IsClosed()) Tap(TutorialManager.m_TutoDialog.GetComponentInChildren<UIButtonMessage>().gameObject);
-			else if (m_Board.CanSelect() && !InBattle) { Frames(1); if (!m_Board.CanSelect() || !TutorialManager.m_TutoDialog.IsClosed()) continue; Tap((finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : null) ?? Unlocked()); Frames(WalkFrames); }
+			else if (m_Board.CanSelect() && !InBattle)
+			{
+				Frames(1);
+				if (!m_Board.CanSelect() || !TutorialManager.m_TutoDialog.IsClosed()) continue;
+				Tap((finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : null) ?? Unlocked());
+				Frames(WalkFrames);
+			}
 			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !turn()) ChainAll();
 			Frames(1);
 		}
