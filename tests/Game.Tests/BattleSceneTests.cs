@@ -261,7 +261,7 @@ public class BattleSceneTests : SceneTest
 			else if (m_Board.CanSelect() && !InBattle)
 			{
 				Frames(1);
-				if (!m_Board.CanSelect() || !TutorialManager.m_TutoDialog.IsClosed()) continue;
+				if (Application.loadedLevelName != "MAIN_GAME" || !m_Board.CanSelect() || !TutorialManager.m_TutoDialog.IsClosed()) continue;
 				Tap((finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : null) ?? Unlocked());
 				Frames(WalkFrames);
 			}
