@@ -7,15 +7,27 @@ using Xunit;
 /// <summary>
 /// Each test starts on an empty engine (no objects, clock at zero) with the resident objects that
 /// the title scene makes for the whole run (ApplicationRTD.SceneManager.LoadResident), and no quest
-/// left halfway; it taps a scene's buttons as a user does (Tap).
+/// left halfway, as a new run's client (ForgetPlayer); it taps a scene's buttons as a user does (Tap).
 /// </summary>
 public abstract class EngineTest
 {
 	protected EngineTest()
 	{
+		ForgetPlayer();
 		Engine.Reset();
 		SaveDataManager.SaveFuncGameRestoreClear();
 		new GameObject("SceneManager").AddComponent<ApplicationRTD.SceneManager>().LoadResident();
+	}
+
+	/// <summary>A new run's client: no player, no quest ordered or just won (what an earlier test left).</summary>
+	protected static void ForgetPlayer()
+	{
+		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
+		ClientData.m_PlayerLogin = null;
+		ClientData.m_PartyInfo = null;
+		ClientData.m_SelectedQuest = null;
+		ClientData.m_BattleWin = false;
+		MainMenu.m_FirstDownload = false;
 	}
 
 	/// <summary>Frames a wait may take, not counting those while a web request is on its way.</summary>

@@ -31,17 +31,6 @@ public abstract class SceneTest : EngineTest, IDisposable
 		SaveDataManager.Load();
 		Scenes.Register();
 		Console.SetOut(m_Log);
-		ForgetPlayer();
-	}
-
-	/// <summary>A new run's client: no player, no quest just won (what an earlier test left).</summary>
-	static void ForgetPlayer()
-	{
-		ClientData.m_ComPlayerData = new CommunicationRTD.ComPlayerData();
-		ClientData.m_PlayerLogin = null;
-		ClientData.m_PartyInfo = null;
-		ClientData.m_BattleWin = false;
-		MainMenu.m_FirstDownload = false;
 	}
 
 	public virtual void Dispose()
