@@ -64,8 +64,14 @@ static class SceneKit
 	/// <summary>A child button (its collider) whose tap sends the function to the target.</summary>
 	public static UIButtonMessage Button( GameObject parent, string name, GameObject target, string function )
 	{
-		UIButtonMessage button = Add<UIButtonMessage>( parent, name );
-		button.gameObject.AddComponent<BoxCollider>();
+		return Button( Child( parent, name ), target, function );
+	}
+
+	/// <summary>The object made a button (its collider) whose tap sends the function to the target.</summary>
+	public static UIButtonMessage Button( GameObject go, GameObject target, string function )
+	{
+		UIButtonMessage button = On<UIButtonMessage>( go );
+		go.AddComponent<BoxCollider>();
 		button.target = target;
 		button.functionName = function;
 		return button;

@@ -217,10 +217,7 @@ static partial class Scenes
 		SceneKit.Fill( rest );
 		SceneKit.Get<UIMultiSystemCutIn>( rest, "m_SystemCutInObj" ).gameObject.SetActive( false );
 		GameObject skip = SceneKit.Get<GameObject>( rest, "m_SkipBtnObj" );
-		UIButtonMessage skipButton = skip.AddComponent<UIButtonMessage>();
-		skip.AddComponent<BoxCollider>();
-		skipButton.target = rest.gameObject;
-		skipButton.functionName = "SkipRestTime";
+		SceneKit.Button( skip, rest.gameObject, "SkipRestTime" );
 		skip.SetActive( false );
 		QuestChatManager chat = SceneKit.Add<QuestChatManager>( root, "QuestChatManager" );
 		SceneKit.Fill( chat );

@@ -117,10 +117,7 @@ static partial class Scenes
 		// Its SNS buttons: a tap goes to OnClickFaceBook or OnClickTwitter.
 		foreach( string sns in new[] { "FaceBook", "Twitter" } )
 		{
-			UIButtonMessage button = SceneKit.Get<GameObject>( search, "m_" + sns + "Button" ).AddComponent<UIButtonMessage>();
-			button.gameObject.AddComponent<BoxCollider>();
-			button.target = search.gameObject;
-			button.functionName = "OnClick" + sns;
+			SceneKit.Button( SceneKit.Get<GameObject>( search, "m_" + sns + "Button" ), search.gameObject, "OnClick" + sns );
 		}
 		// Its review button: a tap goes to OnClickReview.
 		SceneKit.Button( search.gameObject, "ReviewButton", search.gameObject, "OnClickReview" );
@@ -226,10 +223,7 @@ static partial class Scenes
 		SceneKit.Add<UILabel>( row, "Label" );
 		if( button )
 		{
-			UIButtonMessage message = row.AddComponent<UIButtonMessage>();
-			row.AddComponent<BoxCollider>();
-			message.target = screen.gameObject;
-			message.functionName = "PushButton";
+			SceneKit.Button( row, screen.gameObject, "PushButton" );
 		}
 		return row;
 	}

@@ -45,10 +45,7 @@ static partial class Scenes
 		for( int i = 0; i < StarterCount; i++ )
 		{
 			GameObject chara = SceneKit.Child( select, "Chara" + i );
-			chara.AddComponent<BoxCollider>();
-			UIButtonMessage touch = chara.AddComponent<UIButtonMessage>();
-			touch.target = ui;
-			touch.functionName = "TouchChara_" + i;
+			SceneKit.Button( chara, ui, "TouchChara_" + i );
 			SceneKit.Anim( chara, AnimLength, GlobalDefines.FIRST_UNIT_ANIM[i] + "in", GlobalDefines.FIRST_UNIT_ANIM[i] + "out" );
 			charas[i] = chara;
 			highlights[i] = SceneKit.Add<TweenColor>( chara, "Highlight" );

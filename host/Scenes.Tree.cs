@@ -34,13 +34,8 @@ static partial class Scenes
 		// The UI's buttons: the level-up and add buttons (shown by the UI when they can be used) and
 		// the return to the menu, each sending its OnTouch_ handler to the UI.
 		YorishiroTreeUIManager ui = SceneKit.Get<YorishiroTreeUIManager>( scene, "m_UIManager" );
-		foreach( string name in new[] { "Levelup", "Add" } )
-		{
-			UIButtonMessage button = SceneKit.Get<GameObject>( ui, "m_" + name + "Button" ).AddComponent<UIButtonMessage>();
-			button.gameObject.AddComponent<BoxCollider>();
-			button.target = ui.gameObject;
-			button.functionName = name == "Add" ? "OnTouch_UIButtonAddChibishiro" : "OnTouch_UIButtonLevelup";
-		}
+		SceneKit.Button( SceneKit.Get<GameObject>( ui, "m_LevelupButton" ), ui.gameObject, "OnTouch_UIButtonLevelup" );
+		SceneKit.Button( SceneKit.Get<GameObject>( ui, "m_AddButton" ), ui.gameObject, "OnTouch_UIButtonAddChibishiro" );
 		SceneKit.Button( ui.gameObject, "ToRTDButton", ui.gameObject, "OnTouch_UIButtonToRTD" );
 
 		// The tree's blank models, one per level, which TreeManager swaps on a level-up.
