@@ -733,6 +733,11 @@ public sealed partial class BattleManager
 			break;
 		case BattleSequence.WaitActiveSkill_Sub1:
 			UICounterFactory.ReleaseTotalDamage();
+			// A limit skill's dialog took the panels when it opened: its skill played out, they are given back.
+			if (!m_SkillFromActive)
+			{
+				Singleton<SelectPanelManager>.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
+			}
 			// The skill takes no turn: the party goes on unless it defeated the enemy.
 			m_Sequence = (m_InBattle && m_targetEnemy != null && !m_targetEnemy.IsAlive()) ? BattleSequence.KillEnemy : BattleSequence.Idle;
 			break;

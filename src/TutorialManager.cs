@@ -1048,7 +1048,8 @@ public class TutorialManager : Singleton<TutorialManager>
 
     /// <summary>
     /// Every message locks the system through SetSystemLock(true). With must_close, panel selection
-    /// is also disabled until the message is closed (IsEnd then enables it).
+    /// is also disabled, and this method never re-enables it. The step that follows has to call
+    /// EnableSelect or ReleaseBattleCtrl.
     /// </summary>
     private void OpenEventDialog(bool hybrid_flag, string msg_key, bool must_close = false)
     {
@@ -1088,8 +1089,8 @@ public class TutorialManager : Singleton<TutorialManager>
 
     /// <summary>
     /// Reports true when there is no dialog, when no must_close message is waiting, or when the
-    /// waiting one has been closed. In that last case it also clears the flag and gives the panels
-    /// back, so this query has a side effect and the order of calls matters.
+    /// waiting one has been closed. In that last case it also clears the flag, so this query has a
+    /// side effect and the order of calls matters.
     /// </summary>
     public bool IsEnd()
     {
@@ -1103,8 +1104,6 @@ public class TutorialManager : Singleton<TutorialManager>
         {
             if (m_TutoDialog.IsClosed() == true)
             {
-                // Closed: the panels take touches again.
-                SelectPanelManager.Instance.EnableSelect(SelectPanelManager.DisableBit.Default);
                 mb_MustClose = false;
                 result = true;
             }

@@ -338,9 +338,16 @@ public class UICharacterIcon : MonoBehaviour
 		{
 		case E_SKILL_TYPE.ACTIVE:
 			ActiveSkillManager actManager = Singleton<ActiveSkillManager>.Instance;
-			if( actManager.CanOpenSkillDialog() && actManager.CheckSkill( PartyNumber, m_Chara.CharaData.m_AsMaster, false, false, false ) )
+			// A tutorial quest takes skills only while its lesson allows them; its finger goes from the icon to the dialog.
+			TutorialManager tutorial = ClientData.IsTutorialQuest() ? Singleton<TutorialManager>.Instance : null;
+			if( ( tutorial == null || tutorial.mb_UseSkill ) && actManager.CanOpenSkillDialog() && actManager.CheckSkill( PartyNumber, m_Chara.CharaData.m_AsMaster, false, false, false ) )
 			{
 				actManager.Dialog.Open( PartyNumber );
+				if( tutorial != null )
+				{
+					tutorial.ArrowSkill_Deactive();
+					tutorial.ArrowSkillDialog_Active();
+				}
 			}
 			break;
 		case E_SKILL_TYPE.LIMIT:

@@ -101,6 +101,10 @@ public class UISkillDialog : MonoBehaviour
 			return;
 		}
 		Singleton<SoundManager>.Instance.PlaySE( SoundManager.SEID.SEIDButtonOK );
+		if( ClientData.IsTutorialQuest() && Singleton<TutorialManager>.Instance != null )
+		{
+			Singleton<TutorialManager>.Instance.ArrowSkillDialog_Deactive();
+		}
 		m_Status = PlayClip( CLOSE_ANIMATION ) ? DIALOG_STATUS.CLOSE_ANIMATION : DIALOG_STATUS.CLOSE;
 		if( m_Status == DIALOG_STATUS.CLOSE )
 		{

@@ -166,6 +166,10 @@ public class BattleSceneTests : SceneTest
 		Until(() => limit.Dialog.IsClose() && (Singleton<BattleManager>.Instance.IsWaitPartyInput() || !InBattle));
 		Assert.Equal(System.Math.Max(0, life - 500), enemy.Life);
 		Assert.Equal(gauge - 100, Party.GetCharacterData(1).limitPoint);
+		// The skill played out with the golem alive, the board takes the party's next chain: its attack plays.
+		Assert.True(enemy.IsAlive() && m_Board.CanSelect());
+		ChainAll();
+		Assert.False(Singleton<BattleManager>.Instance.IsWaitPartyInput());
 	}
 
 	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
@@ -224,12 +228,37 @@ public class BattleSceneTests : SceneTest
 		Assert.True(Party.GetLeaderUnit().m_DeleteEffect_03.isPlaying);
 	}
 
-	/// <summary>The first panel from the right a finger can reach (a tutorial locks some for its first turns).</summary>
+	/// <summary>The first panel from the right a finger can reach (a tutorial locks some for its first turns) whose road ends on an enemy, else the first it can reach.</summary>
 	SelectPanel Unlocked()
 	{
+		SelectPanel first = null;
 		foreach (SelectPanel end in m_Board.m_RightEndPanels)
-			for (SelectPanel p = end; p != null; p = p.LeftPanel) if (p.PanelData.LockCancelTurn <= m_Board.turnCount) return p;
-		return null;
+			for (SelectPanel p = end; p != null; p = p.LeftPanel)
+				if (p.PanelData.LockCancelTurn <= m_Board.turnCount)
+				{
+					if (EndsOnEnemy(p.PanelData)) return p;
+					first = first ?? p;
+				}
+		return first;
+	}
+
+	/// <summary>Whether the panel's road, walked from the party's cell as the field lays it, ends on a living enemy.</summary>
+	static bool EndsOnEnemy(Panel panel)
+	{
+		LevelCellManager cells = LevelCellManager.Instance;
+		int x = cells.CurrentX, y = cells.CurrentY;
+		for (int i = 0; i < panel.Way.StepNum; i++)
+		{
+			int dx, dy;
+			PanelWay.GetStepOffset(panel.Way.GetNextWay(i), out dx, out dy);
+			int nx = x + dx, ny = y + dy;
+			if (ny < 0 || ny >= cells.SizeY) break;
+			cells.AlignLevelCell(ref nx, ref ny);
+			x = nx;
+			y = ny;
+		}
+		Enemy enemy = Singleton<EnemyManager>.Instance.GetEnemy(x, y);
+		return enemy != null && enemy.IsAlive();
 	}
 
 	/// <summary>A drag through every panel: the top row from its right end, then the bottom row back.</summary>
@@ -248,10 +277,13 @@ public class BattleSceneTests : SceneTest
 	/// <summary>
 	/// Plays a tutorial quest until the scene changes: each message answered by its OK, on the field
 	/// (once it has stayed ready for a frame, as a message may open then) the panel a finger points at
-	/// tapped, else one not locked, in the battle a chain of every panel unless turn takes the party's turn.
+	/// tapped, else one not locked, in the battle the unit icon a finger points at tapped and its skill used
+	/// (the finger goes to the dialog, then away), else a chain of every panel unless turn takes the party's turn.
+	/// Gives the skills used.
 	/// </summary>
-	void FollowArrows(System.Func<bool> turn)
+	int FollowArrows(System.Func<bool> turn)
 	{
+		int skills = 0;
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
 		TutoArrowBattle finger = SceneKit.Get<TutoArrowBattle>(tutorial, "m_Finger");
 		for (int frames = 0; Application.loadedLevelName == "MAIN_GAME"; )
@@ -265,9 +297,21 @@ public class BattleSceneTests : SceneTest
 				Tap((finger.gameObject.activeSelf ? SceneKit.Get<Transform>(finger, "m_Target").GetComponent<SelectPanel>() : null) ?? Unlocked());
 				Frames(WalkFrames);
 			}
+			else if (InBattle && finger.gameObject.activeSelf && Singleton<BattleManager>.Instance.IsWaitPartyInput() && SceneKit.Get<Transform>(finger, "m_Target").GetComponent<UICharacterIcon>() is UICharacterIcon icon)
+			{
+				Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
+				int life = enemy.Life;
+				Tap(icon.m_ButtonCollider.gameObject);
+				Assert.Same(Singleton<ActiveSkillManager>.Instance.Dialog.transform, SceneKit.Get<Transform>(finger, "m_Target"));
+				Tap("SkillUseButton");
+				Assert.False(finger.gameObject.activeSelf);
+				Assert.True(enemy.Life < life);
+				skills++;
+			}
 			else if (m_Board.CanSelect() && Singleton<BattleManager>.Instance.IsWaitPartyInput() && !turn()) ChainAll();
 			Frames(1);
 		}
+		return skills;
 	}
 
 	[Fact]
@@ -351,9 +395,11 @@ public class BattleSceneTests : SceneTest
 				Assert.Equal(ClientData.m_SelectedQuest.h_id, Party.GetCharacterData(3).m_UnitMaster.id);
 				Assert.True(Party.GetCharacterData(3).m_UnitData.isHelper);
 			}
-			// Each lesson's message answered (a must-close one giving the board back) and its battles chained, to the boss at the tutorial's last step.
+			// Each lesson's message answered, its fingers followed and its battles chained, to the boss at the tutorial's last step.
 			TutorialManager tutorial = Singleton<TutorialManager>.Instance;
-			FollowArrows(() => false);
+			int skills = FollowArrows(() => false);
+			// 80002's two skill lessons are played with the helper's skill, as their fingers point.
+			Assert.Equal(quest == 80002 ? 2 : 0, skills);
 			if (quest == 80002) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20, tutorial.getPhase);
 			if (quest == 80005) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_4_STEP_13, tutorial.getPhase);
 			Assert.True(ClientData.GetQuestClearFlag(ClientData.m_SelectedQuest.flag_no));
