@@ -108,12 +108,15 @@ static partial class Scenes
 		change.functionName = "OnWorldChange";
 
 		// The friend search's placed dialogs: the ID input (OK), shown as part of the screen, which
-		// reads its OK without opening it, and the search result (OK and Cancel).
+		// reads its OK without opening it, and the search result (OK and Cancel), whose window
+		// holds the found player's panel.
 		MMFriendSearch search = (MMFriendSearch)Array.Find( menu.m_MenuCtrls, c => c is MMFriendSearch );
 		Dialog input = PlacedDialog( search.gameObject, "InputDialog", 1 );
 		SceneKit.Get<GameObject>( input, "m_Window" ).SetActive( true );
 		SceneKit.Set( search, "m_InputDialog", input );
-		SceneKit.Set( search, "m_ResultDialog", PlacedDialog( search.gameObject, "ResultDialog", 2 ) );
+		Dialog result = PlacedDialog( search.gameObject, "ResultDialog", 2 );
+		SceneKit.Set( search, "m_ResultDialog", result );
+		search.m_FriendPanel.transform.parent = SceneKit.Get<GameObject>( result, "m_Window" ).transform;
 		// Its SNS buttons: a tap goes to OnClickFaceBook or OnClickTwitter.
 		foreach( string sns in new[] { "FaceBook", "Twitter" } )
 		{

@@ -108,6 +108,7 @@ public class MenuTests : SceneTest
 		Dialog result = (Dialog)Get(search, "m_ResultDialog");
 		Until(() => result.dmode == Dialog.Mode.Stay);
 		Assert.Equal(other, search.m_FriendData.user_id);
+		Assert.True(search.m_FriendPanel.gameObject.activeInHierarchy);
 		TapButton1(result);
 		Assert.Equal(GameText.Get("DLG_FF_DONE"), Answer(OpenDialog()));
 
@@ -115,6 +116,7 @@ public class MenuTests : SceneTest
 		id.text = "99999999";
 		TapButton1(input);
 		Assert.Equal(GameText.Get("DLG_FF_NOF"), Answer(OpenDialog()));
+		Assert.False(search.m_FriendPanel.gameObject.activeInHierarchy);
 
 		// Escape goes back, then asks to return to the title.
 		Shows(menu, M.FRIEND_SEARCH);
