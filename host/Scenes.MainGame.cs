@@ -208,10 +208,10 @@ static partial class Scenes
 
 		// The multiplayer quest's parts (in single play they turn themselves off): the event manager;
 		// the rest time after a clear, its cut-in and skip button (SkipRestTime) hidden until shown;
-		// the stamp chat, its chat button (OnButtonChat) and its stamps, copies of one base stamp
-		// that sends itself when tapped; the members' plates; the medal strip (its medals, and the
-		// cut-in's rows of 5 and 10 medals), which waits turned off until the quest start's Init turns
-		// it on in multiplay.
+		// the stamp chat, its chat button (OnButtonChat) and its stamps in its window, copies of one
+		// base stamp that sends itself when tapped; the members' plates; the medal strip (its medals,
+		// and the cut-in's rows of 5 and 10 medals), which waits turned off until the quest start's
+		// Init turns it on in multiplay.
 		SceneKit.Add<MultiEventManager>( root, "MultiEventManager" );
 		MultiRestTimeManager rest = SceneKit.Add<MultiRestTimeManager>( root, "MultiRestTimeManager" );
 		SceneKit.Fill( rest );
@@ -225,6 +225,9 @@ static partial class Scenes
 		GameObject stamp = SceneKit.Get<UIChatStamp>( chat.chatUI, "m_StampBase" ).gameObject;
 		stamp.AddComponent<UIButtonMessage>().functionName = "SendStamp";
 		stamp.AddComponent<BoxCollider>();
+		Transform chatWindow = SceneKit.Get<GameObject>( chat.chatUI, "m_Window" ).transform;
+		SceneKit.Get<UIGrid>( chat.chatUI, "m_StampGrid" ).transform.parent = chatWindow;
+		stamp.transform.parent = chatWindow;
 		SceneKit.Fill( SceneKit.Add<UIMultiplayRoomMemberStatus>( root, "UIMultiplayRoomMemberStatus" ) );
 		UIContribution contribution = SceneKit.Add<UIContribution>( root, "UIContribution" );
 		contribution.enabled = false;

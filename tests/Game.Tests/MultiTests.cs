@@ -183,6 +183,7 @@ public class MultiTests : SceneTest
 		Assert.Equal(1, manager.chatStats[stamps[2].stampId]);
 		Frames(30);
 		Assert.True(chat.IsClose());
+		Assert.DoesNotContain(stamps, s => s.gameObject.activeInHierarchy);
 		Assert.True(SceneKit.Get<GameObject>(mine, "m_Balloon").activeSelf);
 		Assert.Equal(stamps[2].sprite.spriteName, SceneKit.Get<UISprite>(mine, "m_StampSprite").spriteName);
 	}
