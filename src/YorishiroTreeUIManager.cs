@@ -138,20 +138,7 @@ public class YorishiroTreeUIManager : MonoBehaviour
 			return;
 		}
 		PlayButtonSE();
-		YorishiroTreeData data = YorishiroTreeData.GetInstance();
-		if (data.IsLevelupReady())
-		{
-			OpenDialog(eDialog.LEVELUP_CONFIRM, Dialog.Open2B("YT_DLG_LEVELUP_CONFIRM", "BTN_HAI", "BTN_IIE"));
-		}
-		else if (0 == data.GetNextLevelExp())
-		{
-			OpenDialog(eDialog.MESSAGE, Dialog.Open1B("YT_DLG_LEVEL_MAX", "BTN_OK"));
-		}
-		else
-		{
-			string message = string.Format(GameText.Get("YT_DLG_LEVELUP_NOT_READY"), data.GetNextLevelExp() - data.m_TreeExp);
-			OpenDialog(eDialog.MESSAGE, Dialog.Open1B_Direct(message, "BTN_OK"));
-		}
+		OpenDialog(eDialog.LEVELUP_CONFIRM, Dialog.Open2B("YT_DLG_LEVELUP_CONFIRM", "BTN_HAI", "BTN_IIE"));
 	}
 
 	// チビ城主追加ボタン.
@@ -162,11 +149,6 @@ public class YorishiroTreeUIManager : MonoBehaviour
 			return;
 		}
 		PlayButtonSE();
-		if (!YorishiroTreeData.GetInstance().IsSpiritsAddable())
-		{
-			OpenDialog(eDialog.MESSAGE, Dialog.Open1B("YT_DLG_SPIRITS_FULL", "BTN_OK"));
-			return;
-		}
 		SetUnitChoices(0);
 		m_PageTop = 0;
 		OpenChoice(eDialog.SELECT_ADD);
