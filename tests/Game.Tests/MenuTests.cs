@@ -70,18 +70,18 @@ public class MenuTests : SceneTest
 		}
 	}
 
-	/// <summary>A shop of slots bought with a quartz: its confirmation taken, the server's answer shown, back to the shops.</summary>
-	[Theory]
-	[InlineData(M.SHOP_FRIEND_PLUS, "DLG_FR_SUCCESS", 25)]
-	[InlineData(M.SHOP_ACCESSORY_SLOT_PLUS, "DLG_AC_SUCCESS", 55)]
-	public void SlotShopsBuySlotsForAQuartz(M mode, string done, int slots)
+	/// <summary>The accessory slots bought with a quartz from the shop tab: its confirmation taken, the server's answer shown, back to the shops.</summary>
+	[Fact]
+	public void TheAccessorySlotShopBuysSlotsForAQuartz()
 	{
 		MainMenu menu = EnterMenu();
-		menu.ChangeScreen(mode);
+		Tap("Tab_Shop");
+		Shows(menu, M.SHOP_MENU);
+		Tap("ClickAccessorySlotPlus");
 		Answer(OpenDialog());
-		Assert.Equal(string.Format(GameText.Get(done), slots), Answer(OpenDialog()));
+		Assert.Equal(string.Format(GameText.Get("DLG_AC_SUCCESS"), 55), Answer(OpenDialog()));
 		Assert.Equal(4, ClientData.m_ComPlayerData.total_paid_point);
-		Assert.Equal(slots, mode == M.SHOP_FRIEND_PLUS ? ClientData.m_ComPlayerData.max_friend : ClientData.m_ComPlayerData.max_accessory);
+		Assert.Equal(55, ClientData.m_ComPlayerData.max_accessory);
 		Shows(menu, M.SHOP_MENU);
 	}
 

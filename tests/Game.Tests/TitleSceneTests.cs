@@ -68,7 +68,7 @@ public class TitleSceneTests : SceneTest
 		Assert.Equal(ClientData.firstPlayerUnit[1].ids[0], panel.unit.master.id);
 		Assert.Equal("I" + ClientData.firstPlayerUnit[1].ids[0], panel.icon.spriteName);
 		// Its buttons read the game's OK and Cancel.
-		Assert.Equal(new[] { GameText.Get("BTN_OK"), GameText.Get("BTN_CANCEL") }, Array.ConvertAll(new[] { 1, 2 }, i => Field<Dialog>("m_PartyDialog").transform.Find("Window/Button" + i + "/Label").GetComponent<UILabel>().text));
+		Assert.Equal(new[] { "OK", "Cancel" }, Array.ConvertAll(new[] { 1, 2 }, i => Field<Dialog>("m_PartyDialog").transform.Find("Window/Button" + i + "/Label").GetComponent<UILabel>().text));
 	}
 
 	/// <summary>The party seen, then the name asked for, entered and confirmed.</summary>

@@ -133,9 +133,9 @@ public class TreeTests : EngineTest, IDisposable
 		Assert.True(RunUntil(() => State(m_Scene) == "UPDATE" && ComManager.IsEnd() && !Dialog.IsOpenDialog()));
 	}
 
-	static void Touch(StarFruit fruit)
+	static void Touch(Component touched)
 	{
-		Vector3 screen = Camera.main.WorldToScreenPoint(fruit.transform.position);
+		Vector3 screen = Camera.main.WorldToScreenPoint(touched.transform.position);
 		Input.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(screen.x, screen.y) });
 		Engine.Step();
 		Input.SetTouches();
@@ -253,7 +253,7 @@ public class TreeTests : EngineTest, IDisposable
 	public void ASpiritChangesToAnotherUnitFromItsStatus()
 	{
 		ChibiAI chibi = AddSpirit();
-		m_UI.OpenChibishiroStatus(chibi);
+		Touch(chibi);
 		Press(2);
 		Press(1);
 		WaitUpdate();
@@ -265,7 +265,7 @@ public class TreeTests : EngineTest, IDisposable
 	public void ASpiritToldAnActionDoesItBetweenWalks()
 	{
 		ChibiAI chibi = AddSpirit();
-		m_UI.OpenChibishiroStatus(chibi);
+		Touch(chibi);
 		Press(1);
 		Press(2);
 		WaitUpdate();
@@ -279,14 +279,14 @@ public class TreeTests : EngineTest, IDisposable
 	public void ADismissedSpiritBecomesAGraveThatTurnsIntoAFruit()
 	{
 		ChibiAI chibi = AddSpirit();
-		m_UI.OpenChibishiroStatus(chibi);
+		Touch(chibi);
 		Press(3);
 		Press(1);
 		WaitUpdate();
 		Assert.True(RunUntil(() => chibi.IsGrave()));
 		uint first = ClientData.m_SpiritsNutsMaster[0].nuts_id;
 		uint before = SceneYorishiroTree.GetFruitNum(first);
-		SceneYorishiroTree.RequestConvertChibishiro(chibi.GetChibiInstanceID(), 0);
+		Touch(chibi);
 		WaitUpdate();
 		Assert.Empty(Data.m_Spirits);
 		Assert.True(RunUntil(() => chibi == null));
