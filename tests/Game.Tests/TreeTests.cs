@@ -244,7 +244,14 @@ public class TreeTests : EngineTest, IDisposable
 	ChibiAI AddSpirit()
 	{
 		OpenScene();
-		SceneYorishiroTree.RequestAddChibishiro(1);
+		return Add();
+	}
+
+	/// <summary>The add button's first unit chosen: the spirit it adds.</summary>
+	ChibiAI Add()
+	{
+		Tap("m_AddButton");
+		Press(1);
 		WaitUpdate();
 		return Assert.Single(Chibis());
 	}
@@ -297,9 +304,7 @@ public class TreeTests : EngineTest, IDisposable
 	public void AfterTheReloginTimeTheSceneSendsThePendingHarvestLogsInAgainAndRebuildsItsSpirits()
 	{
 		OpenScene(masters => File.WriteAllText(Path.Combine(masters, "GLOBAL_PARAM_MASTER.json"), "[{\"id\":4000,\"val\":2}]"));
-		SceneYorishiroTree.RequestAddChibishiro(1);
-		WaitUpdate();
-		ChibiAI old = Assert.Single(Chibis());
+		ChibiAI old = Add();
 		StarFruit fruit = Object.FindObjectOfType<StarFruit>();
 		Touch(fruit);
 		System.Threading.Thread.Sleep(2100);
@@ -318,8 +323,7 @@ public class TreeTests : EngineTest, IDisposable
 		bool menu = false;
 		Engine.Scenes["MAIN_MENU"] = () => menu = true;
 		OpenScene();
-		SceneYorishiroTree.RequestAddChibishiro(1);
-		WaitUpdate();
+		Add();
 		StarFruit fruit = Object.FindObjectOfType<StarFruit>();
 		Touch(fruit);
 		Input.SetKeyDown(KeyCode.Escape);
