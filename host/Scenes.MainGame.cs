@@ -223,8 +223,7 @@ static partial class Scenes
 		SceneKit.Fill( chat );
 		SceneKit.Button( chat.chatUI.gameObject, "ChatButton", chat.chatUI.gameObject, "OnButtonChat" );
 		GameObject stamp = SceneKit.Get<UIChatStamp>( chat.chatUI, "m_StampBase" ).gameObject;
-		stamp.AddComponent<UIButtonMessage>().functionName = "SendStamp";
-		stamp.AddComponent<BoxCollider>();
+		SceneKit.Button( stamp, null, "SendStamp" );
 		Transform chatWindow = SceneKit.Get<GameObject>( chat.chatUI, "m_Window" ).transform;
 		SceneKit.Get<UIGrid>( chat.chatUI, "m_StampGrid" ).transform.parent = chatWindow;
 		stamp.transform.parent = chatWindow;
