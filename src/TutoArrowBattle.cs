@@ -91,6 +91,19 @@ public class TutoArrowBattle : MonoBehaviour
 		}
 	}
 
+	/// <summary>Whether a shown pointer is on the target (a lesson's finger on the icon or dialog tapped).</summary>
+	public static bool PointsAt( Transform target )
+	{
+		foreach( TutoArrowBattle pointer in FindObjectsOfType<TutoArrowBattle>() )
+		{
+			if( pointer.m_Target == target )
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	public void SetActive( bool active )
 	{
 		if( !active && m_Animation != null )

@@ -338,12 +338,13 @@ public class UICharacterIcon : MonoBehaviour
 		{
 		case E_SKILL_TYPE.ACTIVE:
 			ActiveSkillManager actManager = Singleton<ActiveSkillManager>.Instance;
-			// A tutorial quest takes skills only while its lesson allows them; its finger goes from the icon to the dialog.
+			// A tutorial quest takes skills only while its lessons allow them; a lesson's finger on this icon goes on to the dialog.
 			TutorialManager tutorial = ClientData.IsTutorialQuest() ? Singleton<TutorialManager>.Instance : null;
 			if( ( tutorial == null || tutorial.mb_UseSkill ) && actManager.CanOpenSkillDialog() && actManager.CheckSkill( PartyNumber, m_Chara.CharaData.m_AsMaster, false, false, false ) )
 			{
+				bool lesson = tutorial != null && TutoArrowBattle.PointsAt( transform );
 				actManager.Dialog.Open( PartyNumber );
-				if( tutorial != null )
+				if( lesson )
 				{
 					tutorial.ArrowSkill_Deactive();
 					tutorial.ArrowSkillDialog_Active();

@@ -101,7 +101,7 @@ public class UISkillDialog : MonoBehaviour
 			return;
 		}
 		Singleton<SoundManager>.Instance.PlaySE( SoundManager.SEID.SEIDButtonOK );
-		if( ClientData.IsTutorialQuest() && Singleton<TutorialManager>.Instance != null )
+		if( ClientData.IsTutorialQuest() && Singleton<TutorialManager>.Instance != null && TutoArrowBattle.PointsAt( transform ) )
 		{
 			Singleton<TutorialManager>.Instance.ArrowSkillDialog_Deactive();
 		}

@@ -301,6 +301,8 @@ public class BattleSceneTests : SceneTest
 			{
 				Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
 				int life = enemy.Life;
+				// The lesson keeps the board off till the skill is used.
+				Assert.False(m_Board.CanSelect());
 				Tap(icon.m_ButtonCollider.gameObject);
 				Assert.Same(Singleton<ActiveSkillManager>.Instance.Dialog.transform, SceneKit.Get<Transform>(finger, "m_Target"));
 				Tap("SkillUseButton");
@@ -397,9 +399,27 @@ public class BattleSceneTests : SceneTest
 			}
 			// Each lesson's message answered, its fingers followed and its battles chained, to the boss at the tutorial's last step.
 			TutorialManager tutorial = Singleton<TutorialManager>.Instance;
-			int skills = FollowArrows(() => false);
+			TutoArrowBattle finger = SceneKit.Get<TutoArrowBattle>(tutorial, "m_Finger");
+			UISkillDialog dialog = Singleton<ActiveSkillManager>.Instance.Dialog;
+			bool tapped = false;
+			int skills = FollowArrows(() =>
+			{
+				// The leader's icon lit (Flame Strike, 3 soul), the first time: past its lessons 80002 keeps skills off,
+				// elsewhere the icon opens the skill each time it is tapped, with no finger.
+				if (tapped || Party.Soul < 3) return false;
+				tapped = true;
+				for (int i = 0; i < (quest == 80002 ? 1 : 2); i++)
+				{
+					Tap(UIIconManager.Instance.charaIcon[0].m_ButtonCollider.gameObject);
+					Assert.Equal(quest == 80002, dialog.IsClose());
+					Assert.False(finger.gameObject.activeSelf);
+					if (quest != 80002) Tap("SkillCloseButton");
+				}
+				return true;
+			});
 			// 80002's two skill lessons are played with the helper's skill, as their fingers point.
 			Assert.Equal(quest == 80002 ? 2 : 0, skills);
+			Assert.True(tapped);
 			if (quest == 80002) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20, tutorial.getPhase);
 			if (quest == 80005) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_4_STEP_13, tutorial.getPhase);
 			Assert.True(ClientData.GetQuestClearFlag(ClientData.m_SelectedQuest.flag_no));
