@@ -7,9 +7,10 @@ using UnityEngine;
 static partial class Scenes
 {
 	const int ChibiPlaces = 8;
-	const float ChibiPlaceRadius = 3f;
+	const float ChibiPlaceRadius = 2f;		// every place inside the tree camera's view
 	const int TreeModels = 5;		// one per level of the stand-in's SPIRITS_TREE rows
 	static readonly Vector3 TreeCameraPlace = new Vector3( 0f, 2f, -12f );	// back from the tree, looking at it
+	const int IgnoreRaycastLayer = 2;	// the engine's layer that a raycast skips
 
 	static void BuildTree()
 	{
@@ -32,11 +33,18 @@ static partial class Scenes
 		SceneKit.Fill( scene );
 
 		// The UI's buttons: the level-up and add buttons (shown by the UI when they can be used) and
-		// the return to the menu, each sending its OnTouch_ handler to the UI.
+		// the return to the menu, each sending its OnTouch_ handler to the UI; on the layer the tree's
+		// touch ray skips, so they stand in front of no spirit or grave.
 		YorishiroTreeUIManager ui = SceneKit.Get<YorishiroTreeUIManager>( scene, "m_UIManager" );
-		SceneKit.Button( SceneKit.Get<GameObject>( ui, "m_LevelupButton" ), ui.gameObject, "OnTouch_UIButtonLevelup" );
-		SceneKit.Button( SceneKit.Get<GameObject>( ui, "m_AddButton" ), ui.gameObject, "OnTouch_UIButtonAddChibishiro" );
-		SceneKit.Button( ui.gameObject, "ToRTDButton", ui.gameObject, "OnTouch_UIButtonToRTD" );
+		foreach( UIButtonMessage button in new[]
+		{
+			SceneKit.Button( SceneKit.Get<GameObject>( ui, "m_LevelupButton" ), ui.gameObject, "OnTouch_UIButtonLevelup" ),
+			SceneKit.Button( SceneKit.Get<GameObject>( ui, "m_AddButton" ), ui.gameObject, "OnTouch_UIButtonAddChibishiro" ),
+			SceneKit.Button( ui.gameObject, "ToRTDButton", ui.gameObject, "OnTouch_UIButtonToRTD" ),
+		} )
+		{
+			button.gameObject.layer = IgnoreRaycastLayer;
+		}
 
 		// The tree's blank models, one per level, which TreeManager swaps on a level-up.
 		TreeManager tree = SceneKit.Get<TreeManager>( scene, "m_TreeManager" );

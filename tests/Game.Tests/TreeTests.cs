@@ -286,6 +286,14 @@ public class TreeTests : EngineTest, IDisposable
 	public void ADismissedSpiritBecomesAGraveThatTurnsIntoAFruit()
 	{
 		ChibiAI chibi = AddSpirit();
+		// Every place a spirit or grave stands on is inside the screen seen through the tree camera,
+		// and a touch there meets no collider but a spirit's.
+		Assert.All(m_Spots, spot =>
+		{
+			Vector3 at = Camera.main.WorldToScreenPoint(spot.position);
+			Assert.True(at.z > 0f && at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height, spot.name + " at " + at);
+			Assert.True(!Physics.Raycast(Camera.main.ScreenPointToRay(at), out RaycastHit hit, 500) || hit.collider.GetComponent<ChibiAI>() != null, spot.name + " behind " + hit.collider?.name);
+		});
 		Touch(chibi);
 		Press(3);
 		Press(1);
@@ -298,6 +306,8 @@ public class TreeTests : EngineTest, IDisposable
 		Assert.Empty(Data.m_Spirits);
 		Assert.True(RunUntil(() => chibi == null));
 		Assert.Equal(before + 1, SceneYorishiroTree.GetFruitNum(first));
+		// The tree has room again: its add button is back.
+		Assert.True(RunUntil(() => GameObject.Find("m_AddButton") != null));
 	}
 
 	[Fact]
