@@ -51,6 +51,12 @@ public abstract class EngineTest
 		return true;
 	}
 
+	/// <summary>Whether a point a camera projected (WorldToScreenPoint) is in front of it and inside the screen.</summary>
+	protected static bool OnScreen(Vector3 at)
+	{
+		return at.z > 0f && at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height;
+	}
+
 	protected static T Make<T>(string name) where T : Component
 	{
 		return new GameObject(name).AddComponent<T>();

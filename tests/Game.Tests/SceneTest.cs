@@ -97,7 +97,7 @@ public abstract class SceneTest : EngineTest, IDisposable
 	protected static void Touch(SelectPanel target, string message)
 	{
 		Vector3 at = Vector3.zero;
-		Until(() => (at = CursorManager.Instance.ViewCamera.WorldToScreenPoint(target.transform.position)).z > 0f && at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height);
+		Until(() => OnScreen(at = CursorManager.Instance.ViewCamera.WorldToScreenPoint(target.transform.position)));
 		Input.SetMousePosition(at);
 		if (message == "OnButtonDown") Input.SetMouseButtonDown(0);
 		else if (message == "OnButtonUpDragging") Input.SetMouseButtonUp(0);

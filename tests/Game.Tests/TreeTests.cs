@@ -291,7 +291,7 @@ public class TreeTests : EngineTest, IDisposable
 		Assert.All(m_Spots, spot =>
 		{
 			Vector3 at = Camera.main.WorldToScreenPoint(spot.position);
-			Assert.True(at.z > 0f && at.x >= 0f && at.x <= Screen.width && at.y >= 0f && at.y <= Screen.height, spot.name + " at " + at);
+			Assert.True(OnScreen(at), spot.name + " at " + at);
 			Assert.True(!Physics.Raycast(Camera.main.ScreenPointToRay(at), out RaycastHit hit, 500) || hit.collider.GetComponent<ChibiAI>() != null, spot.name + " behind " + hit.collider?.name);
 		});
 		Touch(chibi);
