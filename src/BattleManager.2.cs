@@ -712,7 +712,7 @@ public sealed partial class BattleManager
 			break;
 		case BattleSequence.ChangeToMovePhase:
 			// The tutorial's battle end comes first: the field's move phase then gives the panels back.
-			if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+			if (Singleton<TutorialManager>.Instance != null && ClientData.IsUnclearedTutorialQuest())
 			{
 				Singleton<TutorialManager>.Instance.FieldEvent_BattleEnd();
 			}
@@ -864,7 +864,7 @@ public sealed partial class BattleManager
 			SetActiveBattleUI(true);
 		}
 		// A tutorial's lesson may mark the enemy met (tutorial 2's acts first).
-		if (Singleton<TutorialManager>.Instance != null && ClientData.IsTutorialQuest())
+		if (Singleton<TutorialManager>.Instance != null && ClientData.IsUnclearedTutorialQuest())
 		{
 			Singleton<TutorialManager>.Instance.SetEnemyState(enemy);
 		}
@@ -1288,23 +1288,23 @@ public sealed partial class BattleManager
 		}
 		PassiveSkillManager.OnKillEnemy();
 		m_Sequence = boss ? BattleSequence.ChangeToClearQuestPhase : BattleSequence.ChangeToMovePhase;
-		// A tutorial quest's boss: the tutorial tells its last messages and clears the quest.
+		// A tutorial quest's boss, not yet cleared: the tutorial tells its last messages and clears the quest.
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
-		if (boss && tutorial != null && ClientData.IsTutorialQuest())
+		if (boss && tutorial != null && ClientData.IsUnclearedTutorialQuest())
 		{
 			ChangeSeqToTutorialEvent_ForTuto(tutorial.TutorialEvent_BeatBoss);
 		}
 	}
 
 	/// <summary>
-	/// A tutorial quest's party turn begins (the battle started or came back to the party): the
-	/// tutorial holds the battle until it hands it back; where it has no step for the turn (its
-	/// step stays and no message shows), the party keeps the turn.
+	/// A tutorial quest's party turn begins, the quest not yet cleared (the battle started or came
+	/// back to the party): the tutorial holds the battle until it hands it back; where it has no
+	/// step for the turn (its step stays and no message shows), the party keeps the turn.
 	/// </summary>
 	private void StartTutorialTurn()
 	{
 		TutorialManager tutorial = Singleton<TutorialManager>.Instance;
-		if (tutorial != null && ClientData.IsTutorialQuest())
+		if (tutorial != null && ClientData.IsUnclearedTutorialQuest())
 		{
 			ChangeSeqToTutorialEvent_ForTuto(tutorial.TutorialEvent_Battle);
 			TutorialManager.TutorialEvent phase = tutorial.getPhase;

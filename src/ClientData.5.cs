@@ -497,6 +497,15 @@ public partial class ClientData
 		return Array.IndexOf(GlobalDefines.BUNDLE_LEVEL_DATA_MASTER_ID, m_SelectedQuest.id) >= 0;
 	}
 
+	/// <summary>
+	/// True when the selected quest is a tutorial quest not yet cleared: only then its tutorial runs
+	/// (a cleared one plays as an ordinary quest).
+	/// </summary>
+	public static bool IsUnclearedTutorialQuest()
+	{
+		return IsTutorialQuest() && !GetQuestClearFlag(m_SelectedQuest.flag_no);
+	}
+
 	public static bool IsLastQuest()
 	{
 		return m_SelectedQuest != null && m_SelectedQuest.id == LAST_QUEST_ID_V990;

@@ -131,7 +131,7 @@ public class GameManager : Singleton<GameManager>
 		if (tutorial != null)
 		{
 			tutorial.Init();
-			if (ClientData.m_SelectedQuest != null)
+			if (ClientData.IsUnclearedTutorialQuest())
 			{
 				tutorial.FieldEvent_First();
 			}

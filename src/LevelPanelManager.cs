@@ -557,10 +557,10 @@ public class LevelPanelManager : Singleton<LevelPanelManager>
 		}
 	}
 
-	/// <summary>The quest's tutorial is in the scene and set up (its dialog made).</summary>
+	/// <summary>The quest's tutorial is in the scene and set up (its dialog made), in a tutorial quest not yet cleared.</summary>
 	private static bool IsTutorialActive()
 	{
-		return Singleton<TutorialManager>.Instance != null && TutorialManager.m_TutoDialog != null && ClientData.m_SelectedQuest != null;
+		return Singleton<TutorialManager>.Instance != null && TutorialManager.m_TutoDialog != null && ClientData.IsUnclearedTutorialQuest();
 	}
 
 	/// <summary>

@@ -91,17 +91,17 @@ public class TutoArrowBattle : MonoBehaviour
 		}
 	}
 
-	/// <summary>Whether a shown pointer is on the target (a lesson's finger on the icon or dialog tapped).</summary>
-	public static bool PointsAt( Transform target )
+	/// <summary>What a shown pointer for the step is on (a lesson's finger on a unit icon or the skill dialog), or null.</summary>
+	public static Transform PointedAt( E_EVENT_STEP step )
 	{
 		foreach( TutoArrowBattle pointer in FindObjectsOfType<TutoArrowBattle>() )
 		{
-			if( pointer.m_Target == target )
+			if( pointer.m_Step == step && pointer.m_Target != null )
 			{
-				return true;
+				return pointer.m_Target;
 			}
 		}
-		return false;
+		return null;
 	}
 
 	public void SetActive( bool active )

@@ -338,13 +338,14 @@ public class UICharacterIcon : MonoBehaviour
 		{
 		case E_SKILL_TYPE.ACTIVE:
 			ActiveSkillManager actManager = Singleton<ActiveSkillManager>.Instance;
-			// A tutorial quest takes skills only while its lessons allow them; a lesson's finger on this icon goes on to the dialog.
-			TutorialManager tutorial = ClientData.IsTutorialQuest() ? Singleton<TutorialManager>.Instance : null;
-			if( ( tutorial == null || tutorial.mb_UseSkill ) && actManager.CanOpenSkillDialog() && actManager.CheckSkill( PartyNumber, m_Chara.CharaData.m_AsMaster, false, false, false ) )
+			// A tutorial quest takes skills only while its lessons allow them; while a lesson's finger is on a unit icon,
+			// only that icon opens, and the finger goes on to the dialog.
+			TutorialManager tutorial = ClientData.IsUnclearedTutorialQuest() ? Singleton<TutorialManager>.Instance : null;
+			Transform lesson = tutorial != null ? TutoArrowBattle.PointedAt( TutoArrowBattle.E_EVENT_STEP.UNIT_ICON ) : null;
+			if( ( tutorial == null || tutorial.mb_UseSkill ) && ( lesson == null || lesson == transform ) && actManager.CanOpenSkillDialog() && actManager.CheckSkill( PartyNumber, m_Chara.CharaData.m_AsMaster, false, false, false ) )
 			{
-				bool lesson = tutorial != null && TutoArrowBattle.PointsAt( transform );
 				actManager.Dialog.Open( PartyNumber );
-				if( lesson )
+				if( lesson != null )
 				{
 					tutorial.ArrowSkill_Deactive();
 					tutorial.ArrowSkillDialog_Active();

@@ -101,7 +101,7 @@ public class UISkillDialog : MonoBehaviour
 			return;
 		}
 		Singleton<SoundManager>.Instance.PlaySE( SoundManager.SEID.SEIDButtonOK );
-		if( ClientData.IsTutorialQuest() && Singleton<TutorialManager>.Instance != null && TutoArrowBattle.PointsAt( transform ) )
+		if( ClientData.IsUnclearedTutorialQuest() && Singleton<TutorialManager>.Instance != null && TutoArrowBattle.PointedAt( TutoArrowBattle.E_EVENT_STEP.SKIL_DIALOG ) == transform )
 		{
 			Singleton<TutorialManager>.Instance.ArrowSkillDialog_Deactive();
 		}

@@ -301,8 +301,15 @@ public class BattleSceneTests : SceneTest
 			{
 				Enemy enemy = Singleton<EnemyManager>.Instance.GetEncountEnemy();
 				int life = enemy.Life;
-				// The lesson keeps the board off till the skill is used.
+				// The lesson keeps the board off till the skill is used; another lit icon opens nothing.
 				Assert.False(m_Board.CanSelect());
+				UICharacterIcon leader = UIIconManager.Instance.charaIcon[0];
+				if (icon != leader)
+				{
+					Tap(leader.m_ButtonCollider.gameObject);
+					Assert.True(Singleton<ActiveSkillManager>.Instance.Dialog.IsClose());
+					Assert.Same(icon.transform, SceneKit.Get<Transform>(finger, "m_Target"));
+				}
 				Tap(icon.m_ButtonCollider.gameObject);
 				Assert.Same(Singleton<ActiveSkillManager>.Instance.Dialog.transform, SceneKit.Get<Transform>(finger, "m_Target"));
 				Tap("SkillUseButton");
@@ -386,12 +393,14 @@ public class BattleSceneTests : SceneTest
 		TapButton1(locked);
 		Until(() => locked.dmode == Dialog.Mode.Deactive);
 		Frames(1);	// the field map sees it closed
-		for (int quest = 80000; quest <= 80008; quest++)
+		// A cleared 80002 ordered again plays as an ordinary quest: no tutorial, its skills as in 80003.
+		foreach (int quest in new[] { 80000, 80001, 80002, 80003, 80004, 80005, 80006, 80007, 80008, 80002 })
 		{
+			bool cleared = ClientData.GetClearQuest(quest), lessons = quest == 80002 && !cleared;
 			Tap("Area_1");
 			Tap("Quest_" + quest);
 			Until(() => Application.loadedLevelName == "MAIN_GAME" && (m_Board = Object.FindObjectOfType<SelectPanelManager>()) != null && m_Board.RestoreFinish);
-			if (quest == 80002)
+			if (lessons)
 			{
 				// The quest's helper (its master's h_id), as the Installer makes it, at the fourth place, whose icon the skill lesson's finger points at.
 				Assert.Equal(ClientData.m_SelectedQuest.h_id, Party.GetCharacterData(3).m_UnitMaster.id);
@@ -408,19 +417,20 @@ public class BattleSceneTests : SceneTest
 				// elsewhere the icon opens the skill each time it is tapped, with no finger.
 				if (tapped || Party.Soul < 3) return false;
 				tapped = true;
-				for (int i = 0; i < (quest == 80002 ? 1 : 2); i++)
+				for (int i = 0; i < (lessons ? 1 : 2); i++)
 				{
 					Tap(UIIconManager.Instance.charaIcon[0].m_ButtonCollider.gameObject);
-					Assert.Equal(quest == 80002, dialog.IsClose());
+					Assert.Equal(lessons, dialog.IsClose());
 					Assert.False(finger.gameObject.activeSelf);
-					if (quest != 80002) Tap("SkillCloseButton");
+					if (!lessons) Tap("SkillCloseButton");
 				}
 				return true;
 			});
 			// 80002's two skill lessons are played with the helper's skill, as their fingers point.
-			Assert.Equal(quest == 80002 ? 2 : 0, skills);
+			Assert.Equal(lessons ? 2 : 0, skills);
 			Assert.True(tapped);
-			if (quest == 80002) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20, tutorial.getPhase);
+			if (lessons) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_3_STEP_20, tutorial.getPhase);
+			if (cleared) Assert.Equal(TutorialManager.TutorialEvent.INIT, tutorial.getPhase);
 			if (quest == 80005) Assert.Equal(TutorialManager.TutorialEvent.NEW_TUTO_4_STEP_13, tutorial.getPhase);
 			Assert.True(ClientData.GetQuestClearFlag(ClientData.m_SelectedQuest.flag_no));
 			// The result's OK leads back to the field.
