@@ -96,7 +96,10 @@ public partial class ComManager
 		} );
 	}
 
-	/// <summary>The tree as the server answered it; a harvest answer also empties the picked list.</summary>
+	/// <summary>
+	/// The tree as the server answered it; a harvest answer also empties the picked list, and so does
+	/// a login's (picks a refused harvest left went with the title).
+	/// </summary>
 	private static void ApplyYorishiroTree( ResponseYorishiroTree.Result result )
 	{
 		YorishiroTreeData data = YorishiroTreeData.GetInstance();
@@ -117,7 +120,7 @@ public partial class ComManager
 			data.m_Spirits.AddRange( result.spirits );
 		}
 
-		if( m_CurrentPHP == PHP.ADRS_TREE_GET_NUTS ){
+		if( m_CurrentPHP == PHP.ADRS_TREE_GET_NUTS || m_CurrentPHP == PHP.ADRS_TREE_LOGIN ){
 			data.ClearGetFruitList();
 		}
 		else if( m_CurrentPHP == PHP.ADRS_TREE_ADD_SPIRITS ){

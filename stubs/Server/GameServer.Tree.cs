@@ -2,7 +2,8 @@
 // SPIRITS_TREE_NUTS_POS, one each minute, in the order of SPIRITS_TREE_NUTS_QUEUE; picked fruit is
 // held and counts as the tree's exp; the tree levels up by SPIRITS_TREE and holds as many spirits
 // as SPIRITS_TREE_ADD allows, of the units in SPIRITS_TREE_COLLECTION. A request that does not fit
-// the tree as kept here answers YORITREE_RETURN_TITLE (the scene goes back to the title).
+// the tree as kept here answers YORITREE_RETURN_TITLE (the scene goes back to the title). A grave
+// leaves fruit 60000 at position 0, where the client hangs it.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -13,6 +14,8 @@ namespace GameServerStandIn
 	{
 		const int TreeGrowSec = 60;
 		const int SpiritsParamMax = 100;
+		const uint GraveNuts = 60000;	// the fruit a grave leaves, at GravePos, as the client hangs it
+		const int GravePos = 0;
 
 		void RegisterTreeRoutes()
 		{
@@ -167,7 +170,7 @@ namespace GameServerStandIn
 			return TreeAnswer(t, added.InstanceId);
 		}
 
-		/// <summary>A spirit becomes another unit; a grave (unit 0) turns into a fruit of the first kind.</summary>
+		/// <summary>A spirit becomes another unit; a grave (unit 0) turns into a fruit hung on the tree: added to one of its kind at its place, else in place of what hangs there.</summary>
 		Answer TreeConvertSpirits(Call call)
 		{
 			Tree t = call.User.Tree;
@@ -178,13 +181,12 @@ namespace GameServerStandIn
 			{
 				if (!s.IsDead) return TreeOut("only a grave turns into fruit");
 				t.Spirits.Remove(s);
-				JsonArray kinds = m_Data.Rows("SPIRITS_TREE_NUTS");
-				if (kinds.Count > 0)
+				TreeNuts on = t.PutNuts.Find(x => x.PosId == GravePos);
+				if (on != null && on.NutsId == GraveNuts) on.Num++;
+				else
 				{
-					uint id = (uint)Json.Long(kinds[0] as JsonObject, "nuts_id");
-					int have;
-					t.HaveNuts.TryGetValue(id, out have);
-					t.HaveNuts[id] = have + 1;
+					t.PutNuts.Remove(on);
+					t.PutNuts.Add(new TreeNuts { NutsId = GraveNuts, Num = 1, PosId = GravePos });
 				}
 				return TreeAnswer(t);
 			}

@@ -299,13 +299,19 @@ public class TreeTests : EngineTest, IDisposable
 		Press(1);
 		WaitUpdate();
 		Assert.True(RunUntil(() => chibi.IsGrave()));
-		uint first = ClientData.m_SpiritsNutsMaster[0].nuts_id;
-		uint before = SceneYorishiroTree.GetFruitNum(first);
 		Touch(chibi);
 		WaitUpdate();
 		Assert.Empty(Data.m_Spirits);
 		Assert.True(RunUntil(() => chibi == null));
-		Assert.Equal(before + 1, SceneYorishiroTree.GetFruitNum(first));
+		// The grave's fruit hangs on the tree as the server keeps it, where no touch on a place picks it; a touch on it is held.
+		StarFruit fruit = Assert.Single(Object.FindObjectsOfType<StarFruit>(), f => f.m_NutsID == 60000);
+		TreeManager tree = Object.FindObjectOfType<TreeManager>();
+		Assert.True(OnScreen(Camera.main.WorldToScreenPoint(fruit.transform.position)));
+		Assert.All(m_Spots, spot => Assert.NotSame(fruit, tree.GetTouchFruit(Camera.main.WorldToScreenPoint(spot.position))));
+		Touch(fruit);
+		Assert.True(RunUntil(() => State(m_Scene) == "GET_FRUIT"));
+		WaitUpdate();
+		Assert.Equal(1, Data.m_HaveNuts[60000]);
 		// The tree has room again: its add button is back.
 		Assert.True(RunUntil(() => GameObject.Find("m_AddButton") != null));
 	}
