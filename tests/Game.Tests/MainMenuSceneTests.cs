@@ -64,6 +64,7 @@ public class MainMenuSceneTests : SceneTest
 		// The login was just before midnight, and the player keeps the map open past it.
 		TimeSpan since = ClientData.GetNowTime_from_Login() - ClientData.GetLoginTime();
 		ClientData.m_PlayerLogin.sv_local_now_date = (DateTime.Today - since).AddSeconds(-1).ToString("yyyy-MM-dd HH:mm:ss");
+		System.Threading.Thread.Sleep(1100);	// the app's clock (real time since the login) passes midnight
 		Until(() => Menu.m_MenuMode == M.LOGIN);
 		Shows(M.WORLD_MAP);
 		Assert.Equal(DateTime.Now.Date, ClientData.GetLoginTime().Date);
