@@ -138,9 +138,9 @@ public class AndroidDeviceInfo : Singleton<AndroidDeviceInfo> {
 			string storageState = DeviceInfoUtility.GetExStorageState();
 			// It refreshes the paths first, so each key-chain call also re-runs FileInit. The
 			// check matches any state that contains "mounted"; the directory is created from the
-			// state string plus DIR_NAME.
+			// save folder path held in mFilePath.
 			if( storageState.Contains("mounted") ) {
-				string path = storageState + DIR_NAME;
+				string path = mFilePath;
 				DeviceInfoUtility.CreateDir( path );
 				isActive = true;
 			}
