@@ -82,7 +82,8 @@ public class BookObjEureka : BookObj
 
 	public void PlayUpper()
 	{
-		m_Anim.Play( "RareGacha_move" );
+		if( null != m_Anim )
+			m_Anim.Play( "RareGacha_move" );
 		PlayEffect( 1 );
 
 		m_State	= eState.UPPER;
