@@ -504,6 +504,8 @@ public partial class ClientData
         data.bonus_heal = info.bonus_heal;
         data.attribute_exp = info.attribute_exp;
         data.SetMasterRecord();
+        if (data.master == null)
+            return null;
 
         m_PlayerUnits.Add(data);
         UnitFlag flag = new UnitFlag(info.instance_id, true);
