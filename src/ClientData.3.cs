@@ -161,10 +161,14 @@ public partial class ClientData
 			}
 			else
 			{
+				if (swapIndex == -1)
+				{
+					swapIndex = member_id - 1;
+				}
 				if (ClientData.m_UnitParty[swapIndex] != null)
 				{
 					ClientData.m_UnitParty[partyIndex].unit = ClientData.m_UnitParty[swapIndex].unit;
-					ClientData.m_UnitParty[partyIndex].unit.member_id = ClientData.m_UnitParty[swapIndex].unit.member_id;
+					ClientData.m_UnitParty[partyIndex].unit.member_id = partyIndex + 1;
 				}
 				else
 				{
