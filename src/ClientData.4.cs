@@ -173,6 +173,7 @@ public partial class ClientData {
 				}
 
 				hp += party[i].unit.hp;
+				party[i].unit.convertLifeToAtk = 0;
 			}
 			
 			int lifeSupportTotal = GetLifeSupport (party, num);// クエスト中に使ったHP補助
