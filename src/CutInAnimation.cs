@@ -431,15 +431,15 @@ public class CutInAnimation : MonoBehaviour
 		if( evc != null )
 			evc.SetCriticalBG( mb_Leader, true );
 
-		// Re-applies the resident cut-in atlas when the icon's atlas presence no longer matches
-		// it, for example when the icon was cleared during loading.
-		if( (CutInBG[1].atlas == null) != (Singleton<ResidentManager>.Instance.m_CutIn != null) )
+		// Re-applies the resident cut-in atlas when the icon has no atlas while the resident one
+		// is loaded, for example when the icon was cleared during loading.
+		if( CutInBG[1].atlas == null && Singleton<ResidentManager>.Instance.m_CutIn != null )
 		{
 			CutInBG[ 1 ].atlas		= Singleton<ResidentManager>.Instance.m_CutIn;
 			CutInBG[ 1 ].spriteName	= m_SpriteName;
 		}
 
-		for ( int i = 0; i < m_CutInBgAnim.Length; i++ )
+		for ( int i = 0; m_CutInBgAnim != null && i < m_CutInBgAnim.Length; i++ )
 		{
 			m_CutInBgAnim[ i ].Play();
 		}
