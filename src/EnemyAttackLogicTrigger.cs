@@ -142,7 +142,7 @@ public class EnemyAttackLogicTrigger {
 	private void SetupLogicData(Enemy enemy, MasterDataRTD.LogicData logic)
 	{
 		MasterDataRTD.ActionData[] actionData	= logic.action_data;
-		int			count	= actionData.Length;
+		int			count	= actionData == null ? 0 : actionData.Length;
 		// At most four actions per entry are registered; any beyond that are ignored.
 		if( count > 4 ) {
 			count	= 4;
