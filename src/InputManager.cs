@@ -166,9 +166,9 @@ public class InputManager : Singleton<InputManager>
 					lastHitParentGO			= null;
 				}else{
 					lastHitParentObjName	= m_RaycastHit.collider.gameObject.transform.parent.name;	// ヒット親オブジェクト名
-					// This stores the hit object itself, not its parent, unlike
+					// This stores the parent of the hit object, matching
 					// lastHitParentObjName.
-					lastHitParentGO			= m_RaycastHit.collider.gameObject;							// ヒット親オブジェクト
+					lastHitParentGO			= m_RaycastHit.collider.gameObject.transform.parent.gameObject;	// ヒット親オブジェクト
 				}
 			}
 			// The caller gets "PushButton" for any hit inside the layer mask, including colliders
