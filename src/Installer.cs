@@ -317,10 +317,10 @@ public class Installer : UIBase {
 					ClientData.ReadyIcons();
 					++m_Mode;
 				} else {
-					// Any other result resends the sign-up with the same name and unit, so a
-					// failing request is retried each time it ends, with no limit.
-					int unitid = GlobalDefines.MainUnitNumber[m_SelectIndex];
-					ComManager.CreateUUID(m_NameInputField.text,unitid);
+					// Any other result ends the sign-up: the screen fades out and mode 501
+					// returns to the title.
+					ResidentManager.Instance.FadeOut(GlobalDefines.FadeTime_ToTutorial, Dialog.eLoadingType.NORMAL);
+					m_Mode = 501;
 					break;
 				}
 			}
