@@ -455,7 +455,7 @@ public class LevelBackground : MonoBehaviour
 		length = m_FarBgMeshs.Length;
 		for( int i = 0; i < length; ++i )
 		{
-			if( m_FarBgAnims[i].GetClip( anim_name ) != null )
+			if( m_FarBgAnims[i] != null && m_FarBgAnims[i].GetClip( anim_name ) != null )
 			{
 				m_FarBgAnims[i].Play( anim_name );
 			}
@@ -463,7 +463,7 @@ public class LevelBackground : MonoBehaviour
 		length = m_MidBgMeshs.Length;
 		for( int i = 0; i < length; ++i )
 		{
-			if( m_MidBgAnims[i].GetClip( anim_name ) != null )
+			if( m_MidBgAnims[i] != null && m_MidBgAnims[i].GetClip( anim_name ) != null )
 			{
 				m_MidBgAnims[i].Play( anim_name );
 			}
@@ -471,7 +471,7 @@ public class LevelBackground : MonoBehaviour
 		length = m_UnderBgMeshs.Length;
 		for( int i = 0; i < length; ++i )
 		{
-			if( m_UnderBgAnims[i].GetClip( anim_name ) != null )
+			if( m_UnderBgAnims[i] != null && m_UnderBgAnims[i].GetClip( anim_name ) != null )
 			{
 				m_UnderBgAnims[i].Play( anim_name );
 			}
@@ -573,8 +573,12 @@ public class LevelBackground : MonoBehaviour
 
 		if(m_TreeMesh.Length > 0) {
 			if(m_PrePos_X < m_Position.x && m_Test == true) {
-				m_TreeMesh[1].enabled = false;
-				m_GroundMesh[1].enabled = false;
+				if(m_TreeMesh.Length > 1) {
+					m_TreeMesh[1].enabled = false;
+				}
+				if(m_GroundMesh.Length > 1) {
+					m_GroundMesh[1].enabled = false;
+				}
 			}
 			
 			cell = Singleton<LevelCellManager>.Instance.CurrentLevelCell;
