@@ -52,7 +52,7 @@ public class LevelCell
 			EnemyID = 0;	// エネミーアルゴリズムをリセット
 			TreasureID = 0; // Treasureアルゴリズムをリセット
 
-			if(celldata.EnemyUnitID > 0)
+			if(celldata.EnemyUnitID > 0 && ClientData.m_EnemyArrange.enemies.ContainsKey(celldata.EnemyUnitID))
 			{
 				Arrange = ClientData.m_EnemyArrange.enemies[celldata.EnemyUnitID];
 			}
