@@ -130,7 +130,7 @@ public class LoadTextureManager : Singleton<LoadTextureManager>
 		if( ( www != null ) && ( www.error == null ) && ( isTimeOut == false ) )
 		{
 			// Texture
-			if( ( requestData.m_ResTex == true ) && ( www.texture != null ) ){
+			if( requestData.m_ResTex == true ){
 				// A failed or timed-out download leaves both results null, and the callback still
 				// runs with those nulls.
 				m_LastLoadTexture		= www.texture;
