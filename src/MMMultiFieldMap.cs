@@ -66,8 +66,8 @@ public class MMMultiFieldMap : UIMenuCtrl
 			if (UIMenuCtrl.m_CloseMenuCount == 0)
 			{
 				// フィールドデータのチェック
-				UtilQuest.FieldMasterParam param = UtilQuest.GetFieldMasterParam(100);
-				// If field 100 has no master data, the map is never opened. An error dialog is
+				UtilQuest.FieldMasterParam param = UtilQuest.GetFieldMasterParam(ClientData.m_QuestMultiFieldID);
+				// If the selected field has no master data, the map is never opened. An error dialog is
 				// shown instead, and TO_WORLD_MAP waits for it before fading back out.
 				if (param == null)
 				{
