@@ -546,7 +546,7 @@ public class MMMultiIntro : UIMenuCtrl
 	// メニューアニメーション中.
 	private bool IsPlayingMenuAnim()
 	{
-		bool board = ( null == m_QuestBoradAnim )	|| m_QuestBoradAnim.isPlaying;
+		bool board = ( null != m_QuestBoradAnim )	&& m_QuestBoradAnim.isPlaying;
 		bool invite = ( null == m_Invite )			|| m_Invite.IsPlaying();
 
 		return ( board || invite );		
