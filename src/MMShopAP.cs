@@ -102,10 +102,10 @@ public class MMShopAP : UIMenuCtrl
 			}
 			else if( closeRequest == true )
 			{
-				// A menu close request while the dialog is still up closes it and falls into 101,
-				// which then runs the full check and can still refill.
+				// A menu close request with no button pressed closes the dialog and the menu
+				// without refilling.
 				m_dialog.Close();
-				m_Mode++;
+				m_Mode = 3000;
 			}
 			break;
 		//< APを回復するタイミングでチェックが必要
