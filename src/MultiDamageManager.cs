@@ -28,6 +28,8 @@ public class MultiDamageManager {
 		private float		m_EffectTimer;
 		
 		private int			m_AccumDamage;
+		
+		private Vector3		m_Pos;
 
 
 		public int playerColId{ get{ return m_PlayerColId; } }
@@ -41,18 +43,14 @@ public class MultiDamageManager {
 			m_Color = color;
 			m_Command = cmd;
 			m_Effect = effect;
-			m_Effect.ChangeStartColor( color );
 			m_UICounter = uiCounter;
-			m_UICounter.SetPosition( pos );
+			m_Pos = pos;
 			m_PlayerColId = playerColId;
 			m_ActorId = actorId;
 			
 			m_ComboMax = cmd.GetComboCount();
 			
 			ModifyComboMax();
-			
-			m_Effect.transform.position = pos;
-			effect.SetActive( false );
 		}
 		
 		private void ModifyComboMax()
@@ -77,6 +75,10 @@ public class MultiDamageManager {
 		
 		public void Play(){
 			m_State = State.Update;
+			m_Effect.SetActive( false );
+			m_Effect.ChangeStartColor( m_Color );
+			m_Effect.transform.position = m_Pos;
+			m_UICounter.SetPosition( m_Pos );
 			m_Effect.SetActive( true );
 			m_UICounter.gameObject.SetActive( true );
 			m_UICounter.Show();
