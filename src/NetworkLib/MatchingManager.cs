@@ -574,10 +574,8 @@ namespace NetworkLib
 		// フレンドマッチング
 		public bool FindFriendList( string [] friendList )
 		{
-			// CONNECTING_LOBBY is accepted as well, so a search can start before the lobby has
-			// been joined.
-			if( (MatchingManager.State)m_stateMcn.currentState != MatchingManager.State.IN_LOBBY &&
-				(MatchingManager.State)m_stateMcn.currentState != MatchingManager.State.CONNECTING_LOBBY )
+			// A search can only start once the lobby has been joined.
+			if( (MatchingManager.State)m_stateMcn.currentState != MatchingManager.State.IN_LOBBY )
 			{
 				return false;
 			}
@@ -1067,7 +1065,7 @@ namespace NetworkLib
 			}
 			ExecCallback( MatchingCallback.UPDATE_FRIEND_ROOM_LIST );
 
-			// Returns to IN_LOBBY even when the search began during CONNECTING_LOBBY.
+			// Returns to IN_LOBBY, where the search began.
 			m_stateMcn.ChangeState( (int)MatchingManager.State.IN_LOBBY, false	 );
 		}
 	}
