@@ -568,6 +568,7 @@ public class ParticleManager : Singleton<ParticleManager>
                 // loaded instances below.
                 if (effect.name == assignEffect.m_MainAtkEffectName)
                 {
+                    particle_Main = effect;
                     isResist = true;
                     break;
                 }
@@ -598,6 +599,7 @@ public class ParticleManager : Singleton<ParticleManager>
             {
                 if (effect.name == assignEffect.m_SubAtkEffectName)
                 {
+                    particle_Sub = effect;
                     isResist = true;
                     break;
                 }
@@ -613,8 +615,8 @@ public class ParticleManager : Singleton<ParticleManager>
             }
         }
 
-        // An effect found as already loaded leaves particle_Main or particle_Sub null. A new id
-        // entry then holds null for that part; only the first registration of an id is kept.
+        // An effect found as already loaded is reused for a new id entry; only the first
+        // registration of an id is kept.
         isResist = false;
 
         // エフェクトIDチェック
