@@ -104,6 +104,7 @@ public class RegularPolygon : MonoBehaviour {
 			
 		}else{
 			// 新規配列作成
+			m_Mesh.Clear();
 			vertices = new Vector3[ VERTEX_NUM ];
 			colors = new Color[ VERTEX_NUM ];
 			indices = new int[ INDEX_TOTAL ];
@@ -199,6 +200,7 @@ public class RegularPolygon : MonoBehaviour {
 			
 		}else{
 			// 新規配列作成
+			m_Mesh.Clear();
 			vertices = new Vector3[ VERTEX_TOTAL ];
 			colors = new Color[ VERTEX_TOTAL ];
 			indices = new int[ INDEX_TOTAL ];
