@@ -95,7 +95,22 @@ public sealed class RestlessnessManager : Singleton<RestlessnessManager>
 
 		// UIを表示に
 		if(m_DisquietingUI)
+		{
 			m_DisquietingUI.SetActive(true);
+			// 前回の終了演出で透明になったスプライトを戻す
+			if(m_Sprite != null)
+			{
+				for(int i=0; i<m_Sprite.Length; i++)
+				{
+					if(null == m_Sprite[i])
+						continue;
+
+					Color	col	= m_Sprite[i].color;
+					col.a	= 1.0f;
+					m_Sprite[i].color	= col;
+				}
+			}
+		}
 
 		if(m_ScreenMask)
 		{
