@@ -334,7 +334,7 @@ public class SkillEffectManager
 					{
 						// Clamps the sum to int.MaxValue instead of overflowing; the negative
 						// branch clamps to int.MinValue.
-						if(int.MaxValue - ef.m_Param > param)
+						if(ef.m_Param <= 0 || int.MaxValue - ef.m_Param > param)
 						{
 							param	+= ef.m_Param;
 						}
@@ -345,7 +345,7 @@ public class SkillEffectManager
 					}
 					else
 					{
-						if(int.MinValue - ef.m_Param < param)
+						if(ef.m_Param >= 0 || int.MinValue - ef.m_Param < param)
 						{
 							param	+= ef.m_Param;
 						}
