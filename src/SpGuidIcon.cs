@@ -192,8 +192,8 @@ public class SpGuidIcon : MonoBehaviour
 
 		string[] iconNameList = new string[ tmpIconInfo.Length ];
 		for( int i = 0; i < tmpIconInfo.Length; i++ ) {
-			// Unlike Init, a null entry here throws instead of being skipped.
-			var infoSpr = tmpIconInfo[ i ].Split ( ',' );
+			// A null entry yields a null icon name.
+			var infoSpr = ( tmpIconInfo[ i ] != null ) ? tmpIconInfo[ i ].Split ( ',' ) : null;
 			iconNameList[ i ] = ( infoSpr == null || infoSpr.Length < 2 ) ? null : infoSpr[ 1 ];
 		}
 
@@ -335,9 +335,9 @@ public class SpGuidIcon : MonoBehaviour
 		}
 
 		// UpdateUV runs even if the index is out of range, and then it uses the old size with the
-		// old texture.
+		// old texture. In range, the icon is set again, so its size follows the new texture.
 		if ( m_LastIconId >= 0 && m_LastIconId < m_Icons.Length ) {
-			m_GuidCharaTex = m_Icons[ m_LastIconId ].m_Texture;
+			SetGuidChara( m_LastIconId );
 		}
 
 		UpdateUV();
