@@ -402,7 +402,7 @@ public class UICharacterIcon : MonoBehaviour
 			sprite.enabled = isEnable;
 		}
 
-		this.enabled = isEnable;
+		this.enabled = isEnable && null != m_Chara;
 	}
 
 	private void SetEnableButton(bool isEnable)
