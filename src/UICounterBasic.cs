@@ -354,7 +354,12 @@ public class UICounterBasic : MonoBehaviour
 	{
 		if( m_TempCount != m_CurCount )
 		{
-			m_TempCount += (int)( m_CountUp * Time.deltaTime );
+			int step = (int)( m_CountUp * Time.deltaTime );
+			if( 0 == step )
+			{
+				step = ( m_CurCount > m_TempCount ) ? 1 : -1;
+			}
+			m_TempCount += step;
 
 			UpdateCount();
 		}
