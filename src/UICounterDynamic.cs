@@ -95,7 +95,7 @@ public class UICounterDynamic : MonoBehaviour
 			// Surplus sprites are removed from the high-digit end.
 			for(int i = tmpFigure; i < Sprites.Count; ++i)
 			{
-				Destroy(Sprites[i]);
+				Destroy(Sprites[i].gameObject);
 			}
 
 			int lnCountNum = Sprites.Count - tmpFigure;
