@@ -295,7 +295,7 @@ static partial class Scenes
 		limitDialog.m_HeaderDotColor = limitDialog.m_HeaderBgColor;
 		// The skill dialogs' buttons: the active skill's use and close; the limit skill's level page
 		// buttons, its use on each level's frame (its lit and its grey look; only the chosen level's
-		// frame shows) and close.
+		// frame shows), each level's gauge (its bar and the top shown while it is not full) and close.
 		UISkillDialog skillDialog = root.GetComponentInChildren<ActiveSkillManager>( true ).Dialog;
 		Button( skillDialog.gameObject, "SkillUseButton", skillDialog.gameObject, "ExecSkill", Vector3.zero );
 		Button( skillDialog.gameObject, "SkillCloseButton", skillDialog.gameObject, "Close", new Vector3( 0f, -0.1f, 0f ) );
@@ -307,6 +307,8 @@ static partial class Scenes
 			level.m_Frame = SceneKit.Child( limitDialog.gameObject, "Frame" + i );
 			level.m_ButtonColored = Button( level.m_Frame, "ButtonColored" + i, limitDialog.gameObject, "ExecSkill", Vector3.zero ).gameObject;
 			level.m_ButtonGray = Button( level.m_Frame, "ButtonGray" + i, limitDialog.gameObject, "ExecSkill", Vector3.zero ).gameObject;
+			level.m_GaugeTop = SceneKit.Child( limitDialog.gameObject, "GaugeTop" + i );
+			level.m_GaugeBar = SceneKit.Child( limitDialog.gameObject, "GaugeBar" + i ).AddComponent<UISlicedSprite>();
 			Button( limitDialog.gameObject, "LimitSkillPage" + ( i + 1 ), limitDialog.gameObject, "ChangePage" + ( i + 1 ), new Vector3( ( i - 1 ) * 0.25f, 0.1f, 0f ) );
 		}
 		Button( limitDialog.gameObject, "LimitSkillCloseButton", limitDialog.gameObject, "ExitDialog", new Vector3( 0f, -0.1f, 0f ) );

@@ -112,8 +112,8 @@ public class UILimitSkillDialog : MonoBehaviour
 
         /// <summary>
         /// rate is a percentage. The bar width is the scale captured in Init times rate/100, so 40
-        /// gives 0.4 of the original width. At 100 or above only the top is hidden and the bar
-        /// scale is not written again.
+        /// gives 0.4 of the original width. At 100 or above the top is hidden and the bar is
+        /// restored to the full scale captured in Init.
         /// </summary>
         public void SetGauge(int rate)
         {
@@ -124,6 +124,11 @@ public class UILimitSkillDialog : MonoBehaviour
                 if (m_GaugeTop != null)
                 {
                     m_GaugeTop.SetActive(false);
+                }
+                if (m_GaugeBar != null)
+                {
+                    m_GaugeBar.transform.localScale = m_GaugeLocalScale;
+                    m_GaugeBar.enabled = true;
                 }
             }
             else
@@ -253,14 +258,14 @@ public class UILimitSkillDialog : MonoBehaviour
             {
                 if(curPoint >= limitNum1Lv)
                 {
-                    // SetGauge clamps to 0..100 and treats it as a percentage, so the per-level
-                    // point value is passed straight in as the fill rate.
-                    m_DataSet[i].SetGauge(limitNum1Lv);
+                    // SetGauge clamps to 0..100 and treats it as a percentage, so a full level
+                    // is passed in as 100.
+                    m_DataSet[i].SetGauge(100);
                     m_DataSet[i].SetButtonColored(true);
                 }
                 else
                 {
-                    m_DataSet[i].SetGauge(curPoint);
+                    m_DataSet[i].SetGauge((curPoint * 100) / limitNum1Lv);
                     m_DataSet[i].SetButtonColored(false);
                 }
 

@@ -170,6 +170,12 @@ public class BattleSceneTests : SceneTest
 		Assert.True(enemy.IsAlive() && m_Board.CanSelect());
 		ChainAll();
 		Assert.False(Singleton<BattleManager>.Instance.IsWaitPartyInput());
+		// The second level's gauge, part full when the dialog first opened, shows full once the gauge reaches it.
+		PlayUntil(() => InBattle && Singleton<BattleManager>.Instance.IsWaitPartyInput() && Party.GetCharacterData(1).limitPoint >= 200);
+		Tap(icon);
+		Until(() => !limit.Dialog.GetComponent<Animation>().isPlaying);
+		Assert.True(levels[1].m_GaugeBar.enabled && !levels[1].m_GaugeTop.activeSelf);
+		Assert.Equal(levels[0].m_GaugeBar.transform.localScale, levels[1].m_GaugeBar.transform.localScale);
 	}
 
 	/// <summary>What a resumed quest must show again: the party's cell, soul and life, the panels and the enemies on the map.</summary>
