@@ -364,6 +364,10 @@ public class UIMultiplayRoomMemberStatus : Singleton<UIMultiplayRoomMemberStatus
 		// 現在のパネル情報の更新処理を行うのみで、レイアウトなどは行わない.
 		// ※ パネルレイアウトの変更は処理が大きく負荷が高いため.
 
+		if ( players == null ) {
+			return;
+		}
+
 		// パネルを更新する.
 		foreach( MultiPlayerData pPlayer in players ) {
 			// メンバー情報を取得する.
