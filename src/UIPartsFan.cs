@@ -120,7 +120,7 @@ public class UIPartsFan : MonoBehaviour {
 				verticesArray[ i ]	= CreateRegularPolygonVertex( vertexNum, i - 1, radius, ratio );
 				// The UVs map the radius onto half of the texture. With m_TextureScale 1, a rim
 				// point at full radius lands on the texture's edge.
-				uvArray[ i ]		= new Vector2( ( 0.5f + verticesArray[ i ].x / radius / m_TextureScale ), 0.5f + verticesArray[ i ].y / radius / m_TextureScale );
+				uvArray[ i ]		= new Vector2( ( 0.5f + 0.5f * verticesArray[ i ].x / radius / m_TextureScale ), 0.5f + 0.5f * verticesArray[ i ].y / radius / m_TextureScale );
 			}
 
 			colorArray[ i ]	= col;
