@@ -215,7 +215,7 @@ public class UITotalDamageDsg : UITotalDamageBase
 	public override void StartNumberAnimation()
 	{
 		base.StartNumberAnimation();
-		UINumberAnimationBase numberBase = m_NumberUnit.GetComponent<UINumberAnimationBase>();
+		UINumberAnimationBase numberBase = m_NumberUnit != null ? m_NumberUnit.GetComponent<UINumberAnimationBase>() : null;
 		if( numberBase != null ) {
 			// The unit is reset to its base position before the animation records its start point,
 			// and starts after a delay of 0.05 per digit.
