@@ -21,7 +21,7 @@ public class UITurnCounter : UICounterStatic
 	[UnityEngine.SerializeField]
 	UnityEngine.Vector3 m_Question_Pos			= new UnityEngine.Vector3( 0, -0.5f, -56 );
 
-	private readonly EffectData.EffectID[]	m_effectID	= new EffectData.EffectID[] { EffectData.EffectID.UI_SOUL_UP, EffectData.EffectID.UI_SOUL_UP } ;
+	private readonly EffectData.EffectID[]	m_effectID	= new EffectData.EffectID[] { EffectData.EffectID.UI_SOUL_UP, EffectData.EffectID.UI_SOUL_UP, EffectData.EffectID.UI_SOUL_UP } ;
 
 	private static readonly UnityEngine.Color[] m_effectColor =
 	{
@@ -132,8 +132,8 @@ public class UITurnCounter : UICounterStatic
 	/// </summary>
 	public void	PlayEffect( EffectType efcType )
 	{
-		// efcType indexes m_effectColor directly; m_effectID holds only two entries, so
-		// InvisibleAttack (index 2) has a colour but no effect ID.
+		// efcType indexes m_effectColor and m_effectID directly; both hold one entry per
+		// EffectType before MAX.
 		int idx							= (int)efcType;
 		UnityEngine.Color effectColor	= m_effectColor[ idx ];
 		UnityEngine.Vector3 pos			= transform.position;
