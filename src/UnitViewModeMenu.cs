@@ -270,7 +270,7 @@ public class UnitViewModeMenu : UIBase
                 {
                     UpdateLoadingMessage(1);
                     //全部終了
-                    if (SaveDataManager.m_LocalKeep_UnitCollection != null && m_NeedUnitIconAssetBundleIds != null && m_AssetBundleIndex == m_NeedUnitIconAssetBundleIds.Length - 1)
+                    if (SaveDataManager.m_LocalKeep_UnitCollection != null && m_NeedUnitIconAssetBundleIds != null && m_AssetBundleIndex >= m_NeedUnitIconAssetBundleIds.Length - 1)
                     {
                         //アトラスDLフラグ（最後）
                         bool saveSucceed = SaveDataManager.SaveUnitIconAssetBundle_Local();
@@ -364,7 +364,7 @@ public class UnitViewModeMenu : UIBase
 					}
 
 					//全部終了
-					if(SaveDataManager.m_LocalKeep_UnitCollection != null && m_NeedUnitAssetBundleIds != null && m_AssetBundleIndex == m_NeedUnitAssetBundleIds.Length - 1)
+					if(SaveDataManager.m_LocalKeep_UnitCollection != null && m_NeedUnitAssetBundleIds != null && m_AssetBundleIndex >= m_NeedUnitAssetBundleIds.Length - 1)
 					{
 						m_UpdateStep = E_STATE.ALL_ASSET_DL_FINISH;
 					}
