@@ -136,12 +136,11 @@ public class WayModelManager : Singleton<WayModelManager>
 	/// </summary>
 	public WayModel GetWay(int cellx, int celly) 
 	{
-		// Linear search; returns the first marker on the cell, which may be one already at zero
-		// count.
+		// Linear search; returns the first marker on the cell whose count is above zero.
 		for (int i=0; i<wayList.Count; i++)
 		{
 			WayModel Model = wayList[i];
-			if( Model.CellIndexX == cellx && Model.CellIndexY == celly )
+			if( Model.CellIndexX == cellx && Model.CellIndexY == celly && Model.RefCount > 0 )
 			{
 				return Model;
 			}
