@@ -45,7 +45,7 @@ public partial class ClientData {
 		// read; otherwise the party total is built normally and convertLifeToAtk is reset to 0.
 		int hp = 0;
 
-		// smc-268:【prd１】戦いの儀シリーズのHP設定・HP補助使用時のHP表示をHP増加からHP変換にする
+		// 戦いの儀シリーズのHP設定・HP補助使用時のHP表示をHP増加からHP変換にする
 		if (PassiveSkillManager.IsActive_ConvertLifeHeal_to_Atk(party, num))
 		{
 			// Percentage of HP support used during the quest; applied per unit here, e.g. hp 1000
@@ -124,7 +124,7 @@ public partial class ClientData {
 
 				unitHp += lifeUp;	// PartySkill リフト強化 HP増加値.
 
-				// smc-268:【prd１】戦いの儀シリーズのHP設定・HP補助使用時のHP表示をHP増加からHP変換にする
+				// 戦いの儀シリーズのHP設定・HP補助使用時のHP表示をHP増加からHP変換にする
 				{
 					work = 0;
 
@@ -719,7 +719,7 @@ public partial class ClientData {
 				// percentage; with no such skill they add 0.
 				atk[classNo] += unit.convertHealToAtk* twoByteExceptBonus[classNo] / 100;
 
-				// smc-268:【prd１】戦いの儀シリーズのHP設定・HP補助使用時のHP表示をHP増加からHP変換にする
+				// 戦いの儀シリーズのHP設定・HP補助使用時のHP表示をHP増加からHP変換にする
 				atk[classNo] += unit.convertLifeToAtk * twoByteExceptBonus[classNo] / 100;
 			}
 		}
@@ -982,7 +982,7 @@ public partial class ClientData {
 		ELEMENT,		//属性順
 		MAX,
 	};
-		// エリアマスタ,マップイベントマスタ用.	smc-49:イベントクエスト対応
+		// エリアマスタ,マップイベントマスタ用.	イベントクエスト対応
 	public enum eQuestGroup : int
 	{
 		AREA_MASTER = 0,		// エリアマスタ.
