@@ -39,8 +39,8 @@ public class MMWorldMap : UIMenuCtrl
 	private Dialog m_Dialog = null;
 
 	/// <summary>
-	/// Static, so a talk requested through SetTalkIdOnOpen before this menu exists still plays on
-	/// the next open; it is reset to 0 once used.
+	/// The talk to play once the map has opened: each open sets it to the shown world's talk
+	/// (LocalReset), and it is reset to 0 once used.
 	/// </summary>
 	private	static uint				m_TalkIdOnOpen;
 
