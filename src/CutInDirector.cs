@@ -169,16 +169,16 @@ public class CutInDirector : Singleton<CutInDirector>
 		// EndFlg set.
 		if (this.m_IsPlayDsgCutIn)
 		{
-			bool flag = true;
+			bool allFinished = true;
 			for (int i = 0; i < this.m_CutIn_Vertical.Length; i++)
 			{
 				if (this.m_CutIn_Vertical[i] != null && this.m_CutIn_Vertical[i].IsPlaying())
 				{
-					flag = false;
+					allFinished = false;
 					break;
 				}
 			}
-			if (flag)
+			if (allFinished)
 			{
 				this.m_IsPlayDsgCutIn = false;
 				this.EndFlg = true;
@@ -245,7 +245,7 @@ public class CutInDirector : Singleton<CutInDirector>
 	public void InitMember()
 	{
 		// Parks banners off-screen at x = -1000 in world space while they are hidden.
-		Vector3 localPosition = new Vector3(-1000f, 0f, 0f);
+		Vector3 offscreenPosition = new Vector3(-1000f, 0f, 0f);
 		for (int i = 0; i < this.CriticalFlg.Length; i++)
 		{
 			this.CriticalFlg[i] = 0;
@@ -253,7 +253,7 @@ public class CutInDirector : Singleton<CutInDirector>
 		if (this.m_CutIn_Leader != null)
 		{
 			this.m_CutIn_Leader.transform.localScale = Vector3.one;
-			this.m_CutIn_Leader.transform.position = localPosition;
+			this.m_CutIn_Leader.transform.position = offscreenPosition;
 			this.m_CutIn_Leader.gameObject.SetActive(false);
 		}
 		for (int i = 0; i < this.m_MainCutInObj.Length; i++)
@@ -261,7 +261,7 @@ public class CutInDirector : Singleton<CutInDirector>
 			if (this.m_MainCutInObj[i] != null)
 			{
 				this.m_MainCutInObj[i].transform.localScale = Vector3.one;
-				this.m_MainCutInObj[i].transform.position = localPosition;
+				this.m_MainCutInObj[i].transform.position = offscreenPosition;
 				this.m_MainCutInObj[i].gameObject.SetActive(false);
 			}
 		}
@@ -270,7 +270,7 @@ public class CutInDirector : Singleton<CutInDirector>
 
 	public void InitAll()
 	{
-		Vector3 localPosition = new Vector3(-1000f, 0f, 0f);
+		Vector3 offscreenPosition = new Vector3(-1000f, 0f, 0f);
 		for (int i = 0; i < this.CriticalFlg.Length; i++)
 		{
 			this.CriticalFlg[i] = 0;
@@ -278,15 +278,15 @@ public class CutInDirector : Singleton<CutInDirector>
 		if (this.m_CutIn_Leader != null)
 		{
 			this.m_CutIn_Leader.transform.localScale = Vector3.one;
-			this.m_CutIn_Leader.transform.position = localPosition;
+			this.m_CutIn_Leader.transform.position = offscreenPosition;
 			this.m_CutIn_Leader.gameObject.SetActive(false);
 		}
 		for (int i = 0; i < this.m_MainCutInObj.Length; i++)
 		{
-			CutInAnimation cutInAnimation = this.m_MainCutInObj[i];
-			if (cutInAnimation != null)
+			CutInAnimation mainCutIn = this.m_MainCutInObj[i];
+			if (mainCutIn != null)
 			{
-				cutInAnimation.ResetRootAnimation(localPosition);
+				mainCutIn.ResetRootAnimation(offscreenPosition);
 			}
 		}
 		for (int i = 0; i < this.m_CutIn_Vertical.Length; i++)
@@ -343,14 +343,14 @@ public class CutInDirector : Singleton<CutInDirector>
 			}
 		}
 		this.m_CutinCount = critical_num;
-		int num = this.m_CutinCount;
+		int mainCount = this.m_CutinCount;
 		if (this.IsLeaderCutIn())
 		{
 			this.m_CutIn_Leader.gameObject.SetActive(true);
 			this.m_CutIn_Leader.transform.localScale = Vector3.one;
-			num--;
+			mainCount--;
 		}
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < mainCount; k++)
 		{
 			this.m_MainCutInObj[k].gameObject.SetActive(true);
 			this.m_MainCutInObj[k].transform.localScale = Vector3.one;
@@ -399,40 +399,40 @@ public class CutInDirector : Singleton<CutInDirector>
 			}
 			roopCount++;
 		});
-		Vector3 zero = Vector3.zero;
-		float num2 = 0f;
+		Vector3 localPosition = Vector3.zero;
+		float rowY = 0f;
 		if (!this.IsLeaderCutIn())
 		{
 			// Rows are spread evenly around y = 0 from the top down. Example: SprtiteHeight 100
 			// and 3 banners give y = 100, 0, -100.
-			num2 = 0.5f * (float)this.SprtiteHeight * (float)(CutinNumber - 1);
+			rowY = 0.5f * this.SprtiteHeight * (CutinNumber - 1);
 			for (int j = 0; j < CutinNumber; j++)
 			{
-				zero = this.m_MainCutInObj[j].gameObject.transform.localPosition;
-				zero.y = num2;
-				this.m_MainCutInObj[j].transform.localPosition = zero;
-				num2 -= (float)this.SprtiteHeight;
+				localPosition = this.m_MainCutInObj[j].gameObject.transform.localPosition;
+				localPosition.y = rowY;
+				this.m_MainCutInObj[j].transform.localPosition = localPosition;
+				rowY -= this.SprtiteHeight;
 			}
 		}
 		else
 		{
-			zero = this.m_CutIn_Leader.transform.localPosition;
-			zero.y -= this.m_Modify_6;
-			this.m_CutIn_Leader.transform.localPosition = zero;
+			localPosition = this.m_CutIn_Leader.transform.localPosition;
+			localPosition.y -= this.m_Modify_6;
+			this.m_CutIn_Leader.transform.localPosition = localPosition;
 			// The leader's layout starts four half-heights up, minus the same m_Modify_6 offset
 			// the leader was moved down by. The index-2 step below leaves an empty row between the
 			// first two side banners and the rest.
-			num2 = 0.5f * (float)this.SprtiteHeight * 4f - this.m_Modify_6;
-			for (int j = 0; j < num; j++)
+			rowY = 0.5f * this.SprtiteHeight * 4f - this.m_Modify_6;
+			for (int j = 0; j < mainCount; j++)
 			{
 				if (j == 2)
 				{
-					num2 -= (float)this.SprtiteHeight;
+					rowY -= this.SprtiteHeight;
 				}
-				zero = this.m_MainCutInObj[j].gameObject.transform.localPosition;
-				zero.y = num2;
-				this.m_MainCutInObj[j].transform.localPosition = zero;
-				num2 -= (float)this.SprtiteHeight;
+				localPosition = this.m_MainCutInObj[j].gameObject.transform.localPosition;
+				localPosition.y = rowY;
+				this.m_MainCutInObj[j].transform.localPosition = localPosition;
+				rowY -= this.SprtiteHeight;
 			}
 		}
 		if (critical_num > 4)
@@ -440,7 +440,7 @@ public class CutInDirector : Singleton<CutInDirector>
 			this.m_CutIn_Leader.gameObject.SetActiveRecursively(true);
 			this.m_CutIn_Leader.StartAnimation(0f);
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < mainCount; i++)
 		{
 			this.m_MainCutInObj[i].gameObject.SetActiveRecursively(false);
 			this.m_MainCutInObj[i].gameObject.active = true;
@@ -449,7 +449,7 @@ public class CutInDirector : Singleton<CutInDirector>
 			{
 				// Small layouts stagger each banner by 0.066 s, so the fourth starts about 0.2 s
 				// after the first.
-				timeOffset = (float)i * 0.066f;
+				timeOffset = i * 0.066f;
 			}
 			else
 			{
@@ -508,10 +508,10 @@ public class CutInDirector : Singleton<CutInDirector>
 			CutInAnimation[] mainCutInObj = this.m_MainCutInObj;
 			for (int i = 0; i < mainCutInObj.Length; i++)
 			{
-				CutInAnimation cutInAnimation = mainCutInObj[i];
-				if (cutInAnimation != null && cutInAnimation.gameObject.activeSelf)
+				CutInAnimation mainCutIn = mainCutInObj[i];
+				if (mainCutIn != null && mainCutIn.gameObject.activeSelf)
 				{
-					cutInAnimation.PlayRootAnimation();
+					mainCutIn.PlayRootAnimation();
 				}
 			}
 			this.EndFlg = true;
@@ -525,9 +525,9 @@ public class CutInDirector : Singleton<CutInDirector>
 	/// </summary>
 	public bool CutInClose()
 	{
-		int num = this.m_MainCutInObj.Length;
+		int mainObjCount = this.m_MainCutInObj.Length;
 		bool result = true;
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < mainObjCount; i++)
 		{
 			if (this.m_MainCutInObj[i] != null && this.m_MainCutInObj[i].gameObject.activeSelf && this.m_MainCutInObj[i].IsPlayingRootAnimation())
 			{
@@ -616,10 +616,10 @@ public class CutInDirector : Singleton<CutInDirector>
 		{
 			return;
 		}
-		int num = levelDataMaster.logic_group_data.Length;
+		int groupCount = levelDataMaster.logic_group_data.Length;
 		MasterDataRTD.LogicGroupData[] logic_group_data = null;
-		global::System.Collections.Generic.List<Texture2D> list = new global::System.Collections.Generic.List<Texture2D>();
-		global::System.Collections.Generic.List<int> list2 = new global::System.Collections.Generic.List<int>();
+		global::System.Collections.Generic.List<Texture2D> textureList = new global::System.Collections.Generic.List<Texture2D>();
+		global::System.Collections.Generic.List<int> flagNoList = new global::System.Collections.Generic.List<int>();
 		int count = ClientData.m_EnemyArrange.bossList.Count;
 		for (int i = 0; i < count; i++)
 		{
@@ -632,12 +632,11 @@ public class CutInDirector : Singleton<CutInDirector>
 					{
 						if (bossRushArrange.enemyData.Flag_No != 0)
 						{
-							bool flag = false;
-							uint logic_group_id = bossRushArrange.enemyData.enemy_master.logic_group_id;
+							bool hasCutinLogic = false;
 							// The search stops at the first logic entry that has a nonzero
 							// cutin_type in any group of the level. The enemy's logic_group_id is
 							// not used in this search.
-							for (int j = 0; j < num && !flag; j++)
+							for (int j = 0; j < groupCount && !hasCutinLogic; j++)
 							{
 								logic_group_data = levelDataMaster.logic_group_data;
 								if (logic_group_data[j] != null)
@@ -650,7 +649,7 @@ public class CutInDirector : Singleton<CutInDirector>
 										{
 											if (logic_data[k].cutin_type != 0u)
 											{
-												flag = true;
+												hasCutinLogic = true;
 												break;
 											}
 											k++;
@@ -658,17 +657,17 @@ public class CutInDirector : Singleton<CutInDirector>
 									}
 								}
 							}
-							if (flag)
+							if (hasCutinLogic)
 							{
 								// Each Flag_No is packed only once, and only when its texture was
 								// found.
-								if (!list2.Contains(bossRushArrange.enemyData.Flag_No))
+								if (!flagNoList.Contains(bossRushArrange.enemyData.Flag_No))
 								{
 									Texture2D texture = CutinAssetBundleManager.GetTexture(bossRushArrange.enemyData.Flag_No);
 									if (!(texture == null))
 									{
-										list2.Add(bossRushArrange.enemyData.Flag_No);
-										list.Add(texture);
+										flagNoList.Add(bossRushArrange.enemyData.Flag_No);
+										textureList.Add(texture);
 									}
 								}
 							}
@@ -677,7 +676,7 @@ public class CutInDirector : Singleton<CutInDirector>
 				}
 			}
 		}
-		if (list2.Count > 0)
+		if (flagNoList.Count > 0)
 		{
 			// Sprites from an earlier call are removed first, so repeated calls do not pile up
 			// entries.
@@ -686,45 +685,44 @@ public class CutInDirector : Singleton<CutInDirector>
 				this.m_UIEnemyIconAtlas.spriteList.RemoveRange(2, this.m_UIEnemyIconAtlas.spriteList.Count - 2);
 			}
 			// The packed texture takes the format of the first enemy texture.
-			global::UnityEngine.TextureFormat format = list[0].format;
-			Texture2D texture2D = new Texture2D(512, 512, format, false);
-			this.m_UIEnemyIconAtlas.spriteMaterial.mainTexture = texture2D;
-			Rect[] array = new Rect[list2.Count];
-			SystemUtility.TexturePacked(ref array, ref texture2D, list.ToArray());
-			UIAtlas.Sprite sprite = this.m_UIEnemyIconAtlas.GetSprite(CutInDirector.NORMAL_CUTIN_SPRITE);
-			UIAtlas.Sprite sprite2 = this.m_UIEnemyIconAtlas.GetSprite(CutInDirector.SPECITAL_CUTIN_SPRITE);
-			for (int k = 0; k < list2.Count; k++)
+			Texture2D packedTexture = new Texture2D(512, 512, textureList[0].format, false);
+			this.m_UIEnemyIconAtlas.spriteMaterial.mainTexture = packedTexture;
+			Rect[] packedRects = new Rect[flagNoList.Count];
+			SystemUtility.TexturePacked(ref packedRects, ref packedTexture, textureList.ToArray());
+			UIAtlas.Sprite normalSprite = this.m_UIEnemyIconAtlas.GetSprite(CutInDirector.NORMAL_CUTIN_SPRITE);
+			UIAtlas.Sprite specialSprite = this.m_UIEnemyIconAtlas.GetSprite(CutInDirector.SPECITAL_CUTIN_SPRITE);
+			for (int k = 0; k < flagNoList.Count; k++)
 			{
-				if (sprite2 != null)
+				if (specialSprite != null)
 				{
-					UIAtlas.Sprite sprite3 = new UIAtlas.Sprite();
+					UIAtlas.Sprite newSprite = new UIAtlas.Sprite();
 					// The "EC" name takes the special base rect, and "EBC" below takes the normal
 					// one.
-					sprite3.name = string.Format(CutInDirector.ENEMY_CUTIN_NORMAL_SPRITE, list2[k]);
+					newSprite.name = string.Format(CutInDirector.ENEMY_CUTIN_NORMAL_SPRITE, flagNoList[k]);
 					// The packed rects use UV coordinates with the origin at the bottom left,
 					// while sprite rects use pixels from the top. Because of that, y is flipped.
 					// Example: a rect at y 0.5 with height 0.25 gives (1 - 0.75) * 512 = 128 px.
-					sprite3.inner = new Rect(sprite2.inner.x + array[k].x * (float)texture2D.width, sprite2.inner.y + (1f - (array[k].y + array[k].height)) * (float)texture2D.height, sprite2.inner.width, sprite2.inner.height);
-					sprite3.outer = new Rect(sprite2.outer.x + array[k].x * (float)texture2D.width, sprite2.outer.y + (1f - (array[k].y + array[k].height)) * (float)texture2D.height, sprite2.outer.width, sprite2.outer.height);
-					this.m_UIEnemyIconAtlas.spriteList.Add(sprite3);
+					newSprite.inner = new Rect(specialSprite.inner.x + packedRects[k].x * packedTexture.width, specialSprite.inner.y + (1f - (packedRects[k].y + packedRects[k].height)) * packedTexture.height, specialSprite.inner.width, specialSprite.inner.height);
+					newSprite.outer = new Rect(specialSprite.outer.x + packedRects[k].x * packedTexture.width, specialSprite.outer.y + (1f - (packedRects[k].y + packedRects[k].height)) * packedTexture.height, specialSprite.outer.width, specialSprite.outer.height);
+					this.m_UIEnemyIconAtlas.spriteList.Add(newSprite);
 				}
-				if (sprite != null)
+				if (normalSprite != null)
 				{
-					UIAtlas.Sprite sprite3 = new UIAtlas.Sprite();
-					sprite3.name = string.Format(CutInDirector.ENEMY_CUTIN_SPECIAL_SPRITE, list2[k]);
-					sprite3.inner = new Rect(sprite.inner.x + array[k].x * (float)texture2D.width, sprite.inner.y + (1f - (array[k].y + array[k].height)) * (float)texture2D.height, sprite.inner.width, sprite.inner.height);
-					sprite3.outer = new Rect(sprite.outer.x + array[k].x * (float)texture2D.width, sprite.outer.y + (1f - (array[k].y + array[k].height)) * (float)texture2D.height, sprite.outer.width, sprite.outer.height);
-					this.m_UIEnemyIconAtlas.spriteList.Add(sprite3);
+					UIAtlas.Sprite newSprite = new UIAtlas.Sprite();
+					newSprite.name = string.Format(CutInDirector.ENEMY_CUTIN_SPECIAL_SPRITE, flagNoList[k]);
+					newSprite.inner = new Rect(normalSprite.inner.x + packedRects[k].x * packedTexture.width, normalSprite.inner.y + (1f - (packedRects[k].y + packedRects[k].height)) * packedTexture.height, normalSprite.inner.width, normalSprite.inner.height);
+					newSprite.outer = new Rect(normalSprite.outer.x + packedRects[k].x * packedTexture.width, normalSprite.outer.y + (1f - (packedRects[k].y + packedRects[k].height)) * packedTexture.height, normalSprite.outer.width, normalSprite.outer.height);
+					this.m_UIEnemyIconAtlas.spriteList.Add(newSprite);
 				}
 			}
-			for (int k = 0; k < list.Count; k++)
+			for (int k = 0; k < textureList.Count; k++)
 			{
-				Resources.UnloadAsset(list[k]);
-				list[k] = null;
+				Resources.UnloadAsset(textureList[k]);
+				textureList[k] = null;
 			}
-			list.Clear();
-			list2.Clear();
-			texture2D = null;
+			textureList.Clear();
+			flagNoList.Clear();
+			packedTexture = null;
 		}
 	}
 
@@ -734,19 +732,19 @@ public class CutInDirector : Singleton<CutInDirector>
 	/// </summary>
 	public void SetEventCutIn(MasterDataRTD.EventCutinMaster.CutinMaster data)
 	{
-		int num = data.draw_pos;
+		int slotIndex = data.draw_pos;
 		if (data.draw_pos == 0)
 		{
-			num = global::UnityEngine.Random.Range(0, this.m_EventCutInPos.Length);
-			Debug.LogWarning(">Random : " + num);
+			slotIndex = global::UnityEngine.Random.Range(0, this.m_EventCutInPos.Length);
+			Debug.LogWarning(">Random : " + slotIndex);
 		}
 		else
 		{
-			num = data.draw_pos - 1;
+			slotIndex = data.draw_pos - 1;
 		}
-		float pos_y = this.m_EventCutInPos[num];
-		this.m_EventCutIn[num].SetEvent(data);
-		this.m_EventCutIn[num].pos_y = pos_y;
+		float pos_y = this.m_EventCutInPos[slotIndex];
+		this.m_EventCutIn[slotIndex].SetEvent(data);
+		this.m_EventCutIn[slotIndex].pos_y = pos_y;
 	}
 
 	/// <summary>
@@ -772,20 +770,20 @@ public class CutInDirector : Singleton<CutInDirector>
 		if (eventDataMatchTable != null)
 		{
 			this.m_EventPointTable = eventDataMatchTable;
-			global::System.Collections.Generic.List<string> list = new global::System.Collections.Generic.List<string>(10);
+			global::System.Collections.Generic.List<string> iconNames = new global::System.Collections.Generic.List<string>(10);
 			for (int i = 0; i < level_data.event_cutin_master.Length; i++)
 			{
 				for (int j = 0; j < level_data.event_cutin_master[i].cutin_master.Length; j++)
 				{
-					string item = level_data.event_cutin_master[i].cutin_master[j].icon;
-					if (!list.Contains(item))
+					string iconName = level_data.event_cutin_master[i].cutin_master[j].icon;
+					if (!iconNames.Contains(iconName))
 					{
-						Debug.LogWarning(">Add IconName : " + item);
-						list.Add(item);
+						Debug.LogWarning(">Add IconName : " + iconName);
+						iconNames.Add(iconName);
 					}
 				}
 			}
-			Singleton<ResidentManager>.Instance.CreateEventCutinTexture(list.ToArray());
+			Singleton<ResidentManager>.Instance.CreateEventCutinTexture(iconNames.ToArray());
 			this.m_EventData = level_data.event_cutin_master;
 		}
 	}
@@ -806,16 +804,16 @@ public class CutInDirector : Singleton<CutInDirector>
 				{
 					this.m_EventCutIn[i].EventEnd();
 				}
-				int num = this.m_EventPointTable[centerY];
+				int eventIndex = this.m_EventPointTable[centerY];
 				// Bit 4 of cutin_flag suppresses the banners. Bit 2 makes them repeat in Update.
-				if (!Util.CHK_BIT(this.m_EventData[num].cutin_flag, 4))
+				if (!Util.CHK_BIT(this.m_EventData[eventIndex].cutin_flag, 4))
 				{
-					for (int j = 0; j < this.m_EventData[num].cutin_master.Length; j++)
+					for (int j = 0; j < this.m_EventData[eventIndex].cutin_master.Length; j++)
 					{
-						this.SetEventCutIn(this.m_EventData[num].cutin_master[j]);
-						this.m_EventDataList.Add(this.m_EventData[num].cutin_master[j]);
+						this.SetEventCutIn(this.m_EventData[eventIndex].cutin_master[j]);
+						this.m_EventDataList.Add(this.m_EventData[eventIndex].cutin_master[j]);
 					}
-					this.mb_EventRoop = Util.CHK_BIT(this.m_EventData[num].cutin_flag, 2);
+					this.mb_EventRoop = Util.CHK_BIT(this.m_EventData[eventIndex].cutin_flag, 2);
 				}
 				this.m_EventPointTable.Remove(centerY);
 			}
@@ -872,34 +870,33 @@ public class CutInDirector : Singleton<CutInDirector>
 		}
 		this.InitAll();
 		this.EndFlg = false;
-		int num = Party.GetUnitNum();
-		int num2 = units.Length;
-		this.m_CutinCount = num2;
-		CutInAnimation cutInAnimation = null;
-		Vector3 zero = Vector3.zero;
-		int num3 = 0;
-		foreach (int num4 in units)
+		int partyUnitCount = Party.GetUnitNum();
+		int cutinCount = units.Length;
+		this.m_CutinCount = cutinCount;
+		CutInAnimation targetCutIn = null;
+		Vector3 localPosition = Vector3.zero;
+		int rowIndex = 0;
+		foreach (int unitNo in units)
 		{
-			int num5 = num4 - 1;
-			if (num5 >= 0 && num5 < num)
+			int cutinIndex = unitNo - 1;
+			if (cutinIndex >= 0 && cutinIndex < partyUnitCount)
 			{
-				cutInAnimation = this.m_MainCutInObj[num5];
-				Character unit = Party.GetUnit(num4);
-				bool isOut = true;
-				cutInAnimation.Init(unit.CharaData, 4, isOut);
-				cutInAnimation.gameObject.SetActiveRecursively(true);
-				cutInAnimation.gameObject.SetActive(true);
-				cutInAnimation.transform.localScale = Vector3.one;
-				cutInAnimation.transform.position = base.transform.position;
-				zero = cutInAnimation.gameObject.transform.localPosition;
+				targetCutIn = this.m_MainCutInObj[cutinIndex];
+				Character unit = Party.GetUnit(unitNo);
+				targetCutIn.Init(unit.CharaData, 4, true);
+				targetCutIn.gameObject.SetActiveRecursively(true);
+				targetCutIn.gameObject.SetActive(true);
+				targetCutIn.transform.localScale = Vector3.one;
+				targetCutIn.transform.position = base.transform.position;
+				localPosition = targetCutIn.gameObject.transform.localPosition;
 				// Row offsets exist only for 1 to 3 units. Example: 2 units give y = 50 and -50.
-				zero.y = this.MULTI_CUTIN_POSY[num2 - 1][num3++];
-				cutInAnimation.transform.localPosition = zero;
-				cutInAnimation.StartAnimation(0f);
+				localPosition.y = this.MULTI_CUTIN_POSY[cutinCount - 1][rowIndex++];
+				targetCutIn.transform.localPosition = localPosition;
+				targetCutIn.StartAnimation(0f);
 			}
 			else
 			{
-				Debug.LogError(">>>> Cutin id error : " + num5);
+				Debug.LogError(">>>> Cutin id error : " + cutinIndex);
 			}
 		}
 		this.m_LastTime = CutInDirector.EVENT_TIME_4;
@@ -930,14 +927,14 @@ public class CutInDirector : Singleton<CutInDirector>
 
 	private bool CutInClose_Multi2()
 	{
-		bool flag = true;
+		bool allFinished = true;
 		for (int i = 0; i < this.m_MainCutInObj.Length; i++)
 		{
 			if (this.m_MainCutInObj[i].gameObject.activeSelf)
 			{
-				flag &= !this.m_MainCutInObj[i].IsPlayingRootAnimation();
+				allFinished &= !this.m_MainCutInObj[i].IsPlayingRootAnimation();
 			}
 		}
-		return flag;
+		return allFinished;
 	}
 }
