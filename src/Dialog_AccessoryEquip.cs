@@ -112,7 +112,7 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 		m_LabelHP.text = m_UnitData.hp.ToString();
 		m_LabelAttack.text = m_UnitData.attack.ToString();
 		m_LabelHeal.text = m_UnitData.heal.ToString();
-		int num = 0;
+		int equipCount = 0;
 		// Counts filled slots; null entries are empty slots, and a null array counts as zero
 		// equipped.
 		if (m_UnitData.accessories != null)
@@ -121,26 +121,26 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 			{
 				if (m_UnitData.accessories[i] != null)
 				{
-					num++;
+					equipCount++;
 				}
 			}
 		}
-		m_LabelNowEquip.text = num.ToString();
+		m_LabelNowEquip.text = equipCount.ToString();
 		m_LabelNowEquip.color = GlobalDefines.UnitPanelInfo_Bonus;
 		m_LabelMaxEquip.text = 6.ToString();
 		// Equipment gain is the current stat minus the base stat, e.g. hp 1200 with baseHP 1000
 		// shows "+200". A zero gain hides the label and uses the default colour; a negative gain
 		// shows its own minus sign.
-		int num2 = m_UnitData.hp - m_UnitData.baseHP;
-		if (num2 != 0)
+		int equipBonus = m_UnitData.hp - m_UnitData.baseHP;
+		if (equipBonus != 0)
 		{
-			if (num2 > 0)
+			if (equipBonus > 0)
 			{
-				m_LabelHPEquip.text = "+" + num2;
+				m_LabelHPEquip.text = "+" + equipBonus;
 			}
 			else
 			{
-				m_LabelHPEquip.text = num2.ToString();
+				m_LabelHPEquip.text = equipBonus.ToString();
 			}
 			m_LabelHPEquip.enabled = true;
 			m_LabelHP.color = GlobalDefines.AccessoryEquipParamColor;
@@ -152,16 +152,16 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 			m_LabelHP.color = GlobalDefines.DefaultParamColor;
 			m_LabelHPEquip.color = GlobalDefines.DefaultParamColor;
 		}
-		num2 = m_UnitData.attack - m_UnitData.baseAttack;
-		if (num2 != 0)
+		equipBonus = m_UnitData.attack - m_UnitData.baseAttack;
+		if (equipBonus != 0)
 		{
-			if (num2 > 0)
+			if (equipBonus > 0)
 			{
-				m_LabelAttackEquip.text = "+" + num2;
+				m_LabelAttackEquip.text = "+" + equipBonus;
 			}
 			else
 			{
-				m_LabelAttackEquip.text = num2.ToString();
+				m_LabelAttackEquip.text = equipBonus.ToString();
 			}
 			m_LabelAttackEquip.enabled = true;
 			m_LabelAttack.color = GlobalDefines.AccessoryEquipParamColor;
@@ -173,16 +173,16 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 			m_LabelAttack.color = GlobalDefines.DefaultParamColor;
 			m_LabelAttackEquip.color = GlobalDefines.DefaultParamColor;
 		}
-		num2 = m_UnitData.heal - m_UnitData.baseHeal;
-		if (num2 != 0)
+		equipBonus = m_UnitData.heal - m_UnitData.baseHeal;
+		if (equipBonus != 0)
 		{
-			if (num2 > 0)
+			if (equipBonus > 0)
 			{
-				m_LabelHealEquip.text = "+" + num2;
+				m_LabelHealEquip.text = "+" + equipBonus;
 			}
 			else
 			{
-				m_LabelHealEquip.text = num2.ToString();
+				m_LabelHealEquip.text = equipBonus.ToString();
 			}
 			m_LabelHealEquip.enabled = true;
 			m_LabelHeal.color = GlobalDefines.AccessoryEquipParamColor;
@@ -198,11 +198,11 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 		Singleton<UnitIconManager>.Instance.SetUpUnitIconSprite(m_UnitIcon, iconSpriteName, PlayerUnitData.UnitAttribute.FIRE, false, null);
 		// The icon bonus is the sum of the three bonus values; it is shown only when the sum is
 		// positive.
-		int num3 = m_UnitData.bonus_life + m_UnitData.bonus_attack + m_UnitData.bonus_heal;
-		if (num3 > 0)
+		int iconBonus = m_UnitData.bonus_life + m_UnitData.bonus_attack + m_UnitData.bonus_heal;
+		if (iconBonus > 0)
 		{
 			m_LabelIconNowBonus.color = GlobalDefines.Color_UnitPanel_Delux;
-			m_LabelIconNowBonus.text = "+" + num3;
+			m_LabelIconNowBonus.text = "+" + iconBonus;
 			m_LabelIconNowBonus.enabled = true;
 		}
 		else
@@ -214,35 +214,34 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 			m_List = new List<EquipAccessoryPanel>(6);
 		}
 		EquipAccessoryPanel equipAccessoryPanel = null;
-		Transform transform = null;
-		int num4 = 0;
-		bool flag = false;
+		Transform slotTransform = null;
+		bool isReused = false;
 		// Always builds exactly six slot panels. When accessories is non-null it is indexed 0..5,
 		// so an array shorter than six throws here.
 		for (int j = 0; j < 6; j++)
 		{
-			flag = false;
+			isReused = false;
 			// The first slot reuses the template button itself instead of a clone, which is why
 			// Deactive skips destroying it.
 			if (m_List.Count == 0)
 			{
-				transform = m_OriginalButton.transform;
+				slotTransform = m_OriginalButton.transform;
 			}
 			else if (m_List.Count <= j)
 			{
-				transform = UnityEngine.Object.Instantiate(m_OriginalButton, Vector3.zero, Quaternion.identity) as Transform;
-				transform.parent = m_OriginalButton.parent;
-				transform.localPosition = Vector3.zero;
-				transform.localScale = Vector3.one;
+				slotTransform = UnityEngine.Object.Instantiate(m_OriginalButton, Vector3.zero, Quaternion.identity);
+				slotTransform.parent = m_OriginalButton.parent;
+				slotTransform.localPosition = Vector3.zero;
+				slotTransform.localScale = Vector3.one;
 			}
 			else
 			{
 				// Panels kept from an earlier call are reused in place and not added to m_List
-				// again; flag marks that case.
-				transform = m_List[j].transform;
-				flag = true;
+				// again; isReused marks that case.
+				slotTransform = m_List[j].transform;
+				isReused = true;
 			}
-			equipAccessoryPanel = transform.GetComponentInChildren<EquipAccessoryPanel>();
+			equipAccessoryPanel = slotTransform.GetComponentInChildren<EquipAccessoryPanel>();
 			if (m_UnitData.accessories == null)
 			{
 				equipAccessoryPanel.SetEmptyData();
@@ -252,12 +251,11 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 				equipAccessoryPanel.SetData(m_UnitData.accessories[j]);
 			}
 			SetButton(equipAccessoryPanel);
-			num4++;
-			if (!flag)
+			if (!isReused)
 			{
 				// The clone is named by its index, zero-padded to three digits (e.g. slot 2
 				// becomes "002"), so names sort in slot order.
-				transform.name = $"{m_List.Count:000}";
+				slotTransform.name = $"{m_List.Count:000}";
 				m_List.Add(equipAccessoryPanel);
 			}
 		}
@@ -275,31 +273,31 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 			// In equip mode an empty slot's icon stays clickable, while a filled slot only offers
 			// unequip through its button.
 			ap.m_SelectButton.SetActive(true);
-			UIButtonMessage component2 = ap.m_IconRootObject.GetComponent<UIButtonMessage>();
+			UIButtonMessage iconButton = ap.m_IconRootObject.GetComponent<UIButtonMessage>();
 			if (ap.m_AcceData != null)
 			{
 				ap.m_ButtonText.text = GameText.Get("BTN_UNEQUIP");
-				if (component2 != null)
+				if (iconButton != null)
 				{
-					component2.enabled = false;
+					iconButton.enabled = false;
 				}
 			}
 			else
 			{
 				ap.m_ButtonText.text = GameText.Get("BTN_EQUIP");
-				if (component2 != null)
+				if (iconButton != null)
 				{
-					component2.enabled = true;
+					iconButton.enabled = true;
 				}
 			}
 			break;
 		}
 		case EQUIP_ACCE_MODE.MODE_UNEQUIP:
 		{
-			UIButtonMessage component = ap.m_IconRootObject.GetComponent<UIButtonMessage>();
-			if (component != null)
+			UIButtonMessage iconButton = ap.m_IconRootObject.GetComponent<UIButtonMessage>();
+			if (iconButton != null)
 			{
-				component.enabled = false;
+				iconButton.enabled = false;
 			}
 			// In unequip-only mode, empty slots show no button at all.
 			if (ap.m_AcceData != null)
@@ -315,10 +313,10 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 		}
 		case EQUIP_ACCE_MODE.MODE_NOT_BUTTON:
 		{
-			UIButtonMessage component3 = ap.m_IconRootObject.GetComponent<UIButtonMessage>();
-			if (component3 != null)
+			UIButtonMessage iconButton = ap.m_IconRootObject.GetComponent<UIButtonMessage>();
+			if (iconButton != null)
 			{
-				component3.enabled = false;
+				iconButton.enabled = false;
 			}
 			ap.m_SelectButton.SetActive(false);
 			break;
