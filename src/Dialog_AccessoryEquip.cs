@@ -127,7 +127,7 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 		}
 		m_LabelNowEquip.text = equipCount.ToString();
 		m_LabelNowEquip.color = GlobalDefines.UnitPanelInfo_Bonus;
-		m_LabelMaxEquip.text = 6.ToString();
+		m_LabelMaxEquip.text = UnitData.ACCESSORY_SLOT_NUM.ToString();
 		// Equipment gain is the current stat minus the base stat, e.g. hp 1200 with baseHP 1000
 		// shows "+200". A zero gain hides the label and uses the default colour; a negative gain
 		// shows its own minus sign.
@@ -211,14 +211,14 @@ public sealed class Dialog_AccessoryEquip : MonoBehaviour
 		}
 		if (m_List == null)
 		{
-			m_List = new List<EquipAccessoryPanel>(6);
+			m_List = new List<EquipAccessoryPanel>(UnitData.ACCESSORY_SLOT_NUM);
 		}
 		EquipAccessoryPanel equipAccessoryPanel = null;
 		Transform slotTransform = null;
 		bool isReused = false;
 		// Always builds exactly six slot panels. When accessories is non-null it is indexed 0..5,
 		// so an array shorter than six throws here.
-		for (int j = 0; j < 6; j++)
+		for (int j = 0; j < UnitData.ACCESSORY_SLOT_NUM; j++)
 		{
 			isReused = false;
 			// The first slot reuses the template button itself instead of a clone, which is why
