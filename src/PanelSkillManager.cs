@@ -239,32 +239,32 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	public void ResetOnChangeParty()
 	{
 		this.CountPanelSkillUnitNum();
-		PanelSkillManager.PanelSkillTable[] array = this.m_SkillTable;
+		PanelSkillManager.PanelSkillTable[] oldSkillTable = this.m_SkillTable;
 		this.m_SkillTable = new PanelSkillManager.PanelSkillTable[GlobalDefines.PartyMemberMax];
 		this.InitSkillTable();
-		int num = array.Length;
-		int num2 = this.m_SkillTable.Length;
-		for (int i = 0; i < num; i++)
+		int oldCount = oldSkillTable.Length;
+		int newCount = this.m_SkillTable.Length;
+		for (int i = 0; i < oldCount; i++)
 		{
-			PanelSkillManager.PanelSkillTable panelSkillTable = array[i];
-			if (panelSkillTable != null)
+			PanelSkillManager.PanelSkillTable oldEntry = oldSkillTable[i];
+			if (oldEntry != null)
 			{
-				for (int j = 0; j < num2; j++)
+				for (int j = 0; j < newCount; j++)
 				{
-					PanelSkillManager.PanelSkillTable panelSkillTable2 = this.m_SkillTable[j];
-					if (panelSkillTable2 != null)
+					PanelSkillManager.PanelSkillTable newEntry = this.m_SkillTable[j];
+					if (newEntry != null)
 					{
-						if (panelSkillTable2.type == panelSkillTable.type)
+						if (newEntry.type == oldEntry.type)
 						{
-							PanelSkillManager.PanelSkillTable.CopySaveTable(ref panelSkillTable.SaveTable, ref panelSkillTable2.SaveTable);
-							panelSkillTable = null;
+							PanelSkillManager.PanelSkillTable.CopySaveTable(ref oldEntry.SaveTable, ref newEntry.SaveTable);
+							oldEntry = null;
 							break;
 						}
 					}
 				}
-				if (panelSkillTable == null)
+				if (oldEntry == null)
 				{
-					array[i] = null;
+					oldSkillTable[i] = null;
 				}
 			}
 		}
@@ -304,13 +304,13 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 
 	/// <summary>
 	/// Builds the skill table from the current party. Members whose skills can merge (see
-	/// IsPanelSkillCalc) share one entry, and num counts the filled slots. It expects a freshly
-	/// allocated m_SkillTable, and the party must not have more units than PartyMemberMax, because
-	/// every unmerged unit takes its own slot.
+	/// IsPanelSkillCalc) share one entry, and filledCount counts the filled slots. It expects a
+	/// freshly allocated m_SkillTable, and the party must not have more units than PartyMemberMax,
+	/// because every unmerged unit takes its own slot.
 	/// </summary>
 	public void InitSkillTable()
 	{
-		int num = 0;
+		int filledCount = 0;
 		int unitNum = Party.GetUnitNum();
 		for (int i = 0; i < unitNum; i++)
 		{
@@ -319,24 +319,23 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 			{
 				continue;
 			}
-			MasterDataRTD.PanelSkillMaster m_PanelSkillMaster = characterData.m_PanelSkillMaster;
-			if (m_PanelSkillMaster == null)
+			MasterDataRTD.PanelSkillMaster skillMaster = characterData.m_PanelSkillMaster;
+			if (skillMaster == null)
 			{
 				continue;
 			}
 			PanelSkillManager.PanelSkillTable panelSkillTable = null;
-			int num2 = num;
 			// Only the slots filled so far are searched, so a unit merges into the first earlier
 			// entry that matches.
-			for (int j = 0; j < num2; j++)
+			for (int j = 0; j < filledCount; j++)
 			{
-				PanelSkillManager.PanelSkillTable panelSkillTable2 = this.m_SkillTable[j];
-				if (panelSkillTable2 != null)
+				PanelSkillManager.PanelSkillTable existingEntry = this.m_SkillTable[j];
+				if (existingEntry != null)
 				{
-					if (this.IsPanelSkillCalc(ref panelSkillTable2, ref m_PanelSkillMaster))
+					if (this.IsPanelSkillCalc(ref existingEntry, ref skillMaster))
 					{
-						panelSkillTable = panelSkillTable2;
-						this.CalcPanelSkillTable(ref panelSkillTable, ref m_PanelSkillMaster);
+						panelSkillTable = existingEntry;
+						this.CalcPanelSkillTable(ref panelSkillTable, ref skillMaster);
 						break;
 					}
 				}
@@ -344,18 +343,18 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 			if (panelSkillTable == null)
 			{
 				panelSkillTable = new PanelSkillManager.PanelSkillTable();
-				panelSkillTable.type = m_PanelSkillMaster.type;
-				panelSkillTable.attribute = m_PanelSkillMaster.attribute;
-				panelSkillTable.style = m_PanelSkillMaster.style;
-				panelSkillTable.phase = m_PanelSkillMaster.phase;
-				panelSkillTable.num = m_PanelSkillMaster.num;
-				panelSkillTable.num_01 = m_PanelSkillMaster.num_01;
-				panelSkillTable.num_02 = m_PanelSkillMaster.num_02;
-				panelSkillTable.num_03 = m_PanelSkillMaster.num_03;
-				panelSkillTable.name = m_PanelSkillMaster.name;
+				panelSkillTable.type = skillMaster.type;
+				panelSkillTable.attribute = skillMaster.attribute;
+				panelSkillTable.style = skillMaster.style;
+				panelSkillTable.phase = skillMaster.phase;
+				panelSkillTable.num = skillMaster.num;
+				panelSkillTable.num_01 = skillMaster.num_01;
+				panelSkillTable.num_02 = skillMaster.num_02;
+				panelSkillTable.num_03 = skillMaster.num_03;
+				panelSkillTable.name = skillMaster.name;
 				panelSkillTable.nameCheck = 0;
-				this.m_SkillTable[num] = panelSkillTable;
-				num++;
+				this.m_SkillTable[filledCount] = panelSkillTable;
+				filledCount++;
 			}
 		}
 	}
@@ -367,26 +366,26 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	/// </summary>
 	private bool IsPanelSkillCalc(ref PanelSkillManager.PanelSkillTable panelSkillTable, ref MasterDataRTD.PanelSkillMaster panelSkillMaster)
 	{
-		bool flag = panelSkillTable.type == panelSkillMaster.type;
-		if (flag && panelSkillTable.type == 25)
+		bool sameType = panelSkillTable.type == panelSkillMaster.type;
+		if (sameType && panelSkillTable.type == 25)
 		{
 			if (panelSkillTable.attribute != panelSkillMaster.attribute)
 			{
 				return false;
 			}
 		}
-		if (flag && panelSkillTable.type == 37)
+		if (sameType && panelSkillTable.type == 37)
 		{
 			return false;
 		}
-		if (flag && panelSkillTable.type == 40)
+		if (sameType && panelSkillTable.type == 40)
 		{
 			if (panelSkillTable.style != panelSkillMaster.style)
 			{
 				return false;
 			}
 		}
-		return flag;
+		return sameType;
 	}
 
 	/// <summary>
@@ -395,13 +394,13 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	/// </summary>
 	private void CalcPanelSkillTable(ref PanelSkillManager.PanelSkillTable panelSkillTable, ref MasterDataRTD.PanelSkillMaster panelSkillMaster)
 	{
-		bool flag = false;
+		bool typeHandled = false;
 		this.CalcPanelSkillTableName(ref panelSkillTable, ref panelSkillMaster);
 		// Type 25 adds the values and keeps the longer duration. For example, num 10 and 15 give
 		// 25, and num_01 values of 2 and 3 give 3.
 		if (panelSkillTable.type == 25)
 		{
-			flag = true;
+			typeHandled = true;
 			panelSkillTable.num += panelSkillMaster.num;
 			panelSkillTable.num_01 = Mathf.Max(panelSkillTable.num_01, panelSkillMaster.num_01);
 			panelSkillTable.num_02 = 0;
@@ -409,7 +408,7 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		}
 		else if (panelSkillTable.type == 28)
 		{
-			flag = true;
+			typeHandled = true;
 			panelSkillTable.num += panelSkillMaster.num;
 			panelSkillTable.num_01 = 0;
 			panelSkillTable.num_02 = 0;
@@ -417,7 +416,7 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		}
 		else if (panelSkillTable.type == 27)
 		{
-			flag = true;
+			typeHandled = true;
 			panelSkillTable.num = Mathf.Max(panelSkillTable.num, panelSkillMaster.num);
 			panelSkillTable.num_01 = Mathf.Min(panelSkillTable.num_01, panelSkillMaster.num_01);
 			panelSkillTable.num_02 += panelSkillMaster.num_02;
@@ -425,11 +424,11 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		}
 		else if (panelSkillTable.type == 30 || panelSkillTable.type == 31 || panelSkillTable.type == 32)
 		{
-			flag = true;
+			typeHandled = true;
 		}
 		else if (panelSkillTable.type == 40)
 		{
-			flag = true;
+			typeHandled = true;
 			panelSkillTable.num = Mathf.Max(panelSkillTable.num, panelSkillMaster.num);
 			panelSkillTable.num_01 = Mathf.Max(panelSkillTable.num_01, panelSkillMaster.num_01);
 			panelSkillTable.num_02 = 0;
@@ -437,9 +436,9 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		}
 		else
 		{
-			flag = false;
+			typeHandled = false;
 		}
-		if (!flag)
+		if (!typeHandled)
 		{
 			// Every other type either sums each field (duplication == 1) or keeps the per-field
 			// maximum.
@@ -467,43 +466,43 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	/// </summary>
 	private void CalcPanelSkillTableName(ref PanelSkillManager.PanelSkillTable panelSkillTable, ref MasterDataRTD.PanelSkillMaster panelSkillMaster)
 	{
-		int i = panelSkillTable.num - panelSkillMaster.num;
-		int j = panelSkillTable.num_01 - panelSkillMaster.num_01;
-		int k = panelSkillTable.num_02 - panelSkillMaster.num_02;
-		int l = panelSkillTable.num_03 - panelSkillMaster.num_03;
-		if (i > 0)
+		int numSign = panelSkillTable.num - panelSkillMaster.num;
+		int num01Sign = panelSkillTable.num_01 - panelSkillMaster.num_01;
+		int num02Sign = panelSkillTable.num_02 - panelSkillMaster.num_02;
+		int num03Sign = panelSkillTable.num_03 - panelSkillMaster.num_03;
+		if (numSign > 0)
 		{
-			i = 1;
+			numSign = 1;
 		}
-		else if (i < 0)
+		else if (numSign < 0)
 		{
-			i = -1;
+			numSign = -1;
 		}
-		if (j > 0)
+		if (num01Sign > 0)
 		{
-			j = 1;
+			num01Sign = 1;
 		}
-		else if (j < 0)
+		else if (num01Sign < 0)
 		{
-			j = -1;
+			num01Sign = -1;
 		}
-		if (k > 0)
+		if (num02Sign > 0)
 		{
-			k = 1;
+			num02Sign = 1;
 		}
-		else if (k < 0)
+		else if (num02Sign < 0)
 		{
-			k = -1;
+			num02Sign = -1;
 		}
-		if (l > 0)
+		if (num03Sign > 0)
 		{
-			l = 1;
+			num03Sign = 1;
 		}
-		else if (l < 0)
+		else if (num03Sign < 0)
 		{
-			l = -1;
+			num03Sign = -1;
 		}
-		if (i + j + k + l < 0)
+		if (numSign + num01Sign + num02Sign + num03Sign < 0)
 		{
 			panelSkillTable.name = panelSkillMaster.name;
 		}
@@ -515,15 +514,15 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	/// </summary>
 	public int GetSpPanelSkillUnit()
 	{
-		int num = this.m_PanelSkillUnitNum;
+		int unitCount = this.m_PanelSkillUnitNum;
 		if (Singleton<ResidentManager>.Instance.isMultiplay)
 		{
-			if (num <= 0)
+			if (unitCount <= 0)
 			{
-				num = 1;
+				unitCount = 1;
 			}
 		}
-		return num;
+		return unitCount;
 	}
 
 	public bool IsExistAttackableUnit()
@@ -565,19 +564,19 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		{
 			return false;
 		}
-		int num = this.m_QuestSpPanelRate;
+		int rate = this.m_QuestSpPanelRate;
 		// The passive bonus applies only when the quest allows special panels at all.
-		if (num > 0)
+		if (rate > 0)
 		{
-			num += PassiveSkillManager.GetNonOverRapPartySkill(PassiveSkillManager.PassiveSkillType.SP_PANEL_UP, PassiveSkillManager.PassiveSkillParam.PS_Param_num);
+			rate += PassiveSkillManager.GetNonOverRapPartySkill(PassiveSkillManager.PassiveSkillType.SP_PANEL_UP, PassiveSkillManager.PassiveSkillParam.PS_Param_num);
 		}
-		int num2 = num / (Singleton<SelectPanelManager>.Instance.GetSpPanelCount() + 1);
-		return num2 > UnityEngine.Random.Range(0, 100);
+		int chance = rate / (Singleton<SelectPanelManager>.Instance.GetSpPanelCount() + 1);
+		return chance > UnityEngine.Random.Range(0, 100);
 	}
 	public bool IsAvailableSpPanel()
 	{
-		bool flag = 0 < this.GetSpPanelSkillUnit();
-		if (!flag)
+		bool hasSpPanelUnit = 0 < this.GetSpPanelSkillUnit();
+		if (!hasSpPanelUnit)
 		{
 			return false;
 		}
@@ -914,20 +913,20 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 			{
 				Singleton<BattleManager>.Instance.CreateTotalDamageUI();
 			}
-			int num = this.m_EnemyDamage;
+			int damage = this.m_EnemyDamage;
 			this.m_EnemyDamage = 0;
 			Singleton<BattleManager>.Instance.AddFinishCount(GlobalDefines.BattleEffectDelay);
-			Vector3 position2 = Singleton<BattleManager>.Instance.AddDamageToEnemyBySkill(num, 0, false);
+			Vector3 hitPosition = Singleton<BattleManager>.Instance.AddDamageToEnemyBySkill(damage, 0, false);
 			// The finish effect appears only when this is the last queued hit and it leaves the
 			// enemy at 0 life or less.
 			if (Singleton<BattleManager>.Instance.targetEnemy.Life <= 0 && Singleton<BattleManager>.Instance.targetEnemy.damageMaxCount - 1 == Singleton<BattleManager>.Instance.targetEnemy.damageCount)
 			{
 				Singleton<BattleManager>.Instance.CreateFinishEffectUI();
 			}
-			position2.x -= 0.2f;
+			hitPosition.x -= 0.2f;
 			// Hit effects are staggered by damageCount so that several skill hits play one after
 			// another.
-			Singleton<ParticleManager>.Instance.CreateAutoDestroyParticle(EffectData.EffectID.HIT, position2, (float)GlobalDefines.BattleEffectStartDelay + Singleton<BattleManager>.Instance.targetEnemy.damageCount * GlobalDefines.BattleEffectDelay, false);
+			Singleton<ParticleManager>.Instance.CreateAutoDestroyParticle(EffectData.EffectID.HIT, hitPosition, GlobalDefines.BattleEffectStartDelay + Singleton<BattleManager>.Instance.targetEnemy.damageCount * GlobalDefines.BattleEffectDelay, false);
 			Singleton<BattleManager>.Instance.targetEnemy.damageCount++;
 			Singleton<SoundManager>.Instance.PlaySE(SoundManager.SEID.SEIDAttackSlash, null);
 		}
@@ -1088,9 +1087,9 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		{
 			// The total raise over the battle is capped at num_01. For example, num 100, 3 panels,
 			// a cap of 500 and 350 already raised give min(300, 150) = 150.
-			int num = Mathf.Min(this.m_ExecTable.num * this.m_PanelUseNum, this.m_ExecTable.num_01 - Party.MaxLifePanelSkillUp);
-			Party.AddMaxLife(num);
-			Party.MaxLifePanelSkillUp += num;
+			int lifeUp = Mathf.Min(this.m_ExecTable.num * this.m_PanelUseNum, this.m_ExecTable.num_01 - Party.MaxLifePanelSkillUp);
+			Party.AddMaxLife(lifeUp);
+			Party.MaxLifePanelSkillUp += lifeUp;
 			// The popup and a true result occur only while max life stays within PartyMaxLife. The
 			// raise has already been applied in either case.
 			if (Party.GetMaxLife() <= GlobalDefines.PartyMaxLife)
@@ -1107,8 +1106,8 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	{
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_EXEC, string.Empty, false);
 		// Range(0,3) picks 0, 1 or 2 with equal odds: heal, soul, or attribute gain.
-		int num = UnityEngine.Random.Range(0, 3);
-		switch (num)
+		int effectIndex = UnityEngine.Random.Range(0, 3);
+		switch (effectIndex)
 		{
 		case 0:
 		{
@@ -1151,30 +1150,27 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_EXEC, string.Empty, false);
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_DAMAGE, string.Empty, false);
 		int totalHealPower = Party.GetTotalHealPower(0);
-		int num = this.m_ExecTable.num * this.m_PanelUseNum;
-		int num2 = 0;
+		int percent = this.m_ExecTable.num * this.m_PanelUseNum;
 		// Damage is num percent of heal power per panel, plus a random 0 to 9 percent. For
 		// example, power 1000, num 50 and 2 panels give 1000 plus 0 to 90.
-		int num3 = (int)((float)totalHealPower * ((float)num * 0.01f));
-		num2 = num3;
-		int num4 = 0;
-		int num5 = (int)((float)totalHealPower * ((float)UnityEngine.Random.Range(0, 10) * 0.01f));
-		num4 = num2 + num5;
+		int baseDamage = (int)((float)totalHealPower * ((float)percent * 0.01f));
+		int randomDamage = (int)((float)totalHealPower * ((float)UnityEngine.Random.Range(0, 10) * 0.01f));
+		int damage = baseDamage + randomDamage;
 		this.m_DamageFlag = true;
-		this.m_EnemyDamage += num4;
+		this.m_EnemyDamage += damage;
 		return true;
 	}
 
 	public bool DefencePreparations()
 	{
-		int num = this.m_ExecTable.num * this.m_PanelUseNum;
+		int buffUp = this.m_ExecTable.num * this.m_PanelUseNum;
 		if (this.m_ExecTable.SaveTable.Buff < 100)
 		{
 			Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_EXEC, string.Empty, false);
 			Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_DEFENCE_UP, string.Empty, false);
 			// The buff stacks up to 100. The skill still reports success at the cap, so its save
 			// counters keep advancing.
-			this.m_ExecTable.SaveTable.Buff = Mathf.Min(this.m_ExecTable.SaveTable.Buff + num, 100);
+			this.m_ExecTable.SaveTable.Buff = Mathf.Min(this.m_ExecTable.SaveTable.Buff + buffUp, 100);
 			this.m_DefencePreparationsVal = this.m_ExecTable.SaveTable.Buff;
 		}
 		return true;
@@ -1234,8 +1230,8 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		turnValue.turn = this.m_ExecTable.num_01 + 1;
 		// Buff stores the attribute index so that a restore can find the same m_LimitAttackColor
 		// slot. The array holds 5 slots, indexed by the attribute byte.
-		this.m_ExecTable.SaveTable.Buff = (int)((byte)unitAttribute);
-		this.m_LimitAttackColor[(int)((byte)unitAttribute)] = turnValue;
+		this.m_ExecTable.SaveTable.Buff = (byte)unitAttribute;
+		this.m_LimitAttackColor[(byte)unitAttribute] = turnValue;
 
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_EXEC, string.Empty, false);
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_LIMIT_ATK_UP_COLOR_S, string.Empty, false);
@@ -1246,17 +1242,17 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	// 実行中の一時バフを破棄(リミット属性強化までも破棄してしまう)
 	private void LimitAttackUpColor_End(bool enableUI)
 	{
-		bool flag = false;
+		bool wasActive = false;
 		for (int i = 0; i < 5; i++)
 		{
 			if (0 < this.m_LimitAttackColor[i].turn)
 			{
-				flag = true;
+				wasActive = true;
 			}
 			this.m_LimitAttackColor[i].turn = 0;
 			this.m_LimitAttackColor[i].value = 0;
 		}
-		if (enableUI && flag)
+		if (enableUI && wasActive)
 		{
 			Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_LIMIT_ATK_UP_COLOR_E, string.Empty, false);
 		}
@@ -1264,26 +1260,26 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 
 	private void LimitAttackUpColor_Update()
 	{
-		bool flag = false;
-		int num = 0;
+		bool anyActive = false;
+		int remainingTurns = 0;
 		for (int i = 0; i < 5; i++)
 		{
 			if (this.m_LimitAttackColor[i].turn <= 0)
 			{
 				continue;
 			}
-			flag = true;
+			anyActive = true;
 			this.m_LimitAttackColor[i].turn--;
 			if (this.m_LimitAttackColor[i].turn == 0)
 			{
 				this.m_LimitAttackColor[i].value = 0;
 				Singleton<UIStatusManager>.Instance.CheckPlayerUI = true;
 			}
-			num += this.m_LimitAttackColor[i].turn;
+			remainingTurns += this.m_LimitAttackColor[i].turn;
 		}
 		// The end popup appears only after every colour slot has run out, not each time a single
 		// slot ends.
-		if (flag && num == 0)
+		if (anyActive && remainingTurns == 0)
 		{
 			Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_LIMIT_ATK_UP_COLOR_E, string.Empty, false);
 		}
@@ -1302,25 +1298,24 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 
 		// Remaining turns are the duration minus the turns counted since the skill last fired. A
 		// value of 0 or below means it already expired.
-		int num = panelSkill.num_01 - panelSkill.SaveTable.Turn;
-		if (0 < num)
+		int remainingTurns = panelSkill.num_01 - panelSkill.SaveTable.Turn;
+		if (0 < remainingTurns)
 		{
-			int num2 = panelSkill.SaveTable.Buff;
-			this.m_LimitAttackColor[num2].value += panelSkill.num;
-			this.m_LimitAttackColor[num2].turn = Mathf.Max(this.m_LimitAttackColor[num2].turn, num);
+			int attributeIndex = panelSkill.SaveTable.Buff;
+			this.m_LimitAttackColor[attributeIndex].value += panelSkill.num;
+			this.m_LimitAttackColor[attributeIndex].turn = Mathf.Max(this.m_LimitAttackColor[attributeIndex].turn, remainingTurns);
 		}
 	}
 
 	private bool IgnoreDefence()
 	{
-		bool flag = false;
-		bool flag2 = false;
-		flag = (this.m_PanelUseNum >= 2);
-		if (flag)
+		bool enoughPanels = (this.m_PanelUseNum >= 2);
+		bool hasAttackableUnit = false;
+		if (enoughPanels)
 		{
-			flag2 = this.IsExistAttackableUnit();
+			hasAttackableUnit = this.IsExistAttackableUnit();
 		}
-		if (!flag2 || !flag)
+		if (!hasAttackableUnit || !enoughPanels)
 		{
 			return false;
 		}
@@ -1387,10 +1382,10 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		// Marks the type 27 holders so that they act during the stop.
 		Party.ForEachUnit(delegate(Character unit)
 		{
-			MasterDataRTD.PanelSkillMaster m_PanelSkillMaster = unit.CharaData.m_PanelSkillMaster;
-			if (m_PanelSkillMaster != null)
+			MasterDataRTD.PanelSkillMaster skillMaster = unit.CharaData.m_PanelSkillMaster;
+			if (skillMaster != null)
 			{
-				if (m_PanelSkillMaster.type == 27)
+				if (skillMaster.type == 27)
 				{
 					unit.CharaData.TimeStopFlg = true;
 				}
@@ -1437,23 +1432,23 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		this.m_EnemyDamage += this.m_ExecTable.num * this.m_PanelUseNum;
 		if (this.m_PanelUseNum >= 2)
 		{
-			GlobalDefines.PANEL_ACTION_CLASS m_ChangePanel_DamageAndUnlimited = GlobalDefines.PANEL_ACTION_CLASS.Heal;
+			GlobalDefines.PANEL_ACTION_CLASS changeClass = GlobalDefines.PANEL_ACTION_CLASS.Heal;
 			switch (this.m_ExecTable.style)
 			{
 			case 1:
-				m_ChangePanel_DamageAndUnlimited = GlobalDefines.PANEL_ACTION_CLASS.Sword;
+				changeClass = GlobalDefines.PANEL_ACTION_CLASS.Sword;
 				break;
 			case 2:
-				m_ChangePanel_DamageAndUnlimited = GlobalDefines.PANEL_ACTION_CLASS.Lance;
+				changeClass = GlobalDefines.PANEL_ACTION_CLASS.Lance;
 				break;
 			case 3:
-				m_ChangePanel_DamageAndUnlimited = GlobalDefines.PANEL_ACTION_CLASS.Archer;
+				changeClass = GlobalDefines.PANEL_ACTION_CLASS.Archer;
 				break;
 			case 4:
-				m_ChangePanel_DamageAndUnlimited = GlobalDefines.PANEL_ACTION_CLASS.Magic;
+				changeClass = GlobalDefines.PANEL_ACTION_CLASS.Magic;
 				break;
 			}
-			this.m_ChangePanel_DamageAndUnlimited = m_ChangePanel_DamageAndUnlimited;
+			this.m_ChangePanel_DamageAndUnlimited = changeClass;
 		}
 		return true;
 	}
@@ -1474,15 +1469,15 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 
 	public int GetLimitAttackUpColor(int in_attribute, int in_subAttribute)
 	{
-		int num = 0;
-		PlayerUnitData.UnitAttribute unitAttribute = ConvertServerToClient.ConvertAttribute(in_attribute);
-		num += this.m_LimitAttackColor[(int)((byte)unitAttribute)].value;
+		int bonus = 0;
+		PlayerUnitData.UnitAttribute mainAttribute = ConvertServerToClient.ConvertAttribute(in_attribute);
+		bonus += this.m_LimitAttackColor[(byte)mainAttribute].value;
 		if (0 < in_subAttribute)
 		{
-			PlayerUnitData.UnitAttribute unitAttribute2 = ConvertServerToClient.ConvertAttribute(in_subAttribute);
-			num += this.m_LimitAttackColor[(int)((byte)unitAttribute2)].value;
+			PlayerUnitData.UnitAttribute subAttribute = ConvertServerToClient.ConvertAttribute(in_subAttribute);
+			bonus += this.m_LimitAttackColor[(byte)subAttribute].value;
 		}
-		return num;
+		return bonus;
 	}
 
 	public bool OneSoulGetTwoLifeFullheal()
@@ -1607,10 +1602,10 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		{
 			// Restores only while Buff is still 1. LimitLifeGuard_Update and LimitLifeGuard_End
 			// reset Buff to 0 when the guard ends.
-			int num = SkillTable.num - SkillTable.SaveTable.Turn;
-			if (num >= 0 && SkillTable.SaveTable.Buff == 1)
+			int remainingTurns = SkillTable.num - SkillTable.SaveTable.Turn;
+			if (remainingTurns >= 0 && SkillTable.SaveTable.Buff == 1)
 			{
-				this.m_LimitLifeGuardTurn = num;
+				this.m_LimitLifeGuardTurn = remainingTurns;
 				this.m_LimitLifeGuardFlag = true;
 				this.m_LimitLifeGuardName = SkillTable.name;
 			}
@@ -1621,10 +1616,10 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 	{
 		// Scales with all panels used, not only special ones, and keeps the highest value until
 		// ProgressPlayerAttackEnd clears it.
-		int num = this.m_ExecTable.num * this.m_AllPanelUseNum;
-		if (num > this.m_SPPanelUseAttackUp)
+		int attackUp = this.m_ExecTable.num * this.m_AllPanelUseNum;
+		if (attackUp > this.m_SPPanelUseAttackUp)
 		{
-			this.m_SPPanelUseAttackUp = num;
+			this.m_SPPanelUseAttackUp = attackUp;
 		}
 		return true;
 	}
@@ -1695,49 +1690,46 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 				{
 					if (this.m_SkillTable[i].SaveTable.Buff > 0)
 					{
-						int num = this.m_SkillTable[i].num;
-						bool flag = false;
-						int num2 = 0;
-						PlayerUnitData.UnitAttribute unitAttribute = PlayerUnitData.UnitAttribute.NONE;
-						PlayerUnitData.UnitAttribute unitAttribute2 = PlayerUnitData.UnitAttribute.NONE;
-						PlayerUnitData.UnitAttribute unitAttribute3 = PlayerUnitData.UnitAttribute.NONE;
-						unitAttribute = ConvertServerToClient.ConvertAttribute(this.m_SkillTable[i].attribute);
+						int damage = this.m_SkillTable[i].num;
+						int weakAttr = 0;
+						PlayerUnitData.UnitAttribute subAttribute = PlayerUnitData.UnitAttribute.NONE;
+						PlayerUnitData.UnitAttribute mainAttribute = ConvertServerToClient.ConvertAttribute(this.m_SkillTable[i].attribute);
 						// The weakness check uses the main attribute first and falls back to
-						// style, which holds a second attribute here. unitAttribute3 keeps
+						// style, which holds a second attribute here. hitAttribute keeps
 						// whichever attribute matched, for the effect colour.
-						flag = ActiveSkillManager.CheckAttributeWeak(unitAttribute, ref num2);
-						unitAttribute3 = unitAttribute;
-						if (!flag)
+						bool isWeak = ActiveSkillManager.CheckAttributeWeak(mainAttribute, ref weakAttr);
+						PlayerUnitData.UnitAttribute hitAttribute = mainAttribute;
+						if (!isWeak)
 						{
 							if (this.m_SkillTable[i].style != 0)
 							{
-								unitAttribute2 = ConvertServerToClient.ConvertAttribute(this.m_SkillTable[i].style);
-								flag = ActiveSkillManager.CheckAttributeWeak(unitAttribute2, ref num2);
-								if (flag)
+								subAttribute = ConvertServerToClient.ConvertAttribute(this.m_SkillTable[i].style);
+								isWeak = ActiveSkillManager.CheckAttributeWeak(subAttribute, ref weakAttr);
+								if (isWeak)
 								{
-									unitAttribute3 = unitAttribute2;
+									hitAttribute = subAttribute;
 								}
 							}
 						}
-						if (flag)
+						if (isWeak)
 						{
 							// Weak hits are scaled by BattleSkillWeeknessScale and then truncated
 							// to an int.
-							float num3 = (float)num * GlobalDefines.BattleSkillWeeknessScale;
-							num = (int)num3;
+							float scaledDamage = (float)damage * GlobalDefines.BattleSkillWeeknessScale;
+							damage = (int)scaledDamage;
 						}
-						if (targetEnemy.Life <= num)
+						if (targetEnemy.Life <= damage)
 						{
-							num = targetEnemy.Life - 1;
+							damage = targetEnemy.Life - 1;
 						}
 						Singleton<BattleManager>.Instance.DecrementIgnoreComboCount();
-						Vector3 position = Singleton<BattleManager>.Instance.AddDamageToEnemyBySkill(num, num2, true);
+						Vector3 position = Singleton<BattleManager>.Instance.AddDamageToEnemyBySkill(damage, weakAttr, true);
 						position.x -= 0.2f;
 						Effect effect = Singleton<ParticleManager>.Instance.CreateAutoDestroyParticle(EffectData.EffectID.HIT, position, 0f, false);
 						ParticleSystem[] componentsInChildren = effect.GetComponentsInChildren<ParticleSystem>();
 						foreach (ParticleSystem particleSystem in componentsInChildren)
 						{
-							particleSystem.startColor = GlobalDefines.EffectAttributeColor[(int)((byte)unitAttribute3)];
+							particleSystem.startColor = GlobalDefines.EffectAttributeColor[(byte)hitAttribute];
 						}
 						Singleton<SoundManager>.Instance.PlaySE(SoundManager.SEID.SEIDAttackSlash, null);
 						this.m_SkillTable[i].SaveTable.Buff--;
@@ -1988,8 +1980,8 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		PanelSkillManager.TurnValue turnValue = default(PanelSkillManager.TurnValue);
 		turnValue.value = this.m_ExecTable.num;
 		turnValue.turn = this.m_ExecTable.num_01 + 1;
-		this.m_ExecTable.SaveTable.Buff = (int)((byte)klass);
-		this.m_LimitClassEnhance[(int)((byte)klass)] = turnValue;
+		this.m_ExecTable.SaveTable.Buff = (byte)klass;
+		this.m_LimitClassEnhance[(byte)klass] = turnValue;
 
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_SKILLNAME_EXEC, this.m_ExecTable.name, true);
 		Singleton<UIStatusManager>.Instance.CheckPlayerUI = true;
@@ -2043,13 +2035,13 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 
 		// Remaining turns follow the +1 used in LimitClassEnhance_Exec. For example, num_01 2 with
 		// Turn 1 leaves 2 turns.
-		int num = panelSkill.num_01 + 1 - panelSkill.SaveTable.Turn;
-		if (0 < num)
+		int remainingTurns = panelSkill.num_01 + 1 - panelSkill.SaveTable.Turn;
+		if (0 < remainingTurns)
 		{
-			int num2 = panelSkill.SaveTable.Buff;
+			int classIndex = panelSkill.SaveTable.Buff;
 			// Buff holds the class index that LimitClassEnhance_Exec recorded.
-			this.m_LimitClassEnhance[num2].value += panelSkill.num;
-			this.m_LimitClassEnhance[num2].turn = Mathf.Max(0, num);
+			this.m_LimitClassEnhance[classIndex].value += panelSkill.num;
+			this.m_LimitClassEnhance[classIndex].turn = Mathf.Max(0, remainingTurns);
 		}
 	}
 	private void LimitClassEnhance_End(bool showUI = true)
@@ -2095,9 +2087,9 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 		// m_LimitClassEnhance.
 		if ((byte)klass >= 0)
 		{
-			if (this.m_LimitClassEnhance.Length > (int)((byte)klass))
+			if (this.m_LimitClassEnhance.Length > (byte)klass)
 			{
-				result = this.m_LimitClassEnhance[(int)((byte)klass)].value;
+				result = this.m_LimitClassEnhance[(byte)klass].value;
 			}
 		}
 		return result;
@@ -2144,13 +2136,13 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 					for (int i = 0; i < m_SkillTable.Length; i++)
 					{
 						if (m_SkillTable[i] == null) continue;
-						for (int num = 0; num < SaveDataManager.m_GameRestore.m_PanelSkillTable.Length; num++)
+						for (int j = 0; j < SaveDataManager.m_GameRestore.m_PanelSkillTable.Length; j++)
 						{
-							if (SaveDataManager.m_GameRestore.m_PanelSkillTable[num].m_Type == 0) continue;
-							if (m_SkillTable[i].type == SaveDataManager.m_GameRestore.m_PanelSkillTable[num].m_Type)
+							if (SaveDataManager.m_GameRestore.m_PanelSkillTable[j].m_Type == 0) continue;
+							if (m_SkillTable[i].type == SaveDataManager.m_GameRestore.m_PanelSkillTable[j].m_Type)
 							{
-								m_SkillTable[i].SaveTable = SaveDataManager.m_GameRestore.m_PanelSkillTable[num].m_Data;
-								SaveDataManager.m_GameRestore.m_PanelSkillTable[num].m_Type = 0;
+								m_SkillTable[i].SaveTable = SaveDataManager.m_GameRestore.m_PanelSkillTable[j].m_Data;
+								SaveDataManager.m_GameRestore.m_PanelSkillTable[j].m_Type = 0;
 								break;
 							}
 						}
@@ -2191,11 +2183,11 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 				{
 					if (SkillTable.SaveTable.UsePanelBattle > 0)
 					{
-						int num = SkillTable.num_01 - SkillTable.SaveTable.Turn;
-						if (num >= 0)
+						int remainingTurns = SkillTable.num_01 - SkillTable.SaveTable.Turn;
+						if (remainingTurns >= 0)
 						{
 							this.m_LimitEnhanceNum = SkillTable.num;
-							this.m_LimitEnhanceTurn = num;
+							this.m_LimitEnhanceTurn = remainingTurns;
 						}
 					}
 				}
