@@ -173,6 +173,7 @@ public partial class ClientData {
 				}
 
 				hp += party[i].unit.hp;
+				// Reset so a previous conversion-mode calculation does not leak into attack.
 				party[i].unit.convertLifeToAtk = 0;
 			}
 			
@@ -245,9 +246,6 @@ public partial class ClientData {
 						partySkillAkibaUpHp = party[i].unit.partySkill.num;
 					}
 				}
-
-				// Reset so a previous conversion-mode calculation does not leak into attack.
-				party[i].unit.convertLifeToAtk = 0;
 			}
 
 			// クラス毎のHP増加.
