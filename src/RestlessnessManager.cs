@@ -99,17 +99,7 @@ public sealed class RestlessnessManager : Singleton<RestlessnessManager>
 			m_DisquietingUI.SetActive(true);
 			// 前回の終了演出で透明になったスプライトを戻す
 			if(m_Sprite != null)
-			{
-				for(int i=0; i<m_Sprite.Length; i++)
-				{
-					if(null == m_Sprite[i])
-						continue;
-
-					Color	col	= m_Sprite[i].color;
-					col.a	= 1.0f;
-					m_Sprite[i].color	= col;
-				}
-			}
+				SetSpriteAlpha(1.0f);
 		}
 
 		if(m_ScreenMask)
@@ -202,15 +192,20 @@ public sealed class RestlessnessManager : Singleton<RestlessnessManager>
 				alpha	= Mathf.Lerp(m_FadeStartAlpha, m_FadeEndAlpha, cf);
 			}
 			// 非表示用
-			for(int i=0; i<m_Sprite.Length; i++)
-			{
-				if(null == m_Sprite[i])
-					continue;
+			SetSpriteAlpha(alpha);
+		}
+	}
 
-				Color	col	= m_Sprite[i].color;
-				col.a	= alpha;
-				m_Sprite[i].color	= col;
-			}
+	private void SetSpriteAlpha(float alpha)
+	{
+		for(int i=0; i<m_Sprite.Length; i++)
+		{
+			if(null == m_Sprite[i])
+				continue;
+
+			Color	col	= m_Sprite[i].color;
+			col.a	= alpha;
+			m_Sprite[i].color	= col;
 		}
 	}
 }
