@@ -1320,11 +1320,11 @@ public sealed class PanelSkillManager : Singleton<PanelSkillManager>
 			return false;
 		}
 
-		this.m_IgnoreDefenceOnce = true;
 		if (!this.m_IgnoreDefenceOnce)
 		{
 			this.AddAttackMagOnce(this.m_ExecTable.num);
 		}
+		this.m_IgnoreDefenceOnce = true;
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_EXEC, string.Empty, false);
 		Singleton<BattleManager>.Instance.SkillPanel.Open(SkillPanel.UI_TEXT.SP_ANAPHYLAXIS_STOCK, string.Empty, false);
 		return true;
