@@ -549,7 +549,7 @@ public class QuestUIManager : Singleton<QuestUIManager>
     {
         if (null == m_AppearBossRush)
         {
-            return true;
+            return false;
         }
         return m_AppearBossRush.IsPlaying();
     }
