@@ -15,8 +15,9 @@ public class LevelCell
 		SetLevelCell( cell );
 	}
 	
-	public LevelCell( LevelCellData cell )
+	public LevelCell( LevelCellData cell, int pos_x, int pos_y )
 	{
+		SetDummyCell( pos_x, pos_y );
 		SetLevelCellData( cell );
 	}
 
