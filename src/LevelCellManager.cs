@@ -113,10 +113,8 @@ public class LevelCellManager : Singleton<LevelCellManager>
 			for( int y = 0; y < m_SizeY; ++y )
 			{
 				int dat = ( y < rows[x].Length ) ? rows[x][y] : 0;
-				LevelCell cell = new LevelCell();
-				// The index is set first: the enemy setup compares it with the server's enemy list.
-				cell.SetDummyCell( x, y );
-				cell.SetLevelCellData( new LevelCellData( dat ) );
+				// The constructor sets the index before the enemy setup, which compares it with the server's enemy list.
+				LevelCell cell = new LevelCell( new LevelCellData( dat ), x, y );
 				if( SaveDataManager.CheckGameRestoreActive() )
 				{
 					RestoreCellUnit( cell );
